@@ -1,0 +1,7 @@
+namespace PELTELOR.ElreVia.CrossReferenceView
+{
+    /// <summary>
+    /// Raised when construction of the view content finishes.
+    /// </summary>
+    internal delegate void ConstructionDone();
+}
