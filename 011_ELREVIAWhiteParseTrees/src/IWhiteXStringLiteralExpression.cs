@@ -1,6 +1,6 @@
 namespace ELREVIA.WhiteParseTrees
 {
-    using _3S.ElreVia.Core.Components;
+    using PELTELOR.ElreVia.Core.Components;
     using System.CodeDom;
 
 

@@ -1,6 +1,6 @@
 namespace ELREVIA.WhiteParseTrees
 {
-    using _3S.ElreVia.Core.Components;
+    using PELTELOR.ElreVia.Core.Components;
 
     /// <summary>
     /// Interface for accessing the components of a <see cref="IWhiteToken">White Tree Node of type XByteStringToken</see>

@@ -7,7 +7,7 @@ using System.Reflection.Metadata;
 using System.Reflection.PortableExecutable;
 using System.Text;
 using System.Xml;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Utilities;
 using System.Collections.Immutable;
 using System.Globalization;
 using System.Runtime.InteropServices;
@@ -1074,7 +1074,7 @@ namespace ELREVIA.AssemblyAnalyzer
 					{
 						ProcessAttributes(metaReader, asmDef.GetCustomAttributes(), (fullName, attrib) =>
 						{
-							if (fullName == "_3S.ElreVia.Core.Components.LicenseAgreementResourceNameAttribute")
+							if (fullName == "PELTELOR.ElreVia.Core.Components.LicenseAgreementResourceNameAttribute")
 							{
 								assemblyInfo.LicenseAgreementResourceName = GetFirstFixedValueAsString(attrib);
 							}
@@ -1213,23 +1213,23 @@ namespace ELREVIA.AssemblyAnalyzer
 			string typeForwardedFrom = null;
 			ProcessAttributes(metaReader, typeDef.GetCustomAttributes(), (fullTypeName, attrib) =>
 			{
-				if (fullTypeName == "_3S.ElreVia.Core.Components.TypeGuidAttribute")
+				if (fullTypeName == "PELTELOR.ElreVia.Core.Components.TypeGuidAttribute")
 				{
 					// Guid.Parse throws on a malformed TypeGuid value, and the whole assembly then
 					// fails.
 					typeGuid = Guid.Parse(GetFirstFixedValueAsString(attrib));
 				}
-				else if (fullTypeName == "_3S.ElreVia.Core.Components.ReleasedClassAttribute"
-					|| fullTypeName == "_3S.ElreVia.Core.Components.ReleasedInterfaceAttribute"
-					|| fullTypeName == "_3S.ElreVia.Core.Components.ReleasedDelegateAttribute")
+				else if (fullTypeName == "PELTELOR.ElreVia.Core.Components.ReleasedClassAttribute"
+					|| fullTypeName == "PELTELOR.ElreVia.Core.Components.ReleasedInterfaceAttribute"
+					|| fullTypeName == "PELTELOR.ElreVia.Core.Components.ReleasedDelegateAttribute")
 				{
 					isReleased = true;
 				}
-				else if (fullTypeName == "_3S.ElreVia.Core.Components.SystemInterfaceAttribute")
+				else if (fullTypeName == "PELTELOR.ElreVia.Core.Components.SystemInterfaceAttribute")
 				{
 					systemInterface = GetFirstFixedValueAsString(attrib);
 				}
-				else if (fullTypeName == "_3S.ElreVia.Core.Components.APTypeForwardedFromAttribute")
+				else if (fullTypeName == "PELTELOR.ElreVia.Core.Components.APTypeForwardedFromAttribute")
 				{
 					typeForwardedFrom = GetFirstFixedValueAsString(attrib);
 				}
@@ -1388,11 +1388,11 @@ namespace ELREVIA.AssemblyAnalyzer
 				// TypeGuid and SystemInterface values again.
 				ProcessAttributes(metaReader, typeDef.GetCustomAttributes(), (fullName, attrib) =>
 				{
-					if (fullName == "_3S.ElreVia.Core.Components.TypeGuidAttribute")
+					if (fullName == "PELTELOR.ElreVia.Core.Components.TypeGuidAttribute")
 					{
 						classInfo.TypeGuid = Guid.Parse(GetFirstFixedValueAsString(attrib));
 					}
-					else if (fullName == "_3S.ElreVia.Core.Components.SystemInterfaceAttribute")
+					else if (fullName == "PELTELOR.ElreVia.Core.Components.SystemInterfaceAttribute")
 					{
 						classInfo.SystemInterface = GetFirstFixedValueAsString(attrib);
 					}
@@ -1746,7 +1746,7 @@ namespace ELREVIA.AssemblyAnalyzer
 				bool isReleaseEnumValue = false;
 				ProcessAttributes(metaReader, field.GetCustomAttributes(), (fullName, attrib) =>
 				{
-					if (fullName == "_3S.ElreVia.Core.Components.ReleasedEnumMemberAttribute")
+					if (fullName == "PELTELOR.ElreVia.Core.Components.ReleasedEnumMemberAttribute")
 					{
 						isReleaseEnumValue = true;
 					}
@@ -1937,7 +1937,7 @@ namespace ELREVIA.AssemblyAnalyzer
 			PluginInfo pluginInfo = new PluginInfo();
 			ProcessAttributes(metaReader, asmDef.GetCustomAttributes(), (fullName, attrib) =>
 			{
-				if (fullName == "_3S.ElreVia.Core.Components.PlugInGuidAttribute")
+				if (fullName == "PELTELOR.ElreVia.Core.Components.PlugInGuidAttribute")
 				{
 					pluginInfo.Guid = Guid.Parse(GetFirstFixedValueAsString(attrib));
 				}
@@ -1965,7 +1965,7 @@ namespace ELREVIA.AssemblyAnalyzer
 				{
 					assemblyInfo.Trademark = GetFirstFixedValueAsString(attrib);
 				}
-				else if (fullName == "_3S.ElreVia.Core.Components.PlugInKeyAttribute")
+				else if (fullName == "PELTELOR.ElreVia.Core.Components.PlugInKeyAttribute")
 				{
 					IDictionary<string, string> namedValues;
 					var fixedValues = GetAttributeValues(attrib, out namedValues);
@@ -1977,17 +1977,17 @@ namespace ELREVIA.AssemblyAnalyzer
 					Array.Copy(fixedValues, 1, flags, 0, fixedValues.Length-1);
 					pluginInfo.KeyFlags = flags;
 				}
-				else if (fullName == "_3S.ElreVia.Core.Licensing.LicenseProtectionAttribute")
+				else if (fullName == "PELTELOR.ElreVia.Core.Licensing.LicenseProtectionAttribute")
 				{
 					pluginInfo.LicenseProtection = GetFirstFixedValueAsStringArray(attrib);
 				}
-				else if (fullName == "_3S.ElreVia.Core.Components.AdditionalFileReferencesAttribute")
+				else if (fullName == "PELTELOR.ElreVia.Core.Components.AdditionalFileReferencesAttribute")
 				{
 					var patterns = GetAdditionalFileRefs(attrib, out var optional, out var usePatternMatching);
 					if (patterns != null)
 						assemblyInfo.AdditionalFileReferences.Add(patterns, optional, usePatternMatching);
 				}
-				else if (fullName == "_3S.ElreVia.Core.Components.PlugInLayerAttribute")
+				else if (fullName == "PELTELOR.ElreVia.Core.Components.PlugInLayerAttribute")
 				{
 					int val;
 					if (int.TryParse(GetFirstFixedValueAsString(attrib), out val))
@@ -1995,18 +1995,18 @@ namespace ELREVIA.AssemblyAnalyzer
 						pluginInfo.APLayer = val;
 					}
 				}
-				else if (fullName == "_3S.ElreVia.Core.Components.LicenseAgreementResourceNameAttribute")
+				else if (fullName == "PELTELOR.ElreVia.Core.Components.LicenseAgreementResourceNameAttribute")
 				{
 					assemblyInfo.LicenseAgreementResourceName = GetFirstFixedValueAsString(attrib);
 				}
-				else if (fullName == "_3S.ElreVia.Core.Components.AlternativeLicenseInformationTextAttribute")
+				else if (fullName == "PELTELOR.ElreVia.Core.Components.AlternativeLicenseInformationTextAttribute")
 				{
 					IDictionary<string, string> namedValues;
 					var fixedValues = GetAttributeValues(attrib, out namedValues);
 					pluginInfo.AlternativeLicenseInformationTextName = (string)fixedValues[0];
 					pluginInfo.AlternativeLicenseInformationTextIdenifier = (string)fixedValues[1];
 				}
-				else if (fullName == "_3S.ElreVia.Core.Licensing.AlternativeLicenseProtectionAttribute")
+				else if (fullName == "PELTELOR.ElreVia.Core.Licensing.AlternativeLicenseProtectionAttribute")
 				{
 					pluginInfo.AlternateLicenseProtection = GetFirstFixedValueAsStringArray(attrib);
 				}

@@ -22,7 +22,7 @@ namespace PELTELOR.ElreVia.LibManObject
 	using PELTELOR.ElreVia.VersionCompatibilityManager;
 	using PELTELOR.ElreVia.LibManEditor;
 	using ELREVIA.Security.SecurityManager;
-	using ELREVIA.ProjectLanguageModelProvider;
+	using PELTELOR.ElreVia.ProjectLanguageModelProvider;
 
 	#endregion
 

@@ -19,7 +19,7 @@ namespace PELTELOR.ElreVia.LibManObject
 	using PELTELOR.ElreVia.ObjectManagerUtilities;
 	using PELTELOR.ElreVia.LibManEditor;
 	using ELREVIA.Security.SecurityManager;
-	using ELREVIA.ProjectLanguageModelProvider;
+	using PELTELOR.ElreVia.ProjectLanguageModelProvider;
 	#endregion
 
 	/// <summary each="class">DependencyBag</summary>

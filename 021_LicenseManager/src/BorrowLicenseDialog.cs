@@ -1,5 +1,5 @@
-using _3S.ElreVia.Core.OnlineHelp;
-using _3S.ElreVia.LicenseManagement;
+using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.LicenseManagement;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

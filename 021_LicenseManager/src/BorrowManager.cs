@@ -1,7 +1,7 @@
-using _3S.ElreVia.CodeMeter;
-using _3S.ElreVia.Core.Object;
-using _3S.ElreVia.LicenseManagement;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.CodeMeter;
+using PELTELOR.ElreVia.Core.Object;
+using PELTELOR.ElreVia.LicenseManagement;
+using PELTELOR.ElreVia.Utilities;
 using CodeMeter;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using _3S.ElreVia.LicenseManagement;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.LicenseManagement;
+using PELTELOR.ElreVia.Utilities;
 
 namespace LicenseManager
 {

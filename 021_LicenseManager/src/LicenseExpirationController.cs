@@ -1,6 +1,6 @@
 using System.Linq;
 using System.Threading.Tasks;
-using _3S.ElreVia.LicenseManagement;
+using PELTELOR.ElreVia.LicenseManagement;
 
 namespace LicenseManager
 {

@@ -1,5 +1,5 @@
 using System;
-using _3S.ElreVia.LicenseManagement;
+using PELTELOR.ElreVia.LicenseManagement;
 
 namespace LicenseManager
 {
@@ -9,9 +9,9 @@ namespace LicenseManager
     /// </summary>
     public class LicenseInfoWrapper : ILicenseInfo
     {
-        private readonly _3S.ElreVia.CodeMeter.ILicenseInfo _coderMeterInfo;
+        private readonly PELTELOR.ElreVia.CodeMeter.ILicenseInfo _coderMeterInfo;
 
-        public LicenseInfoWrapper(_3S.ElreVia.CodeMeter.ILicenseInfo codeMeterInfo)
+        public LicenseInfoWrapper(PELTELOR.ElreVia.CodeMeter.ILicenseInfo codeMeterInfo)
         {
             if (codeMeterInfo == null)
             {
@@ -53,7 +53,7 @@ namespace LicenseManager
             {
                 // AllowNetwork exists only on ILicenseInfo2; older info objects report false
                 // instead of failing.
-                var coderMeterInfo2 = this._coderMeterInfo as _3S.ElreVia.CodeMeter.ILicenseInfo2;
+                var coderMeterInfo2 = this._coderMeterInfo as PELTELOR.ElreVia.CodeMeter.ILicenseInfo2;
                 if (coderMeterInfo2 == null)
                 {
                     return false;
@@ -135,9 +135,9 @@ namespace LicenseManager
                 // valid and guard, including any added later, maps to Invalid.
                 switch (this._coderMeterInfo.State)
                 {
-                    case _3S.ElreVia.CodeMeter.LicenseState.lsValid:
+                    case PELTELOR.ElreVia.CodeMeter.LicenseState.lsValid:
                         return LicenseState.Valid;
-                    case _3S.ElreVia.CodeMeter.LicenseState.lsGuard:
+                    case PELTELOR.ElreVia.CodeMeter.LicenseState.lsGuard:
                         return LicenseState.Guard;
                     default:
                         return LicenseState.Invalid;
@@ -222,7 +222,7 @@ namespace LicenseManager
         // The wrapped object is the interface-level license info, so the cast succeeds only if
         // that object also implements the CodeMeter ILicenseInfo2, as a directly wrapped CodeMeter
         // object would. A LicenseInfoWrapper does not, so wrapping one always gives false here.
-        var coderMeterInfo2 = this._licInfoOriginal as _3S.ElreVia.CodeMeter.ILicenseInfo2;
+        var coderMeterInfo2 = this._licInfoOriginal as PELTELOR.ElreVia.CodeMeter.ILicenseInfo2;
         if (coderMeterInfo2 == null)
         {
           return false;

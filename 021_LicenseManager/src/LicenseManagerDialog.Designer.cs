@@ -46,7 +46,7 @@ namespace LicenseManager
             this._closeButton = new System.Windows.Forms.Button();
             this._updateLicensesButton = new System.Windows.Forms.Button();
             this._gpLicenses = new System.Windows.Forms.GroupBox();
-            this._licensesView = new global::_3S.ElreVia.Controls.Controls.TreeTableView();
+            this._licensesView = new global::PELTELOR.ElreVia.Controls.Controls.TreeTableView();
             this._lbHeader = new System.Windows.Forms.Label();
             this._additionalFunctionsButton = new LicenseManager.DropDownButton();
             System.Windows.Forms.Panel panel1;
@@ -383,7 +383,7 @@ namespace LicenseManager
 
         #endregion
 
-        private _3S.ElreVia.Controls.Controls.TreeTableView _licensesView;
+        private PELTELOR.ElreVia.Controls.Controls.TreeTableView _licensesView;
         private System.Windows.Forms.Button _closeButton;
         private System.Windows.Forms.TextBox _nameTextBox;
         private System.Windows.Forms.TextBox _activationTimeTextBox;

@@ -2,19 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using _3S.ElreVia.Core.Device;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.DeviceEditor;
-using _3S.ElreVia.LicenseManagement;
-using _3S.ElreVia.ControlsContrib.Controls;
-using _3S.ElreVia.Core.OnlineHelp;
-using _3S.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Core.Device;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.DeviceEditor;
+using PELTELOR.ElreVia.LicenseManagement;
+using PELTELOR.ElreVia.ControlsContrib.Controls;
+using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.DeviceObject;
 
 namespace LicenseManager
 {
     [AssociatedOnlineHelpTopic("elrevia.chm::/_fenvavel_installing_license.htm")]
-    public class LicenseManagerSelectionWizardDialog : _3S.ElreVia.ControlsContrib.Forms.WizardDialog
+    public class LicenseManagerSelectionWizardDialog : PELTELOR.ElreVia.ControlsContrib.Forms.WizardDialog
     {
         #region Enumerations
 
@@ -57,8 +57,8 @@ namespace LicenseManager
         /// </summary>
         private System.ComponentModel.IContainer components = null;
 
-        private _3S.ElreVia.ControlsContrib.Controls.WizardPage _selectTargetPage;
-        private _3S.ElreVia.ControlsContrib.Controls.WizardPage _selectContainerPage;
+        private PELTELOR.ElreVia.ControlsContrib.Controls.WizardPage _selectTargetPage;
+        private PELTELOR.ElreVia.ControlsContrib.Controls.WizardPage _selectContainerPage;
         private System.Windows.Forms.RadioButton _rbDevice;
         private System.Windows.Forms.RadioButton _rbWorkstation;
         private System.Windows.Forms.RadioButton _rbSoftContainer;
@@ -80,7 +80,7 @@ namespace LicenseManager
 
             // Finish is never offered; the last page is completed with Next instead (see
             // OnNextClick).
-            wizardControl.ShowFinishButton = _3S.ElreVia.ControlsContrib.Controls.WizardControl.Status.Disabled;
+            wizardControl.ShowFinishButton = PELTELOR.ElreVia.ControlsContrib.Controls.WizardControl.Status.Disabled;
 
             _pbWorkstation.Image = GetImage(LicenseSelectionImage.Workstation);
             _pbDevice.Image = GetImage(LicenseSelectionImage.Device);
@@ -408,12 +408,12 @@ namespace LicenseManager
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(LicenseManagerSelectionWizardDialog));
-            this._selectTargetPage = new _3S.ElreVia.ControlsContrib.Controls.WizardPage();
+            this._selectTargetPage = new PELTELOR.ElreVia.ControlsContrib.Controls.WizardPage();
             this._pbDevice = new System.Windows.Forms.PictureBox();
             this._pbWorkstation = new System.Windows.Forms.PictureBox();
             this._rbDevice = new System.Windows.Forms.RadioButton();
             this._rbWorkstation = new System.Windows.Forms.RadioButton();
-            this._selectContainerPage = new _3S.ElreVia.ControlsContrib.Controls.WizardPage();
+            this._selectContainerPage = new PELTELOR.ElreVia.ControlsContrib.Controls.WizardPage();
             this._pbSoftcontainer = new System.Windows.Forms.PictureBox();
             this._pbDongle = new System.Windows.Forms.PictureBox();
             this._rbSoftContainer = new System.Windows.Forms.RadioButton();
@@ -430,7 +430,7 @@ namespace LicenseManager
             // 
             this.wizardControl.SelectedIndex = 1;
             resources.ApplyResources(this.wizardControl, "wizardControl");
-            this.wizardControl.WizardPages.AddRange(new _3S.ElreVia.ControlsContrib.Controls.WizardPage[] {
+            this.wizardControl.WizardPages.AddRange(new PELTELOR.ElreVia.ControlsContrib.Controls.WizardPage[] {
             this._selectTargetPage,
             this._selectContainerPage});
             this.wizardControl.Load += new System.EventHandler(this.OnLoad);

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.LicenseManagement;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.LicenseManagement;
 using System.Drawing;
 using System.Linq;
 

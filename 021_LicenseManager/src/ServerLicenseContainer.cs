@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Runtime.CompilerServices;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.LicenseManagement;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.LicenseManagement;
 using LicenseManager.Properties;
 
 namespace LicenseManager

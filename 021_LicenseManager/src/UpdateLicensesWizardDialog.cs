@@ -6,13 +6,13 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using System.IO;
-using _3S.ElreVia.Core.OnlineHelp;
-using _3S.ElreVia.LicenseManagement;
-using _3S.ElreVia.ControlsContrib.Controls;
-using _3S.ElreVia.ControlsContrib.Forms;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.CodeMeter;
-using _3S.ElreVia.CodeMeter.Communication554;
+using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.LicenseManagement;
+using PELTELOR.ElreVia.ControlsContrib.Controls;
+using PELTELOR.ElreVia.ControlsContrib.Forms;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.CodeMeter;
+using PELTELOR.ElreVia.CodeMeter.Communication554;
 
 namespace LicenseManager
 {

@@ -4,10 +4,10 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using _3S.ElreVia.CodeMeter;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.LicenseManagement;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.CodeMeter;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.LicenseManagement;
+using PELTELOR.ElreVia.Utilities;
 using LicenseManager.Properties;
 
 namespace LicenseManager
@@ -255,8 +255,8 @@ namespace LicenseManager
             // The same fixed firm code as in the older Activate is always included in the
             // requested set.
             var firmCodeIds = new HashSet<UInt32>(firmCodes) { 6000437u };
-            _3S.ElreVia.CodeMeter.Communication554.CodeMeterWebCommunicationManager554.Initialize(stUrl);
-            _3S.ElreVia.CodeMeter.Communication554.CodeMeterWebCommunicationManager554.ActivateTicket(
+            PELTELOR.ElreVia.CodeMeter.Communication554.CodeMeterWebCommunicationManager554.Initialize(stUrl);
+            PELTELOR.ElreVia.CodeMeter.Communication554.CodeMeterWebCommunicationManager554.ActivateTicket(
               this._dongleInfo, 
               stTicketId, 
               firmCodeIds,
@@ -274,8 +274,8 @@ namespace LicenseManager
             }
 
             // Initialize sets the URL and must come before ReturnLicense.
-            _3S.ElreVia.CodeMeter.Communication554.CodeMeterWebCommunicationManager554.Initialize(stUrl);
-            _3S.ElreVia.CodeMeter.Communication554.CodeMeterWebCommunicationManager554.ReturnLicense(
+            PELTELOR.ElreVia.CodeMeter.Communication554.CodeMeterWebCommunicationManager554.Initialize(stUrl);
+            PELTELOR.ElreVia.CodeMeter.Communication554.CodeMeterWebCommunicationManager554.ReturnLicense(
               this._dongleInfo, 
               stTicketId, 
               new[] { nFirmCode }, 

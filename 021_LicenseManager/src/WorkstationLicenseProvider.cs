@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.CodeMeter;
-using _3S.ElreVia.LicenseManagement;
-using _3S.ElreVia.LibManObject;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.CodeMeter;
+using PELTELOR.ElreVia.LicenseManagement;
+using PELTELOR.ElreVia.LibManObject;
+using PELTELOR.ElreVia.Utilities;
 using System.Net;
-using ILicenseInfo = _3S.ElreVia.LicenseManagement.ILicenseInfo;
+using ILicenseInfo = PELTELOR.ElreVia.LicenseManagement.ILicenseInfo;
 
 namespace LicenseManager
 {
@@ -204,8 +204,8 @@ namespace LicenseManager
 					// its firm codes is added as a missing entry.
 					foreach( var requiredLicense in requiredLicenses )
 					{
-						var licenseInfo = availableLicenses.FirstOrDefault( x => x.ProductCode == requiredLicense.ProductCode && x.State == _3S.ElreVia.LicenseManagement.LicenseState.Licensed );
-						if( licenseInfo != null && requiredLicense != null && ( (_3S.ElreVia.CodeMeter.ILicenseInfo2)requiredLicense ).FirmCodes.Contains( licenseInfo.FirmCode ) )
+						var licenseInfo = availableLicenses.FirstOrDefault( x => x.ProductCode == requiredLicense.ProductCode && x.State == PELTELOR.ElreVia.LicenseManagement.LicenseState.Licensed );
+						if( licenseInfo != null && requiredLicense != null && ( (PELTELOR.ElreVia.CodeMeter.ILicenseInfo2)requiredLicense ).FirmCodes.Contains( licenseInfo.FirmCode ) )
 						{
 							// licensed by the default firmcode or an alternative one
 							continue;
@@ -254,9 +254,9 @@ namespace LicenseManager
 					codes.Add( _requiredLicenseInfo.FirmCode );
 
 					// if the license info also contains alternative firm codes, add them
-					if( _requiredLicenseInfo is _3S.ElreVia.CodeMeter.ILicenseInfo2 )
+					if( _requiredLicenseInfo is PELTELOR.ElreVia.CodeMeter.ILicenseInfo2 )
 					{
-						codes.AddRange( ( (_3S.ElreVia.CodeMeter.ILicenseInfo2)_requiredLicenseInfo ).FirmCodes );
+						codes.AddRange( ( (PELTELOR.ElreVia.CodeMeter.ILicenseInfo2)_requiredLicenseInfo ).FirmCodes );
 					}
 				}
 			}

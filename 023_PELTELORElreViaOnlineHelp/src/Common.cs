@@ -8,7 +8,7 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Utilities;
-using ELREVIA.OnlineHelp;
+using PELTELOR.ElreVia.OnlineHelp;
 
 namespace PELTELOR.ElreVia.OnlineHelp;
 

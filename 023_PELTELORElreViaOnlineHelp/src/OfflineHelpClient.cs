@@ -6,7 +6,7 @@ using System.Windows.Input;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.IniFiles;
 using System.Globalization;
-using ELREVIA.OnlineHelp;
+using PELTELOR.ElreVia.OnlineHelp;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core.Messages;
 using System.Collections.Generic;

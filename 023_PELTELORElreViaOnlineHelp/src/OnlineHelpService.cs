@@ -1,4 +1,4 @@
-using ELREVIA.OnlineHelp;
+using PELTELOR.ElreVia.OnlineHelp;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using System;

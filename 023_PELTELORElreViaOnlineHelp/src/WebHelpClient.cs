@@ -6,7 +6,7 @@ using System.Globalization;
 using System.Net;
 using Newtonsoft.Json;
 
-using ELREVIA.OnlineHelp;
+using PELTELOR.ElreVia.OnlineHelp;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.LibManEditor;
 using PELTELOR.ElreVia.Core.Objects;

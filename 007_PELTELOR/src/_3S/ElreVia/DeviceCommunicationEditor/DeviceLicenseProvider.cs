@@ -1,11 +1,11 @@
 using System.Collections.Generic;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.LicenseManagement;
-using _3S.ElreVia.Online;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.LicenseManagement;
+using PELTELOR.ElreVia.Online;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.DeviceCommunicationEditor
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
     /// <summary>
     /// Provides the licenses stored on a controller to the license management, for contexts whose

@@ -1,10 +1,10 @@
 using System;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.Controls.Common;
-using _3S.ElreVia.DeviceCommunicationEditor.Properties;
-using _3S.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Controls.Common;
+using PELTELOR.ElreVia.DeviceCommunicationEditor.Properties;
+using PELTELOR.ElreVia.DeviceObject;
 
-namespace _3S.ElreVia.DeviceCommunicationEditor
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
     /// <summary>
     /// Read-only leaf row holding one key/value pair from FavoriteData.Descriptions.

@@ -1,8 +1,8 @@
-using _3S.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.DeviceObject;
 using System;
 using System.Collections.Generic;
 
-namespace _3S.ElreVia.DeviceCommunicationEditor
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
     /// <summary>
     /// Plain data for one favourite. Gateway stays Guid.Empty unless a gateway is passed in.

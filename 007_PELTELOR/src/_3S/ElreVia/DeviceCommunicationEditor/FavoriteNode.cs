@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.Controls.Common;
-using _3S.ElreVia.DeviceCommunicationEditor.Properties;
-using _3S.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Controls.Common;
+using PELTELOR.ElreVia.DeviceCommunicationEditor.Properties;
+using PELTELOR.ElreVia.DeviceObject;
 
-namespace _3S.ElreVia.DeviceCommunicationEditor
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
     /// <summary>
     /// Top-level row for one favourite. Its Parent is always null, which is how the dialog tells

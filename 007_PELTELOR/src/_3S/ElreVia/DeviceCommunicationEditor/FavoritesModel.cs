@@ -1,13 +1,13 @@
 using System.Collections.Generic;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.DeviceObject;
 using System.Windows.Forms;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.DeviceCommunicationEditor.Properties;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Controls.Common;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.DeviceCommunicationEditor.Properties;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Controls.Common;
 
-namespace _3S.ElreVia.DeviceCommunicationEditor
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
     /// <summary>
     /// Two-column tree model. Each favourite is a root row, and each of its Descriptions entries

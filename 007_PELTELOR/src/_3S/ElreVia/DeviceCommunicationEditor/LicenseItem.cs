@@ -1,7 +1,7 @@
 using System.Linq;
-using _3S.ElreVia.CodeMeter;
+using PELTELOR.ElreVia.CodeMeter;
 
-namespace _3S.ElreVia.DeviceCommunicationEditor
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
     /// <summary>
     /// License data read from a device. Fields that the device reply does not carry return fixed

@@ -5,16 +5,16 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using _3S.ElreVia.CodeMeter;
-using _3S.ElreVia.Controls;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.Online;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.CodeMeter;
+using PELTELOR.ElreVia.Controls;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Online;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.DeviceCommunicationEditor
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
-    using IAddress = _3S.ElreVia.Core.DeviceIdentification.IAddress;
+    using IAddress = PELTELOR.ElreVia.Core.DeviceIdentification.IAddress;
 
     /// <summary>
     /// Service class, reads the license dongles and licenses of a device and transfers license context files.

@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.DeviceCommunicationEditor
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
     partial class SimpleComFavoritesDialog
     {
@@ -59,28 +59,28 @@ namespace _3S.ElreVia.DeviceCommunicationEditor
             // 
             // _btnAdd
             // 
-            this._btnAdd.Image = global::_3S.ElreVia.DeviceCommunicationEditor.Properties.Resources.GrantPermissionSmall;
+            this._btnAdd.Image = global::PELTELOR.ElreVia.DeviceCommunicationEditor.Properties.Resources.GrantPermissionSmall;
             resources.ApplyResources(this._btnAdd, "_btnAdd");
             this._btnAdd.Name = "_btnAdd";
             this._btnAdd.Click += new System.EventHandler(this._btnAdd_Click);
             // 
             // _btnDelete
             // 
-            this._btnDelete.Image = global::_3S.ElreVia.DeviceCommunicationEditor.Properties.Resources.DenyPermissionSmall;
+            this._btnDelete.Image = global::PELTELOR.ElreVia.DeviceCommunicationEditor.Properties.Resources.DenyPermissionSmall;
             resources.ApplyResources(this._btnDelete, "_btnDelete");
             this._btnDelete.Name = "_btnDelete";
             this._btnDelete.Click += new System.EventHandler(this._btnDelete_Click);
             // 
             // _btnMoveDown
             // 
-            this._btnMoveDown.Image = global::_3S.ElreVia.DeviceCommunicationEditor.Properties.Resources.Download;
+            this._btnMoveDown.Image = global::PELTELOR.ElreVia.DeviceCommunicationEditor.Properties.Resources.Download;
             resources.ApplyResources(this._btnMoveDown, "_btnMoveDown");
             this._btnMoveDown.Name = "_btnMoveDown";
             this._btnMoveDown.Click += new System.EventHandler(this._btnMoveDown_Click);
             // 
             // _btnMoveUp
             // 
-            this._btnMoveUp.Image = global::_3S.ElreVia.DeviceCommunicationEditor.Properties.Resources.Upload;
+            this._btnMoveUp.Image = global::PELTELOR.ElreVia.DeviceCommunicationEditor.Properties.Resources.Upload;
             resources.ApplyResources(this._btnMoveUp, "_btnMoveUp");
             this._btnMoveUp.Name = "_btnMoveUp";
             this._btnMoveUp.Click += new System.EventHandler(this._btnMoveUp_Click);

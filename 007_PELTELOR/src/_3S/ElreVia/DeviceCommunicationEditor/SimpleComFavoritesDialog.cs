@@ -1,17 +1,17 @@
 using System.Diagnostics;
 using System.Windows.Forms;
 using System;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.DeviceCommunicationEditor.Properties;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.Controls.Common;
-using _3S.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.DeviceCommunicationEditor.Properties;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Controls.Common;
+using PELTELOR.ElreVia.Core.OnlineHelp;
 using System.Collections.Generic;
 
 #pragma warning disable IDE1006
 
-namespace _3S.ElreVia.DeviceCommunicationEditor
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
 	public partial class SimpleComFavoritesDialog : Form, IHasAssociatedOnlineHelpTopic
 	{

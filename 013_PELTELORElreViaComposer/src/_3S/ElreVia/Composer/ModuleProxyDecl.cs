@@ -1,12 +1,12 @@
-namespace _3S.ElreVia.Composer
+namespace PELTELOR.ElreVia.Composer
 {
 	#region Using directives
 
     using System;
     using System.Windows.Forms;
-    using _3S.ElreVia.Core;
-    using _3S.ElreVia.Core.Components;
-    using _3S.ElreVia.Core.Objects;
+    using PELTELOR.ElreVia.Core;
+    using PELTELOR.ElreVia.Core.Components;
+    using PELTELOR.ElreVia.Core.Objects;
 	#endregion
 	/// <summary>
 	/// A module proxy declaration, identified by Id, whose FBDecl is the declaration of the
@@ -91,7 +91,7 @@ namespace _3S.ElreVia.Composer
     /// </summary>
     /// <param name="vo">IVisualObject</param>
 	[ReleasedDelegate]
-	public delegate void ModifyCopiedVisu(_3S.ElreVia.VisualObject.IVisualObject vo);
+	public delegate void ModifyCopiedVisu(PELTELOR.ElreVia.VisualObject.IVisualObject vo);
 
     /// <summary>
     /// Delegate type for checking the elements of a section.
@@ -836,7 +836,7 @@ namespace _3S.ElreVia.Composer
         /// Look at the next token in the stream without consuming it.
         /// </summary>
         /// <note version="3.5.5.0">Guaranteed by throwing an exception (ModuleDescriptionLanguageException) if no token left.</note>
-        /// <exception cref="_3S.ElreVia.Core.ModuleDescriptionLanguageException">If no Token left.</exception>
+        /// <exception cref="PELTELOR.ElreVia.Core.ModuleDescriptionLanguageException">If no Token left.</exception>
         /// <returns>The next token in the stream.</returns>
 		IMToken Peek();
         /// <summary>
@@ -936,7 +936,7 @@ namespace _3S.ElreVia.Composer
 		/// Returns a page visualisation for the instance through vo. bResizePageVisu says whether
 		/// the page should be resized to fit. The bool result reports whether vo was provided.
 		/// </summary>
-		bool GetPageVisuForInstance(IModuleInstance mi, out _3S.ElreVia.VisualObject.IVisualObject vo, out bool bResizePageVisu);
+		bool GetPageVisuForInstance(IModuleInstance mi, out PELTELOR.ElreVia.VisualObject.IVisualObject vo, out bool bResizePageVisu);
 	}
 
 	/// <summary>
@@ -950,7 +950,7 @@ namespace _3S.ElreVia.Composer
 		/// Returns an additional top level tab visualisation for the application identified by
 		/// gdApp.
 		/// </summary>
-		_3S.ElreVia.VisualObject.IVisualObject GetAdditionalToblevelTabVisu(Guid gdApp);
+		PELTELOR.ElreVia.VisualObject.IVisualObject GetAdditionalToblevelTabVisu(Guid gdApp);
 	}
 
     /// <summary>

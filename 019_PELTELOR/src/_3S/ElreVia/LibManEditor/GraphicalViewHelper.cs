@@ -1,13 +1,13 @@
-using _3S.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.LanguageModel;
 using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
 using System.Windows.Forms;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.POUImage;
-using _3S.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.POUImage;
+using PELTELOR.ElreVia.DeviceObject;
 
-namespace _3S.ElreVia.LibManEditor
+namespace PELTELOR.ElreVia.LibManEditor
 {
     /// <summary>
     /// Shared layout and colour settings for the graphical signature preview; the three string

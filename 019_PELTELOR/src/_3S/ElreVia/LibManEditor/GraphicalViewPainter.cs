@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using _3S.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.LanguageModel;
 using System.Drawing;
 using System.Windows.Forms;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.POUImage;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.POUImage;
 
-namespace _3S.ElreVia.LibManEditor
+namespace PELTELOR.ElreVia.LibManEditor
 {
     /// <summary>
     /// Paints the preview of a function block signature: header, inputs and in/outs on the left,

@@ -1,9 +1,9 @@
 using System;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.LibManObject;
-using _3S.ElreVia.ProjectCompare;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.LibManObject;
+using PELTELOR.ElreVia.ProjectCompare;
 
-namespace _3S.ElreVia.LibManEditor
+namespace PELTELOR.ElreVia.LibManEditor
 {
     /// <summary>
     /// Factory class for ILibManObject diff.

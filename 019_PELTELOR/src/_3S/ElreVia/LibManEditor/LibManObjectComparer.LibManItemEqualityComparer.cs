@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.LibManObject;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.ProjectCompare;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.LibManObject;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.ProjectCompare;
 using System.Diagnostics;
 
-namespace _3S.ElreVia.LibManEditor
+namespace PELTELOR.ElreVia.LibManEditor
 {
     // implementation of EqualityComparer<ILibManItem>
     public partial class LibManObjectComparer

@@ -3,12 +3,12 @@ using System.Globalization;
 using System.Text;
 using System.Net.NetworkInformation;
 using ELREVIA.Online.Services;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Device;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Device;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.DeviceObject;
 
-namespace _3S.ElreVia.OnlineManager 
+namespace PELTELOR.ElreVia.OnlineManager 
 {
     public partial class OnlineDevice : IOnlineDevice24
     {		

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using _3S.ElreVia.Core.Components;
-namespace _3S.ElreVia.ScriptEngine.BasicFunctionality
+using PELTELOR.ElreVia.Core.Components;
+namespace PELTELOR.ElreVia.ScriptEngine.BasicFunctionality
 {
 	#region Interfaces
 	/// <summary>

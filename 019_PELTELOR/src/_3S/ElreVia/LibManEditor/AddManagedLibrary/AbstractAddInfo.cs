@@ -1,10 +1,10 @@
 using System;
 
-using _3S.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Commands;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace _3S.ElreVia.LibManEditor.AddManagedLibrary
+namespace PELTELOR.ElreVia.LibManEditor.AddManagedLibrary
 {
     /// <summary>
     /// Base class for additional library informations used as parameter of interactive versions of commands.
@@ -161,4 +161,4 @@ namespace _3S.ElreVia.LibManEditor.AddManagedLibrary
         }
     } // abstract class AbstractAddInfo
 
-} // _3S.ElreVia.LibManEditor.AddManagedLibrary namespace
+} // PELTELOR.ElreVia.LibManEditor.AddManagedLibrary namespace

@@ -1,15 +1,15 @@
 using System;
 using System.Collections.Generic;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.LibManObject;
-using _3S.ElreVia.Core.Device;
-using _3S.ElreVia.Core.TargetSettings;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.ApplicationObject;
-using _3S.ElreVia.ProjectInfoObject;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.LibManObject;
+using PELTELOR.ElreVia.Core.Device;
+using PELTELOR.ElreVia.Core.TargetSettings;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.ApplicationObject;
+using PELTELOR.ElreVia.ProjectInfoObject;
 
-namespace _3S.ElreVia.LibManEditor.AddManagedLibrary
+namespace PELTELOR.ElreVia.LibManEditor.AddManagedLibrary
 {
   /// <summary>
   /// Class managing the add library dialog
@@ -167,4 +167,4 @@ namespace _3S.ElreVia.LibManEditor.AddManagedLibrary
 
   } // abstract class AbstractAddLibraryController
 
-} // _3S.ElreVia.LibManEditor.AddManagedLibrary namespace
+} // PELTELOR.ElreVia.LibManEditor.AddManagedLibrary namespace

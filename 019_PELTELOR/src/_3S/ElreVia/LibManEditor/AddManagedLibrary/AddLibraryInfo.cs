@@ -1,7 +1,7 @@
-using _3S.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Commands;
 using System;
 
-namespace _3S.ElreVia.LibManEditor.AddManagedLibrary
+namespace PELTELOR.ElreVia.LibManEditor.AddManagedLibrary
 {
     /// <summary>
     /// Additional library informations used as parameter of interactive versions of commands.
@@ -83,4 +83,4 @@ namespace _3S.ElreVia.LibManEditor.AddManagedLibrary
         }
     } // class AddLibraryInfo
 
-} // _3S.ElreVia.LibManEditor.AddManagedLibrary namespace
+} // PELTELOR.ElreVia.LibManEditor.AddManagedLibrary namespace

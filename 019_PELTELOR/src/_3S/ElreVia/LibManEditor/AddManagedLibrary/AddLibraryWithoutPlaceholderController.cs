@@ -1,17 +1,17 @@
-using _3S.ElreVia.ApplicationObject;
-using _3S.ElreVia.Core.Device;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.TargetSettings;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.LibManEditor.BrowserControl;
-using _3S.ElreVia.LibManObject;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.ApplicationObject;
+using PELTELOR.ElreVia.Core.Device;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.TargetSettings;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.LibManEditor.BrowserControl;
+using PELTELOR.ElreVia.LibManObject;
+using PELTELOR.ElreVia.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 
-namespace _3S.ElreVia.LibManEditor.AddManagedLibrary
+namespace PELTELOR.ElreVia.LibManEditor.AddManagedLibrary
 {
   /// <summary>
   /// Class managing the add library dialog
@@ -418,4 +418,4 @@ namespace _3S.ElreVia.LibManEditor.AddManagedLibrary
 
   } // class AddLibraryWithoutPlaceholderController
 
-} // _3S.ElreVia.LibManEditor.AddManagedLibrary namespace
+} // PELTELOR.ElreVia.LibManEditor.AddManagedLibrary namespace

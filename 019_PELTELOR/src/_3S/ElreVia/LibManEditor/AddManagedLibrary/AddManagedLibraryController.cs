@@ -1,14 +1,14 @@
-using _3S.ElreVia.ApplicationObject;
-using _3S.ElreVia.Core.Device;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.Core.TargetSettings;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.LibManEditor.AddManagedLibrary.BrowserControl;
-using _3S.ElreVia.LibManObject;
-using _3S.ElreVia.ProjectInfoObject;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.ApplicationObject;
+using PELTELOR.ElreVia.Core.Device;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.TargetSettings;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.LibManEditor.AddManagedLibrary.BrowserControl;
+using PELTELOR.ElreVia.LibManObject;
+using PELTELOR.ElreVia.ProjectInfoObject;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.Commands;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,7 +16,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Windows.Forms;
 
-namespace _3S.ElreVia.LibManEditor.AddManagedLibrary
+namespace PELTELOR.ElreVia.LibManEditor.AddManagedLibrary
 {
   /// <summary>
   /// Class managing the add library dialog
@@ -275,4 +275,4 @@ namespace _3S.ElreVia.LibManEditor.AddManagedLibrary
     } // struct LibrarySelectionInfo
 
   } // class AddManagedLibraryController
-} // _3S.ElreVia.LibManEditor.AddManagedLibrary namespace
+} // PELTELOR.ElreVia.LibManEditor.AddManagedLibrary namespace

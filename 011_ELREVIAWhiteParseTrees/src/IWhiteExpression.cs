@@ -1,0 +1,9 @@
+namespace ELREVIA.WhiteParseTrees
+{
+    /// <summary>
+    /// An expression of the white parse tree.
+    /// </summary>
+    public interface IWhiteExpression
+    {
+    }
+}

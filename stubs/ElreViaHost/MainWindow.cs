@@ -1,0 +1,148 @@
+// The stand-in frame window: a menu of every registered command grouped by its category (with
+// the IDE's rules for visible and enabled), the Views menu from the view factories, the message
+// view and the status bar. Issues add panes and menus through IMainWindowExtension classes.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.ComponentModel;
+using PELTELOR.ElreVia.Core.Views;
+
+namespace PELTELOR.ElreVia.HostProgram
+{
+    /// <summary>Adds to the main window once it is built.</summary>
+    public interface IMainWindowExtension
+    {
+        void Extend(MainWindow window);
+    }
+
+    public class MainWindow : Form, IWinFormWrapper
+    {
+        public MenuStrip Menu { get; } = new MenuStrip();
+        public StatusStrip StatusBar { get; } = new StatusStrip();
+        public ListBox MessageView { get; } = new ListBox { Dock = DockStyle.Fill };
+        public SplitContainer Split { get; } = new SplitContainer { Dock = DockStyle.Fill, Orientation = Orientation.Horizontal };
+        public TabControl Documents { get; } = new TabControl { Dock = DockStyle.Fill };
+        public SplitContainer Sides { get; } = new SplitContainer { Dock = DockStyle.Fill };
+
+        public Form Form => this;
+
+        public MainWindow()
+        {
+            Text = "ElreVia";
+            Size = new Size(1024, 720);
+            Sides.Panel2.Controls.Add(Documents);
+            Split.Panel1.Controls.Add(Sides);
+            Split.Panel2.Controls.Add(MessageView);
+            Controls.Add(Split);
+            Controls.Add(StatusBar);
+            Controls.Add(Menu);
+            MainMenuStrip = Menu;
+            StatusBar.Items.Add(new ToolStripStatusLabel("Ready"));
+            BuildCommandMenus();
+            BuildViewsMenu();
+            Frame.ShowView = ShowView;
+            foreach (Type type in typeof(MainWindow).Assembly.GetTypes().Where(t => typeof(IMainWindowExtension).IsAssignableFrom(t) && !t.IsInterface))
+                ((IMainWindowExtension)Activator.CreateInstance(type)).Extend(this);
+        }
+
+        public static int ShowMainWindow()
+        {
+            Application.EnableVisualStyles();
+            MessageService.Interactive = true;
+            using (var window = new MainWindow())
+            {
+                ComponentModel.Singleton.FrameForm = window;
+                Application.Run(window);
+            }
+            return 0;
+        }
+
+        /// <summary>Finds or adds a top-level menu.</summary>
+        public ToolStripMenuItem GetMenu(string text)
+        {
+            ToolStripMenuItem menu = Menu.Items.OfType<ToolStripMenuItem>().FirstOrDefault(m => m.Text == text);
+            if (menu == null)
+            {
+                menu = new ToolStripMenuItem(text);
+                Menu.Items.Add(menu);
+            }
+            return menu;
+        }
+
+        private void BuildCommandMenus()
+        {
+            var model = ComponentModel.Singleton;
+            var commands = new List<IStandardCommand>();
+            foreach (Type type in model.FindImplementations(typeof(IStandardCommand)))
+            {
+                try { commands.Add((IStandardCommand)model.CreateInstance(type)); }
+                catch (Exception ex) { MessageView.Items.Add(type.Name + ": " + ex.Message); }
+            }
+            foreach (var group in commands.GroupBy(c => SafeGet(() => c.Category, Guid.Empty)))
+            {
+                Type categoryType = model.FindType(group.Key);
+                string text = categoryType != null && typeof(ICommandCategory).IsAssignableFrom(categoryType)
+                    ? SafeGet(() => ((ICommandCategory)model.CreateInstance(categoryType)).Text, categoryType.Name)
+                    : "Commands";
+                ToolStripMenuItem menu = GetMenu(text);
+                foreach (IStandardCommand command in group)
+                {
+                    if (!SafeGet(() => command.IsVisible(false), false))
+                        continue;
+                    var item = new ToolStripMenuItem(SafeGet(() => command.Name, command.GetType().Name)) { Tag = command };
+                    item.Click += (s, e) => Execute(command);
+                    menu.DropDownItems.Add(item);
+                    SafeGet(() => { command.AddedToUI(); return 0; }, 0);
+                }
+                menu.DropDownOpening += (s, e) =>
+                {
+                    foreach (ToolStripMenuItem item in menu.DropDownItems.OfType<ToolStripMenuItem>())
+                        if (item.Tag is IStandardCommand c)
+                            item.Enabled = SafeGet(() => c.Enabled, false);
+                };
+            }
+        }
+
+        private void BuildViewsMenu()
+        {
+            var model = ComponentModel.Singleton;
+            ToolStripMenuItem views = GetMenu("Views");
+            foreach (Type type in model.FindImplementations(typeof(IViewFactory)))
+            {
+                var item = new ToolStripMenuItem(SafeGet(() => ((IViewFactory)model.CreateInstance(type)).Name, type.Name));
+                item.Click += (s, e) => Guarded(() => ((Frame)Engine.Instance.Frame).AddView(((IViewFactory)model.CreateInstance(type)).Create()));
+                views.DropDownItems.Add(item);
+            }
+        }
+
+        private void Execute(IStandardCommand command) => Guarded(() => command.ExecuteBatch(command.CreateBatchArguments() ?? new string[0]));
+
+        /// <summary>Runs an action of the window; an exception becomes an error message.</summary>
+        public void Guarded(Action action)
+        {
+            try { action(); }
+            catch (Exception ex) { Engine.Instance.MessageService.Error((ex.InnerException ?? ex).Message); }
+        }
+
+        /// <summary>Shows a view as a tab of the document area.</summary>
+        public void ShowView(IView view)
+        {
+            var page = new TabPage(SafeGet(() => view.Caption, view.GetType().Name));
+            Control control = view.Control;
+            control.Dock = DockStyle.Fill;
+            page.Controls.Add(control);
+            Documents.TabPages.Add(page);
+            Documents.SelectedTab = page;
+        }
+
+        private static T SafeGet<T>(Func<T> get, T fallback)
+        {
+            try { return get(); }
+            catch (Exception) { return fallback; }
+        }
+    }
+}

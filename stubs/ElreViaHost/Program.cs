@@ -1,0 +1,78 @@
+// The stand-in host program: loads the parts (ElreVia.dll) the way the IDE loads its plug-ins,
+// creates the system instances, then runs the options of its command line in order:
+// --list, --run WORDS... [-- ARGS...], and the options of the issues (HostOption classes);
+// without --run it shows the main window.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.ComponentModel;
+
+namespace PELTELOR.ElreVia.HostProgram
+{
+    public static class Program
+    {
+        /// <summary>True when the command line asks for no window (--list, --run, ...).</summary>
+        public static bool Batch { get; set; }
+
+        [STAThread]
+        public static int Main(string[] args)
+        {
+            try
+            {
+                return Run(args);
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine("Error: " + ex.Message);
+                return 2;
+            }
+        }
+
+        public static int Run(string[] args)
+        {
+            List<HostOption> options = typeof(Program).Assembly.GetTypes()
+                .Where(t => typeof(HostOption).IsAssignableFrom(t) && !t.IsAbstract)
+                .Select(t => (HostOption)Activator.CreateInstance(t)).ToList();
+            var chosen = new List<(HostOption, string[])>();
+            for (int i = 0; i < args.Length; i++)
+            {
+                HostOption option = options.FirstOrDefault(o => o.Name == args[i]);
+                if (option == null)
+                {
+                    Console.Error.WriteLine("Unknown option " + args[i] + ". Options: " + string.Join(" ", options.Select(o => o.Help)));
+                    return 1;
+                }
+                string[] optionArgs;
+                if (option is RunOption)
+                {
+                    optionArgs = args.Skip(i + 1).ToArray();
+                    i = args.Length;
+                }
+                else
+                {
+                    if (option.ArgumentCount > args.Length - i - 1)
+                    {
+                        Console.Error.WriteLine(option.Name + " needs " + option.ArgumentCount + " argument(s)");
+                        return 1;
+                    }
+                    optionArgs = args.Skip(i + 1).Take(option.ArgumentCount).ToArray();
+                    i += option.ArgumentCount;
+                }
+                chosen.Add((option, optionArgs));
+            }
+            Batch = chosen.Any(c => c.Item1.Batch);
+            MessageService.Interactive = false;
+            ComponentModel.Singleton.InitializeSystemInstances();
+            foreach (var (option, optionArgs) in chosen.OrderBy(c => c.Item1.Order))
+            {
+                int result = option.Run(optionArgs);
+                if (result != 0)
+                    return result;
+            }
+            if (!Batch)
+                return MainWindow.ShowMainWindow();
+            return 0;
+        }
+    }
+}
