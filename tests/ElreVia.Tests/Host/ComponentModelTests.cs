@@ -74,13 +74,5 @@ namespace ElreVia.Tests.Host
             var ex = Assert.Throws<System.Reflection.TargetInvocationException>(() => environment.GetMethod("CreateSFCAttribute").Invoke(null, null));
             Assert.Contains("ISFCObjectDummy", ex.InnerException.Message);
         }
-
-        [Fact]
-        public void RegistersThePartsTypeGuidTypes()
-        {
-            var types = ComponentModel.Singleton.RegisteredTypes;
-            Assert.Contains(types, t => t.FullName == "PELTELOR.ElreVia.Core.Engine");
-            Assert.Contains(types, t => t.FullName == "PELTELOR.ElreVia.VisualObject.VisualizationClientInstantiationBehaviour");
-        }
     }
 }

@@ -39,15 +39,17 @@ namespace PELTELOR.ElreVia.Core.ComponentModel
             }
         }
 
-        /// <summary>The host stand-in and ElreVia.dll from the folder beside it.</summary>
+        /// <summary>The host stand-in and ElreVia.dll from the program's folder.</summary>
         private static IEnumerable<Assembly> LoadAssemblies()
         {
             Assembly host = typeof(ComponentModel).Assembly;
             yield return host;
             Assembly parts = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == "ElreVia");
-            string path = Path.Combine(Path.GetDirectoryName(host.Location), "ElreVia.dll");
-            if (parts == null && File.Exists(path))
-                parts = Assembly.LoadFrom(path);
+            if (parts == null)
+            {
+                try { parts = Assembly.Load("ElreVia"); }
+                catch (IOException) { }
+            }
             if (parts != null)
                 yield return parts;
         }
@@ -119,10 +121,18 @@ namespace PELTELOR.ElreVia.Core.ComponentModel
         /// each that needs it that all are available.</summary>
         public void InitializeSystemInstances()
         {
-            List<object> instances = _types.Where(t => t.GetCustomAttributes(typeof(SystemInterfaceAttribute), false).Length > 0)
-                .Select(GetSharedInstance).ToList();
+            var instances = new List<object>();
+            foreach (Type type in _types.Where(t => t.GetCustomAttributes(typeof(SystemInterfaceAttribute), false).Length > 0))
+                Report(type, () => instances.Add(GetSharedInstance(type)));
             foreach (ISystemInstanceRequiresInitialization instance in instances.OfType<ISystemInstanceRequiresInitialization>())
-                instance.OnAllSystemInstancesAvailable();
+                Report(instance.GetType(), instance.OnAllSystemInstancesAvailable);
+        }
+
+        /// <summary>A system instance that fails is reported, as the IDE logs it, and the start goes on.</summary>
+        private static void Report(Type type, Action action)
+        {
+            try { action(); }
+            catch (Exception ex) { Console.Error.WriteLine("System instance " + type.FullName + ": " + (ex.InnerException ?? ex).Message); }
         }
 
         /// <summary>Fills the [Inject...] properties of obj (declared by type and its bases), then
