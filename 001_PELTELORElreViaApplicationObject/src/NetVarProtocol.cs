@@ -6,8 +6,8 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.GVLObject;
-using PELTELOR.ElreVia.TaskConfigurationObject;
-using PELTELOR.ElreVia.TargetSettings;
+using PELTELOR.ElreVia.TaskConfig;
+using PELTELOR.ElreVia.Core.TargetSettings;
 using PELTELOR.ElreVia.ApplicationObject;
 
 namespace PELTELOR.ElreVia.ApplicationObject
@@ -535,8 +535,8 @@ namespace PELTELOR.ElreVia.ApplicationObject
 						else
 							sbInit.Append("\r\n\t\t");
 
-                        // The TX function block signature is passed here even for receive PDOs.
-                        sbInit.Append(pdo.GetRxInit(pdoList.NetVarProperties, _netVarLib, _signTxFB, stVarDataItems, stVarDiag, nRxCount));
+                        // The RX function block signature selects the receiver's library parameters.
+                        sbInit.Append(pdo.GetRxInit(pdoList.NetVarProperties, _netVarLib, _signRxFB, stVarDataItems, stVarDiag, nRxCount));
 						nRxCount++;
 					}
 				}

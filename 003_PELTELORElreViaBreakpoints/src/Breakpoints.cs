@@ -14,8 +14,8 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Projects;
 using PELTELOR.ElreVia.ApplicationObject;
 using PELTELOR.ElreVia.DeviceObject.Container;
-using PELTELOR.ElreVia.Core.Engine;
-using PELTELOR.ElreVia.DeviceIdentification;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.DeviceIdentification;
 
 namespace PELTELOR.ElreVia.Breakpoints
 {

@@ -59,6 +59,7 @@ namespace PELTELOR.ElreVia.Breakpoints
             _nLength = nLength;
             _dlInfo = dlInfo;
             _nIndex = nIndex;
+            _applicationState = state;
 
             NeedsInstancePathCalculation = false;
             // Deferred calculation is needed only when IDataLocationInformation2 reports the path
@@ -129,6 +130,7 @@ namespace PELTELOR.ElreVia.Breakpoints
             _nLength = -1;
             _dlInfo = dlInfo;
             _nIndex = nIndex;
+            _applicationState = state;
 
             NeedsInstancePathCalculation = false;
             if (dlInfo is IDataLocationInformation2)

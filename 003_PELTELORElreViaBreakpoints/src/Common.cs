@@ -5,6 +5,7 @@ using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.TargetSettings;
+using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.OnlineUI;
 using PELTELOR.ElreVia.Utilities;

@@ -24,9 +24,9 @@ namespace PELTELOR.ElreVia.Breakpoints
 		#region Fields
 
         /// <summary>
-        /// This batch path matches EnableBreakpoint's path exactly.
+        /// Batch path under which the command runs from a script.
         /// </summary>
-        private static readonly string[] BATCH_COMMAND = new string[] { "breakpoints", "enable" };
+        private static readonly string[] BATCH_COMMAND = new string[] { "breakpoints", "disable" };
 
 		#endregion
 

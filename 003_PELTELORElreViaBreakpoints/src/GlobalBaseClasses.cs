@@ -9,6 +9,7 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.ComponentModel;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Options;
 using PELTELOR.ElreVia.Core.TargetSettings;
@@ -248,8 +249,8 @@ namespace PELTELOR.ElreVia.Breakpoints {
         [InjectSingleInstance]
         public ISingleInstanceProvider<IInputAssistantCategory> WatchVariablesInputAssistantCategoryProvider { get; private set; }
 
-        [ComponentModel.InjectFrameForm]
-        public ComponentModel.IWinFormWrapperProxy FrameFormProxy { get; private set; }
+        [InjectFrameForm]
+        public IWinFormWrapperProxy FrameFormProxy { get; private set; }
 
         /// <summary>
         /// Gives access to IModelessEditorViewFactory instances for various view types.

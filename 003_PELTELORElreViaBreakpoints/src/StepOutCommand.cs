@@ -2,7 +2,7 @@ using System;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Engine;
+using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Core.Settings;
 using PELTELOR.ElreVia.Core.UI.Commanding;

@@ -59,7 +59,7 @@ namespace PELTELOR.ElreVia.BrowserCommands
         {
             // Injection must happen in the constructor; until it returns, every provider property
             // is null and any APEnvironment accessor would throw.
-            ComponentModel.ComponentModel.Singleton.InjectDependencies(this, GetType());
+            ComponentModel.Singleton.InjectDependencies(this, GetType());
         }
 
         /// <summary>

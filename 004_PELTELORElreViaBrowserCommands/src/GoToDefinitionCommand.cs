@@ -14,7 +14,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Drawing;
-using PELTELOR.ElreVia.Core.RuntimeServices;
 
 namespace PELTELOR.ElreVia.BrowserCommands
 {

@@ -197,11 +197,16 @@ namespace PELTELOR.ElreVia.BuildCommands
 
 			// Once any argument is given, ParseBatchArguments overwrites every value, including
 			// the project-derived directory and name. A Path or Name left out of the arguments
-			// ends up null.
+			// ends up null and is reported as an error.
 			if (arguments.Length != 0)
 			{
 				ParseBatchArguments(arguments,
 					out projectDir, out projectName, out bGenerateM4, out bGenerateC, out bUseCAAGuidelines, out bExportLibTypes, out bUseOriginalTypeNames);
+			}
+			if (projectDir == null || projectName == null)
+			{
+				APEnvironment.MessageService.Error(APEnvironment.Engine.ResourceManager.GetString(typeof(Strings), "Err_M4MissingArgument"), "Err_M4MissingArgument");
+				return;
 			}
 
 			// always enforce proper flag to write files for conformity to CAA

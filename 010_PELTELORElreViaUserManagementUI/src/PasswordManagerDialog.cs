@@ -465,7 +465,7 @@ namespace PELTELOR.ElreVia.UserManagementUI
 			Host.PasswordManagerButton.Click += OnPasswordManagerButtonClick;
 			// Prefilling needs either a cached master password that the manager accepts or a store
 			// that provides passwords without one.
-			if (MasterPassword != null && APEnvironment.PasswordMgrOrNull != null && APEnvironment.PasswordMgrOrNull.CheckMasterPassword(MasterPassword) || APEnvironment.PasswordMgrOrNull.IsPasswordInstanceProvided())
+			if (MasterPassword != null && APEnvironment.PasswordMgrOrNull != null && APEnvironment.PasswordMgrOrNull.CheckMasterPassword(MasterPassword) || APEnvironment.PasswordMgrOrNull != null && APEnvironment.PasswordMgrOrNull.IsPasswordInstanceProvided())
 			{
 				// Counts the users stored for this subject and keeps the last one seen, so the
 				// fields are filled only when exactly one user exists; zero or several users leave

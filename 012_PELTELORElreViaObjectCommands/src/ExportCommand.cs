@@ -608,10 +608,9 @@ namespace PELTELOR.ElreVia.ObjectCommands {
                     case PromptResult.Yes:
                         break;
                     case PromptResult.No:
-                        // Copying a file onto itself with overwrite false is used only to touch
-                        // the existing file, which is left unwritten when the user answers No. An
-                        // exception from this call reaches the caller like any other export error.
-                        AuthFile.Copy(stFileName, stFileName, false); // just to touch the fine (update date and time) since this is checked during project commit
+                        // The existing file is only touched (its time updated) and left unwritten
+                        // when the user answers No.
+                        File.SetLastWriteTime(stFileName, DateTime.Now); // just to touch the fine (update date and time) since this is checked during project commit
                         return;
                     case PromptResult.Cancel:
                     default:

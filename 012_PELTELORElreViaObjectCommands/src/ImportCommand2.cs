@@ -85,8 +85,8 @@ namespace PELTELOR.ElreVia.ObjectCommands
 
 		#endregion
 
-		[System.Runtime.InteropServices.DllImport("user32.dll", SetLastError = true)]
-		private static extern bool WaitMessage();
+		// user32's WaitMessage has no Linux counterpart; the host layer gives it a managed body.
+		private static bool WaitMessage() => PInvoke.User32.WaitMessage();
 
 		public static void ReportFinish(NativeXmlImportResult result)
 		{

@@ -86,6 +86,7 @@ namespace PELTELOR.ElreVia.IECTextEditor
 			_stbInstancePath = new StringBuilder();
 			_nArrayCloseCount = 0;
 			_nGenericArrayCloseCount = 0;
+			_iCountOpenBrackets = 0;
 
 			// scan token before
 			while (_tokenCurrent != null)
@@ -161,7 +162,7 @@ namespace PELTELOR.ElreVia.IECTextEditor
 
 			if (_tokenCurrent.Id == TokenOperator)
 			{
-				ReadOperator(nLineCurrent, stTokenText, out bReturnEmptyString, out bContinue);
+				ReadOperator(ref nLineCurrent, stTokenText, out bReturnEmptyString, out bContinue);
 				return;
 			}
 
@@ -212,7 +213,7 @@ namespace PELTELOR.ElreVia.IECTextEditor
 		/// Dots, dereferences, brackets and generic angles continue the path. Any other operator
 		/// ends it.
 		/// </summary>
-		private void ReadOperator(int nLineCurrent, string stTokenText, out bool bReturnEmptyString, out bool bContinue)
+		private void ReadOperator(ref int nLineCurrent, string stTokenText, out bool bReturnEmptyString, out bool bContinue)
 		{
 			bReturnEmptyString = false;
 			bContinue = false;
@@ -256,6 +257,7 @@ namespace PELTELOR.ElreVia.IECTextEditor
 					}
 
 					_stbInstancePath.Insert(0, "(");
+					_iCountOpenBrackets++;
 					_breakScanning = false;
 
 					// The token before "(" is loaded and processed next, usually the called name.
@@ -298,8 +300,7 @@ namespace PELTELOR.ElreVia.IECTextEditor
 					_breakScanning = false;
 					return;
 
-				// The "(" counter only grows across calls. It is reset nowhere, so from its first
-				// increment onward a "(" always stops scanning.
+				// A "(" without a pending ")" of a call is around the path and stops scanning.
 				case "(":
 					_iCountOpenBrackets++;
 					_breakScanning = 0 < _iCountOpenBrackets;

@@ -750,8 +750,8 @@ namespace PELTELOR.ElreVia.LibManObject
         {
             stTimestampingServer = null;
 
-            IX509CurrentUser3 x509CurrentUser3 = APEnvironment.SecurityMgrOrNull.CurrentUser as IX509CurrentUser3;
-            IX509CurrentUser2 x509CurrentUser2 = APEnvironment.SecurityMgrOrNull.CurrentUser as IX509CurrentUser2;
+            IX509CurrentUser3 x509CurrentUser3 = APEnvironment.SecurityMgrOrNull?.CurrentUser as IX509CurrentUser3;
+            IX509CurrentUser2 x509CurrentUser2 = APEnvironment.SecurityMgrOrNull?.CurrentUser as IX509CurrentUser2;
 
             if (x509CurrentUser2 == null)
             {

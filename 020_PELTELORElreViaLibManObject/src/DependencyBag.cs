@@ -4,6 +4,7 @@ namespace PELTELOR.ElreVia.LibManObject
 	using System;
 	using PELTELOR.ElreVia.Core;
 	using PELTELOR.ElreVia.Core.ComponentModel;
+	using PELTELOR.ElreVia.Core.Components;
 	using PELTELOR.ElreVia.Core.Messages;
 	using PELTELOR.ElreVia.Core.Objects;
 	using PELTELOR.ElreVia.Core.Options;

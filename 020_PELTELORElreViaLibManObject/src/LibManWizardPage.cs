@@ -5,7 +5,7 @@ using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Control.Forms;
+using PELTELOR.ElreVia.Controls.Forms;
 
 namespace PELTELOR.ElreVia.LibManObject
 {

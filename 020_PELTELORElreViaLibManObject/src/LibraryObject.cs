@@ -64,7 +64,7 @@ namespace PELTELOR.ElreVia.LibManObject
 			return null;
 		}
 
-		public string GetContentString(ref long nStartPosition, ref long nEndPosition)
+		public string GetContentString(ref long nStartPosition, ref int nLength, bool bWord)
 		{
 			return null;
 		}

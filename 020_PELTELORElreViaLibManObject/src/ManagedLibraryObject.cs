@@ -14,8 +14,8 @@ using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Security;
 using PELTELOR.ElreVia.Core.OnlineHelp;
-using PELTELOR.ElreVia.Core.View;
-using PELTELOR.ElreVia.PlcLogic;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.PlcLogicObject;
 
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.ProjectInfoObject;

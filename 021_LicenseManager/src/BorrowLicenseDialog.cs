@@ -67,7 +67,7 @@ namespace LicenseManager
 			// Keeps unexpired licenses, plus expired ones whose expiration lies less than seven
 			// days back. One that expired three days ago is listed, one that expired ten days ago
 			// is dropped.
-			foreach (CmLicense item in borrowManager.ListAllLicenses(includeDeviceBound: true, includeHostBound: true).Where((CmLicense p) => !p.IsExpired || p.EffectiveExpirationTime.ToDateTime() > DateTime.Now.AddDays(-7.0)))
+			foreach (CmLicense item in borrowManager.ListAllLicenses(includeRemoteServers: true, includeUserInformation: true, cmContainer: null).Where((CmLicense p) => !p.IsExpired || p.EffectiveExpirationTime.ToDateTime() > DateTime.Now.AddDays(-7.0)))
 			{
 				string text = _doesNotExpire;
 				if (item.EffectiveExpirationTime != null)
@@ -188,7 +188,7 @@ namespace LicenseManager
 				BorrowManager borrowManager = new BorrowManager();
 				// Offered targets are limited to the BorrowClientIds containers, without device
 				// containers.
-				BorrowOptionsDialog borrowOptionsDialog = new BorrowOptionsDialog(borrowManager.ListAllCmContainers(BorrowClientIds, addDeviceContainers: false, LicenseContainer), cmLicense.MaxBorrowSeconds);
+				BorrowOptionsDialog borrowOptionsDialog = new BorrowOptionsDialog(borrowManager.ListAllCmContainers(BorrowClientIds, includeRemoteServers: false, LicenseContainer), cmLicense.MaxBorrowSeconds);
 				if (borrowOptionsDialog.ShowDialog(this) != DialogResult.OK)
 				{
 					// The early return skips the DisableForm call at the end, so the controls are

@@ -1,5 +1,5 @@
 using PELTELOR.ElreVia.CodeMeter;
-using PELTELOR.ElreVia.Core.Object;
+using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.LicenseManagement;
 using PELTELOR.ElreVia.Utilities;
 using CodeMeter;

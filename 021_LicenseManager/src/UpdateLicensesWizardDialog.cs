@@ -13,6 +13,7 @@ using PELTELOR.ElreVia.ControlsContrib.Forms;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.CodeMeter;
 using PELTELOR.ElreVia.CodeMeter.Communication554;
+using ILicenseInfo = PELTELOR.ElreVia.LicenseManagement.ILicenseInfo;
 
 namespace LicenseManager
 {
@@ -913,7 +914,7 @@ namespace LicenseManager
             this.Cursor = Cursors.WaitCursor;
             try
             {
-                _container.Activate(url, stTicketId, relevantFirmCodes);
+                _container.Activate(url, stTicketId, relevantFirmCodes, null);
             }
             catch (Exception e)
             {

@@ -95,6 +95,8 @@ namespace PELTELOR.ElreVia.ObjectManager
 				{
 					DoRemoveObjectRecurs(_nProjectHandle, rec.NewGuid, rec.NewGuid);
 				}
+				rec.NewGuid = Guid.Empty;
+				rec.EventArgs = null;
 			}
 			return null;
 		}
@@ -125,8 +127,7 @@ namespace PELTELOR.ElreVia.ObjectManager
 			// Add new objects to ObjectManager without merging (BARRIER for Guids)
 			foreach (var rec in _dataList)
 			{
-				// Each Redo starts from records without guids; this relies on DoUndo leaving
-				// NewGuid unchanged only where it is reset elsewhere.
+				// Each Redo starts from records without guids; DoUndo resets them.
 				System.Diagnostics.Debug.Assert(rec.NewGuid == Guid.Empty);
 				try
 				{
@@ -148,8 +149,6 @@ namespace PELTELOR.ElreVia.ObjectManager
 			// Calculate and prepare ObjectAddedEventArgs (BARRIER for AddChild)
 			foreach (var rec in _dataList)
 			{
-				// This is cleared before the call below, so DoAddObjectHandleChildAttition always
-				// gets null here.
 				rec.PastedObject = null; // We don't need this anymore, so release the reference
 				if (rec.NewGuid != Guid.Empty)
 				{
@@ -157,7 +156,7 @@ namespace PELTELOR.ElreVia.ObjectManager
 					{
 						// Only records that were added get event arguments, so only they take part
 						// in phase 1b.
-						rec.EventArgs = _objectMgr.DoAddObjectHandleChildAttition(_nProjectHandle, rec.Index, rec.PastedObject, rec.MergeTarget, rec.NewGuid, true, out rec.EventIndex);
+						rec.EventArgs = _objectMgr.DoAddObjectHandleChildAttition(_nProjectHandle, rec.Index, rec.Info.PastedObject, rec.MergeTarget, rec.NewGuid, true, out rec.EventIndex);
 					}
 					catch (Exception ex)
 					{

@@ -87,7 +87,7 @@ internal abstract class Common
             }
             if (s_webHelpClient != null)
             {
-                s_webHelpClient = GetWebHelpClient(urls, context, activeCulture);
+                return GetWebHelpClient(urls, context, activeCulture) ?? GetOfflineHelpClient();
             }
             if (s_webHelpClient != null)
             {

@@ -78,7 +78,7 @@ namespace PELTELOR.ElreVia.OnlineHelp
       public OfflineHelpClient()
       {
          DOKU_DIR = GetRepositoryLocation();
-         DOKU_BASE_URL = "file:///" + DOKU_DIR.Replace( "\\", "/" ).Replace( " ", "%20" );
+         DOKU_BASE_URL = "file:///" + DOKU_DIR.Replace( "\\", "/" ).TrimStart( '/' ).Replace( " ", "%20" );
          _dokuAccessible = Directory.Exists( DOKU_DIR );
       }
 
@@ -271,7 +271,7 @@ namespace PELTELOR.ElreVia.OnlineHelp
 			   // The busy cursor is shown only while the start is attempted, and finally always
 			   // restores it. A failed start returns false without any message.
 			   Mouse.OverrideCursor = Cursors.AppStarting;
-               Process.Start(new ProcessStartInfo(stUrl));
+               Process.Start(ShellExecute.Route(new ProcessStartInfo(stUrl)));
     			result = true;
     		}
     		catch (Exception )

@@ -862,7 +862,7 @@ namespace PELTELOR.ElreVia.OnlineHelp
                 System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.AppStarting;
                 // Starting a process with a URL as its file name hands it to the shell, which
                 // opens the default browser.
-                Process.Start(new ProcessStartInfo(uriLink.ToString()));
+                Process.Start(PELTELOR.ElreVia.Utilities.ShellExecute.Route(new ProcessStartInfo(uriLink.ToString())));
                 bHasBeenOpened = true;
             }
             catch (Exception)

@@ -304,6 +304,7 @@ public class ImportDialog : Form
             // A sender that is not a ToolStripItem also yields null and so affects all types.
             string? m = (item == null) ? null : item.Tag as string;
             _model.SetCheck(m, true);
+            UpdateControlStates();
         }
         finally
         {
@@ -322,6 +323,7 @@ public class ImportDialog : Form
             ToolStripItem? item = sender as ToolStripItem;
             string? m = (item == null) ? null : item.Tag as string;
             _model.SetCheck(m, false);
+            UpdateControlStates();
         }
         finally
         {

@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Project;
+using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Views;
 
 namespace PELTELOR.ElreVia.SecurityManager.UI

@@ -894,9 +894,8 @@ namespace PELTELOR.ElreVia.TaskConfigObject
 				// ScanDuration yields milliseconds, so the value is scaled to µs before the
 				// limits, which are in µs, are checked. For example, T#10MS gives 10000.
 				uldummy = u * 1000UL;
-				// In this branch the out value is the unscaled duration, whereas the integer
-				// branch below returns the scaled µs value.
-				ulInterval = u;
+				// The out value is the µs value, as in the integer branch below.
+				ulInterval = uldummy;
 				// The modulo is given in ms and is scaled by 1000 to match the µs value. For
 				// example, modulo 2 with 10 ms gives 10000 % 2000 = 0, which passes. A modulo of 0
 				// disables this check.

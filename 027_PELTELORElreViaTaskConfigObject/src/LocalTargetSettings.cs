@@ -1,28 +1,16 @@
 using System.Windows.Forms;
 
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Object;
-using PELTELOR.ElreVia.Core.Compile;
-using PELTELOR.ElreVia.Core.Platform;
+using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Controls;
-using PELTELOR.ElreVia.Core.ObjectManager;
-using PELTELOR.ElreVia.Core.Dialog;
-using PELTELOR.ElreVia.Core.Linking;
-using PELTELOR.ElreVia.Core.Target;
-using PELTELOR.ElreVia.Core.Action;
 
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core.TargetSettings;
 
 using PELTELOR.ElreVia.Core.Components;
 
-using PELTELOR.ElreVia.Utilities.ExtendedObjectSupport;
-using PELTELOR.ElreVia.PlcLogic;
 using PELTELOR.ElreVia.LanguageModelUtilities;
 using PELTELOR.ElreVia.Compiler;
-using PELTELOR.ElreVia.Engine;
-using PELTELOR.ElreVia.Core.Engine;
 namespace PELTELOR.ElreVia.TaskConfigObject
 {
 	/// <summary>

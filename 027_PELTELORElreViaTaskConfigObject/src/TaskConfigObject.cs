@@ -327,14 +327,20 @@ namespace PELTELOR.ElreVia.TaskConfigObject
 		#region ITaskConfigObject3 Members
 
         /// <summary>
-        /// Builds the task list from the live sub-objects, sorted by task name. Two tasks with the
-        /// same name make SortedList.Add throw, so name uniqueness is a precondition here.
+        /// Builds the task list from the live sub-objects, sorted by task name. Tasks with the same
+        /// name are all kept, so that CheckTaskConfig can report them.
         /// </summary>
+        /// <summary>
+        /// Orders task names like the default comparer but never reports two names as equal, so
+        /// SortedList.Add keeps a second task of the same name instead of throwing.
+        /// </summary>
+        private static readonly IComparer<string> s_taskNameComparer = Comparer<string>.Create((a, b) => { int n = Comparer<string>.Default.Compare(a, b); return n != 0 ? n : 1; });
+
         public ITaskObject[] Tasks
         {
             get
             {
-                SortedList<string, ITaskObject> sortedTasks = new SortedList<string, ITaskObject>();
+                SortedList<string, ITaskObject> sortedTasks = new SortedList<string, ITaskObject>(s_taskNameComparer);
 
                 foreach (Guid objGuid in _metaObject.SubObjectGuids)
                 {
@@ -365,7 +371,7 @@ namespace PELTELOR.ElreVia.TaskConfigObject
         {
             get
             {
-                SortedList<string, ITaskObject> sortedTasks = new SortedList<string, ITaskObject>();
+                SortedList<string, ITaskObject> sortedTasks = new SortedList<string, ITaskObject>(s_taskNameComparer);
 
                 foreach (Guid objGuid in _metaObject.SubObjectGuids)
                 {
@@ -387,14 +393,14 @@ namespace PELTELOR.ElreVia.TaskConfigObject
         }
 
         /// <summary>
-        /// Returns only parent-synchronous tasks, sorted by name, with the same unique-name
-        /// precondition as Tasks.
+        /// Returns only parent-synchronous tasks, sorted by name; like Tasks it keeps tasks with
+        /// the same name.
         /// </summary>
         public ITaskObject[] ParentSynchronTasks
         {
             get
             {
-                SortedList<string, ITaskObject> sortedTasks = new SortedList<string, ITaskObject>();
+                SortedList<string, ITaskObject> sortedTasks = new SortedList<string, ITaskObject>(s_taskNameComparer);
 
                 foreach (Guid objGuid in _metaObject.SubObjectGuids)
                 {

@@ -1,6 +1,7 @@
 using System;
 
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.TaskConfig;
 using PELTELOR.ElreVia.Utilities;
@@ -10,6 +11,8 @@ namespace PELTELOR.ElreVia.TaskConfigObject
     /// <summary>
     /// A named task group bound to a core; equality compares all four fields.
     /// </summary>
+    [TypeGuid("{3F0B8E27-6C41-4D9A-9E52-B7A1C4D80E63}")]
+    [StorageVersion("3.5.12.0")]
     public class TaskGroup : ITaskGroup
     {
 
@@ -44,12 +47,16 @@ namespace PELTELOR.ElreVia.TaskConfigObject
         }
 
         #region ITaskGroup interface
+        [DefaultSerialization("Groupname")]
         public string Groupname { get; set; }
 
+        [DefaultSerialization("Core")]
         public int Core { get; set; }
 
+        [DefaultSerialization("CheckGroup")]
         public Boolean CheckGroup { get; set; }
 
+        [DefaultSerialization("DefaultGroup")]
         public Boolean DefaultGroup { get; set; }
         #endregion
     }

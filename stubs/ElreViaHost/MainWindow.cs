@@ -52,7 +52,7 @@ namespace PELTELOR.ElreVia.HostProgram
         public static int ShowMainWindow()
         {
             Application.EnableVisualStyles();
-            MessageService.Interactive = true;
+            Core.MessageService.Interactive = true;
             using (var window = new MainWindow())
             {
                 ComponentModel.Singleton.FrameForm = window;

@@ -62,7 +62,7 @@ namespace PELTELOR.ElreVia.HostProgram
                 chosen.Add((option, optionArgs));
             }
             Batch = chosen.Any(c => c.Item1.Batch);
-            MessageService.Interactive = false;
+            Core.MessageService.Interactive = false;
             ComponentModel.Singleton.InitializeSystemInstances();
             foreach (var (option, optionArgs) in chosen.OrderBy(c => c.Item1.Order))
             {

@@ -47,7 +47,7 @@ namespace PELTELOR.ElreVia.ObjectManager.V3ProjectFormat
         /// <summary>
         /// Holds names of loaded auxiliary files
         /// </summary>
-        private readonly StringDictionary _auxiliaryFiles = new StringDictionary();
+        private readonly Dictionary<string, string> _auxiliaryFiles = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         private static readonly RandomNumberGenerator RNG = new RNGCryptoServiceProvider();
 
@@ -2005,6 +2005,7 @@ namespace PELTELOR.ElreVia.ObjectManager.V3ProjectFormat
                 projectVerificationInformation.Name = stName;
                 projectVerificationInformation.Certs = certs;
                 projectVerificationInformation.TimeStampUtc = timeStampUtc;
+                inStream.Dispose();
             }
             catch
             {

@@ -10,8 +10,15 @@ namespace PELTELOR.ElreVia.Core
     public interface IFrame
     {
         IEditorView EditorViewInFront { get; }
-        IView ActiveView { get; }
+        IView ActiveView { get; set; }
+        Views.IViewFactoryManager ViewFactoryManager { get; }
         IView OpenView(Guid viewFactoryGuid, string instance);
+        /// <summary>The views the frame shows.</summary>
+        IView[] GetViews();
+        /// <summary>Opens the object in the editor of that view factory (empty: the default editor).</summary>
+        IEditorView OpenEditorView(Objects.IMetaObjectStub metaObjectStub, Guid viewFactoryGuid, string instance);
+        /// <summary>Shows the context menu of the commands at the position of the control.</summary>
+        void DisplayContextMenu(Guid contextMenuGuid, object commandFilter, object commandContext, System.Windows.Forms.Control control, System.Drawing.Point position);
     }
 
     public class Frame : IFrame
@@ -27,6 +34,10 @@ namespace PELTELOR.ElreVia.Core
 
         public IView ActiveView { get; set; }
 
+        public IViewFactoryManager ViewFactoryManager { get; } = new StandInViewFactoryManager();
+
+        public IView[] GetViews() => _views.ToArray();
+
         public IView OpenView(Guid viewFactoryGuid, string instance)
         {
             Type type = ComponentModel.ComponentModel.Singleton.FindType(viewFactoryGuid);
@@ -35,6 +46,43 @@ namespace PELTELOR.ElreVia.Core
             IView view = ((IViewFactory)ComponentModel.ComponentModel.Singleton.CreateInstance(type)).Create();
             AddView(view);
             return view;
+        }
+
+        /// <summary>An object opens in the editor of the view factory (empty: the first registered
+        /// IEditorViewFactory that accepts its type); objects with ST text and no such factory open in
+        /// the stand-in text editor (an open one is brought to front); other objects: nothing opens.</summary>
+        public IEditorView OpenEditorView(Objects.IMetaObjectStub metaObjectStub, Guid viewFactoryGuid, string instance)
+        {
+            if (metaObjectStub == null)
+                return null;
+            IEditorView open = _views.OfType<IEditorView>().FirstOrDefault(v => v.Editor != null && v.Editor.ObjectGuid == metaObjectStub.ObjectGuid
+                && v.Editor.ProjectHandle == metaObjectStub.ProjectHandle);
+            if (open != null)
+            {
+                ActiveView = open;
+                return open;
+            }
+            Type t = metaObjectStub.ObjectType;
+            if (viewFactoryGuid == Guid.Empty && t != null)
+                viewFactoryGuid = ViewFactoryManager.GetDefaultEditorViewFactory(t, metaObjectStub.EmbeddedObjectTypes);
+            Type factoryType = viewFactoryGuid == Guid.Empty ? null : ComponentModel.ComponentModel.Singleton.FindType(viewFactoryGuid);
+            if (factoryType != null && typeof(IEditorViewFactory).IsAssignableFrom(factoryType))
+            {
+                var factory = (IEditorViewFactory)ComponentModel.ComponentModel.Singleton.CreateInstance(factoryType);
+                IEditorView editorView = factory.Create(metaObjectStub.ProjectHandle, metaObjectStub.ObjectGuid);
+                AddView(editorView);
+                return editorView;
+            }
+            if (t == null || !(typeof(POUObject.IPOUObject).IsAssignableFrom(t) || typeof(VarDeclObject.ITextVarDeclObject).IsAssignableFrom(t)))
+                return null;
+            var view = new StandInTextEditorView(metaObjectStub);
+            AddView(view);
+            return view;
+        }
+
+        /// <summary>The stand-in builds no context menus: nothing is shown.</summary>
+        public void DisplayContextMenu(Guid contextMenuGuid, object commandFilter, object commandContext, System.Windows.Forms.Control control, System.Drawing.Point position)
+        {
         }
 
         public void AddView(IView view)

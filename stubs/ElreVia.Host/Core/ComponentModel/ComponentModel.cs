@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using PELTELOR.ElreVia.Core.Components;
 
 namespace PELTELOR.ElreVia.Core.ComponentModel
@@ -24,7 +25,7 @@ namespace PELTELOR.ElreVia.Core.ComponentModel
         public IWinFormWrapper FrameForm { get; set; }
 
         /// <summary>The active profile that [InjectActiveProfile] hands out.</summary>
-        public IProfileInformation ActiveProfile { get; set; }
+        public IProfileInformation ActiveProfile { get; set; } = new ProfileInformation();
 
         public ComponentModel(IEnumerable<Assembly> assemblies)
         {
@@ -144,7 +145,7 @@ namespace PELTELOR.ElreVia.Core.ComponentModel
                 var attr = (InjectAttribute)property.GetCustomAttributes(typeof(InjectAttribute), true).FirstOrDefault();
                 if (attr == null)
                     continue;
-                object value = CreateInjectedValue(property.PropertyType, attr);
+                object value = attr is InjectSingleTypeInformationAttribute ? TypeInformationFor(property.Name) : CreateInjectedValue(property.PropertyType, attr);
                 MethodInfo setter = property.GetSetMethod(true);
                 if (setter != null)
                     setter.Invoke(obj, new[] { value });
@@ -182,6 +183,22 @@ namespace PELTELOR.ElreVia.Core.ComponentModel
             return Activator.CreateInstance(provider.MakeGenericType(element), this, shared, attr.Optional);
         }
 
+        /// <summary>The type information that a bag asks for by its property name ("MetaObjectTypeInfo"):
+        /// the registered class implementing the interface of that name ("IMetaObject"); null if none.</summary>
+        private ISpecificTypeInformation TypeInformationFor(string stPropertyName)
+        {
+            string stInterface = "I" + Regex.Replace(stPropertyName, "(TypeInfo|TypeInformation)$", string.Empty);
+            Type impl = _types.Where(t => t.GetInterfaces().Any(i => i.Name == stInterface)).OrderBy(t => t.Assembly == typeof(ComponentModel).Assembly ? 1 : 0).FirstOrDefault();
+            return impl == null ? null : new SpecificTypeInformation(impl);
+        }
+
+        private class SpecificTypeInformation : ISpecificTypeInformation
+        {
+            public SpecificTypeInformation(Type type) { Type = type; }
+            public Type Type { get; }
+            public Guid TypeGuid => GetTypeGuid(Type);
+        }
+
         private class FrameFormProxy : IWinFormWrapperProxy
         {
             private readonly ComponentModel _model;
@@ -196,6 +213,14 @@ namespace PELTELOR.ElreVia.Core.ComponentModel
             public SingleInstanceProvider(ComponentModel model, bool shared, bool optional) { _model = model; _shared = shared; _optional = optional; }
             public T Value => Create();
             public T Create() => (T)_model.Resolve(typeof(T), _shared, _optional);
+            public Guid TypeGuid
+            {
+                get
+                {
+                    Type impl = _model.FindImplementations(typeof(T)).FirstOrDefault();
+                    return impl == null ? Guid.Empty : GetTypeGuid(impl);
+                }
+            }
         }
 
         private class MultipleInstancesProvider<T> : IMultipleInstancesProvider<T>, ISharedMultipleInstancesProvider<T>

@@ -14,6 +14,9 @@ namespace PELTELOR.ElreVia.Core.ComponentModel
     public interface ISingleInstanceProvider<T>
     {
         T Create();
+
+        /// <summary>Type guid of the class that Create makes (Guid.Empty if none).</summary>
+        Guid TypeGuid { get; }
     }
 
     /// <summary>Shared: one instance per process.</summary>
@@ -39,11 +42,6 @@ namespace PELTELOR.ElreVia.Core.ComponentModel
         T TryCreate(Guid typeGuid);
     }
 
-    public interface IWinFormWrapper : IWin32Window
-    {
-        Form Form { get; }
-    }
-
     public interface IWinFormWrapperProxy
     {
         IWinFormWrapper FrameForm { get; }
@@ -58,6 +56,6 @@ namespace PELTELOR.ElreVia.Core.ComponentModel
     public interface IProfileInformation
     {
         string ProfileName { get; }
-        object Profile { get; }
+        Profile Profile { get; }
     }
 }

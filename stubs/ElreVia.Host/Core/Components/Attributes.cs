@@ -11,6 +11,16 @@ namespace PELTELOR.ElreVia.Core.Components
     {
         public TypeGuidAttribute(string guid) { Guid = new Guid(guid); }
         public Guid Guid { get; }
+
+        /// <summary>The attribute of the object's class; one with the empty guid when it has none.</summary>
+        public static TypeGuidAttribute FromObject(object obj)
+            => (TypeGuidAttribute)Attribute.GetCustomAttribute(obj.GetType(), typeof(TypeGuidAttribute), false)
+               ?? new TypeGuidAttribute(System.Guid.Empty.ToString());
+
+        /// <summary>The attribute of the type; one with the empty guid when it has none.</summary>
+        public static TypeGuidAttribute FromType(Type type)
+            => (TypeGuidAttribute)Attribute.GetCustomAttribute(type, typeof(TypeGuidAttribute), false)
+               ?? new TypeGuidAttribute(System.Guid.Empty.ToString());
     }
 
     /// <summary>Names the system interface under which a system instance is created at start.</summary>
@@ -35,14 +45,6 @@ namespace PELTELOR.ElreVia.Core.Components
 
     [AttributeUsage(AttributeTargets.All, Inherited = false)]
     public class ReleasedMemberAttribute : Attribute { }
-
-    /// <summary>The help topic that context help opens for a type.</summary>
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = true, Inherited = false)]
-    public class AssociatedOnlineHelpTopicAttribute : Attribute
-    {
-        public AssociatedOnlineHelpTopicAttribute(string topic) { Topic = topic; }
-        public string Topic { get; }
-    }
 
     /// <summary>A system instance that the component model initialises once all are created.</summary>
     public interface ISystemInstanceRequiresInitialization

@@ -6,7 +6,13 @@ using System.Windows.Forms;
 namespace PELTELOR.ElreVia.Core.Views
 {
     [Flags]
-    public enum DockingPosition { None = 0, Left = 1, Right = 2, Top = 4, Bottom = 8, Float = 16, Document = 32 }
+    public enum DockingPosition
+    {
+        None = 0, Left = 1, Right = 2, Top = 4, Bottom = 8, Float = 16, Document = 32,
+        Floating = Float,
+        TopAutoHideVisible = 64, BottomAutoHideVisible = 128,
+        AllDocking = Left | Right | Top | Bottom | Float | TopAutoHideVisible | BottomAutoHideVisible
+    }
 
     public interface IView
     {
@@ -35,5 +41,14 @@ namespace PELTELOR.ElreVia.Core.Views
         IView Create();
     }
 
-    public interface IEditorView : IView { }
+    public interface IEditorView : IView
+    {
+        /// <summary>The object being edited.</summary>
+        Objects.IEditor Editor { get; }
+        /// <summary>The selection as a combined position (position id and offset) and a length.</summary>
+        void GetSelection(out long nPosition, out int nLength);
+        void Select(long nPosition, int nLength);
+        /// <summary>Less than, equal to or greater than 0 as the first position lies before, at or after the second.</summary>
+        int ComparePositions(long nPosition1, long nPosition2);
+    }
 }

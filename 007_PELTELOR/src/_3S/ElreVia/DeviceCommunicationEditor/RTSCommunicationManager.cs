@@ -95,7 +95,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                                 // Polls every 10 ms and pumps Windows messages so the progress
                                 // dialog stays responsive and abort requests are seen.
                                 while (!result.AsyncWaitHandle.WaitOne(10, false)) {
-                                    fileDL.GetProgress(result, ref downloadProgress, ref nDownloadedBytesCurrentPercent, ref nCompleteBytes);
+                                    fileDL.GetProgress(result, out downloadProgress, out nDownloadedBytesCurrentPercent, out nCompleteBytes);
 
                                     switch (downloadProgress) {
                                         case DownloadProgress.Initialize: {
@@ -343,7 +343,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                 long nUploadedBytesPreviousbPercent = 0L;
 
                 while (!asyncResult.AsyncWaitHandle.WaitOne(10, false)) {
-                    upload.GetProgress(asyncResult, ref uploadProgress, ref nUploadedBytesCurrentPercent, ref nCompleteBytes);
+                    upload.GetProgress(asyncResult, out uploadProgress, out nUploadedBytesCurrentPercent, out nCompleteBytes);
 
                     switch (uploadProgress) {
                         case UploadProgress.Initialize: {

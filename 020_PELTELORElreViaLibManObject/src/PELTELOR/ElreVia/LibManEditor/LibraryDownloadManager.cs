@@ -38,7 +38,7 @@ namespace PELTELOR.ElreVia.LibManEditor
 			// cleared in the finally block.
 			if (_bDownloadInProgress)
 			{
-				APEnvironment.MessageService.Error(LibManObject.Strings.DownloadInProgress, "DownloadInProgress");
+				APEnvironment.MessageService.Error(PELTELOR.ElreVia.LibManObject.Strings.DownloadInProgress, "DownloadInProgress");
 				return;
 			}
 

@@ -2820,7 +2820,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 				else if (tag.TagId == 6)
 				{
 					ushort ret = tag.ReadUShort();
-					if (_reply == ERROR.Ok || ret == (ushort)ERROR.Ok)
+					if (_reply == ERROR.Ok || ret != (ushort)ERROR.Ok)
 						_reply = (ERROR)ret;
 				}
 				else if (tag.TagId == 176)

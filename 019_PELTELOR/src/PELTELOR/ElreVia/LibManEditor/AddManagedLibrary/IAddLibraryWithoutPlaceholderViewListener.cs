@@ -1,6 +1,5 @@
 using System;
 
-using PELTELOR.ElreVia.Core.Resources;
 using PELTELOR.ElreVia.LibManEditor.BrowserControl;
 using PELTELOR.ElreVia.LibManObject;
 

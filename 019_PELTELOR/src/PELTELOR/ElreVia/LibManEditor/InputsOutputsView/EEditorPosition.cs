@@ -1,6 +1,3 @@
-using PELTELOR.ElreVia.Core.HelpMgr;
-using PELTELOR.ElreVia.Core.Resources;
-using PELTELOR.ElreVia.Core.Visitor;
 
 namespace PELTELOR.ElreVia.LibManEditor.InputsOutputsView
 {

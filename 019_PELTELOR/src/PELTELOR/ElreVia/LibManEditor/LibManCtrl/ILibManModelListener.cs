@@ -1,7 +1,4 @@
 using System.Windows.Forms;
-using PELTELOR.ElreVia.Core.EditParts;
-using PELTELOR.ElreVia.Core.HelpMgr;
-using PELTELOR.ElreVia.Core.Resources;
 using PELTELOR.ElreVia.LibManObject;
 
 namespace PELTELOR.ElreVia.LibManEditor.LibManCtrl

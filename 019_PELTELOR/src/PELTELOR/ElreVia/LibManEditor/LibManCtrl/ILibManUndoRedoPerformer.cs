@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Utilities;
 using PELTELOR.ElreVia.LibManObject;
 using PELTELOR.ElreVia.LibManEditor.AddManagedLibrary;
 
@@ -11,7 +10,7 @@ namespace PELTELOR.ElreVia.LibManEditor.LibManCtrl
 	/// Linked both ways: ViewListener points to the listener whose UndoRedoPerformer returns this
 	/// object.
 	/// </summary>
-	public interface ILibManUndoRedoPerformer
+	internal interface ILibManUndoRedoPerformer
 	{
 		ILibManViewListener ViewListener { get; }
 

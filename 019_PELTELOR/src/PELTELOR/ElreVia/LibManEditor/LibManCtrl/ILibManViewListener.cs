@@ -7,7 +7,7 @@ using PELTELOR.ElreVia.LibManEditor.LibraryFinder;
 
 namespace PELTELOR.ElreVia.LibManEditor.LibManCtrl
 {
-	public interface ILibManViewListener
+	internal interface ILibManViewListener
 	{
 		IEditor GetEditor();
 

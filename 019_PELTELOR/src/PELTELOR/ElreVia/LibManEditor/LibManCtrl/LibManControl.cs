@@ -17,13 +17,11 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Printing;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Core.Security;
-using PELTELOR.ElreVia.Core.UndoManager;
 using PELTELOR.ElreVia.Core.Views;
 
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Controls.Common;
-using PELTELOR.ElreVia.Objects;
 using PELTELOR.ElreVia.LibManObject;
 
 using PELTELOR.ElreVia.LibManEditor.InputsOutputsView;

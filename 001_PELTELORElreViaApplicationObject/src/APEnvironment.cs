@@ -1,0 +1,24 @@
+namespace PELTELOR.ElreVia.ApplicationObject
+{
+	using System;
+	using PELTELOR.ElreVia.Core;
+	using PELTELOR.ElreVia.Core.Objects;
+
+	/// <summary>
+	/// Access to the services needed in the assembly.
+	/// </summary>
+	internal static class APEnvironment
+	{
+		private static Lazy<DependencyBag> s_bag = new Lazy<DependencyBag>(() => new DependencyBag());
+
+		public static IEngine Engine
+		{
+			get { return s_bag.Value.EngineProvider.Value; }
+		}
+
+		public static IObjectManager ObjectMgr
+		{
+			get { return s_bag.Value.ObjectMgrProvider.Value; }
+		}
+	}
+}

@@ -1,0 +1,27 @@
+namespace PELTELOR.ElreVia.ApplicationObject
+{
+	using PELTELOR.ElreVia.Core;
+	using PELTELOR.ElreVia.Core.ComponentModel;
+	using PELTELOR.ElreVia.Core.Objects;
+
+	/// <summary>
+	/// A bag with services needed in the assembly.
+	/// </summary>
+	internal class DependencyBag : IDependencyInjectable
+	{
+		public DependencyBag()
+		{
+			ComponentModel.Singleton.InjectDependencies(this, GetType());
+		}
+
+		public void InjectionComplete()
+		{
+		}
+
+		[InjectSingleInstance(Shared = true)]
+		public ISharedSingleInstanceProvider<IEngine> EngineProvider { get; private set; }
+
+		[InjectSingleInstance(Shared = true)]
+		public ISharedSingleInstanceProvider<IObjectManager> ObjectMgrProvider { get; private set; }
+	}
+}

@@ -1,0 +1,9 @@
+namespace PELTELOR.ElreVia.CFCObject
+{
+    /// <summary>
+    /// Orientation of a line segment
+    /// </summary>
+    public enum Orientation
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace PELTELOR.ElreVia.CFCObject
+{
+    /// <summary>
+    /// Flags of a connection point (start, end)
+    /// </summary>
+    public enum PointFlags
+    {
+    }
+}

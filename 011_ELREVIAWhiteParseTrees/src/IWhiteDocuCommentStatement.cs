@@ -1,0 +1,9 @@
+namespace ELREVIA.WhiteParseTrees
+{
+    /// <summary>
+    /// A documentation comment (///) standing as a statement.
+    /// </summary>
+    public interface IWhiteDocuCommentStatement : IWhiteStatement
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace ELREVIA.WhiteParseTrees
+{
+    /// <summary>
+    /// A pragma ({...}) standing as a statement.
+    /// </summary>
+    public interface IWhitePragmaStatement : IWhiteStatement
+    {
+    }
+}

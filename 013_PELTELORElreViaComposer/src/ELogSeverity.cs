@@ -1,0 +1,7 @@
+namespace PELTELOR.ElreVia.Composer
+{
+    /// <summary>
+    /// Severity of a logged message.
+    /// </summary>
+    public enum ELogSeverity { }
+}

@@ -1,0 +1,7 @@
+namespace PELTELOR.ElreVia.Composer
+{
+    /// <summary>
+    /// Flags of a module.
+    /// </summary>
+    public enum EModuleFlags { }
+}

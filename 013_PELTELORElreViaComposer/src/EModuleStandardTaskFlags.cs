@@ -1,0 +1,7 @@
+namespace PELTELOR.ElreVia.Composer
+{
+    /// <summary>
+    /// Flags of a standard task reference.
+    /// </summary>
+    public enum EModuleStandardTaskFlags { }
+}

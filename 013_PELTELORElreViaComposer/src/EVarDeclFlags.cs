@@ -1,0 +1,7 @@
+namespace PELTELOR.ElreVia.Composer
+{
+    /// <summary>
+    /// Flags of a variable declaration.
+    /// </summary>
+    public enum EVarDeclFlags { }
+}

@@ -1,0 +1,9 @@
+namespace ELREVIA.AssemblyAnalyzer
+{
+	public enum LogEntryType
+	{
+		Error,
+		Warning,
+		ReferenceCheckProblem
+	}
+}

@@ -1,0 +1,7 @@
+namespace PELTELOR.ElreVia.LibManObject
+{
+	public interface ICompiledLibraryCreator2 : ICompiledLibraryCreator
+	{
+		bool IsSignedCompiledLibraryInNewFormat(int nProjectHandle);
+	}
+}

@@ -1,0 +1,7 @@
+namespace PELTELOR.ElreVia.LibManObject
+{
+	public interface IExtendedLibManItemAttributes2 : IExtendedLibManItemAttributes
+	{
+		bool SystemLibrary { get; set; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace PELTELOR.ElreVia.LibManObject
+{
+	public interface IExtendedLibManItemAttributes3 : IExtendedLibManItemAttributes2
+	{
+		bool LinkAllContent { get; set; }
+	}
+}

@@ -1,0 +1,10 @@
+namespace PELTELOR.ElreVia.LibManObject
+{
+	/// <summary>
+	/// The file of a loaded library.
+	/// </summary>
+	public interface IFileReference
+	{
+		string FilePath { get; }
+	}
+}

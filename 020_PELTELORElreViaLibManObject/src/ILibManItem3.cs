@@ -1,0 +1,6 @@
+namespace PELTELOR.ElreVia.LibManObject
+{
+	public interface ILibManItem3 : ILibManItem2
+	{
+	}
+}

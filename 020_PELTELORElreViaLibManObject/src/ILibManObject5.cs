@@ -1,0 +1,7 @@
+namespace PELTELOR.ElreVia.LibManObject
+{
+	public interface ILibManObject5 : ILibManObject
+	{
+		IPlaceholderRedirection PlaceholderRedirection { get; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace PELTELOR.ElreVia.LibManObject
+{
+	public interface IManagedLibManItem2 : IManagedLibManItem
+	{
+		IManagedLibrary GetManagedLibrary(ILibraryResolutionContext ctx);
+	}
+}

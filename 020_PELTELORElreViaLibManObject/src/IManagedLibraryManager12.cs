@@ -1,0 +1,7 @@
+namespace PELTELOR.ElreVia.LibManObject
+{
+	public interface IManagedLibraryManager12 : IManagedLibraryManager11
+	{
+		bool IsCompiledLibraryPath(string path);
+	}
+}

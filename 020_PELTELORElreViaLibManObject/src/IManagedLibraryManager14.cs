@@ -1,0 +1,6 @@
+namespace PELTELOR.ElreVia.LibManObject
+{
+	public interface IManagedLibraryManager14 : IManagedLibraryManager13
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace PELTELOR.ElreVia.LibManObject
+{
+	public interface IManagedLibraryManager15 : IManagedLibraryManager14
+	{
+	}
+}

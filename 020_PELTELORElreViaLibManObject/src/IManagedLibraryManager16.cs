@@ -1,0 +1,6 @@
+namespace PELTELOR.ElreVia.LibManObject
+{
+	public interface IManagedLibraryManager16 : IManagedLibraryManager15
+	{
+	}
+}

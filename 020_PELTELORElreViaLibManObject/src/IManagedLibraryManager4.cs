@@ -1,0 +1,7 @@
+namespace PELTELOR.ElreVia.LibManObject
+{
+	public interface IManagedLibraryManager4 : IManagedLibraryManager3
+	{
+		IRepositoryList AllRepositoriesIncludingDisabled { get; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace PELTELOR.ElreVia.LibManObject
+{
+	public interface IManagedLibraryManager6 : IManagedLibraryManager5
+	{
+		IRepositoryConsistencyChecker GetRepositoryConsistencyChecker();
+	}
+}

@@ -1,0 +1,9 @@
+namespace PELTELOR.ElreVia.LibManObject
+{
+	/// <summary>
+	/// Restricts a library to some targets; never set here.
+	/// </summary>
+	public interface IManagedLibraryTargetConstraint
+	{
+	}
+}

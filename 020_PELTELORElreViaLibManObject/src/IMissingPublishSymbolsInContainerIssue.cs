@@ -1,0 +1,10 @@
+namespace PELTELOR.ElreVia.LibManObject
+{
+	/// <summary>
+	/// A library of a container library does not publish its symbols.
+	/// </summary>
+	public interface IMissingPublishSymbolsInContainerIssue : IContainerLibIssue
+	{
+		string Library { get; }
+	}
+}

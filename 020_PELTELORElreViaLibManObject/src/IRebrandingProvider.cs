@@ -1,0 +1,9 @@
+namespace PELTELOR.ElreVia.LibManObject
+{
+	using System.Collections.Generic;
+
+	public interface IRebrandingProvider
+	{
+		IEnumerable<IRebranding> GetRebrandings();
+	}
+}

@@ -1,0 +1,7 @@
+namespace PELTELOR.ElreVia.LibManObject
+{
+	public interface IRequiredInterfaceLibrary : IRequiredLibrary
+	{
+		string DisplayName { get; set; }
+	}
+}

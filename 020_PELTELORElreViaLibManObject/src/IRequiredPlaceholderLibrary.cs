@@ -1,0 +1,9 @@
+namespace PELTELOR.ElreVia.LibManObject
+{
+	public interface IRequiredPlaceholderLibrary : IRequiredLibrary
+	{
+		string Placeholder { get; set; }
+
+		string DefaultResolution { get; set; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace PELTELOR.ElreVia.LibManObject
+{
+	/// <summary>
+	/// Asks whether an existing profile entry is to be overwritten by an imported one.
+	/// </summary>
+	public delegate bool LibraryProfileImportOverwriteHandler2(ILibraryProfileEntry existingEntry, ILibraryProfileEntry newEntry, bool defaultResolution);
+}

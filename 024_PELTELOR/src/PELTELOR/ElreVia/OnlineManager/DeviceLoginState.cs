@@ -1,0 +1,7 @@
+namespace PELTELOR.ElreVia.OnlineManager
+{
+	/// <summary>The state object of an asynchronous login service.</summary>
+	internal class DeviceLoginState
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the IDE's object capability interface IObjectRelationshipCheckProvider (PELTELOR.ElreVia.Core.Objects); declaration only.
+namespace PELTELOR.ElreVia.Core.Objects
+{
+    public interface IObjectRelationshipCheckProvider
+    {
+    }
+}

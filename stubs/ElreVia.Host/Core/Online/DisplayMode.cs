@@ -1,0 +1,10 @@
+// Stand-in for the IDE's display mode of monitored integer values.
+namespace PELTELOR.ElreVia.Core.Online
+{
+    public enum DisplayMode
+    {
+        Decimal,
+        Hexadecimal,
+        Binary
+    }
+}

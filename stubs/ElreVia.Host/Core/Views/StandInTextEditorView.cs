@@ -1,0 +1,170 @@
+// Stand-in for the IDE's ST text editor: an editor view of an object with ST text, a text box for
+// the declaration above one for the implementation (the vendor editor control stand-in). Positions
+// are the stand-in compiler's: declaration line n is position id n, implementation line n is
+// LanguageModelManager.ImplementationPositionBase + n; the offset is the column. Edits are written
+// back to the object through the object manager.
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.OnlineUI;
+using PELTELOR.ElreVia.POUObject;
+using PELTELOR.ElreVia.STObject;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.VarDeclObject;
+
+namespace PELTELOR.ElreVia.Core.Views
+{
+    public class StandInTextEditorView : IEditorView, IHasOnlineMode
+    {
+        private readonly SplitContainer _split = new SplitContainer { Dock = DockStyle.Fill, Orientation = Orientation.Horizontal };
+        private readonly StandInEditor _editor;
+        private SynEdControl _active;
+        private bool _loading;
+
+        public StandInTextEditorView(IMetaObjectStub metaObjectStub)
+        {
+            _editor = new StandInEditor(metaObjectStub.ProjectHandle, metaObjectStub.ObjectGuid);
+            Caption = metaObjectStub.Name;
+            DeclarationEditor = new SynEdControl { Dock = DockStyle.Fill };
+            ImplementationEditor = new SynEdControl { Dock = DockStyle.Fill };
+            _split.Panel1.Controls.Add(DeclarationEditor);
+            _split.Panel2.Controls.Add(ImplementationEditor);
+            _active = ImplementationEditor;
+            DeclarationEditor.Enter += (s, e) => _active = DeclarationEditor;
+            ImplementationEditor.Enter += (s, e) => _active = ImplementationEditor;
+            DeclarationEditor.TextChanged += (s, e) => WriteBack();
+            ImplementationEditor.TextChanged += (s, e) => WriteBack();
+            Reload();
+            if (ObjectManager != null)
+                ObjectManager.ObjectModified += OnObjectModified;
+        }
+
+        private static IObjectManager ObjectManager => (IObjectManager)ComponentModel.ComponentModel.Singleton.Resolve(typeof(IObjectManager), true, true);
+
+        public SynEdControl DeclarationEditor { get; }
+
+        public SynEdControl ImplementationEditor { get; }
+
+        public IEditor Editor => _editor;
+
+        public OnlineState OnlineState { get; set; }
+
+        /// <summary>Positions of one text compare by line (position id), then column.</summary>
+        public int ComparePositions(long nPosition1, long nPosition2) => nPosition1.CompareTo(nPosition2);
+
+        public Control Control => _split;
+
+        public Control[] Panes => new Control[0];
+
+        public string Caption { get; }
+
+        public string Description => Caption;
+
+        public Icon SmallIcon => null;
+
+        public Icon LargeIcon => null;
+
+        public DockingPosition DefaultDockingPosition => DockingPosition.Document;
+
+        public DockingPosition PossibleDockingPositions => DockingPosition.Document | DockingPosition.Float;
+
+        public bool CanExecuteStandardCommand(Guid commandGuid) => false;
+
+        public void ExecuteStandardCommand(Guid commandGuid)
+        {
+        }
+
+        /// <summary>Reads the texts of the object again.</summary>
+        public void Reload()
+        {
+            IObject obj = _editor.GetObjectToRead()?.Object;
+            LanguageModelManager.GetTexts(obj, out string decl, out string impl);
+            _loading = true;
+            try
+            {
+                DeclarationEditor.Text = (decl ?? string.Empty).Replace("\r\n", "\n").Replace("\n", "\r\n");
+                ImplementationEditor.Text = (impl ?? string.Empty).Replace("\r\n", "\n").Replace("\n", "\r\n");
+            }
+            finally
+            {
+                _loading = false;
+            }
+        }
+
+        private void OnObjectModified(object sender, ObjectEventArgs e)
+        {
+            if (!_loading && e.ObjectGuid == _editor.ObjectGuid && e.ProjectHandle == _editor.ProjectHandle)
+                Reload();
+        }
+
+        private void WriteBack()
+        {
+            if (_loading || ObjectManager == null)
+                return;
+            _loading = true;
+            try
+            {
+                IMetaObject mo = ObjectManager.GetObjectToModify(_editor.ProjectHandle, _editor.ObjectGuid);
+                switch (mo.Object)
+                {
+                    case IPOUObject pou:
+                        if (pou.Interface is ITextVarDeclObject decl) decl.TextDocument.Text = DeclarationEditor.Text.Replace("\r\n", "\n");
+                        if (pou.Implementation is ISTImplementationObject impl) impl.TextDocument.Text = ImplementationEditor.Text.Replace("\r\n", "\n");
+                        break;
+                    case ITextVarDeclObject declObject:
+                        declObject.TextDocument.Text = DeclarationEditor.Text.Replace("\r\n", "\n");
+                        break;
+                }
+                ObjectManager.SetObject(mo, true, _editor);
+            }
+            finally
+            {
+                _loading = false;
+            }
+        }
+
+        public void GetSelection(out long nPosition, out int nLength)
+        {
+            SynEdControl box = _active;
+            box.GetLineAndColumn(box.SelectionStart, out int line, out int column);
+            long baseId = box == ImplementationEditor ? LanguageModelManager.ImplementationPositionBase : 0;
+            nPosition = PositionHelper.CombinePosition(baseId + line, (short)column);
+            nLength = box.SelectionLength;
+        }
+
+        public void Select(long nPosition, int nLength)
+        {
+            PositionHelper.SplitPosition(nPosition, out long positionId, out short offset);
+            bool impl = positionId >= LanguageModelManager.ImplementationPositionBase;
+            SynEdControl box = impl ? ImplementationEditor : DeclarationEditor;
+            int line = (int)(positionId - (impl ? LanguageModelManager.ImplementationPositionBase : 0));
+            int start = box.GetCharIndex(line, offset);
+            box.Select(start, Math.Max(0, Math.Min(nLength, box.TextLength - start)));
+            _active = box;
+            if (box.CanFocus)
+                box.Focus();
+        }
+
+        private class StandInEditor : IEditor
+        {
+            public StandInEditor(int nProjectHandle, Guid objectGuid)
+            {
+                ProjectHandle = nProjectHandle;
+                ObjectGuid = objectGuid;
+            }
+
+            public int ProjectHandle { get; }
+
+            public Guid ObjectGuid { get; }
+
+            public IMetaObject GetObjectToRead() => ObjectManager?.GetObjectToRead(ProjectHandle, ObjectGuid);
+
+            public void Save(bool bCommit)
+            {
+            }
+        }
+    }
+}

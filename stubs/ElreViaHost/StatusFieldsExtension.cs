@@ -1,0 +1,45 @@
+// The main window's status fields: every registered IStatusField gets a label in the status bar,
+// shown while the field is visible; a double-click runs the field's command.
+using System;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.ComponentModel;
+using PELTELOR.ElreVia.Core.Views;
+
+namespace PELTELOR.ElreVia.HostProgram
+{
+    public class StatusFieldsExtension : IMainWindowExtension
+    {
+        public void Extend(MainWindow window)
+        {
+            var model = ComponentModel.Singleton;
+            foreach (Type type in model.FindImplementations(typeof(IStatusField)))
+            {
+                var label = new ToolStripStatusLabel { Visible = false };
+                window.StatusBar.Items.Add(label);
+                window.Guarded(() =>
+                {
+                    var field = (IStatusField)model.CreateInstance(type);
+                    label.Width = field.Width;
+                    label.Visible = field.Visible;
+                    if (!label.Visible)
+                        return;
+                    if (field is ITextStatusField text)
+                    {
+                        label.Text = text.Text;
+                        label.ForeColor = text.ForeColor;
+                        label.BackColor = text.BackColor;
+                    }
+                    if (field is IHasToolTip tip)
+                        label.ToolTipText = tip.ToolTipText;
+                    label.DoubleClickEnabled = true;
+                    label.DoubleClick += (s, e) => window.Guarded(() =>
+                    {
+                        if (field.DoubleClickCommand is IStandardCommand command)
+                            command.ExecuteBatch(command.CreateBatchArguments() ?? new string[0]);
+                    });
+                });
+            }
+        }
+    }
+}
