@@ -1153,7 +1153,7 @@ namespace PELTELOR.ElreVia.TaskConfigEditor
                         strList.Add(sLine);
                     }
 
-                    int itemp = tti7.MaxWatchDogSensitivity;
+                    int itemp = (int)Math.Min(tti7.MaxWatchDogSensitivity, Int32.MaxValue);
                     if (itemp != Int32.MaxValue)
                     {
                         sLine = string.Format(APEnvironment.Engine.ResourceManager.GetString(typeof(Resources), "MaxWatchDogSensitivity"), itemp);

@@ -12,6 +12,7 @@ namespace PELTELOR.ElreVia.TaskEditor.Configuration
 	using PELTELOR.ElreVia.Core.LanguageModel;
 	using PELTELOR.ElreVia.TaskEditor.Configuration.Actions;
 	using PELTELOR.ElreVia.Core.Commands;
+	using PELTELOR.ElreVia.Core.Components;
 	using PELTELOR.ElreVia.ApplicationObject;
 	using PELTELOR.ElreVia.InputAssistant;
 	using PELTELOR.ElreVia.POUObject;

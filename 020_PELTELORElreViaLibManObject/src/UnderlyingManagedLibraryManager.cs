@@ -355,7 +355,7 @@ namespace PELTELOR.ElreVia.LibManObject
 
 			ReadLibraryFile(stPath, out IProjectInfoObject projectInfo, out string[] dependencies);
 			var newLibrary = new ManagedLibrary(stPath, (string)projectInfo.GetValue("Title"), ((IVersion)projectInfo.GetValue("Version")).ToVersion(),
-				(string)projectInfo.GetValue("Company"), projectInfo.GetValue("DefaultNamespace") as string, null, null);
+				(string)projectInfo.GetValue("Company"), projectInfo.GetValue("DefaultNamespace") as string ?? string.Empty, null, null);
 			string stDisplayName = newLibrary.DisplayName;
 
 			ManagedLibrary existing = (ManagedLibrary)GetLibrary(repository, stDisplayName);

@@ -12,7 +12,7 @@ namespace PELTELOR.ElreVia.ObjectManager
 	/// </summary>
 	[TypeGuid("{8E1F3A52-6C0D-4B7E-9A21-3D5C7E9F1B02}")]
 	[StorageVersion("3.3.0.0")]
-	public class MetaObject : GenericObject2, IMetaObject, IMetaObjectStub
+	public class MetaObject : GenericObject2, IMetaObject, IMetaObjectStub, IMetaObject2
 	{
 		[DefaultSerialization("ObjectGuid")]
 		[StorageVersion("3.3.0.0")]

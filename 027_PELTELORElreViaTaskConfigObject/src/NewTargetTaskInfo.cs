@@ -29,6 +29,8 @@ namespace PELTELOR.ElreVia.TaskConfigObject
 			TaskGroups = new ITaskGroup[0];
 			SystemEventList = new List<ISysEvent>();
 			SystemEventLibraries = new List<string>();
+			ExternalEvents = new List<IExternalEventInfo>();
+			PriorityInfo = new Dictionary<string, string>();
 		}
 
 		public NewTargetTaskInfo(ITargetSettings ts)
@@ -91,6 +93,10 @@ namespace PELTELOR.ElreVia.TaskConfigObject
 			for (int i = 0; i < LocalTargetSettings.SystemeventsLibrary.GetCount(ts); i++)
 				libraries.Add(LocalTargetSettings.SystemeventsLibrary.GetStringValue(ts, i));
 			SystemEventLibraries = libraries;
+			SupportExtendedWatchdog = Bool(LocalTargetSettings.SupportExtendedWatchdog, ts, false);
+			bExternalEventCycleTime = Bool(LocalTargetSettings.ExternalEventCycletime, ts, false);
+			for (int i = 0; i < LocalTargetSettings.ExternalEvents.GetCount(ts); i++)
+				ExternalEvents.Add(new ExternalEventInfo(LocalTargetSettings.ExternalEvents.GetStringValue(ts, i)));
 		}
 
 		public int MaxNumOfTasks { get; private set; }
@@ -129,6 +135,10 @@ namespace PELTELOR.ElreVia.TaskConfigObject
 		public bool TaskGroupsEditable { get; private set; }
 		public bool SupportNewParentSyncTaskType { get; private set; }
 		public ITargetSettings TargetSettings { get; private set; }
+		public bool SupportExtendedWatchdog { get; private set; }
+		public bool bExternalEventCycleTime { get; private set; }
+		public IList<IExternalEventInfo> ExternalEvents { get; private set; }
+		public IDictionary<string, string> PriorityInfo { get; private set; }
 
 		private static int Int(Core.TargetSettings.IRegisteredTargetSetting setting, ITargetSettings ts, int nDefault)
 		{

@@ -1,6 +1,7 @@
 // The main window's project tree: the structured view of the primary project (picked by the
 // IStructuredViewDeterminator) with add, rename, remove, move, copy and paste of objects, all
-// through the object manager's undoable actions, and Edit > Undo / Redo.
+// through the object manager's undoable actions, and Edit > Undo / Redo; a double-click opens the
+// object in its editor.
 using System;
 using System.IO;
 using System.Linq;
@@ -59,6 +60,11 @@ namespace PELTELOR.ElreVia.HostProgram
             {
                 if (Project != null)
                     Project.SelectedSVNodes = SelectedNode?.Tag is ISVNode node ? new[] { node } : new ISVNode[0];
+            };
+            NodeMouseDoubleClick += (s, e) =>
+            {
+                if (e.Node?.Tag is ISVNode node)
+                    _guarded(() => Open(node));
             };
             ItemDrag += (s, e) => DoDragDrop(e.Item, DragDropEffects.Move);
             DragOver += (s, e) => e.Effect = DragDropEffects.Move;
@@ -162,6 +168,10 @@ namespace PELTELOR.ElreVia.HostProgram
             factory.ObjectCreated(Project.Handle, objectGuid);
             return objectGuid;
         }
+
+        /// <summary>Opens the object in its editor (the frame picks it through the editor view factories).</summary>
+        public Core.Views.IEditorView Open(ISVNode node)
+            => Engine.Instance.Frame.OpenEditorView(Projects.ObjectManager.GetMetaObjectStub(Project.Handle, node.ObjectGuid), Guid.Empty, null);
 
         public void Rename(ISVNode node, string stNewName) => Projects.ObjectManager.RenameObject(Project.Handle, node.ObjectGuid, stNewName);
 

@@ -38,6 +38,14 @@ namespace PELTELOR.ElreVia.Core
 
         public IView[] GetViews() => _views.ToArray();
 
+        /// <summary>Removes the view from the frame (no longer in front).</summary>
+        public void CloseView(IView view)
+        {
+            _views.Remove(view);
+            if (ActiveView == view)
+                ActiveView = null;
+        }
+
         public IView OpenView(Guid viewFactoryGuid, string instance)
         {
             Type type = ComponentModel.ComponentModel.Singleton.FindType(viewFactoryGuid);
@@ -85,10 +93,18 @@ namespace PELTELOR.ElreVia.Core
         {
         }
 
+        /// <summary>Shows the view; the frame forgets it when its control is disposed (its window closed).</summary>
         public void AddView(IView view)
         {
             _views.Add(view);
             ActiveView = view;
+            if (view.Control != null)
+                view.Control.Disposed += (s, e) =>
+                {
+                    _views.Remove(view);
+                    if (ActiveView == view)
+                        ActiveView = null;
+                };
             ShowView?.Invoke(view);
         }
     }

@@ -7,5 +7,9 @@ namespace PELTELOR.ElreVia.NavigatorControl
     {
         ISVNode[] SelectedSVNodes { get; }
         System.Windows.Forms.Control Control { get; }
+        /// <summary>The structured view the navigator shows (the devices tree, the POUs ...).</summary>
+        System.Guid StructuredViewGuid { get; }
+        /// <summary>Draws the nodes of these objects again.</summary>
+        void UpdateNodes(System.Guid[] objectGuids);
     }
 }

@@ -12,5 +12,11 @@ namespace PELTELOR.ElreVia.PInvoke
             Thread.Sleep(10);
             return true;
         }
+
+        /// <summary>user32's MessageBeep plays a system sound; here nothing sounds.</summary>
+        public static bool MessageBeep(uint uType)
+        {
+            return true;
+        }
     }
 }

@@ -9,6 +9,7 @@ namespace PELTELOR.ElreVia.POUObject
     public interface IPOUObject : IObject
     {
         IVarDeclObject Interface { get; }
-        IImplementationObject Implementation { get; }
+        /// <summary>Setting it takes over the body of the implementation object given.</summary>
+        IImplementationObject Implementation { get; set; }
     }
 }

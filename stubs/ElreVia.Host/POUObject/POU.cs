@@ -35,7 +35,11 @@ namespace PELTELOR.ElreVia.POUObject
 
         public IVarDeclObject Interface => new DeclarationPart(this);
 
-        public IImplementationObject Implementation => new STPart(this);
+        public IImplementationObject Implementation
+        {
+            get { return new STPart(this); }
+            set { ImplementationText = value?.GetImplementationSnippet() ?? string.Empty; }
+        }
 
         public Guid Namespace => Guid.Empty;
         public IEmbeddedObject[] EmbeddedObjects => new IEmbeddedObject[] { new STPart(this) };

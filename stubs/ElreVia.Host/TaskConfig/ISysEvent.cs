@@ -20,5 +20,7 @@ namespace PELTELOR.ElreVia.TaskConfig
         string GetEventInterfaceVariable();
         string GetEventResultVariable();
         string GetCallCounterVariable();
+        /// <summary>A copy of the event.</summary>
+        object Clone();
     }
 }

@@ -33,6 +33,7 @@ namespace PELTELOR.ElreVia.TaskConfig
 
     public interface ITargetTaskInfo4 : ITargetTaskInfo
     {
+        bool SupportExtendedWatchdog { get; }
     }
 
     public interface ITargetTaskInfo6 : ITargetTaskInfo4
@@ -59,5 +60,11 @@ namespace PELTELOR.ElreVia.TaskConfig
         bool TaskGroupsEditable { get; }
         bool SupportNewParentSyncTaskType { get; }
         ITargetSettings TargetSettings { get; }
+        /// <summary>External event tasks have a cycle time too.</summary>
+        bool bExternalEventCycleTime { get; }
+        /// <summary>The external events the device offers.</summary>
+        IList<IExternalEventInfo> ExternalEvents { get; }
+        /// <summary>Descriptions of priorities, keyed "priority-N".</summary>
+        IDictionary<string, string> PriorityInfo { get; }
     }
 }

@@ -21,6 +21,8 @@ namespace PELTELOR.ElreVia.TaskConfig
         IList<IPouObject> POUs { get; }
         Guid EventPOUGuid { get; }
         bool WithinSPSTimeSlicing { get; set; }
+        /// <summary>A new call of that POU, not yet in POUs.</summary>
+        IPouObject CreatePOU(string stName);
     }
 
     public interface ITaskObject2 : ITaskObject

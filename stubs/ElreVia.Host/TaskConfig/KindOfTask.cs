@@ -12,6 +12,7 @@ namespace PELTELOR.ElreVia.TaskConfig
         ParentSyncronoustask,
         Interrupt = EventControlled,
         Event = EventControlled,
-        ParentSync = ParentSyncronoustask
+        ParentSync = ParentSyncronoustask,
+        Application = ParentSyncronoustask
     }
 }

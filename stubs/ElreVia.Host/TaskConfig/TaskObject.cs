@@ -67,6 +67,14 @@ namespace PELTELOR.ElreVia.TaskConfig
             }
         }
 
+        public IPouObject CreatePOU(string stName)
+        {
+            long nId = 1;
+            foreach (PouCall p in _pous)
+                nId = Math.Max(nId, p.Id + 1);
+            return new PouCall { Name = stName ?? string.Empty, Id = nId };
+        }
+
         public Guid Namespace => Guid.Empty;
         public IEmbeddedObject[] EmbeddedObjects => null;
         public IUniqueIdGenerator UniqueIdGenerator => null;

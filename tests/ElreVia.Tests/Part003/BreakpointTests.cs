@@ -49,6 +49,9 @@ namespace ElreVia.Tests.Part003
         public override void Dispose()
         {
             MessageService.BatchAnswer = null;
+            var frame = (Frame)Engine.Instance.Frame;
+            foreach (IView view in frame.GetViews())
+                frame.CloseView(view);
             foreach (IBP bp in BPMgr.GetBreakpoints(_appGuid))
                 BPMgr.ClearBreakpoint(bp);
             (App as IDisposable)?.Dispose();

@@ -103,8 +103,14 @@ namespace ElreVia.Tests.Part020
             Assert.Throws<InstallLibraryVersionAlreadyExists>(() => _mgr.InstallLibrary(_repo, stUtil, false));
             Assert.Same(util, _mgr.InstallLibrary(_repo, stUtil, () => false));
 
+            // a second version installs beside the first; uninstalling one leaves the other
+            IManagedLibrary util2 = _mgr.InstallLibrary(_repo, MakeLibrary("Util.library", "Util", "2.0.0.0", "ACME"), false);
+            Assert.Same(util2, _mgr.FindLibrary("Util, 2.0.0.0 (ACME)", out _));
+            Assert.Same(util, _mgr.FindLibrary("Util, 1.0.0.0 (ACME)", out _));
+
             _mgr.UninstallLibrary(_repo, util);
             Assert.Null(_mgr.FindLibrary("Util, 1.0.0.0 (ACME)", out _));
+            Assert.Same(util2, _mgr.FindLibrary("util, * (acme)", out _));
             Assert.False(Directory.Exists(Path.GetDirectoryName(_mgr.GetFilePath(util))));
         }
 

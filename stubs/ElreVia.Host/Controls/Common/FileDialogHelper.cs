@@ -20,6 +20,18 @@ namespace PELTELOR.ElreVia.Controls.Common
             }
         }
 
+        /// <summary>The files a file dialog "chooses" in batch (a run or a test sets it); else none.</summary>
+        public static Func<FileDialog, string[]> BatchFileNames { get; set; }
+
+        /// <summary>Shows the dialog; the chosen files, or none when cancelled. Without the main
+        /// window (batch) no dialog is shown: BatchFileNames answers.</summary>
+        public static string[] ShowFileDialog(this FileDialog dialog, IWin32Window owner)
+        {
+            if (!Core.MessageService.Interactive)
+                return BatchFileNames?.Invoke(dialog) ?? new string[0];
+            return dialog.ShowDialog(owner) == DialogResult.OK ? dialog.FileNames : new string[0];
+        }
+
         public static void StoreState(this FileDialog dialog, Guid key)
         {
             if (string.IsNullOrEmpty(dialog.FileName))

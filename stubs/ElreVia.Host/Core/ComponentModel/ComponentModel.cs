@@ -18,6 +18,7 @@ namespace PELTELOR.ElreVia.Core.ComponentModel
         private readonly List<Type> _types = new List<Type>();
         private readonly Dictionary<Type, object> _shared = new Dictionary<Type, object>();
         private readonly object _lock = new object();
+        private bool _systemInstancesInitialized;
 
         public static ComponentModel Singleton => s_singleton.Value;
 
@@ -118,10 +119,13 @@ namespace PELTELOR.ElreVia.Core.ComponentModel
             return impls.Select(t => shared ? GetSharedInstance(t) : CreateInstance(t)).ToList();
         }
 
-        /// <summary>Creates the system instances (classes with [SystemInterface]) once, then tells
+        /// <summary>Creates the system instances (classes with [SystemInterface]) once per process, then tells
         /// each that needs it that all are available.</summary>
         public void InitializeSystemInstances()
         {
+            if (_systemInstancesInitialized)
+                return;
+            _systemInstancesInitialized = true;
             var instances = new List<object>();
             foreach (Type type in _types.Where(t => t.GetCustomAttributes(typeof(SystemInterfaceAttribute), false).Length > 0))
                 Report(type, () => instances.Add(GetSharedInstance(type)));

@@ -10,6 +10,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         ILMPreCompileService PreCompileService { get; }
     }
 
+    public interface ILMServiceProvider3 : ILMServiceProvider
+    {
+    }
+
     /// <summary>Names of the generated task variables.</summary>
     public interface ITaskLMService
     {

@@ -15,6 +15,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         IScope CreateScope(ISignature signature, Guid applicationGuid);
         ILanguageModelBuilder CreateLanguageModelBuilder();
         IConverterToIEC GetConverterToIEC(bool bTypedLiterals, bool bUseRealIEC, DisplayMode displayMode);
+        IConverterFromIEC GetConverterFromIEC();
         int CalculatePointerSize(Guid applicationGuid);
         IMessage[] CheckLibraryCompatibility(IPreCompileContext referenceContext, IPreCompileContext context, bool bFlag);
         int PendingLibrariesInLoadQueue { get; }
@@ -50,6 +51,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     public interface ILanguageModelManager21 : ILanguageModelManager
     {
         IExprement FindExpressionAtSourcePosition(ISourcePosition sourcePosition, WhatToFind whatToFind, out IPreCompileContext pcc);
+        event SignatureChangedEventHandler SignatureChanged;
+        event SignatureChangedEventHandler SignatureInserted;
+        event SignatureChangedEventHandler SignatureDeleted;
+        event CompileEventHandler AfterCompile;
     }
 
     public interface ILanguageModelManager22 : ILanguageModelManager21

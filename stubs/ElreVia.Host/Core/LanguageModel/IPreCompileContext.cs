@@ -10,5 +10,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         ILibraryTable LibraryTable { get; }
         IIdentifierInfo[] GetIdentifierInfo(Guid objectGuid, string stExpression);
         IDeclarationInfo[] ParseForUnknownIdentifiers(string stContent, string stPOU, string stAction);
+        /// <summary>A scope to look names up in, for the signature of that object (Guid.Empty: global).</summary>
+        IPrecompileScope CreatePrecompileScope(Guid objectGuid);
     }
 }

@@ -8,7 +8,7 @@ using PELTELOR.ElreVia.Core.Components;
 namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     [TypeGuid("{e4b7c2d9-1a35-4f6e-8c0b-93d5a7f21e48}")]
-    public class LMServiceProvider : ILMServiceProvider, ITaskLMService, ILMCreatorService, ILMProviderService
+    public class LMServiceProvider : ILMServiceProvider3, ITaskLMService, ILMCreatorService, ILMProviderService
     {
         public ITaskLMService TaskLMService => this;
         public ILMCreatorService CreatorService => this;

@@ -230,6 +230,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         public IConverterToIEC GetConverterToIEC(bool bTypedLiterals, bool bUseRealIEC, DisplayMode displayMode) => new StandInConverterToIEC(displayMode);
 
+        public IConverterFromIEC GetConverterFromIEC() => new StandInConverterFromIEC();
+
         public int CalculatePointerSize(Guid applicationGuid) => 8;
 
         public int PendingLibrariesInLoadQueue => 0;
@@ -325,6 +327,16 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
 
         public event SimulationModeEventHandler AfterSimulationModeChanged;
+
+        /// <summary>The stand-in compiler reports no single signatures; editors refresh on their own.</summary>
+        public event SignatureChangedEventHandler SignatureChanged { add { } remove { } }
+        public event SignatureChangedEventHandler SignatureInserted { add { } remove { } }
+        public event SignatureChangedEventHandler SignatureDeleted { add { } remove { } }
+
+        /// <summary>Raised by the stand-in build after it compiled an application.</summary>
+        public event CompileEventHandler AfterCompile;
+
+        internal void RaiseAfterCompile(Guid applicationGuid) => AfterCompile?.Invoke(this, new CompileEventArgs(applicationGuid));
 
         /// <summary>Raises AfterSimulationModeChanged (the stand-in has no simulation of its own).</summary>
         public void SetSimulationMode(Guid plcLogicObjectGuid, bool bSimulation) => AfterSimulationModeChanged?.Invoke(this, new SimulationModeArgs(plcLogicObjectGuid, bSimulation));

@@ -33,6 +33,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         SFLWordIEC61784,
         SFBitsToDWORD,
         SFBitsToLWORD,
+        NoOperator = None,
         optypeProgram = Program,
         optypeFB = FunctionBlock,
         optypeFunction = Function,

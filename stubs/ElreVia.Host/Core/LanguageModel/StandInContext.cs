@@ -23,7 +23,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public string Key => ObjectGuid + "|" + ParentGuid + "|" + Name + "|" + Declaration + "|" + Implementation;
     }
 
-    internal class StandInContext : IPreCompileContext12, ICompileContext20, IPrecompileScope2, ILibraryTable4, IPreCompileContext2, ILMPreCompileSet, ILMCompiledApplicationSet
+    internal class StandInContext : IPreCompileContext12, ICompileContext20, IPrecompileScope2, IPrecompileScope, ILibraryTable4, IPreCompileContext2, ILMPreCompileSet, ILMCompiledApplicationSet
     {
         private readonly List<StandInSignature> _signatures = new List<StandInSignature>();
 
@@ -105,6 +105,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             => StandInOnlineModel.GetBreakpointByCodePosition(this, area, offset, out compiledPOU);
 
         public ISignature FindSignatureGlobal(string stName) => FindSignature(stName);
+
+        public IPrecompileScope CreatePrecompileScope(Guid objectGuid) => this;
 
         public IScope NewLocalScope(ISignature signature) => this;
 

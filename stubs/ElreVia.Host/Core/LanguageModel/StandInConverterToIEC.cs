@@ -43,6 +43,25 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return value.ToString();
         }
 
+        public string GetInteger(object value, TypeClass typeClass)
+        {
+            if (value == null)
+                return string.Empty;
+            long l = value is bool b ? (b ? 1 : 0) : Convert.ToInt64(value, CultureInfo.InvariantCulture);
+            switch (typeClass)
+            {
+                case TypeClass.Byte: case TypeClass.USInt: l &= 0xFF; break;
+                case TypeClass.Word: case TypeClass.UInt: l &= 0xFFFF; break;
+                case TypeClass.DWord: case TypeClass.UDInt: case TypeClass.Time: l &= 0xFFFFFFFFL; break;
+            }
+            switch (_mode)
+            {
+                case DisplayMode.Hexadecimal: return l.ToString("X");
+                case DisplayMode.Binary: return Convert.ToString(l, 2);
+                default: return l.ToString(CultureInfo.InvariantCulture);
+            }
+        }
+
         public string GetLiteralTextForEnum(object value, TypeClass baseTypeClass) => value?.ToString() ?? string.Empty;
     }
 }

@@ -157,6 +157,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             if (string.IsNullOrWhiteSpace(stExpression))
                 return null;
             IExpression expression = manager.ParseAndTypifyExpression(guidApplication, stExpression.Trim(), -1, out IEnumerable<IMessage> messages);
+            if ((expression?.Type == null || messages.Any()) && StandInGeneratedDeclarations.Typify(guidApplication, stExpression.Trim()) is IExpression generated && generated.Type != null)
+            {
+                expression = generated;
+                messages = new IMessage[0];
+            }
             IType type = expression?.Type;
             if (expression == null || messages.Any() || type == null)
                 return null;

@@ -8,6 +8,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Array, Userdef, Enum,
         DefaultValue, Subrange, LDate, LDT, LTod,
         None,
-        UserType = Userdef, DT = DateAndTime, Tod = TimeOfDay
+        UserType = Userdef, DT = DateAndTime, Tod = TimeOfDay,
+        T_NONE = None, T_TIME = Time, T_DWORD = DWord
     }
 }

@@ -11,7 +11,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         VARFLAG_TEMP,
         VARFLAG_STAT,
         VARFLAG_CONSTANT,
+        /// <summary>A jump label.</summary>
+        Jump,
+        VARFLAG_OUTPUT,
         StaticVar = VARFLAG_STAT,
-        ConstVar = VARFLAG_CONSTANT
+        ConstVar = VARFLAG_CONSTANT,
+        Input = VARFLAG_INPUT,
+        InOut = VARFLAG_VARINOUT,
+        Output = VARFLAG_OUTPUT
     }
 }

@@ -11,6 +11,9 @@ namespace PELTELOR.ElreVia.Core.Online
         /// <summary>Set by a handler to cancel; the exception tells why.</summary>
         public bool Cancel { get; set; }
         public Exception CancelException { get; set; }
+
+        /// <summary>The object the event is about (the application).</summary>
+        public Guid ObjectGuid => GuidApplication;
     }
 
     public delegate void BeforeApplicationLoginEventHandler(object sender, OnlineCancelEventArgs e);

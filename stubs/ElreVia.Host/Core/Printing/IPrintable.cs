@@ -1,4 +1,5 @@
-// Stand-in for the IDE's printing (PELTELOR.ElreVia.Core.Printing): a view that can be printed.
+// Stand-in for the IDE's printable view (PELTELOR.ElreVia.Core.Printing): it makes a painter for (a
+// range of) its content.
 namespace PELTELOR.ElreVia.Core.Printing
 {
     public interface IPrintable

@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Drawing.Printing;
 using System.IO;
 
 namespace PELTELOR.ElreVia.Core.Printing
@@ -28,6 +29,14 @@ namespace PELTELOR.ElreVia.Core.Printing
                 }
             }
             return files.ToArray();
+        }
+
+        /// <summary>A document that prints the painter's pages (for a print preview or a printer).</summary>
+        public static PrintDocument CreateDocument(IPrintPainter painter)
+        {
+            var document = new PrintDocument();
+            document.PrintPage += (s, e) => e.HasMorePages = painter.PrintPage(e.Graphics, e.MarginBounds, out int _);
+            return document;
         }
     }
 }

@@ -13,19 +13,24 @@ namespace ELREVIA.SecurityWin
     {
         public IPasswordPolicyUIControl Create() => new StrengthControl();
 
-        private class StrengthControl : IPasswordPolicyUIControl
+        /// <summary>The control is itself the policy control (the dialogs look for it among their controls).</summary>
+        private class StrengthControl : Label, IPasswordPolicyUIControl
         {
-            private readonly Label _label = new Label { Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleLeft };
+            public StrengthControl()
+            {
+                Dock = DockStyle.Fill;
+                TextAlign = ContentAlignment.MiddleLeft;
+            }
 
-            public Control Control => _label;
+            public Control Control => this;
 
             public bool IsValidPasswordAndUpdateControl(string stPassword)
             {
                 stPassword = stPassword ?? string.Empty;
                 int kinds = new[] { stPassword.Any(char.IsLetter), stPassword.Any(char.IsDigit), stPassword.Any(c => !char.IsLetterOrDigit(c)) }.Count(b => b);
                 string strength = stPassword.Length == 0 ? string.Empty : stPassword.Length < 8 ? "weak" : stPassword.Length >= 12 && kinds == 3 ? "strong" : "medium";
-                _label.Text = strength;
-                _label.ForeColor = strength == "weak" ? Color.Red : strength == "strong" ? Color.Green : Color.DarkOrange;
+                Text = strength;
+                ForeColor = strength == "weak" ? Color.Red : strength == "strong" ? Color.Green : Color.DarkOrange;
                 return stPassword.Length > 0;
             }
         }

@@ -141,5 +141,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
         internal static string LoadingDeviceDonglesFailed => ResourceManager.GetString("LoadingDeviceDonglesFailed", Culture);
 
         internal static string ErrNotConnected => ResourceManager.GetString("ErrNotConnected", Culture);
+
+        internal static string DontAskAgain => ResourceManager.GetString("DontAskAgain", Culture);
     }
 }

@@ -773,6 +773,11 @@ namespace PELTELOR.ElreVia.LibManEditor
             get { return false; }
         }
 
+        public bool IsSystemRepository
+        {
+            get { return false; }
+        }
+
         public string Name
         {
             get { return null; }

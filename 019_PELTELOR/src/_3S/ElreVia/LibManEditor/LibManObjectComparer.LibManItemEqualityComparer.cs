@@ -51,7 +51,7 @@ namespace PELTELOR.ElreVia.LibManEditor
                 string stDefaultResolutionY;
                 GetItemInfo(y, out stNamespaceY, out attributesY, out stDefaultResolutionY);
 
-                if (!stNamespaceX.Equals(stNamespaceY))
+                if (!string.Equals(stNamespaceX, stNamespaceY))
                 {
                     return false;
                 }
@@ -61,7 +61,7 @@ namespace PELTELOR.ElreVia.LibManEditor
                     return false;
                 }
 
-                if (!stDefaultResolutionX.Equals(stDefaultResolutionY))
+                if (!string.Equals(stDefaultResolutionX, stDefaultResolutionY))
                 {
                     return false;
                 }

@@ -9,7 +9,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 	/// A watched variable: the monitoring expression an online application reads, with the value
 	/// decoded from the raw bytes by the size and type of the variable.
 	/// </summary>
-	internal class OnlineVarRef : IOnlineVarRef, IMonitoringExpression
+	internal class OnlineVarRef : IOnlineVarRef, IMonitoringExpression, IOnlineVarRef2
 	{
 		private readonly IVarRef _varRef;
 
@@ -54,6 +54,49 @@ namespace PELTELOR.ElreVia.OnlineManager
 					default: return raw;
 				}
 			}
+		}
+
+		private OnlineVarRefEventHandler _changed;
+		private IOnlineApplication _monitoredApplication;
+
+		public object Tag { get; set; }
+
+		/// <summary>
+		/// Raised after each monitoring cycle of the watch's application (while a handler is
+		/// attached).
+		/// </summary>
+		public event OnlineVarRefEventHandler Changed
+		{
+			add
+			{
+				if (_changed == null && _monitoredApplication == null)
+				{
+					_monitoredApplication = APEnvironment.OnlineMgr.GetApplication(_varRef.ApplicationGuid);
+					if (_monitoredApplication != null)
+						_monitoredApplication.AfterMonitoringCycleFinished += OnAfterMonitoringCycleFinished;
+				}
+				_changed += value;
+			}
+			remove
+			{
+				_changed -= value;
+				if (_changed == null && _monitoredApplication != null)
+				{
+					_monitoredApplication.AfterMonitoringCycleFinished -= OnAfterMonitoringCycleFinished;
+					_monitoredApplication = null;
+				}
+			}
+		}
+
+		/// <summary>Ends the watch: the application reads it no more.</summary>
+		public void Release()
+		{
+			(APEnvironment.OnlineMgr.GetApplication(_varRef.ApplicationGuid) as OnlineApplication)?.RemoveMonitoringExpression(this);
+		}
+
+		private void OnAfterMonitoringCycleFinished(object sender, OnlineEventArgs e)
+		{
+			_changed?.Invoke(this);
 		}
 	}
 }

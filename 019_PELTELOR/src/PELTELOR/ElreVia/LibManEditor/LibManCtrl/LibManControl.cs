@@ -1449,11 +1449,12 @@ namespace PELTELOR.ElreVia.LibManEditor.LibManCtrl
 
         private void OnNavigateForwardButton_Click(object sender, EventArgs e)
         {
-            // The flag is set before navigating so that the selection change which follows does
+            // The flag is set while navigating so that the selection change which follows does
             // not add a history entry.
             _bDuringBackOrForward = true;
             _iCurrNavigationPosition++;
             this.NavigateTo(_navigationHistory[_iCurrNavigationPosition]);
+            _bDuringBackOrForward = false;
             this.EnableNavigationButtons();
         }
 
@@ -1462,6 +1463,7 @@ namespace PELTELOR.ElreVia.LibManEditor.LibManCtrl
             _bDuringBackOrForward = true;
             _iCurrNavigationPosition--;
             this.NavigateTo(_navigationHistory[_iCurrNavigationPosition]);
+            _bDuringBackOrForward = false;
             this.EnableNavigationButtons();
         }
         #endregion

@@ -500,14 +500,14 @@ namespace PELTELOR.ElreVia.LibManEditor.LibManCtrl
 		}
 
 		/// <summary>
-		/// Needs a non-null resolution map; a null map throws into the caller's catch. A device
+		/// A null resolution map (outside a device) adds nothing. A device
 		/// whose name cannot be resolved is skipped alone. A null or empty display name is reported
 		/// as not resolved for that device.
 		/// </summary>
 		private void AppendDeviceResolutions(StringBuilder sb, LibraryTreeNodeData nodeData)
 		{
 			IDictionary<Guid, string> resolutionByDevice = nodeData.Info.ResolutionByDevice;
-			if(!resolutionByDevice.Any())
+			if(resolutionByDevice == null || !resolutionByDevice.Any())
 			{ return; }
 
 			IObjectManager objectManager = APEnvironment.ObjectMgr;
@@ -790,11 +790,11 @@ namespace PELTELOR.ElreVia.LibManEditor.LibManCtrl
 
 			foreach (ILibManNode child in parentNode.ChildNodes)
 			{
-				// A child marked as a recursion ends the search below this parent, including its
-				// remaining siblings, so cyclic hierarchies end.
+				// A child marked as a recursion is not searched, so cyclic hierarchies end; its
+				// siblings still are.
 				if (child.RecursionNode != null)
 				{
-					return null;
+					continue;
 				}
 				ILibManNode found = FindLibManNode(nLibraryId, child);
 				if (found != null)
@@ -859,7 +859,7 @@ namespace PELTELOR.ElreVia.LibManEditor.LibManCtrl
 			{
 				if (child.RecursionNode != null)
 				{
-					return null;
+					continue;
 				}
 				ILibManNode found = FindLibManNode(displayName, child);
 				if (found != null)

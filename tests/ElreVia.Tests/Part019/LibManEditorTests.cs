@@ -1,0 +1,465 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Controls.Common;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Printing;
+using PELTELOR.ElreVia.HostProgram;
+using PELTELOR.ElreVia.LibManEditor;
+using PELTELOR.ElreVia.LibManEditor.AddManagedLibrary;
+using PELTELOR.ElreVia.LibManEditor.AddManagedLibrary.BrowserControl;
+using PELTELOR.ElreVia.LibManEditor.BrowserControl;
+using PELTELOR.ElreVia.LibManEditor.Commands;
+using PELTELOR.ElreVia.LibManEditor.LibManCtrl;
+using PELTELOR.ElreVia.LibManObject;
+using PELTELOR.ElreVia.ProjectCompare;
+using PELTELOR.ElreVia.ProjectInfoObject;
+using Xunit;
+using Strings = PELTELOR.ElreVia.LibManEditor.Strings;
+
+namespace ElreVia.Tests.Part019
+{
+    /// <summary>The library manager editor and its dialogs through their own classes: a repository
+    /// of its own (first in the list) with library projects installed, a project with
+    /// Dev.Plc.App and a library manager. Windows are shown without blocking and closed.</summary>
+    [Collection("Projects")]
+    public class LibManEditorTests : IDisposable
+    {
+        private const string BASE = "Base, 2.0.0.0 (ACME)", UTIL = "Util, 1.0.0.0 (ACME)";
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "ElreVia.Tests.Part019." + Guid.NewGuid().ToString("N"));
+        private readonly ManagedLibraryManager _mgr;
+        private readonly IManagedLibraryRepository _repo;
+        private readonly List<Form> _forms = new List<Form>();
+        private readonly List<string> _messages = new List<string>();
+
+        static LibManEditorTests()
+        {
+            Environment.SetEnvironmentVariable("ELREVIA_LIBRARY_REPOSITORIES", Path.Combine(Path.GetTempPath(), "ElreVia.Tests.Part020.Repositories"));
+        }
+
+        public LibManEditorTests()
+        {
+            Directory.CreateDirectory(_folder);
+            CloseAll();
+            _mgr = new ManagedLibraryManager();
+            _repo = _mgr.InsertRepository(0, Path.Combine(_folder, "repo"), "Test19");
+            MessageService.MessageShown += OnMessage;
+        }
+
+        public void Dispose()
+        {
+            MessageService.MessageShown -= OnMessage;
+            MessageService.BatchAnswer = null;
+            FileDialogHelper.BatchFileNames = null;
+            foreach (Form form in _forms)
+                form.Dispose();
+            foreach (IManagedLibraryRepository repository in _mgr.GetAllRepositories().Where(r => r.RootFolder.StartsWith(_folder)))
+                _mgr.RemoveRepository(repository, true);
+            CloseAll();
+            try { Directory.Delete(_folder, true); } catch (IOException) { }
+        }
+
+        private void OnMessage(string stCaption, string stText) => _messages.Add(stCaption + ": " + stText);
+
+        private static void CloseAll()
+        {
+            foreach (IProject project in Engine.Instance.Projects.Projects)
+                project.Close();
+        }
+
+        /// <summary>Saves a library project (in the pool its dependencies, in its information the
+        /// categories) and installs it.</summary>
+        private IManagedLibrary Install(string stTitle, string stVersion, Guid[] categories = null, params string[] dependencies)
+        {
+            string stPath = Path.Combine(_folder, stTitle + "_" + stVersion + ".library");
+            IProject project = Engine.Instance.Projects.CreateProject(stPath, true);
+            var info = new ProjectInformationObject();
+            info.SetValue("Title", stTitle);
+            info.SetValue("Version", new VersionImpl(new Version(stVersion)));
+            info.SetValue("Company", "ACME");
+            if (categories != null)
+                info.SetValue("LibraryCategoryIds", categories);
+            Projects.ObjectManager.AddObject(project.Handle, Guid.Empty, ProjectInformationObject.ObjectGuid, info, "Project Information", -1);
+            if (dependencies.Length > 0)
+            {
+                Projects.Add(project.Handle, "LibManObjectFactory", "", "Library Manager");
+                foreach (string stDependency in dependencies)
+                    new LibraryLoader().LoadLibrary(stDependency, project.Handle, Guid.Empty, false);
+            }
+            project.Save();
+            project.Close();
+            return _mgr.InstallLibrary(_repo, stPath, false);
+        }
+
+        /// <summary>A project with Dev.Plc.App and its library manager; returns the handle, the
+        /// application and the library manager.</summary>
+        private (int, Guid, Guid) MakeProject(string stName = "p.project")
+        {
+            IProject project = Projects.OpenOrCreate(Path.Combine(_folder, stName));
+            Projects.Add(project.Handle, "Device", "", "Dev");
+            Projects.Add(project.Handle, "PlcLogic", "Dev", "Plc");
+            Guid app = Projects.Add(project.Handle, "ApplicationObject", "Dev.Plc", "App");
+            Guid libMan = Projects.Add(project.Handle, "LibManObjectFactory", "Dev.Plc.App", "Library Manager");
+            return (project.Handle, app, libMan);
+        }
+
+        private static ILibManObject9 Read(int nHandle, Guid objectGuid) => (ILibManObject9)Projects.ObjectManager.GetObjectToRead(nHandle, objectGuid).Object;
+
+        private T Shown<T>(T control) where T : Control
+        {
+            Form form = control as Form ?? new Form { Size = new System.Drawing.Size(700, 600), Controls = { control } };
+            control.Dock = control is Form ? DockStyle.None : DockStyle.Fill;
+            _forms.Add(form);
+            form.Show();
+            Application.DoEvents();
+            return control;
+        }
+
+        /// <summary>Opens the library manager as a double-click in the project tree does: through the
+        /// frame and the editor view factories.</summary>
+        private LibManControl OpenEditor(int nHandle, Guid libMan)
+        {
+            IMetaObjectStub mos = Projects.ObjectManager.GetMetaObjectStub(nHandle, libMan);
+            return Shown((LibManControl)Engine.Instance.Frame.OpenEditorView(mos, Guid.Empty, null));
+        }
+
+        private static T Field<T>(object obj, string stName) => (T)obj.GetType().GetField(stName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
+
+        private static void Invoke(object obj, string stMethod) => obj.GetType().GetMethod(stMethod, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(obj, new object[] { obj, EventArgs.Empty });
+
+        private static IEnumerable<ITreeTableNode> Roots(ITreeTableModel model) => Enumerable.Range(0, model.Sentinel.ChildCount).Select(model.Sentinel.GetChild);
+
+        private static LibraryTreeNode[] TopNodes(LibManControl editor)
+        {
+            var tree = (TreeTableView)editor.Panes[0];
+            return tree.Nodes.Select(n => (LibraryTreeNode)tree.GetModelNode(n)).ToArray();
+        }
+
+        private static LibraryTreeNode Selected(LibManControl editor)
+        {
+            var tree = (TreeTableView)editor.Panes[0];
+            return tree.SelectedNodes.Select(n => (LibraryTreeNode)tree.GetModelNode(n)).Single();
+        }
+
+        private static LibraryInfo Info(LibraryTreeNode node) => ((LibraryTreeNodeData)node.GetValue(0)).Info;
+
+        /// <summary>Closes the next dialog of the type once it is shown (so that ShowDialog returns),
+        /// after handing it to the check.</summary>
+        private static void WhenShown<T>(Action<T> check) where T : Form
+        {
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Modal);
+                if (dialog == null)
+                    return;
+                timer.Dispose();
+                check(dialog);
+                dialog.Close();
+            };
+            timer.Start();
+        }
+
+        private class Signature : ISignature
+        {
+            public Signature(string stLibraryPath, string stName) { LibraryPath = stLibraryPath; OrgName = Name = stName; }
+            public string Name { get; }
+            public string OrgName { get; }
+            public string LibraryPath { get; }
+            public Guid ObjectGuid { get; } = Guid.NewGuid();
+            public IVariable[] Inputs => new IVariable[0];
+            public IVariable[] All => new IVariable[0];
+            public IVariable this[string stName] => null;
+            public int Id => 1;
+            public Operator POUType => Operator.FunctionBlock;
+            public Guid ParentObjectGuid => Guid.Empty;
+            public bool GetFlag(SignatureFlag flag) => false;
+            public bool HasAttribute(string stAttribute) => false;
+            public string GetAttributeValue(string stAttribute) => null;
+            public int ParentSignatureId => -1;
+            public IDataLocation FPDataLocation => null;
+        }
+
+        [Fact]
+        public void Job1_EditorShowsLibrariesAndPlaceholders_SelectionShowsContents_BackForward_Print()
+        {
+            Install("Base", "2.0.0.0");
+            Install("Util", "1.0.0.0", null, BASE);
+            (int nHandle, Guid app, Guid libMan) = MakeProject();
+            var loader = new LibraryLoader();
+            loader.LoadLibrary(UTIL, nHandle, app, false);
+            loader.LoadLibrary("Missing, 1.0.0.0 (ACME)", nHandle, app, false);
+            loader.LoadPlaceholderLibrary("BasePh", BASE, nHandle, app, Guid.Empty, false);
+            IMetaObject mo = Projects.ObjectManager.GetObjectToModify(nHandle, libMan);
+            ((ILibManObject5)mo.Object).PlaceholderRedirection.SetRedirectedPlaceholderResolution("BasePh", BASE);
+            Projects.ObjectManager.SetObject(mo, true);
+
+            LibManControl editor = OpenEditor(nHandle, libMan);
+            Assert.EndsWith("Library Manager", editor.Caption);
+            Assert.Contains("Dev.Plc.App", Field<CaptionStyleHintPanel>(editor, "_hintPanel").HintText);
+            LibraryTreeNode[] nodes = TopNodes(editor);
+            Assert.Equal(new[] { "BasePh = " + BASE, "Missing, 1.0.0.0 (ACME)", UTIL }, nodes.Select(n => Info(n).NodeText));
+            Assert.Equal(new[] { LibraryState.Available, LibraryState.Unavailable, LibraryState.Available }, nodes.Select(n => Info(n).State).ToArray());
+            Assert.Equal(LibraryErrorState.Error, Info(nodes[1]).ErrorState);
+            Assert.Equal("1.0.0.0", nodes[2].GetValue(2));
+            Assert.Contains(Strings.ExplicitlyRedirected, nodes[0].GetToolTipText(2));
+            Assert.Equal(BASE + "\r\n" + Strings.IconExplanationSourceLibrary, nodes[0].GetToolTipText(0));
+            Assert.Equal(new[] { BASE }, Enumerable.Range(0, nodes[2].ChildCount).Select(i => nodes[2].GetChild(i)).Select(n => Info((LibraryTreeNode)n).DisplayName));
+
+            // selecting a library shows its contents
+            editor.SetSelectedNodes(new[] { nodes[2].ItemId });
+            var contents = Field<LibraryContentsControl>(editor, "_contentsControl");
+            Assert.Contains(Strings.DetailsTitle + ": Util", contents.DetailsText);
+            Assert.Contains(Strings.DetailsDependencies + ": " + BASE, contents.DetailsText);
+            Assert.True(Field<ToolStripButton>(editor, "_deleteButton").Enabled);
+
+            // navigation into the dependency Base, then back and forward; a navigation after Back is recorded again
+            var back = Field<ToolStripButton>(editor, "_NavigateBackButton");
+            var forward = Field<ToolStripButton>(editor, "_NavigateForwardButton");
+            editor.NavigateTo(new Signature(BASE, "FB_Base"));
+            Assert.Equal(BASE, Info(Selected(editor)).DisplayName);
+            editor.NavigateTo(new Signature(UTIL, "FB_Util"));
+            Assert.True(back.Enabled);
+            back.PerformClick();
+            Assert.Equal(BASE, Info(Selected(editor)).DisplayName);
+            Assert.True(forward.Enabled);
+            forward.PerformClick();
+            Assert.Equal(UTIL, Info(Selected(editor)).DisplayName);
+            back.PerformClick();
+            editor.NavigateTo(new Signature(UTIL, "FB_Other"));
+            Assert.True(back.Enabled);
+            Assert.False(forward.Enabled);
+
+            // print
+            IPrintPainter painter = editor.CreatePrintPainter(0, 0);
+            Assert.Equal(5, ((LibManPrintPainter)painter).LineCount);
+            string[] pages = PrintHelper.WritePages(painter, Path.Combine(_folder, "print"));
+            Assert.Single(pages);
+            Assert.True(new FileInfo(pages[0]).Length > 0);
+        }
+
+        [Fact]
+        public void Job2_AddDialogListsFilteredLibraries_AddDeleteUndoRedo()
+        {
+            Guid target = Guid.NewGuid(), utilities = Guid.NewGuid();
+            Directory.CreateDirectory(_repo.RootFolder);
+            File.WriteAllText(Path.Combine(_repo.RootFolder, "LibraryCategories.xml"),
+                "<Categories><Category Id=\"" + target + "\" Name=\"Target\"/><Category Id=\"" + utilities + "\" Name=\"Utilities\"/></Categories>");
+            Install("Base", "2.0.0.0");
+            Install("Util", "1.0.0.0", new[] { utilities }, BASE);
+            Install("Io", "3.0.0.0", new[] { target });
+            (int nHandle, Guid app, Guid _) = MakeProject();
+            Guid pool = Projects.Add(nHandle, "LibManObjectFactory", "", "Pool");
+            LibManControl editor = OpenEditor(nHandle, pool);
+            Assert.Empty(TopNodes(editor));
+
+            // the add dialog: outside a device the Target category is hidden, in all three views
+            var dialog = Shown(new AddManagedLibraryDialog(nHandle, pool));
+            var view = Field<TreeTableView>(dialog.Browser, "_resultView");
+            Assert.Equal(new[] { "Utilities", "Miscellaneous" }, Roots(view.Model).Select(n => n.GetValue(0)));
+            Assert.Equal(new[] { "Base, 2.0.0.0" }, Enumerable.Range(0, Roots(view.Model).Last().ChildCount).Select(i => Roots(view.Model).Last().GetChild(i).GetValue(0)));
+            Field<ToolStripButton>(dialog.Browser, "_listViewButton").PerformClick();
+            Assert.Equal(new[] { "Base, 2.0.0.0", "Util, 1.0.0.0" }, Roots(view.Model).Select(n => n.GetValue(0)));
+            Field<ToolStripTextBox>(dialog.Browser, "_fullTextSearchTextBox").Text = "Io";
+            Assert.Empty(Roots(view.Model));
+            Field<ToolStripTextBox>(dialog.Browser, "_fullTextSearchTextBox").Text = "util";
+            ITreeTableNode found = Roots(view.Model).Single();
+            Assert.False(Field<Button>(dialog, "_okButton").Enabled);
+            view.GetViewNode(found).Selected = true;
+            Assert.True(Field<Button>(dialog, "_okButton").Enabled);
+            Field<Button>(dialog, "_okButton").PerformClick();
+            Assert.Equal(DialogResult.OK, dialog.DialogResult);
+            Assert.Equal(UTIL, ((AddLibraryInfo)dialog.AddResult.Single()).Library);
+
+            // adding what the dialog chose (and a placeholder) shows it in the tree, selected
+            editor.LibManViewListener.AddNewLibraries(null, dialog.AddResult);
+            Assert.Equal(UTIL, Info(Selected(editor)).NodeText);
+            editor.LibManViewListener.AddNewLibraries(null, new[] { new AddPlaceholderInfo("BasePh", BASE, null, null) });
+            Assert.Equal(new[] { "BasePh = " + BASE, UTIL }, TopNodes(editor).Select(n => Info(n).NodeText));
+            Assert.Equal(new[] { "Base", "Util" }, Read(nHandle, pool).GetAllLibraries(false).Select(i => i.Namespace).OrderBy(n => n));
+
+            // delete after the prompt; undo and redo restore each step
+            long nUtilId = TopNodes(editor)[1].ItemId;
+            editor.SetSelectedNodes(new[] { nUtilId });
+            MessageService.BatchAnswer = (stMessage, choice) => PromptResult.No;
+            editor.LibManViewListener.Delete();
+            Assert.Equal(2, TopNodes(editor).Length);
+            MessageService.BatchAnswer = (stMessage, choice) => PromptResult.Yes;
+            editor.LibManViewListener.Delete();
+            Assert.Equal(new[] { "BasePh = " + BASE }, TopNodes(editor).Select(n => Info(n).NodeText));
+            IUndoManager undo = Projects.ObjectManager.GetUndoManager(nHandle);
+            undo.Undo();
+            Assert.Equal(new[] { nUtilId }, Read(nHandle, pool).GetAllLibraries(false).Where(i => i.Name == UTIL).Select(i => i.Id));
+            Assert.Equal(2, TopNodes(editor).Length);
+            undo.Redo();
+            Assert.Single(TopNodes(editor));
+            undo.Undo();
+            undo.Undo();
+            Assert.Equal(new[] { UTIL }, TopNodes(editor).Select(n => Info(n).NodeText));
+            undo.Undo();
+            Assert.Empty(Read(nHandle, pool).GetAllLibraries(false));
+            undo.Redo();
+            Assert.Equal(new[] { UTIL }, TopNodes(editor).Select(n => Info(n).NodeText));
+        }
+
+        [Fact]
+        public void Job3_RepositoryDialog_InstallDetailsDependenciesUninstallLocations_NonLibraryRefused()
+        {
+            Install("Base", "2.0.0.0");
+            string stUtil = Path.Combine(_folder, "Util_1.0.0.0.library");
+            _mgr.UninstallLibrary(_repo, Install("Util", "1.0.0.0", null, BASE));
+            var dialog = Shown(new LibraryRepositoryDialog());
+            var combo = Field<ComboBox>(dialog, "_locationComboBox");
+            combo.SelectedItem = _repo;
+            var browser = Field<LibraryBrowserControl>(dialog, "_browser");
+            browser.GetDisplayedLibraries(out IManagedLibrary[] shown, out _);
+            Assert.Equal(new[] { BASE }, shown.Select(l => l.DisplayName));
+
+            // install: the chosen file goes into the selected repository and is selected
+            FileDialogHelper.BatchFileNames = d => new[] { stUtil };
+            Invoke(dialog, "OnInstallButtonClick");
+            Assert.Equal(new[] { UTIL }, browser.SelectedDisplayNames);
+            Assert.NotNull(_mgr.FindLibrary(UTIL, out IManagedLibraryRepository repo));
+            Assert.Same(_repo, repo);
+            Assert.True(Field<Button>(dialog, "_uninstallButton").Enabled);
+
+            // details and dependencies of the selected library
+            string[] details = null, dependencies = null;
+            WhenShown<ManagedLibraryDetailsDialog>(d => details = d.Details.Select(p => p.Key + "=" + p.Value).ToArray());
+            Invoke(dialog, "OnDetailsButtonClick");
+            Assert.Contains(Strings.DetailsTitle + "=Util", details);
+            Assert.Contains(Strings.DetailsRepository + "=Test19", details);
+            WhenShown<ManagedLibraryDependenciesDialog>(d => dependencies = d.Rows.ToArray());
+            Invoke(dialog, "OnDependenciesButtonClick");
+            Assert.Equal(new[] { BASE }, dependencies);
+
+            // a file that is no library is refused with the reason; nothing is installed
+            string stText = Path.Combine(_folder, "readme.txt");
+            File.WriteAllText(stText, "text");
+            FileDialogHelper.BatchFileNames = d => new[] { stText };
+            Invoke(dialog, "OnInstallButtonClick");
+            Assert.Contains(_messages, m => m.StartsWith("Error: " + stText));
+            Assert.Equal(2, _mgr.GetLibraryCount(_repo));
+
+            // uninstall after the prompt
+            browser.SetSelectedLibraries(new[] { _mgr.FindLibrary(UTIL, out _) }, new[] { _repo }, true);
+            MessageService.BatchAnswer = (stMessage, choice) => PromptResult.Yes;
+            Invoke(dialog, "OnUninstallButtonClick");
+            Assert.Null(_mgr.FindLibrary(UTIL, out _));
+            browser.GetDisplayedLibraries(out shown, out _);
+            Assert.Equal(new[] { BASE }, shown.Select(l => l.DisplayName));
+
+            // repository locations: add one, it is offered; remove it again
+            var locations = new EditRepositoryLocationsDialog();
+            IManagedLibraryRepository added = locations.AddLocation("Second", Path.Combine(_folder, "second"));
+            Assert.Contains(added, _mgr.GetAllRepositories());
+            locations.RemoveLocation(added);
+            Assert.DoesNotContain(added, _mgr.GetAllRepositories());
+            locations.Dispose();
+
+            // the Tools menu command opens the same dialog
+            bool bOpened = false;
+            WhenShown<LibraryRepositoryDialog>(d => bOpened = true);
+            var command = new LibraryRepositoryCommand();
+            Assert.Equal(ToolsCommandCategory.TypeGuid, command.Category);
+            command.ExecuteBatch(new string[0]);
+            Assert.True(bOpened);
+        }
+
+        [Fact]
+        public void Job4_ComparerTellsEqualFromDifferent_DiffViewerShowsTheDifference()
+        {
+            Install("Base", "2.0.0.0");
+            (int nLeft, Guid appLeft, Guid left) = MakeProject("left.project");
+            new LibraryLoader().LoadLibrary(BASE, nLeft, appLeft, false);
+            Guid right = Projects.Add(nLeft, "LibManObjectFactory", "", "Pool");
+            new LibraryLoader().LoadLibrary(BASE, nLeft, Guid.Empty, false);
+
+            var comparer = (IObjectComparer)PELTELOR.ElreVia.Core.ComponentModel.ComponentModel.Singleton.CreateInstance(typeof(LibManObjectComparer));
+            Assert.True(comparer.AcceptsObjectType(typeof(LibManObject), null));
+            Assert.True(comparer.CheckEquality(Read(nLeft, left), Read(nLeft, right), false, false, false));
+
+            IMetaObject mo = Projects.ObjectManager.GetObjectToModify(nLeft, right);
+            ((ILibManObject)mo.Object)[0].Namespace = "Other";
+            Projects.ObjectManager.SetObject(mo, true);
+            Assert.False(comparer.CheckEquality(Read(nLeft, left), Read(nLeft, right), false, false, false));
+
+            mo = Projects.ObjectManager.GetObjectToModify(nLeft, right);
+            var lmo = (ILibManObject)mo.Object;
+            lmo.Remove(lmo[0]);
+            lmo.Add(new ManagedLibManItem("Base, 2.1.0.0 (ACME)") { Namespace = "Base" });
+            Projects.ObjectManager.SetObject(mo, true);
+            Assert.False(comparer.CheckEquality(Read(nLeft, left), Read(nLeft, right), false, false, false));
+
+            var factory = new LibManDiffViewerFactory();
+            Assert.True(factory.AcceptsObjectType(typeof(LibManObject), new Type[0]));
+            var viewer = (DiffGenericViewer)factory.Create(nLeft, left, nLeft, right, false, false, false, "App", "Pool");
+            Assert.Equal(2, viewer.DifferenceCount);
+            Assert.Equal(new[] { "Base, 2.0.0.0 (ACME)", "Base, 2.1.0.0 (ACME)" }, ((ListView)viewer.Control).Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text));
+        }
+
+        [Fact]
+        public void Job5_BatchArgumentsRoundTrip_TooFewOrTooManyAreRefused()
+        {
+            AbstractAddInfo[] infos = { new AddLibraryInfo(UTIL, "U"), new AddPlaceholderInfo("BasePh", BASE, null, "Server") };
+            string[] arguments = infos.SelectMany(i => i.CreateBatchArguments()).Select(a => a ?? "").ToArray();
+            string[] command = { "librarymanager", "addlibrary" };
+            AbstractAddInfo[] parsed = AbstractAddInfo.ParseBatchArgumentsList(command, arguments).ToArray();
+            Assert.Equal(UTIL, ((AddLibraryInfo)parsed[0]).Library);
+            Assert.Equal("U", parsed[0].Namespace);
+            var placeholder = (AddPlaceholderInfo)parsed[1];
+            Assert.Equal(new object[] { "BasePh", BASE, null, "Server" }, new object[] { placeholder.Placeholder, placeholder.DefaultResolution, placeholder.Namespace, placeholder.SettingsServer });
+
+            Assert.Null(AbstractAddInfo.ParseBatchArgumentsList(command, new[] { "other" }));
+            Assert.Throws<BatchTooFewArgumentsException>(() => AbstractAddInfo.ParseBatchArguments(command, new[] { "AddLibraryInfo", UTIL }));
+            Assert.Throws<BatchTooManyArgumentsException>(() => AbstractAddInfo.ParseBatchArguments(command, new[] { "AddPlaceholderInfo", "a", "b", "c", "d", "e" }));
+            Assert.Throws<ArgumentException>(() => AbstractAddInfo.ParseBatchArgumentsList(command, new[] { "AddLibraryInfo", UTIL }));
+            Assert.Throws<ArgumentException>(() => AbstractAddInfo.ParseBatchArgumentsList(command, arguments.Concat(new[] { "x" }).ToArray()));
+
+            // the add-library command of the editor in front takes the same arguments
+            Install("Base", "2.0.0.0");
+            (int nHandle, Guid _, Guid libMan) = MakeProject();
+            OpenEditor(nHandle, libMan);
+            var add = new AddLibraryCommand();
+            Assert.Equal(command, add.BatchCommand);
+            add.ExecuteBatch(new AddPlaceholderInfo("BasePh", BASE, "", "").CreateBatchArguments());
+            var item = (IPlaceholderLibManItem)Read(nHandle, libMan).GetAllLibraries(false).Single();
+            Assert.Equal(new[] { "BasePh", BASE, "Base" }, new[] { item.PlaceholderName, item.DefaultResolution, item.Namespace });
+        }
+
+        [Fact]
+        public void NodeFinder_ASiblingAfterARecursionNodeIsFound()
+        {
+            // P depends on Q; Q depends on P (a recursion below P) and on R
+            Install("R", "1.0.0.0");
+            Install("Q", "1.0.0.0", null, "P, 1.0.0.0 (ACME)", "R, 1.0.0.0 (ACME)");
+            Install("P", "1.0.0.0", null, "Q, 1.0.0.0 (ACME)");
+            (int nHandle, Guid app, Guid libMan) = MakeProject();
+            new LibraryLoader().LoadLibrary("P, 1.0.0.0 (ACME)", nHandle, app, false);
+            ILibManObject9 lmo = Read(nHandle, libMan);
+            ILibManNode q = lmo.GetLibraryHierarchyCompact().Single().ChildNodes.Single();
+            ILibManNode[] children = q.ChildNodes.ToArray();
+            Assert.NotNull(children[0].RecursionNode);
+            var finder = new LibraryTreeNodeFinder();
+            Assert.Equal(children[1].Id, finder.FindLibManNode(children[1].Id, lmo)?.Id);
+            Assert.Equal(children[1].Id, finder.FindLibManNode("R, 1.0.0.0 (ACME)", lmo)?.Id);
+        }
+
+        [Fact]
+        public void Comparer_ItemsWithoutNamespaceOrDefaultResolution()
+        {
+            var comparer = LibManObjectComparer.LibManItemEqualityComparer.Instance;
+            Assert.True(comparer.Equals(new ManagedLibManItem(UTIL), new ManagedLibManItem(UTIL)));
+            Assert.False(comparer.Equals(new ManagedLibManItem(UTIL), new ManagedLibManItem(UTIL) { Namespace = "Util" }));
+            Assert.True(comparer.Equals(new PlaceholderLibManItem("Ph", null, Guid.Empty), new PlaceholderLibManItem("Ph", null, Guid.Empty)));
+            Assert.False(comparer.Equals(new PlaceholderLibManItem("Ph", null, Guid.Empty), new PlaceholderLibManItem("Ph", BASE, Guid.Empty)));
+        }
+    }
+}
