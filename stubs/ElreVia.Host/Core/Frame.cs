@@ -83,6 +83,9 @@ namespace PELTELOR.ElreVia.Core
             }
             if (t == null || !(typeof(POUObject.IPOUObject).IsAssignableFrom(t) || typeof(VarDeclObject.ITextVarDeclObject).IsAssignableFrom(t)))
                 return null;
+            // a compiled library's objects have no source to show
+            if (Engine.Instance.Projects.GetProjectByHandle(metaObjectStub.ProjectHandle)?.HasAttribute(ProjectAttributes.CompiledLibrary) == true)
+                return null;
             var view = new StandInTextEditorView(metaObjectStub);
             AddView(view);
             return view;

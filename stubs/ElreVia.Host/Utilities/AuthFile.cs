@@ -36,6 +36,7 @@ namespace PELTELOR.ElreVia.Utilities
         public static byte[] ReadAllBytes(string path) => File.ReadAllBytes(path);
 
         public static string[] ReadAllLines(string path, System.Text.Encoding encoding) => File.ReadAllLines(path, encoding);
+        public static void WriteAllLines(string path, System.Collections.Generic.IEnumerable<string> contents, System.Text.Encoding encoding) => File.WriteAllLines(path, contents, encoding);
 
         public static void Move(string sourceFileName, string destFileName) => File.Move(sourceFileName, destFileName);
 

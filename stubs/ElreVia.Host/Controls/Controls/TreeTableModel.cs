@@ -26,11 +26,26 @@ namespace PELTELOR.ElreVia.Controls.Controls
 
         public ITreeTableViewRenderer GetColumnRenderer(int nColumnIndex) => _renderers[nColumnIndex];
 
-        public void AddRootNode(ITreeTableNode node) => _sentinel.Children.Add(node);
+        public void AddRootNode(ITreeTableNode node)
+        {
+            _sentinel.Children.Add(node);
+            RootNodesChanged?.Invoke(this, EventArgs.Empty);
+        }
 
-        public void ClearRootNodes() => _sentinel.Children.Clear();
+        public void ClearRootNodes()
+        {
+            _sentinel.Children.Clear();
+            RootNodesChanged?.Invoke(this, EventArgs.Empty);
+        }
 
-        public void RemoveRootNode(ITreeTableNode node) => _sentinel.Children.Remove(node);
+        public void RemoveRootNode(ITreeTableNode node)
+        {
+            _sentinel.Children.Remove(node);
+            RootNodesChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>A root node was added or removed (the stand-in's views show the rows again).</summary>
+        public event EventHandler RootNodesChanged;
 
         private class RootNode : ITreeTableNode
         {
@@ -56,6 +71,11 @@ namespace PELTELOR.ElreVia.Controls.Controls
     {
         protected TreeTableModel UnderlyingModel { get; } = new TreeTableModel();
 
+        protected AbstractTreeTableModel()
+        {
+            UnderlyingModel.RootNodesChanged += (s, e) => RaiseStructureChanged();
+        }
+
         public ITreeTableNode Sentinel => UnderlyingModel.Sentinel;
 
         public int ColumnCount => UnderlyingModel.ColumnCount;
@@ -71,5 +91,11 @@ namespace PELTELOR.ElreVia.Controls.Controls
 
         /// <summary>A node's values changed; the views show the rows again.</summary>
         protected void RaiseChanged(TreeTableModelEventArgs e) => RaiseStructureChanged();
+
+        /// <summary>The rows below the event's parent changed; the views show the rows again.</summary>
+        public void RaiseStructureChanged(TreeTableModelEventArgs e) => RaiseStructureChanged();
+
+        /// <summary>A node was inserted; the views show the rows again.</summary>
+        protected void RaiseInserted(TreeTableModelEventArgs e) => RaiseStructureChanged();
     }
 }

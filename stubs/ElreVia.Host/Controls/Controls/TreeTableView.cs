@@ -76,7 +76,21 @@ namespace PELTELOR.ElreVia.Controls.Controls
         {
         }
 
-        private void OnStructureChanged(object sender, EventArgs e) => Reload();
+        /// <summary>Shows the rows again, keeping the selected and the expanded rows that are still there.</summary>
+        private void OnStructureChanged(object sender, EventArgs e)
+        {
+            ITreeTableNode selected = (_tree.SelectedNode?.Tag as TreeTableViewNode)?.ModelNode;
+            var expanded = new HashSet<ITreeTableNode>();
+            foreach (KeyValuePair<ITreeTableNode, TreeTableViewNode> pair in _viewNodes)
+                if (pair.Value.Expanded)
+                    expanded.Add(pair.Key);
+            Reload();
+            foreach (KeyValuePair<ITreeTableNode, TreeTableViewNode> pair in _viewNodes)
+                if (expanded.Contains(pair.Key))
+                    pair.Value.Expand();
+            if (selected != null && _viewNodes.TryGetValue(selected, out TreeTableViewNode node))
+                node.Selected = true;
+        }
 
         private void Reload()
         {
@@ -104,6 +118,36 @@ namespace PELTELOR.ElreVia.Controls.Controls
         public ITreeTableNode GetModelNode(TreeTableViewNode viewNode) => viewNode?.ModelNode;
 
         public void ExpandAll() => _tree.ExpandAll();
+
+        /// <summary>The rows shown (top-level rows and the children of expanded rows).</summary>
+        public int VisibleRowCount => VisibleRows().Count;
+
+        /// <summary>The row shown at that position, or null.</summary>
+        public TreeTableViewNode GetNodeAtRow(int nRow)
+        {
+            List<TreeNode> rows = VisibleRows();
+            return nRow >= 0 && nRow < rows.Count ? (TreeTableViewNode)rows[nRow].Tag : null;
+        }
+
+        /// <summary>The focused row (the stand-in's focused row is the selected one).</summary>
+        public TreeTableViewNode FocusedNode => _tree.SelectedNode?.Tag as TreeTableViewNode;
+
+        private List<TreeNode> VisibleRows()
+        {
+            var rows = new List<TreeNode>();
+            AddVisible(_tree.Nodes, rows);
+            return rows;
+        }
+
+        private static void AddVisible(TreeNodeCollection nodes, List<TreeNode> rows)
+        {
+            foreach (TreeNode node in nodes)
+            {
+                rows.Add(node);
+                if (node.IsExpanded)
+                    AddVisible(node.Nodes, rows);
+            }
+        }
 
         public void DeselectAll() => _tree.SelectedNode = null;
 
@@ -196,6 +240,15 @@ namespace PELTELOR.ElreVia.Controls.Controls
         public void Focus() => _view.Focus();
 
         public void Collapse() => _node.Collapse();
+
+        /// <summary>Focuses the row at the column (the stand-in selects it).</summary>
+        public void Focus(int nColumnIndex) => Selected = true;
+
+        /// <summary>The position among its siblings.</summary>
+        public int Index => _node.Index;
+
+        /// <summary>The parent row, or null for a top-level row.</summary>
+        public TreeTableViewNode Parent => _node.Parent?.Tag as TreeTableViewNode;
 
         /// <summary>The stand-in has no cell editors: editing a cell in place does nothing.</summary>
         public void BeginEdit(int nColumnIndex)

@@ -1,5 +1,5 @@
 // Stand-in for the IDE's plug-in identity attribute (PELTELOR.ElreVia.Core.Components). An assembly
-// without it (ElreVia.dll here) has the empty plug-in guid.
+// without it has the empty plug-in guid.
 using System;
 using System.Linq;
 using System.Reflection;

@@ -65,12 +65,28 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 idBase += 10000;
                 foreach (Guid app in project.Select(s => s.ApplicationGuid).Where(g => g != Guid.Empty).Distinct())
                 {
-                    contexts.Add(new StandInContext(app, libraryPath, project.Where(s => s.ApplicationGuid == app || s.ApplicationGuid == Guid.Empty).Select(Copy), idBase));
+                    contexts.Add(new StandInContext(app, libraryPath, project.Where(s => s.ApplicationGuid == app || s.ApplicationGuid == Guid.Empty).Select(Copy)
+                        .Concat(p != null && p.Primary ? LibrarySources(sources) : Enumerable.Empty<StandInSource>()), idBase));
                     idBase += 10000;
                 }
             }
             _contexts = contexts;
             _fingerprint = fingerprint;
+        }
+
+        /// <summary>The objects of the open library projects that provide a language model (as the library
+        /// loader has them open), each named by its library's id, the handle.</summary>
+        private static IEnumerable<StandInSource> LibrarySources(List<StandInSource> sources)
+        {
+            foreach (StandInSource s in sources)
+            {
+                IProject lib = Engine.Instance.Projects.GetProjectByHandle(s.ProjectHandle);
+                if (lib == null || lib.Primary || !lib.HasAttribute(ProjectAttributes.ProvidesLanguageModel))
+                    continue;
+                StandInSource copy = Copy(s);
+                copy.LibraryPath = lib.Handle.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                yield return copy;
+            }
         }
 
         private static StandInSource Copy(StandInSource s) => (StandInSource)s.GetType().GetMethod("MemberwiseClone", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(s, null);

@@ -19,6 +19,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public string Declaration;
         public string Implementation;
         public StandInSignature Signature;
+        /// <summary>Set where a library's object joins an application's context: the library's id.</summary>
+        public string LibraryPath;
 
         public string Key => ObjectGuid + "|" + ParentGuid + "|" + Name + "|" + Declaration + "|" + Implementation;
     }
@@ -36,7 +38,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             {
                 StandInSignature sig = StandInDeclarationParser.Parse(source.Declaration, source.Name, source.ProjectHandle, source.ObjectGuid, 0, this);
                 sig.ParentObjectGuid = source.ParentGuid;
-                sig.LibraryPath = stLibraryPath;
+                sig.LibraryPath = source.LibraryPath ?? stLibraryPath;
                 source.Signature = sig;
                 _signatures.Add(sig);
             }
@@ -47,7 +49,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 if (parent == null)
                     continue;
                 var sig = new StandInSignature { OrgName = source.Name, ObjectGuid = source.ObjectGuid, ParentObjectGuid = source.ParentGuid, POUType = Operator.Action,
-                    ProjectHandle = source.ProjectHandle, LibraryPath = stLibraryPath };
+                    ProjectHandle = source.ProjectHandle, LibraryPath = source.LibraryPath ?? stLibraryPath };
                 source.Signature = sig;
                 _signatures.Add(sig);
             }

@@ -38,11 +38,24 @@ namespace PELTELOR.ElreVia.Core.Online
         bool HasProperty(TargetProperties property);
     }
 
-    public interface IOnlineDevice10 : IOnlineDevice5 { }
+    public interface IOnlineDevice10 : IOnlineDevice5
+    {
+        void ReadApplicationList(out string[] names, out ApplicationState[] states);
+        /// <summary>Resets the device to its origin: applications and their files are deleted.</summary>
+        void ResetOrigin();
+        IDirectoryFunctionService CreateDirFunctionService();
+    }
 
-    public interface IOnlineDevice11 : IOnlineDevice10 { }
+    public interface IOnlineDevice11 : IOnlineDevice10
+    {
+        /// <summary>The identification the device reports, with its name, vendor and version texts.</summary>
+        PELTELOR.ElreVia.Core.Device.IDeviceIdentification GetTargetIdent(out string stDeviceName, out string stVendorName, out string stDeviceVersion);
+    }
 
-    public interface IOnlineDevice20 : IOnlineDevice11 { }
+    public interface IOnlineDevice20 : IOnlineDevice11
+    {
+        void ResetOrigin(ResetOriginConfigurations configurations);
+    }
 
     public interface IOnlineDevice21 : IOnlineDevice20
     {

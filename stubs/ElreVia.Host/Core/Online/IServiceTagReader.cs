@@ -21,5 +21,11 @@ namespace PELTELOR.ElreVia.Core.Online
         /// <summary>Reads the rest of the content.</summary>
         byte[] ReadBytes();
         byte[] ReadBytes(int nCount);
+        /// <summary>The children of a complex tag.</summary>
+        new IServiceTagEnumerator GetEnumerator();
+    }
+
+    public interface IServiceTagEnumerator : IEnumerator<IServiceTagReader>
+    {
     }
 }

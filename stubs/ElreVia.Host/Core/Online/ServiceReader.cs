@@ -103,6 +103,19 @@ namespace PELTELOR.ElreVia.Core.Online
 
             IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
+            IServiceTagEnumerator IServiceTagReader.GetEnumerator() => new TagEnumerator(GetEnumerator());
+
+            private class TagEnumerator : IServiceTagEnumerator
+            {
+                private readonly IEnumerator<IServiceTagReader> _inner;
+                public TagEnumerator(IEnumerator<IServiceTagReader> inner) { _inner = inner; }
+                public IServiceTagReader Current => _inner.Current;
+                object IEnumerator.Current => _inner.Current;
+                public bool MoveNext() => _inner.MoveNext();
+                public void Reset() => _inner.Reset();
+                public void Dispose() => _inner.Dispose();
+            }
+
             private byte[] Take(int nCount)
             {
                 if (nCount > UnreadContentSize)

@@ -19,5 +19,20 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
         {
             get { return s_bag.Value.MessageServiceProvider.Value; }
         }
+
+        public static PELTELOR.ElreVia.Core.Objects.IObjectManager ObjectMgr
+        {
+            get { return s_bag.Value.ObjectMgrProvider.Value; }
+        }
+
+        public static PELTELOR.ElreVia.Core.Options.IOptionStorage OptionStorage
+        {
+            get { return s_bag.Value.OptionStorageProvider.Value; }
+        }
+
+        public static IWinFormWrapper FrameForm
+        {
+            get { return s_bag.Value.FrameFormProxy.FrameForm; }
+        }
     }
 }

@@ -19,5 +19,14 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 
         [InjectSingleInstance(Shared = true)]
         public ISharedSingleInstanceProvider<IMessageServiceWithKeys> MessageServiceProvider { get; private set; }
+
+        [InjectSingleInstance(Shared = true)]
+        public ISharedSingleInstanceProvider<PELTELOR.ElreVia.Core.Objects.IObjectManager> ObjectMgrProvider { get; private set; }
+
+        [InjectSingleInstance(Shared = true)]
+        public ISharedSingleInstanceProvider<PELTELOR.ElreVia.Core.Options.IOptionStorage> OptionStorageProvider { get; private set; }
+
+        [InjectFrameForm()]
+        public IWinFormWrapperProxy FrameFormProxy { get; private set; }
     }
 }

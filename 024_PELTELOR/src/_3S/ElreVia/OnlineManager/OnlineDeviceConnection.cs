@@ -155,15 +155,15 @@ namespace PELTELOR.ElreVia.OnlineManager
 		/// <summary>True when the device reported the property at its login.</summary>
 		public bool HasProperty(TargetProperties property) => (_flags & property) == property;
 
-		/// <summary>The stand-in devices have no file system, so no file transfer is offered.</summary>
+		/// <summary>A transfer into the file system of the stand-in device at the address.</summary>
 		public IFileDownload CreateFileDownload(Stream hostStream, string stDeviceFileName)
 		{
-			throw new NotSupportedException("The device offers no file transfer.");
+			return new StandInFileTransfer(StandInDevice.Get(_stAddress), hostStream, stDeviceFileName);
 		}
 
 		public IFileUpload CreateFileUpload(Stream hostStream, string stDeviceFileName)
 		{
-			throw new NotSupportedException("The device offers no file transfer.");
+			return new StandInFileTransfer(StandInDevice.Get(_stAddress), hostStream, stDeviceFileName);
 		}
 
 		public void Disconnect()

@@ -6,6 +6,8 @@
 //            16 start (runs to the next breakpoint), 17 stop, 18 reset, 19 set and 20 delete
 //            breakpoint, 23 status (with the halt address), 25 set next statement,
 //            32 release forces, 34 single cycle, 40/41/42 read, write and force values.
+//   group 0x1F settings, group 0x20 backup (simple backup only), group 2 0x36/0x37 save/restore retains;
+//   its files (Files) are reached in-process by part 024's online device (directory, file transfer).
 // Its identification comes from the device object of the primary project that has its address.
 using System;
 using System.Collections.Generic;
@@ -161,6 +163,10 @@ namespace ELREVIA.Online.Services
             ServiceReader service = new ServiceReader(request, TargetByteOrder.LittleEndian);
             if (service.ServiceGroup == LicenseServiceGroup)
                 return LicenseService(service).ToArray();
+            if (service.ServiceGroup == BackupServiceGroup || service.ServiceGroup == SettingsServiceGroup
+                || (service.ServiceGroup == 2 && (service.ServiceId == SaveRetainsService || service.ServiceId == RestoreRetainsService)))
+                lock (this)
+                    return FileSystemService(service).ToArray();
             TaggedServiceWriter reply = new TaggedServiceWriter(int.MaxValue, service.Protocol, TargetByteOrder.LittleEndian,
                 service.ServiceGroup, service.ServiceId, service.SessionId);
             lock (this)
@@ -351,6 +357,7 @@ namespace ELREVIA.Online.Services
             own.Write(VersionNumber(DeviceVersion));
             WriteLengthAndText(reply.AddDataTag(2, ContentAlignment.Align40), Name ?? string.Empty);
             WriteLengthAndText(reply.AddDataTag(3, ContentAlignment.Align40), string.Empty);
+            reply.AddDataTag(6, ContentAlignment.Align40).Write(VersionNumber(RuntimeVersion));
         }
 
         private static void WriteLengthAndText(IDataNodeWriter node, string stText)
@@ -810,6 +817,77 @@ namespace ELREVIA.Online.Services
         #endregion
 
         #region Licences (group 29)
+
+        #region File system, settings, retains and backup (groups 0x1F, 0x20, 2/0x36 and 0x37)
+
+        private const ushort BackupServiceGroup = 0x20;
+        private const ushort SettingsServiceGroup = 0x1F;
+        private const ushort SaveRetainsService = 0x36;
+        private const ushort RestoreRetainsService = 0x37;
+
+        /// <summary>The files of the device (path such as "$PlcLogic$/App/App.app", content); in memory only.</summary>
+        public IDictionary<string, byte[]> Files { get; } = new SortedDictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>The configuration ("Section/Key", value); "SysFile/PlcLogicPrefix" is "1".</summary>
+        public IDictionary<string, string> Config { get; } = new Dictionary<string, string> { { "SysFile/PlcLogicPrefix", "1" } };
+
+        /// <summary>Every retain request: "save N" (the retain state) or "restore APP,APP".</summary>
+        public IList<string> RetainRequests { get; } = new List<string>();
+
+        public int ResetOrigins { get; private set; }
+
+        /// <summary>The version of the runtime system (reported in tag 6 of the identification check).</summary>
+        public string RuntimeVersion { get; set; } = "3.5.16.0";
+
+        /// <summary>Deletes the applications and the files under $PlcLogic$.</summary>
+        public void ResetOrigin()
+        {
+            lock (this)
+            {
+                ResetOrigins++;
+                _applications.Clear();
+                foreach (string stPath in Files.Keys.Where(k => k.StartsWith("$PlcLogic$/", StringComparison.OrdinalIgnoreCase)).ToList())
+                    Files.Remove(stPath);
+            }
+        }
+
+        private TaggedServiceWriter FileSystemService(ServiceReader service)
+        {
+            TaggedServiceWriter reply = new TaggedServiceWriter(int.MaxValue, service.Protocol, TargetByteOrder.LittleEndian,
+                service.ServiceGroup | 0x80, service.ServiceId, service.SessionId);
+            Dictionary<uint, IServiceTagReader> tags = Tags(service);
+            if (service.ServiceGroup == SettingsServiceGroup)
+            {
+                string stKey = Text(tags, 0x10) + "/" + Text(tags, 0x11);
+                if (service.ServiceId == 1 && Config.TryGetValue(stKey, out string stValue))
+                {
+                    IDataNodeWriter node = reply.AddDataTag(0x12, ContentAlignment.Align40);
+                    node.Write(stValue, Encoding.UTF8);
+                    node.AlignWithFillByte(0);
+                }
+                else if (service.ServiceId == 2)
+                    Config[stKey] = Text(tags, 0x12);
+                else if (service.ServiceId == 3)
+                    Config.Remove(stKey);
+            }
+            else if (service.ServiceGroup == 2 && service.ServiceId == SaveRetainsService)
+            {
+                RetainRequests.Add("save " + (tags.TryGetValue(20, out IServiceTagReader state) ? state.ReadUShort() : 0));
+                Result(reply, 1, ERROR.Ok);
+            }
+            else if (service.ServiceGroup == 2)
+            {
+                RetainRequests.Add("restore " + string.Join(",", service.Where(t => t.TagId == 112).Select(t => t.ReadString(Encoding.ASCII))));
+                Result(reply, 1, ERROR.Ok);
+            }
+            // group 0x20: no backup services beyond the plain file system ("simple backup"): no capability flags
+            return reply;
+        }
+
+        private static string Text(Dictionary<uint, IServiceTagReader> tags, uint nTag)
+            => tags.TryGetValue(nTag, out IServiceTagReader tag) ? tag.ReadString(Encoding.UTF8) : string.Empty;
+
+        #endregion
 
         private const ushort LicenseServiceGroup = 29;
 
