@@ -34,11 +34,7 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 		/// </summary>
 		internal static void InvokeInPrimaryThreadSync(Action action)
 		{
-			Form mainForm = Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null;
-			if (mainForm != null && mainForm.IsHandleCreated && mainForm.InvokeRequired)
-				mainForm.Invoke(action);
-			else
-				action();
+			((IEngine8)APEnvironment.Engine).InvokeInPrimaryThread(action, null);
 		}
 
 		/// <summary>

@@ -32,7 +32,14 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 			_onAdd = onAdd;
 			_onIncrement = onIncrement;
 			Task = Task.Run(new Action(Run));
+			_constructed = true;
 		}
+
+		/// <summary>
+		/// The agent keeps the request it created once the constructor returns; the result waits
+		/// for that, so that a quick search is not taken for one the agent has replaced.
+		/// </summary>
+		private volatile bool _constructed;
 
 		public string Caption { get; }
 
@@ -86,6 +93,7 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 				Trace.TraceError("Cross reference search failed: " + ex);
 				rootNodes = null;
 			}
+			SpinWait.SpinUntil(() => _constructed);
 			_onDone?.Invoke(this, rootNodes);
 		}
 

@@ -154,6 +154,12 @@ namespace ElreVia.Tests.Part023
                     stream.Write(headBytes, 0, headBytes.Length);
                     if (request[0] != "HEAD")
                         stream.Write(body, 0, body.Length);
+                    // Close gracefully: a socket closed with unread bytes resets the connection,
+                    // and the client may see the reset before the reply.
+                    client.Client.Shutdown(SocketShutdown.Send);
+                    client.Client.ReceiveTimeout = 1000;
+                    try { while (stream.Read(new byte[256], 0, 256) > 0) { } }
+                    catch (IOException) { }
                 }
             }
         }
