@@ -5,7 +5,7 @@ namespace PELTELOR.ElreVia.ApplicationObject
 	/// <summary>One network variable with the number of bytes it takes in a packet.</summary>
 	internal class NetVarVariable
 	{
-		/// <summary>Length of a STRING or WSTRING without a given length, in characters.</summary>
+		/// <summary>Length of a STRING or WSTRING whose type tells no length, in characters.</summary>
 		public const int DEFAULT_STRING_LENGTH = 80;
 
 		public NetVarVariable(string stVarName, IType varType)
@@ -37,9 +37,9 @@ namespace PELTELOR.ElreVia.ApplicationObject
 					case TypeClass.LWord: case TypeClass.LInt: case TypeClass.ULInt: case TypeClass.LReal: case TypeClass.LTime:
 						return 8;
 					case TypeClass.String:
-						return DEFAULT_STRING_LENGTH + 1;
+						return ((VarType as IStringType)?.Length ?? DEFAULT_STRING_LENGTH) + 1;
 					case TypeClass.WString:
-						return 2 * (DEFAULT_STRING_LENGTH + 1);
+						return 2 * (((VarType as IWStringType)?.Length ?? DEFAULT_STRING_LENGTH) + 1);
 					default:
 						return 0;
 				}

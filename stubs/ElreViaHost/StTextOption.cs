@@ -1,10 +1,12 @@
 // --st PATH DECLFILE IMPLFILE: sets the ST declaration and implementation of the object at the
 // dotted PATH (a POU of the stand-in) from two text files ("-" keeps a part as it is), as typing
-// them into the stand-in text editor would. Runs after --add and before --run.
+// them into the stand-in text editor would; an object with a declaration only (a variable list, a
+// data type) takes DECLFILE. Runs after --add and before --run.
 using System;
 using System.IO;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.POUObject;
+using PELTELOR.ElreVia.VarDeclObject;
 
 namespace PELTELOR.ElreVia.HostProgram
 {
@@ -23,14 +25,18 @@ namespace PELTELOR.ElreVia.HostProgram
             int handle = Projects.RequirePrimary().Handle;
             Guid guid = Projects.FindObject(handle, arguments[0]);
             IMetaObject mo = Projects.ObjectManager.GetObjectToModify(handle, guid);
-            if (!(mo.Object is POU pou))
+            var pou = mo.Object as POU;
+            var declaration = mo.Object as ITextVarDeclObject;
+            if (pou == null && declaration == null)
             {
                 Projects.ObjectManager.SetObject(mo, false);
                 throw new ArgumentException(arguments[0] + " is no POU");
             }
-            if (arguments[1] != "-")
+            if (arguments[1] != "-" && pou != null)
                 pou.Declaration = File.ReadAllText(arguments[1]);
-            if (arguments[2] != "-")
+            else if (arguments[1] != "-")
+                declaration.TextDocument.Text = File.ReadAllText(arguments[1]);
+            if (arguments[2] != "-" && pou != null)
                 pou.ImplementationText = File.ReadAllText(arguments[2]);
             Projects.ObjectManager.SetObject(mo, true);
             Console.WriteLine("Set the text of " + arguments[0]);

@@ -2,15 +2,17 @@
 // the signatures of its manager, sender and receiver blocks, data item and diagnosis types, parsed
 // by the stand-in compiler from their IEC declarations; its library parameters (Port of the
 // manager, BroadcastAddress of the sender, MinGap of the receiver); and the protocol's target
-// limits (packet size 256 bytes, 8 senders and 8 receivers).
+// limits (packet size 256 bytes, 8 senders and 8 receivers). Registered as the protocol "UDP".
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 
 namespace PELTELOR.ElreVia.GVLObject
 {
-    public class StandInNetVarLibrary : INetVarLibrary, INetVarTargetSetting2
+    [TypeGuid("{8d1f6b23-4e70-4c95-b2a8-5f03c7e91d46}")]
+    public class StandInNetVarLibrary : INetVarLibrary, INetVarTargetSetting2, INetVarProtocolProvider
     {
         private const string Manager = "FUNCTION_BLOCK NetVarManager VAR_INPUT nNetVarPDO_Rx: INT; pNetVarPDO_Rx: POINTER TO NetVarReceiver; nNetVarPDO_Tx: INT; pNetVarPDO_Tx: POINTER TO NetVarSender; bByteSwap: BOOL; uiPacketSize: UINT; wPort: WORD; END_VAR END_FUNCTION_BLOCK";
         private const string Sender = "FUNCTION_BLOCK NetVarSender VAR_INPUT nIndex: INT; nSubIndex: INT; InhibitTimer: TIME; RepeatTimer: TIME; pDataItems: POINTER TO NetVarDataItem; nDataItems: INT; bWithChecksum: BOOL; byChecksum: BYTE; bWithAcknowledge: BOOL; pbExpression: POINTER TO BOOL; pNetVarPDO_Tx_Diagnosis: POINTER TO NetVarTxDiag; sAddress: STRING; END_VAR END_FUNCTION_BLOCK";
@@ -25,6 +27,10 @@ namespace PELTELOR.ElreVia.GVLObject
         private readonly ISignature _dataItem = Parse(DataItem, "NetVarDataItem");
         private readonly ISignature _txDiag = Parse(TxDiag, "NetVarTxDiag");
         private readonly ISignature _rxDiag = Parse(RxDiag, "NetVarRxDiag");
+
+        public string ProtocolName => "UDP";
+        public INetVarLibrary Library => this;
+        public INetVarTargetSettings TargetSettings => this;
 
         public string LibraryName => "NetVarUdp, 3.5.0.0 (System)";
 

@@ -82,7 +82,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                                 int start = ++i;
                                 while (i < all.Count && all[i].Id != StandInLexer.Comment && !IsBlockStart(all[i]) && all[i].Text.ToUpperInvariant() != "EXTENDS" && all[i].Text != ";") i++;
                                 sig.ReturnType = JoinTypeText(text, all, start, i);
-                                var ret = new StandInVariable { OrgName = sig.OrgName, Owner = sig, CompiledType = new StandInType(sig.ReturnType, context) };
+                                var ret = new StandInVariable { OrgName = sig.OrgName, Owner = sig, CompiledType = StandInType.Create(sig.ReturnType, context) };
                                 ret.Flags.Add(VarFlag.VARFLAG_RETVAL);
                                 ret.SourcePosition = Position(text, projectHandle, objectGuid, positionBase, all[start].Start, sig.ReturnType.Length);
                                 sig.Variables.Add(ret);
@@ -202,7 +202,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 {
                     OrgName = name.Text,
                     Owner = sig,
-                    CompiledType = new StandInType(type, context),
+                    CompiledType = StandInType.Create(type, context),
                     Initial = init == null ? null : StandInExpression.Parse(init),
                     Comment = comment,
                     Address = address,

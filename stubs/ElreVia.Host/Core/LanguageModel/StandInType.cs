@@ -13,6 +13,18 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             Context = context;
         }
 
+        /// <summary>The type of that text; STRING and WSTRING types tell their length.</summary>
+        internal static StandInType Create(string stText, StandInContext context)
+        {
+            var type = new StandInType(stText, context);
+            switch (type.Class)
+            {
+                case TypeClass.String: return new StandInStringType(stText, context);
+                case TypeClass.WString: return new StandInWStringType(stText, context);
+                default: return type;
+            }
+        }
+
         internal string Text { get; }
         internal StandInContext Context { get; }
 
@@ -63,7 +75,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             get
             {
                 Match m = Regex.Match(Text, @"^(ARRAY\s*\[.*\]\s*OF|POINTER\s+TO|REFERENCE\s+TO)\s+(.*)$", RegexOptions.IgnoreCase);
-                return m.Success ? new StandInType(m.Groups[2].Value, Context) : null;
+                return m.Success ? Create(m.Groups[2].Value, Context) : null;
             }
         }
 
