@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using PELTELOR.ElreVia.Core.TargetSettings;
 using PELTELOR.ElreVia.TaskConfig;
 
@@ -63,6 +64,8 @@ namespace PELTELOR.ElreVia.TaskConfigObject
 			List<int> cores = new List<int>();
 			for (int i = 0; i < LocalTargetSettings.MultiCoreCores.GetCount(ts); i++)
 				cores.Add(LocalTargetSettings.MultiCoreCores.GetIntValue(ts, i));
+			// A task group may also sit on a symbolic core (e.g. the default group on any core).
+			cores.AddRange(new[] { (int)TaskGroupType.AnyCore, (int)TaskGroupType.UseTaskCore, (int)TaskGroupType.UseParentCore });
 			MultiCoreCores = cores;
 			TaskGroupsEditable = Bool(LocalTargetSettings.TaskGroupsEditable, ts, false);
 
@@ -123,10 +126,10 @@ namespace PELTELOR.ElreVia.TaskConfigObject
 		public ICollection<string> SystemEventLibraries { get; private set; }
 		public uint WatchDogTimeMax { get; private set; }
 
-		/// <summary>A device with more than one core.</summary>
+		/// <summary>A device with more than one core; the symbolic cores (below 0) do not count.</summary>
 		public bool MultiCore
 		{
-			get { return MultiCoreCores.Count > 1; }
+			get { return MultiCoreCores.Count(nCore => nCore >= 0) > 1; }
 		}
 
 		public bool SupportMulticore { get; private set; }

@@ -1,13 +1,14 @@
 using System.Drawing;
+using PELTELOR.ElreVia.Core.Online.OnlineManager;
 using PELTELOR.ElreVia.LicenseManagement;
 
 namespace PELTELOR.ElreVia.TaskConfigObject.LicensedSoftwareMetrics
 {
 	/// <summary>
 	/// The task group assignment metric of one application: in use when its task groups run on
-	/// more than one core.
+	/// more than one core. The download reports it as its value.
 	/// </summary>
-	public class TaskGroupAssignmentLicensedSoftwareMetric : ILicensedSoftwareMetric, ILicensedFeature
+	public class TaskGroupAssignmentLicensedSoftwareMetric : ILicensedSoftwareMetric, ILicensedFeature, ILicensedSoftwareMetricCheckableDuringDownload
 	{
 		public string Description { get; set; }
 
@@ -31,6 +32,21 @@ namespace PELTELOR.ElreVia.TaskConfigObject.LicensedSoftwareMetrics
 		public int SortOrder
 		{
 			get { return 0; }
+		}
+
+		public uint ProductCode
+		{
+			get { return TaskGroupAssignmentLicenseCheckableDuringDownloadProvider.PRODUCT_CODE; }
+		}
+
+		public long Value
+		{
+			get { return TaskGroupAssignmentLicenseCheckableDuringDownloadProvider.MapFeatureInUseToSize(FeatureInUse); }
+		}
+
+		public uint ConversionFactor
+		{
+			get { return 1; }
 		}
 	}
 }

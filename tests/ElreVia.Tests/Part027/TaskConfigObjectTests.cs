@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.Online.OnlineManager;
+using PELTELOR.ElreVia.Core.TargetSettings;
 using PELTELOR.ElreVia.TaskConfig;
 using PELTELOR.ElreVia.TaskConfigObject;
 using PELTELOR.ElreVia.TaskConfigObject.LicensedSoftwareMetrics;
@@ -102,10 +105,30 @@ namespace ElreVia.Tests.Part027
             provider.Initialize(Project.Handle, Find("Dev"));
             Assert.True(provider.FeatureInUse);
             Assert.Equal(1UL, provider.Size);
+            // The download asks its metric providers for the application's stored metric.
+            ILicensedSoftwareMetricCheckableDuringDownloadProvider download = Assert.Single(PELTELOR.ElreVia.OnlineManager.APEnvironment.CreateLicensedSoftwareMetricProviders());
+            ILicensedSoftwareMetricCheckableDuringDownload metric = download.GetMetricForApplication(Project.Handle, Find("Dev.Plc.App"));
+            Assert.Equal((8785u, 1L, 1u), (metric.ProductCode, metric.Value, metric.ConversionFactor));
 
             Set(TC, o => ((TaskConfigObject)o).SetTaskGroups(new ITaskGroup[] { new TaskGroup("IEC-Tasks", 0, true, true), new TaskGroup("Fast", 0, false, true) }));
             provider.CodeChanged(Find("Dev.Plc.App"), false);
             Assert.False(provider.FeatureInUse);
+            Assert.Equal(0L, download.GetMetricForApplication(Project.Handle, Find("Dev.Plc.App")).Value);
+        }
+
+        [Fact]
+        public void TargetWithTwoCoresAndNoGroupsBuildsWithTheDefaultGroupOnAnyCoreButNotWithAGroupOnAMissingCore()
+        {
+            string stSettings = Path.Combine(Folder, "nogroups.settings");
+            File.WriteAllLines(stSettings, File.ReadAllLines(StandInTargetSettings.DefaultFile).Where(l => !l.Contains(@"\taskgroups\taskgroup\")));
+            StandInTargetSettings.TargetSettingsFile = stSettings;
+            Guid tc = CreateProject(true, "MainTask");
+            Assert.Equal(-1, Read<TaskConfigObject>(tc).GetTaskGroups().Single().Core);
+
+            Assert.DoesNotContain(StandInBuildCommand.Build(Project.Handle, null), m => m.Severity == Severity.Error);
+
+            Set(TC, o => ((TaskConfigObject)o).SetTaskGroups(new ITaskGroup[] { new TaskGroup("IEC-Tasks", 2, true, true) }));
+            Assert.Contains("assigned to a core that the device does not have", Assert.Single(StandInBuildCommand.Build(Project.Handle, null), m => m.Severity == Severity.Error).Text);
         }
     }
 }
