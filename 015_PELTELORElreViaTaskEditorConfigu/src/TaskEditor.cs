@@ -111,6 +111,11 @@ namespace PELTELOR.ElreVia.TaskEditor.Configuration
 				}
 			};
 			_lvPOUs.DoubleClick += (s, e) => Apply(c => c.OpenPOU(SelectedPOU, SelectedPOUName));
+			// Programs dragged from the project tree are added as calls.
+			_lvPOUs.AllowDrop = true;
+			_lvPOUs.DragEnter += (s, e) => e.Effect = _controller.GetDragDropEffects(e.Data);
+			_lvPOUs.DragOver += (s, e) => e.Effect = _controller.GetDragDropEffects(e.Data);
+			_lvPOUs.DragDrop += (s, e) => Apply(c => c.DragDrop(e.Data));
 		}
 
 		#region What the controller asks of its editor

@@ -34,7 +34,7 @@ namespace PELTELOR.ElreVia.HostProgram
         }
     }
 
-    public class ProjectTreeView : TreeView
+    public partial class ProjectTreeView : TreeView
     {
         private static readonly Guid GUID_BINARYARCHIVEWRITER = new Guid("{2f6a9c30-5b1e-4d8a-a7c2-6e0b1d3f5a11}");
         private static readonly Guid GUID_BINARYARCHIVEREADER = new Guid("{2f6a9c30-5b1e-4d8a-a7c2-6e0b1d3f5a12}");
@@ -66,7 +66,7 @@ namespace PELTELOR.ElreVia.HostProgram
                 if (e.Node?.Tag is ISVNode node)
                     _guarded(() => Open(node));
             };
-            ItemDrag += (s, e) => DoDragDrop(e.Item, DragDropEffects.Move);
+            ItemDrag += (s, e) => DoDragDrop(CreateDragData((TreeNode)e.Item), DragDropEffects.Move | DragDropEffects.Copy);
             DragOver += (s, e) => e.Effect = DragDropEffects.Move;
             DragDrop += (s, e) =>
             {
@@ -81,6 +81,7 @@ namespace PELTELOR.ElreVia.HostProgram
             objectManager.ObjectRenamed += OnObjectChanged;
             objectManager.ObjectMoved += OnObjectChanged;
             Reload();
+            InitializeNavigator();
         }
 
         private void OnObjectChanged(object sender, EventArgs e)

@@ -96,11 +96,13 @@ namespace PELTELOR.ElreVia.Core
         {
         }
 
-        /// <summary>Shows the view; the frame forgets it when its control is disposed (its window closed).</summary>
-        public void AddView(IView view)
+        /// <summary>Shows the view (bShow false: the window shows it by itself, e.g. the project tree);
+        /// the frame forgets it when its control is disposed (its window closed).</summary>
+        public void AddView(IView view, bool bShow = true)
         {
             _views.Add(view);
-            ActiveView = view;
+            if (bShow)
+                ActiveView = view;
             if (view.Control != null)
                 view.Control.Disposed += (s, e) =>
                 {
@@ -108,7 +110,8 @@ namespace PELTELOR.ElreVia.Core
                     if (ActiveView == view)
                         ActiveView = null;
                 };
-            ShowView?.Invoke(view);
+            if (bShow)
+                ShowView?.Invoke(view);
         }
     }
 }

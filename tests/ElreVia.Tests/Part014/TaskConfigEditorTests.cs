@@ -167,24 +167,17 @@ namespace ElreVia.Tests.Part014
             PELTELOR.ElreVia.TaskEditor.Configuration.TaskEditor taskEditor = Assert.IsType<PELTELOR.ElreVia.TaskEditor.Configuration.TaskEditor>(
                 Engine.Instance.Frame.OpenEditorView(ObjectMgr.GetMetaObjectStub(Project.Handle, Find(TC + ".MainTask")), Guid.Empty, null));
             taskEditor.Apply(c => c.PriorityChanged("2"));
-            var renderer = new TaskObjectIconDecorator().GetAdditionalRenderingCallback(null);
-            PELTELOR.ElreVia.Core.Objects.IMetaObjectStub task = ObjectMgr.GetMetaObjectStub(Project.Handle, Find(TC + ".MainTask"));
-            Func<Icon[]> icons = () =>
-            {
-                string stText = "MainTask";
-                Color fore = Color.Black, back = Color.White;
-                FontStyle style = FontStyle.Regular;
-                Icon[] decorating = null;
-                renderer(null, task, null, ref stText, ref fore, ref back, ref style, ref decorating);
-                return decorating;
-            };
+            // The project tree draws the icons the registered decorators give.
+            var tree = new PELTELOR.ElreVia.HostProgram.ProjectTreeView(null);
+            Func<Icon[]> icons = () => tree.Decorate(tree.FindNode(Find(TC + ".MainTask"))).Icons;
             using (var form = new Form())
             {
                 form.Controls.Add(editor);
+                form.Controls.Add(tree);
                 form.Show();
                 try
                 {
-                    Assert.Null(icons());
+                    Assert.Empty(icons());
                     online.Login();
                     Assert.True(editor.Monitoring);
                     Assert.False(taskEditor.CanExecuteStandardCommand(EDIT_UNDO));
@@ -198,7 +191,7 @@ namespace ElreVia.Tests.Part014
                     online.Logout();
                     Assert.False(editor.Monitoring);
                     Assert.Equal("", Control<MonitorWindow>(editor).GetRow("MainTask")[1]);
-                    Assert.Null(icons());
+                    Assert.Empty(icons());
                     Assert.True(taskEditor.CanExecuteStandardCommand(EDIT_UNDO));
                 }
                 finally

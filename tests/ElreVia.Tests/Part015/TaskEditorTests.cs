@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.InputAssistant;
@@ -124,6 +126,40 @@ namespace ElreVia.Tests.Part015
             stChoice = null;
             editor.Apply(c => c.AddPOUCall(null));
             Assert.Equal("Prog2", Task().PouNames);
+        }
+
+        /// <summary>Raises a drag event of the control as Windows Forms does; returns the effect it answered.</summary>
+        private static DragDropEffects Drag(Control control, string stHandler, IDataObject data)
+        {
+            var e = new DragEventArgs(data, 0, 0, 0, DragDropEffects.Move | DragDropEffects.Copy, DragDropEffects.None);
+            typeof(Control).GetMethod(stHandler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { e });
+            return e.Effect;
+        }
+
+        [Fact]
+        public void ProgramsDraggedFromTheProjectTreeAreAddedAsCallsOtherPousAreRefused()
+        {
+            CreateProject(true, "MainTask");
+            foreach (string stPou in new[] { "PLC_PRG", "FB1" })
+                PELTELOR.ElreVia.HostProgram.Projects.Add(Project.Handle, "POU", "Dev.Plc.App", stPou);
+            Set("Dev.Plc.App.FB1", o => ((PELTELOR.ElreVia.POUObject.POU)o).Declaration = "FUNCTION_BLOCK FB1\nVAR\nEND_VAR\n");
+            TaskEditor editor = Open();
+            ListView pous = editor.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>()).OfType<ListView>().Single();
+            using (var tree = new PELTELOR.ElreVia.HostProgram.ProjectTreeView(null))
+            {
+                DataObject fb = tree.CreateDragData(tree.FindNode(Find("Dev.Plc.App.FB1")));
+                DataObject program = tree.CreateDragData(tree.FindNode(Find("Dev.Plc.App.PLC_PRG")));
+
+                Assert.Equal(DragDropEffects.None, Drag(pous, "OnDragOver", fb));
+                Drag(pous, "OnDragDrop", fb);
+                Assert.Equal(string.Empty, Task().PouNames);
+                Assert.Equal(DragDropEffects.Copy, Drag(pous, "OnDragEnter", program));
+                Drag(pous, "OnDragDrop", program);
+                Assert.Equal("PLC_PRG", Task().PouNames);
+                Assert.Equal(new[] { "PLC_PRG" }, editor.ShownPOUs);
+                editor.ExecuteStandardCommand(EDIT_UNDO);
+                Assert.Equal(string.Empty, Task().PouNames);
+            }
         }
 
         private void Step(TaskEditor editor, Guid command, string stExpected)

@@ -1,6 +1,7 @@
 // Stand-in compiler: the IEC scanner that the parts' checkers use (IScanner), on top of the shared
-// StandInLexer: identifiers, keywords, integer/TIME/LTIME literals, operators, pragmas, whitespace
-// (when asked for) and the end of the text; with the values of integer and duration literals.
+// StandInLexer: identifiers, keywords, integer/TIME/LTIME literals, operators (the keywords of the
+// POU kinds among them), pragmas, whitespace (when asked for) and the end of the text; with the
+// values of integer and duration literals.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -125,8 +126,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         public string GetTokenText(IToken token) => ((StandInToken)token).Text;
 
-        /// <summary>The stand-in knows no type operators.</summary>
-        public Operator GetOperator(IToken token) => Operator.None;
+        /// <summary>The kind of POU a keyword such as PROGRAM declares; the stand-in knows no other operators.</summary>
+        public Operator GetOperator(IToken token) => s_pouOperators.TryGetValue(((StandInToken)token).Text, out Operator op) ? op : Operator.None;
+
+        private static readonly Dictionary<string, Operator> s_pouOperators = new Dictionary<string, Operator>(StringComparer.OrdinalIgnoreCase)
+        {
+            ["PROGRAM"] = Operator.Program, ["FUNCTION_BLOCK"] = Operator.FunctionBlock, ["FUNCTION"] = Operator.Function,
+            ["METHOD"] = Operator.Method, ["PROPERTY"] = Operator.Property
+        };
 
         public void GetInteger(IToken token, out ulong ulValue, out bool bNegated, out Operator typeOperator, out bool bError)
         {
@@ -225,7 +232,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             switch (lex.Id)
             {
                 case StandInLexer.Identifier: return TokenType.Identifier;
-                case StandInLexer.Keyword: return TokenType.Keyword;
+                case StandInLexer.Keyword: return s_pouOperators.ContainsKey(lex.Text) ? TokenType.Operator : TokenType.Keyword;
                 case StandInLexer.Bool: return TokenType.Keyword;
                 case StandInLexer.Int: return TokenType.IntegerLiteral;
                 case StandInLexer.Real: return TokenType.RealLiteral;
