@@ -1070,6 +1070,14 @@ namespace LicenseManager
                     DialogResult = DialogResult.None;
                     return;
                 }
+
+                if (_container == null)
+                {
+                    APEnvironment.MessageService.Error(Properties.Resources.ContainerRequired, "ContainerRequired");
+                    _cbContainer3.Focus();
+                    DialogResult = DialogResult.None;
+                    return;
+                }
                 try
                 {
                     this.Cursor = Cursors.WaitCursor;

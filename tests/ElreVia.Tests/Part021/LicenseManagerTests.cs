@@ -206,6 +206,19 @@ namespace ElreVia.Tests.Part021
         }
 
         [Fact]
+        public void InstallingWithNoContainerPickedAsksForOne()
+        {
+            using (UpdateLicensesWizardDialog wizard = OpenUpdateWizard("_installLicenseRadioButton"))
+            {
+                Field<ComboBox>(wizard, "_cbContainer3").SelectedIndex = -1;
+                Field<TextBox>(wizard, "_installLicenseTextBox").Text = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "h21-licence.WibuCmRaU");
+                wizard.Wizard.PerformFinish();
+                Assert.Equal(new[] { "Select a container." }, _errors);
+                Assert.Equal(DialogResult.None, wizard.DialogResult);
+            }
+        }
+
+        [Fact]
         public void BorrowDialogListsNothingToBorrow()
         {
             using (var dialog = new BorrowLicenseDialog(AbsentDongle()))
