@@ -1,6 +1,6 @@
 // Stand-in for the IDE's Login command (PELTELOR.ElreVia.OnlineCommands): "online login [USER
 // PASSWORD]" logs in to the active application with the user and password for the device (or
-// those of --credentials).
+// those of --credentials, or in the window those of the login dialog).
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Online;
 
@@ -18,8 +18,8 @@ namespace PELTELOR.ElreVia.OnlineCommands
             IOnlineApplication app = ActiveApplication(null);
             if (arguments.Length == 2)
                 app.OnlineDevice.SetCredentials(arguments[0], arguments[1]);
-            else if (UserName != null)
-                app.OnlineDevice.SetCredentials(UserName, Password);
+            else
+                SetCredentials(app.OnlineDevice);
             app.Login();
             Report("Logged in; application state: " + app.ApplicationState);
         }

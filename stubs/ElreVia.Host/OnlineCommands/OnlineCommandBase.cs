@@ -69,17 +69,26 @@ namespace PELTELOR.ElreVia.OnlineCommands
         public static string UserName { get; set; }
         public static string Password { get; set; }
 
-        /// <summary>The active application, logged in first (with UserName and Password) if it is not.</summary>
+        /// <summary>The active application, logged in first (see SetCredentials) if it is not.</summary>
         public static IOnlineApplication LoggedInApplication()
         {
             IOnlineApplication app = ActiveApplication(null);
             if (!app.IsLoggedIn)
             {
-                if (UserName != null)
-                    app.OnlineDevice.SetCredentials(UserName, Password);
+                SetCredentials(app.OnlineDevice);
                 app.Login();
             }
             return app;
+        }
+
+        /// <summary>The credentials of the device's next login: UserName and Password, or else in the
+        /// window those typed in the online UI's login dialog.</summary>
+        public static void SetCredentials(IOnlineDevice device)
+        {
+            if (UserName != null)
+                device.SetCredentials(UserName, Password);
+            else if (Core.MessageService.Interactive)
+                OnlineUI.LoginDialog.Ask(device);
         }
 
         protected void CheckArguments(string[] arguments, int nMin, int nMax)
