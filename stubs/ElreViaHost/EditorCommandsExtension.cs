@@ -1,7 +1,8 @@
 // The main window's commands for the editor in front (the selected document tab): File > Print
-// preview (the pages its print painter draws) and Edit > Undo / Redo in editor (the editor's
-// standard commands, e.g. of the task editors).
+// preview (the pages its print painter draws, as File > Print renders them, in a window) and
+// Edit > Undo / Redo in editor (the editor's standard commands, e.g. of the task editors).
 using System;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
@@ -34,6 +35,7 @@ namespace PELTELOR.ElreVia.HostProgram
                 undo.Enabled = view != null && view.CanExecuteStandardCommand(EDIT_UNDO);
                 redo.Enabled = view != null && view.CanExecuteStandardCommand(EDIT_REDO);
             };
+            edit.DropDownClosed += (s, e) => undo.Enabled = redo.Enabled = true;
         }
 
         /// <summary>The view shown in the selected document tab, or null.</summary>
@@ -49,9 +51,16 @@ namespace PELTELOR.ElreVia.HostProgram
         {
             if (!(FrontView(window) is IPrintable printable))
                 return;
-            using (var document = PrintHelper.CreateDocument(printable.CreatePrintPainter(0, 0)))
-            using (var preview = new PrintPreviewDialog { Document = document })
+            using (var preview = new Form { Text = "Print preview", Size = new Size(900, 760), StartPosition = FormStartPosition.CenterParent })
+            {
+                var pages = new FlowLayoutPanel { Dock = DockStyle.Fill, AutoScroll = true, FlowDirection = FlowDirection.TopDown, WrapContents = false, BackColor = SystemColors.AppWorkspace };
+                foreach (Bitmap page in PrintHelper.RenderPages(printable.CreatePrintPainter(0, 0)))
+                    pages.Controls.Add(new PictureBox { Image = page, SizeMode = PictureBoxSizeMode.AutoSize, Margin = new Padding(12) });
+                preview.Controls.Add(pages);
                 preview.ShowDialog(window);
+                foreach (PictureBox page in pages.Controls)
+                    page.Image.Dispose();
+            }
         }
     }
 }

@@ -1,6 +1,8 @@
 // The stand-in frame window: a menu of every registered command grouped by its category (with
-// the IDE's rules for visible and enabled), the Views menu from the view factories, the message
-// view and the status bar. Issues add panes and menus through IMainWindowExtension classes.
+// the IDE's rules for visible and enabled, read when the menu opens), File > Save of the primary
+// project, the Views menu from the view factories, the document tabs (the selected one is the
+// frame's active view), the message view (each message the message storage keeps) and the status
+// bar. Issues add panes and menus through IMainWindowExtension classes.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -9,6 +11,7 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.ComponentModel;
+using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Views;
 
 namespace PELTELOR.ElreVia.HostProgram
@@ -27,6 +30,8 @@ namespace PELTELOR.ElreVia.HostProgram
         public SplitContainer Split { get; } = new SplitContainer { Dock = DockStyle.Fill, Orientation = Orientation.Horizontal };
         public TabControl Documents { get; } = new TabControl { Dock = DockStyle.Fill };
         public SplitContainer Sides { get; } = new SplitContainer { Dock = DockStyle.Fill };
+        /// <summary>Ticks every half second while the window is open (monitoring, status fields).</summary>
+        public Timer Timer { get; } = new Timer { Interval = 500 };
 
         public Form Form => this;
 
@@ -42,11 +47,48 @@ namespace PELTELOR.ElreVia.HostProgram
             Controls.Add(Menu);
             MainMenuStrip = Menu;
             StatusBar.Items.Add(new ToolStripStatusLabel("Ready"));
+            GetMenu("File").DropDownItems.Add(new ToolStripMenuItem("Save", null, (s, e) => Guarded(Save)) { ShortcutKeys = Keys.Control | Keys.S });
             BuildCommandMenus();
             BuildViewsMenu();
             Frame.ShowView = ShowView;
+            Documents.SelectedIndexChanged += (s, e) =>
+            {
+                if (Engine.Instance.Frame is Frame frame && Documents.SelectedTab is TabPage page)
+                    frame.ActiveView = frame.Views.LastOrDefault(v => v.Control != null && page.Contains(v.Control)) ?? frame.ActiveView;
+            };
+            MessageStorage.MessageAdded += OnMessageAdded;
             foreach (Type type in typeof(MainWindow).Assembly.GetTypes().Where(t => typeof(IMainWindowExtension).IsAssignableFrom(t) && !t.IsInterface))
                 ((IMainWindowExtension)Activator.CreateInstance(type)).Extend(this);
+            Timer.Start();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                MessageStorage.MessageAdded -= OnMessageAdded;
+                if (Frame.ShowView == (Action<IView>)ShowView)
+                    Frame.ShowView = null;
+                Timer.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        /// <summary>Shows a stored message in the message view (on the window's thread).</summary>
+        private void OnMessageAdded(IMessageCategory category, IMessage message)
+        {
+            if (InvokeRequired)
+                BeginInvoke((Action)(() => OnMessageAdded(category, message)));
+            else if (!IsDisposed)
+                MessageView.Items.Add("[" + SafeGet(() => category.Text, "") + "] " + message.Severity + ": " + message.Text);
+        }
+
+        /// <summary>File > Save: writes the primary project to its file, as --save does.</summary>
+        private void Save()
+        {
+            IProject project = Projects.RequirePrimary();
+            project.Save();
+            StatusBar.Items[0].Text = "Saved " + project.Path;
         }
 
         public static int ShowMainWindow()
@@ -91,8 +133,6 @@ namespace PELTELOR.ElreVia.HostProgram
                 ToolStripMenuItem menu = GetMenu(text);
                 foreach (IStandardCommand command in group)
                 {
-                    if (!SafeGet(() => command.IsVisible(false), false))
-                        continue;
                     var item = new ToolStripMenuItem(SafeGet(() => command.Name, command.GetType().Name)) { Tag = command };
                     item.Click += (s, e) => Execute(command);
                     menu.DropDownItems.Add(item);
@@ -102,7 +142,10 @@ namespace PELTELOR.ElreVia.HostProgram
                 {
                     foreach (ToolStripMenuItem item in menu.DropDownItems.OfType<ToolStripMenuItem>())
                         if (item.Tag is IStandardCommand c)
+                        {
+                            item.Visible = SafeGet(() => c.IsVisible(false), false);
                             item.Enabled = SafeGet(() => c.Enabled, false);
+                        }
                 };
             }
         }
@@ -128,9 +171,15 @@ namespace PELTELOR.ElreVia.HostProgram
             catch (Exception ex) { Engine.Instance.MessageService.Error((ex.InnerException ?? ex).Message); }
         }
 
-        /// <summary>Shows a view as a tab of the document area.</summary>
+        /// <summary>Shows a view as a tab of the document area; a view already shown has its tab brought to the front.</summary>
         public void ShowView(IView view)
         {
+            TabPage shown = Documents.TabPages.Cast<TabPage>().FirstOrDefault(p => view.Control != null && p.Contains(view.Control));
+            if (shown != null)
+            {
+                Documents.SelectedTab = shown;
+                return;
+            }
             var page = new TabPage(SafeGet(() => view.Caption, view.GetType().Name));
             Control control = view.Control;
             control.Dock = DockStyle.Fill;

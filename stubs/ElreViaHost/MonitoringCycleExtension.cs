@@ -3,7 +3,6 @@
 // from the device (monitor tabs, task icons and other watches then show them).
 using System;
 using System.Linq;
-using System.Windows.Forms;
 using PELTELOR.ElreVia.Core.ComponentModel;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
@@ -14,10 +13,7 @@ namespace PELTELOR.ElreVia.HostProgram
     {
         public void Extend(MainWindow window)
         {
-            var timer = new Timer { Interval = 500 };
-            timer.Tick += (s, e) => ReadMonitoringValues();
-            window.FormClosed += (s, e) => timer.Dispose();
-            timer.Start();
+            window.Timer.Tick += (s, e) => ReadMonitoringValues();
         }
 
         /// <summary>Reads the watched values of every logged-in application once.</summary>

@@ -1,7 +1,7 @@
 // The stand-in host program: loads the parts (ElreVia.dll) the way the IDE loads its plug-ins,
 // creates the system instances, then runs the options of its command line in order:
 // --list, --run WORDS... [-- ARGS...], and the options of the issues (HostOption classes);
-// without --run it shows the main window.
+// without --run it shows the main window. The open projects are closed at the end.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,6 +26,12 @@ namespace PELTELOR.ElreVia.HostProgram
             {
                 Console.Error.WriteLine("Error: " + ex.Message);
                 return 2;
+            }
+            finally
+            {
+                // closing removes each project's working folder
+                foreach (IProject project in Engine.Instance.Projects.Projects)
+                    Projects.Guarded(project.Close);
             }
         }
 

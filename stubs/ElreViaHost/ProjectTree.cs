@@ -1,7 +1,7 @@
 // The main window's project tree: the structured view of the primary project (picked by the
 // IStructuredViewDeterminator) with add, rename, remove, move, copy and paste of objects, all
 // through the object manager's undoable actions, and Edit > Undo / Redo; a double-click opens the
-// object in its editor.
+// object in its editor (a rename starts from the context menu only).
 using System;
 using System.IO;
 using System.Linq;
@@ -23,14 +23,16 @@ namespace PELTELOR.ElreVia.HostProgram
             var redo = new ToolStripMenuItem("Redo", null, (s, e) => window.Guarded(tree.Redo)) { ShortcutKeys = Keys.Control | Keys.Y };
             edit.DropDownItems.Insert(0, undo);
             edit.DropDownItems.Insert(1, redo);
-            edit.DropDownOpening += (s, e) =>
+            edit.DropDownOpening += (s, e) => window.Guarded(() =>
             {
                 IUndoManager manager = tree.UndoManager;
                 undo.Enabled = manager != null && manager.CanUndo;
                 redo.Enabled = manager != null && manager.CanRedo;
                 undo.Text = "Undo" + (undo.Enabled ? " " + manager.UndoDescription : "");
                 redo.Text = "Redo" + (redo.Enabled ? " " + manager.RedoDescription : "");
-            };
+            });
+            // the shortcuts stay with the closed menu
+            edit.DropDownClosed += (s, e) => undo.Enabled = redo.Enabled = true;
         }
     }
 
@@ -45,7 +47,6 @@ namespace PELTELOR.ElreVia.HostProgram
         {
             _guarded = guarded ?? (a => a());
             Dock = DockStyle.Fill;
-            LabelEdit = true;
             HideSelection = false;
             AllowDrop = true;
             ContextMenuStrip = new ContextMenuStrip();
@@ -53,6 +54,7 @@ namespace PELTELOR.ElreVia.HostProgram
             AfterLabelEdit += (s, e) =>
             {
                 e.CancelEdit = true;
+                BeginInvoke((Action)(() => LabelEdit = false));
                 if (e.Label != null && e.Node.Tag is ISVNode node)
                     _guarded(() => Rename(node, e.Label));
             };
@@ -238,7 +240,7 @@ namespace PELTELOR.ElreVia.HostProgram
             ContextMenuStrip.Items.Add(add);
             if (node != null)
             {
-                ContextMenuStrip.Items.Add("Rename", null, (s, e) => SelectedNode?.BeginEdit());
+                ContextMenuStrip.Items.Add("Rename", null, (s, e) => StartRename());
                 ContextMenuStrip.Items.Add("Remove", null, (s, e) => _guarded(() => Remove(node)));
                 ContextMenuStrip.Items.Add("Copy", null, (s, e) => _guarded(() => Copy(node)));
                 ContextMenuStrip.Items.Add("Move up", null, (s, e) => _guarded(() => Move(node, node.Parent, Math.Max(0, node.Index - 1))));
@@ -247,6 +249,13 @@ namespace PELTELOR.ElreVia.HostProgram
             }
             var paste = new ToolStripMenuItem("Paste", null, (s, e) => _guarded(() => Paste(node))) { Enabled = CanPaste };
             ContextMenuStrip.Items.Add(paste);
+        }
+
+        /// <summary>Starts editing the selected node's name (a click on it does not).</summary>
+        private void StartRename()
+        {
+            LabelEdit = SelectedNode != null;
+            SelectedNode?.BeginEdit();
         }
 
         private string AskName(string stDefault)

@@ -1,5 +1,6 @@
 // The main window's status fields: every registered IStatusField gets a label in the status bar,
-// shown while the field is visible; a double-click runs the field's command.
+// shown while the field is visible; the fields are read again on each tick of the window's timer
+// (a field may fill its values in the background); a double-click runs the field's command.
 using System;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core.Commands;
@@ -20,18 +21,16 @@ namespace PELTELOR.ElreVia.HostProgram
                 window.Guarded(() =>
                 {
                     var field = (IStatusField)model.CreateInstance(type);
-                    label.Width = field.Width;
-                    label.Visible = field.Visible;
-                    if (!label.Visible)
-                        return;
-                    if (field is ITextStatusField text)
+                    Read(field, label);
+                    // a field that fails is reported once and read no more
+                    EventHandler tick = null;
+                    tick = (s, e) => window.Guarded(() =>
                     {
-                        label.Text = text.Text;
-                        label.ForeColor = text.ForeColor;
-                        label.BackColor = text.BackColor;
-                    }
-                    if (field is IHasToolTip tip)
-                        label.ToolTipText = tip.ToolTipText;
+                        window.Timer.Tick -= tick;
+                        Read(field, label);
+                        window.Timer.Tick += tick;
+                    });
+                    window.Timer.Tick += tick;
                     label.DoubleClickEnabled = true;
                     label.DoubleClick += (s, e) => window.Guarded(() =>
                     {
@@ -40,6 +39,24 @@ namespace PELTELOR.ElreVia.HostProgram
                     });
                 });
             }
+        }
+
+        /// <summary>Shows the field's current values in its label.</summary>
+        private static void Read(IStatusField field, ToolStripStatusLabel label)
+        {
+            label.Width = field.Width;
+            bool bVisible = field.Visible;
+            label.Visible = bVisible;
+            if (!bVisible)
+                return;
+            if (field is ITextStatusField text)
+            {
+                label.Text = text.Text;
+                label.ForeColor = text.ForeColor;
+                label.BackColor = text.BackColor;
+            }
+            if (field is IHasToolTip tip)
+                label.ToolTipText = tip.ToolTipText;
         }
     }
 }

@@ -68,6 +68,7 @@ namespace PELTELOR.ElreVia.Core
             if (open != null)
             {
                 ActiveView = open;
+                ShowView?.Invoke(open);
                 return open;
             }
             Type t = metaObjectStub.ObjectType;

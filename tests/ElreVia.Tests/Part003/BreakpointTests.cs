@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text;
+using System.Windows.Forms;
 using ELREVIA.Online.Services;
 using PELTELOR.ElreVia.Breakpoints;
 using PELTELOR.ElreVia.Core;
@@ -152,6 +153,24 @@ namespace ElreVia.Tests.Part003
             RunHost("--run", "breakpoints", "toggle");
             Assert.Empty(BPMgr.GetBreakpoints(_appGuid));
             Assert.Empty(OnDevice.Breakpoints);
+        }
+
+        [Fact]
+        public void DebugMenuOfTheMainWindowShowsTheCommandsAfterLoginAndTogglesABreakpoint()
+        {
+            App.Logout();
+            using (MainWindow window = Host.MainWindows.Show())
+            {
+                Assert.False(Host.MainWindows.Item(window, "Toggle Breakpoint").Available);
+                App.Login();
+                OpenEditorAt(1);
+                ToolStripMenuItem toggle = Host.MainWindows.Item(window, "Toggle Breakpoint");
+                Assert.True(toggle.Available && toggle.Enabled);
+                Assert.True(Host.MainWindows.Item(window, "Step Over").Available);
+                toggle.PerformClick();
+                Assert.Equal(Line(1), BPMgr.GetBreakpoints(_appGuid).Single().Position);
+                Assert.Single(OnDevice.Breakpoints);
+            }
         }
 
         [Fact]

@@ -45,7 +45,13 @@ namespace ElreVia.Tests.Part005
             var command = new GenerateExtLibM4();
             Assert.True(command.IsVisible(false));
 
-            command.ExecuteBatch(new[] { "Path=" + stOut, "Name=CmpMotors", "C=True" });
+            using (MainWindow window = Host.MainWindows.Show())
+            {
+                command.ExecuteBatch(new[] { "Path=" + stOut, "Name=CmpMotors", "C=True" });
+                // the main window's message view shows what the command stored
+                string stCategory = "[" + new GenerateFilesMessageCategory().Text + "] ";
+                Assert.Equal(2, window.MessageView.Items.Cast<string>().Count(i => i.StartsWith(stCategory)));
+            }
 
             string m4 = File.ReadAllText(Path.Combine(stOut, "CmpMotorsItf.m4"));
             Assert.Contains("0x01020304", m4);

@@ -73,6 +73,54 @@ namespace ElreVia.Tests.Part014
         }
     
 
+        [Fact]
+        public void MainWindowPrintsAndPreviewsTheEditorOfTheSelectedTab()
+        {
+            CreateProject(true, "MainTask");
+            var messages = new System.Collections.Generic.List<string>();
+            Action<string, string> shown = (stCaption, stText) => messages.Add(stText);
+            MessageService.MessageShown += shown;
+            try
+            {
+                using (PELTELOR.ElreVia.HostProgram.MainWindow window = Host.MainWindows.Show())
+                {
+                    TaskConfigEditor editor = Open();
+                    TabPage configTab = window.Documents.SelectedTab;
+                    Func<PELTELOR.ElreVia.Core.Views.IEditorView> openTask = () => Engine.Instance.Frame.OpenEditorView(ObjectMgr.GetMetaObjectStub(Project.Handle, Find(TC + ".MainTask")), Guid.Empty, null);
+                    Control task = openTask().Control;
+                    window.Documents.SelectedTab = configTab;
+                    Assert.Same(editor, Engine.Instance.Frame.ActiveView);
+                    Host.MainWindows.Item(window, "Print").PerformClick();
+                    string stFolder = messages.Last().Substring(messages.Last().IndexOf(" written to ") + 12);
+                    Assert.Single(Directory.GetFiles(stFolder, "page*.png"));
+                    Directory.Delete(stFolder, true);
+
+                    // opening the open task editor again brings its tab to the front
+                    openTask();
+                    Assert.True(window.Documents.SelectedTab.Contains(task));
+                    window.Documents.SelectedTab = configTab;
+                    int nPages = 0;
+                    var timer = new Timer { Interval = 50 };
+                    timer.Tick += (s, e) =>
+                    {
+                        Form preview = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.Text == "Print preview");
+                        if (preview == null)
+                            return;
+                        timer.Dispose();
+                        nPages = Control<FlowLayoutPanel>(preview).Controls.OfType<PictureBox>().Count(p => p.Image.Width == 827);
+                        preview.Close();
+                    };
+                    timer.Start();
+                    Host.MainWindows.Item(window, "Print preview...").PerformClick();
+                    Assert.Equal(1, nPages);
+                }
+            }
+            finally
+            {
+                MessageService.MessageShown -= shown;
+            }
+        }
+
         private TaskConfigObject Config => Read<TaskConfigObject>(Find(TC));
 
         private string Events => string.Join(";", Config.SystemEventList.Select(e => e.Eventname + ":" + e.FunctionToCallName + ":" + e.Active));

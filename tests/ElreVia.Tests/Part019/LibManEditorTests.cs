@@ -263,6 +263,9 @@ namespace ElreVia.Tests.Part019
             // the add dialog: outside a device the Target category is hidden, in all three views
             var dialog = Shown(new AddManagedLibraryDialog(nHandle, pool));
             var view = Field<TreeTableView>(dialog.Browser, "_resultView");
+            var search = Field<ToolStripTextBox>(dialog.Browser, "_fullTextSearchTextBox");
+            // the search box takes the width the strip's other items leave free
+            Assert.Equal(search.Owner.DisplayRectangle.Width, search.Owner.Items.Cast<ToolStripItem>().Sum(i => i.Width + i.Margin.Horizontal));
             Assert.Equal(new[] { "Utilities", "Miscellaneous" }, Roots(view.Model).Select(n => n.GetValue(0)));
             Assert.Equal(new[] { "Base, 2.0.0.0" }, Enumerable.Range(0, Roots(view.Model).Last().ChildCount).Select(i => Roots(view.Model).Last().GetChild(i).GetValue(0)));
             Field<ToolStripButton>(dialog.Browser, "_listViewButton").PerformClick();

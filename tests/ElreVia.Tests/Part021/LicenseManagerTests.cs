@@ -94,6 +94,56 @@ namespace ElreVia.Tests.Part021
             }
         }
 
+        /// <summary>Has one licence that expires in five days; its containers are listed once Loaded is set.</summary>
+        private sealed class ExpiringLicenceProvider : ILicenseProvider
+        {
+            public readonly ManualResetEventSlim Loaded = new ManualResetEventSlim();
+            public bool AcceptsTarget(ILicenseContext context) => true;
+
+            public IEnumerable<ILicenseContainer> GetAllContainer(ILicenseContext context)
+            {
+                Loaded.Wait(10000);
+                return new ILicenseContainer[] { AbsentDongle() };
+            }
+
+            public IEnumerable<ILicenseInfo> GetAllLicenses(ILicenseContext context, ILicenseContainer container)
+                => new ILicenseInfo[] { new LicenseInfoWrapper(new CodeMeterLicenseInfo { Name = "A", ExpirationTime = DateTime.Now.AddDays(5) }) };
+        }
+
+        [Fact]
+        public void MainWindowShowsTheStatusFieldOnceTheLicencesAreLoadedInTheBackground()
+        {
+            Type controller = typeof(LicenseExpirationStatusField).Assembly.GetType("LicenseManager.LicenseExpirationController");
+            FieldInfo licenses = controller.GetField("_licenses", BindingFlags.Static | BindingFlags.NonPublic);
+            PropertyInfo provider = controller.GetProperty("Provider", BindingFlags.Static | BindingFlags.NonPublic);
+            object saved = provider.GetValue(null);
+            var expiring = new ExpiringLicenceProvider();
+            licenses.SetValue(null, null);
+            provider.SetValue(null, expiring);
+            try
+            {
+                using (PELTELOR.ElreVia.HostProgram.MainWindow window = Host.MainWindows.Show())
+                {
+                    // the window read the field while the load was still running
+                    expiring.Loaded.Set();
+                    Func<ToolStripStatusLabel> label = () => window.StatusBar.Items.OfType<ToolStripStatusLabel>().FirstOrDefault(l => l.Available && l.Text == "A licence expires soon");
+                    var watch = System.Diagnostics.Stopwatch.StartNew();
+                    while (label() == null && watch.ElapsedMilliseconds < 5000)
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(20);
+                    }
+                    Assert.Equal(Color.Yellow, label()?.BackColor);
+                }
+            }
+            finally
+            {
+                expiring.Loaded.Set();
+                provider.SetValue(null, saved);
+                licenses.SetValue(null, null);
+            }
+        }
+
         [Fact]
         public void CommandOpensWizardThenManagerWithNoContainers()
         {

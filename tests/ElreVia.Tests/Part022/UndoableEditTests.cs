@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.HostProgram;
@@ -71,6 +72,26 @@ namespace ElreVia.Tests.Part022
             Assert.Equal("A(B(D),C)", Shown());
             _tree.Redo();
             Assert.Equal("A(B(D),C2)", Shown());
+        }
+
+        [Fact]
+        public void MainWindowUndoesByShortcutAfterTheEditMenuWasOpenedAndSavesTheProject()
+        {
+            using (MainWindow window = Host.MainWindows.Show())
+            {
+                ProjectTreeView tree = window.Sides.Panel1.Controls.OfType<ProjectTreeView>().Single();
+                Host.MainWindows.Item(window, "Undo"); // the Edit menu, opened with nothing to undo
+                tree.Add(_folder, null, "A");
+                Host.MainWindows.Press(window, Keys.Control | Keys.Z);
+                Assert.Empty(tree.Nodes);
+                Host.MainWindows.Press(window, Keys.Control | Keys.Y);
+                Assert.Equal("A", ((ISVNode)tree.Nodes[0].Tag).Name);
+                Host.MainWindows.Item(window, "Save").PerformClick();
+            }
+            CloseAll();
+            var (rc, output, error) = RunHost("--project", PathOf("edit.project"), "--list-objects");
+            Assert.True(rc == 0, error);
+            Assert.EndsWith("A (FolderObject)\n", output.Replace("\r", ""));
         }
 
         [Fact]
