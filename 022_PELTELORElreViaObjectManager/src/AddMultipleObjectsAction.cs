@@ -17,6 +17,7 @@ namespace PELTELOR.ElreVia.ObjectManager
 			internal readonly TMultipleAdditionData Info;
 			internal SwappedObject? Obj;
 			internal Guid NewGuid = Guid.Empty;
+			internal Guid ExpectedGuid;
 			internal Guid MergeTarget = Guid.Empty;
 			internal SwappedObject? MergeTargetOriginal;
 			internal IPastedObject? PastedObject;
@@ -30,6 +31,7 @@ namespace PELTELOR.ElreVia.ObjectManager
 				SwappedObject.Set(ref Obj, data.GetObject());
 				PastedObject = data.PastedObject;
 				Index = data.Index;
+				ExpectedGuid = data.ExpectedGuid;
 			}
 
 			internal IEnumerable<SwappedObject> GetSwappedObjects()
@@ -94,6 +96,8 @@ namespace PELTELOR.ElreVia.ObjectManager
 				else if (rec.NewGuid != Guid.Empty)
 				{
 					DoRemoveObjectRecurs(_nProjectHandle, rec.NewGuid, rec.NewGuid);
+					// The next Redo adds the object back under the guid it had.
+					rec.ExpectedGuid = rec.NewGuid;
 				}
 				rec.NewGuid = Guid.Empty;
 				rec.EventArgs = null;
@@ -133,7 +137,7 @@ namespace PELTELOR.ElreVia.ObjectManager
 				{
 					TMultipleAdditionData info = rec.Info;
 					ParentInfo parentInfo = info.GetParentInfo();
-					rec.NewGuid = _objectMgr.DoAddObjectWithoutOnObjectAdded(_nProjectHandle, parentInfo, rec.Info.ExpectedGuid, rec.Obj!.GetObject(), rec.Info.Name, rec.Index, false, rec.Info.GetProperties(), rec.PastedObject, out rec.MergeTarget, out IObject original);
+					rec.NewGuid = _objectMgr.DoAddObjectWithoutOnObjectAdded(_nProjectHandle, parentInfo, rec.ExpectedGuid, rec.Obj!.GetObject(), rec.Info.Name, rec.Index, false, rec.Info.GetProperties(), rec.PastedObject, out rec.MergeTarget, out IObject original);
 					SwappedObject.Set(ref rec.MergeTargetOriginal, original);
 					if (rec.MergeTarget != Guid.Empty)
 						rec.Info.WasMerged(rec.MergeTarget);

@@ -108,6 +108,26 @@ namespace ElreVia.Tests.Part022
         }
 
         [Fact]
+        public void RedonePasteKeepsItsGuids()
+        {
+            _tree.Add(_folder, null, "A");
+            _tree.Add(_folder, Node("A"), "B");
+            _tree.Copy(Node("A"));
+            _tree.Paste(null);
+            Guid pasted = Find(_project, "A_1"), child = Find(_project, "A_1.B");
+            _tree.Move(Node("A_1.B"), null, -1);
+            _tree.Undo();
+            _tree.Undo();
+            _tree.Redo();
+            Assert.Equal(pasted, Find(_project, "A_1"));
+            Assert.Equal(child, Find(_project, "A_1.B"));
+            // The Edit menu shows the move that a Redo would repeat, and it finds its object.
+            Assert.NotNull(_tree.UndoManager.RedoDescription);
+            _tree.Redo();
+            Assert.Equal("A(B) A_1 B", Shown());
+        }
+
+        [Fact]
         public void RefusedEditsChangeNothing()
         {
             _tree.Add(_folder, null, "A");
