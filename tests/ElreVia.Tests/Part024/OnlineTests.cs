@@ -201,6 +201,10 @@ namespace ElreVia.Tests.Part024
             app.RemoveMonitoringExpression(monexp);
             app.UpdateMonitoringValues();
             Assert.Empty(((OnlineApplication)App).WatchList.GetExpressions());
+            // A watch made after the release is not forced.
+            IOnlineVarRef later = OnlineMgr.CreateWatch(varRef);
+            app.UpdateMonitoringValues();
+            Assert.False(later.Forced);
         }
 
         [Fact]

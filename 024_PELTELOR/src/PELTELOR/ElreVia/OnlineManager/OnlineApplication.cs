@@ -744,7 +744,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 
         /// <summary>
         /// The forcing event fires only if at least one expression in either list was forced or had
-        /// a prepared value. Both lists are cleared either way.
+        /// a prepared value. Both lists and both force lists are cleared either way.
         /// </summary>
         private void ReleaseForceValues_HandleReply(bool bFireEvent)
         {
@@ -760,6 +760,7 @@ namespace PELTELOR.ElreVia.OnlineManager
                 monexp.Forced = false;
                 monexp.PreparedValue = null;
             }
+            ResetForceList();
 
             // To rebuild the(Force Editor and watch editor before the standard method to fill the grids was used.)
             if (bFireEvent && OnForcingVariables != null) OnForcingVariables(this, new OnlineEventArgs2(ApplicationGuid, OnlineEventCause.ForcesReleased, null));
