@@ -72,6 +72,15 @@ namespace ElreVia.Tests.Part007
         }
 
         [Fact]
+        public void BackupOfADeviceWithoutFilesSaysThereAreNone()
+        {
+            Device.Files.Clear();
+            var (rc, _, error) = RunHost("--project", PathOf("p.project"), "--backup", "PLC", PathOf("empty.tbf"));
+            Assert.Equal(1, rc);
+            Assert.Contains(Strings.BackupAndRestore_NoFilesToBackup, error);
+        }
+
+        [Fact]
         public void RestorePutsTheFilesBackAndSetsTheBootApplication()
         {
             string stFile = Backup();
@@ -86,6 +95,19 @@ namespace ElreVia.Tests.Part007
             Assert.Equal("hello", Encoding.ASCII.GetString(Device.Files["$PlcLogic$/readme.txt"]));
             Assert.Contains("restore App", Device.RetainRequests);
             Assert.Equal("App", Device.Config["CmpApp/Application.1"]);
+        }
+
+        [Fact]
+        public void FilesLargerThanAFrameGoBothWays()
+        {
+            byte[] code = Enumerable.Range(0, 3 * Device.CommunicationBufferSize).Select(i => (byte)(i % 251)).ToArray();
+            Device.Files["$PlcLogic$/App/App.app"] = code;
+            string stFile = Backup();
+            Device.Files.Clear();
+
+            IBackupAndRestoreService service = Service();
+            service.StartRestoreToDeviceNoUI(false, true, service.GetInformationFromBackupFile(stFile));
+            Assert.Equal(code, Device.Files["$PlcLogic$/App/App.app"]);
         }
 
         [Fact]

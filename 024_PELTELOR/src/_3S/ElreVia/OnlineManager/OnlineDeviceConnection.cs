@@ -155,15 +155,15 @@ namespace PELTELOR.ElreVia.OnlineManager
 		/// <summary>True when the device reported the property at its login.</summary>
 		public bool HasProperty(TargetProperties property) => (_flags & property) == property;
 
-		/// <summary>A transfer into the file system of the stand-in device at the address.</summary>
+		/// <summary>A transfer into the file system of the device, through its file services.</summary>
 		public IFileDownload CreateFileDownload(Stream hostStream, string stDeviceFileName)
 		{
-			return new StandInFileTransfer(StandInDevice.Get(_stAddress), hostStream, stDeviceFileName);
+			return new FileTransfer(this, hostStream, stDeviceFileName);
 		}
 
 		public IFileUpload CreateFileUpload(Stream hostStream, string stDeviceFileName)
 		{
-			return new StandInFileTransfer(StandInDevice.Get(_stAddress), hostStream, stDeviceFileName);
+			return new FileTransfer(this, hostStream, stDeviceFileName);
 		}
 
 		public void Disconnect()

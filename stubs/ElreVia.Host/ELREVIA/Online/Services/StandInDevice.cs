@@ -1,13 +1,14 @@
 // Stand-in for a PLC device and its runtime (ELREVIA.Online.Services), reached through the local
 // gateway's channels. It parses the tagged service frames (the plain format of TaggedServiceWriter)
 // and answers plainly:
-//   group 1: 1 identification check, 2 login (XOR or the two-step asymmetric login), 10 session;
+//   group 1: 1 identification check (without an expected one: its own), 2 login (XOR or the
+//            two-step asymmetric login), 10 session;
 //   group 2: 1 application login, 2 logout, 3 create, 4 delete, 5/6/48 download and online change,
 //            16 start (runs to the next breakpoint), 17 stop, 18 reset, 19 set and 20 delete
-//            breakpoint, 23 status (with the halt address), 25 set next statement,
-//            32 release forces, 34 single cycle, 40/41/42 read, write and force values.
-//   group 0x1F settings, group 0x20 backup (simple backup only), group 2 0x36/0x37 save/restore retains;
-//   its files (Files) are reached in-process by part 024's online device (directory, file transfer).
+//            breakpoint, 23 status (with the halt address), 24 application list, 25 set next statement,
+//            32 release forces, 34 single cycle, 40/41/42 read, write and force values, 47 reset origin.
+//   group 8 files (in memory): 1 directory, 2 write and 3 read a file, a piece at an offset at a time;
+//   group 0x1F settings, group 0x20 backup (simple backup only), group 2 0x36/0x37 save/restore retains.
 // Its identification comes from the device object of the primary project that has its address.
 using System;
 using System.Collections.Generic;
@@ -173,10 +174,12 @@ namespace ELREVIA.Online.Services
             {
                 if (service.ServiceGroup == 1)
                     DeviceService(service, reply);
-                else if (service.ServiceGroup == 2 && !_sessions.ContainsKey(service.SessionId))
+                else if ((service.ServiceGroup == 2 || service.ServiceGroup == FileServiceGroup) && !_sessions.ContainsKey(service.SessionId))
                     Result(reply, 65407, ERROR.NoObject);
                 else if (service.ServiceGroup == 2)
                     ApplicationService(service, reply);
+                else if (service.ServiceGroup == FileServiceGroup)
+                    FileService(service, reply);
                 else
                     Result(reply, 65407, ERROR.L7UnknownCmd);
                 Save();
@@ -442,6 +445,8 @@ namespace ELREVIA.Online.Services
                 case 20: DeleteBreakpoint(service, reply); break;
                 case 25: SetNextStatement(service, reply); break;
                 case 23: ReadStatus(service, reply); break;
+                case 24: ReadApplicationList(reply); break;
+                case 47: ResetOrigin(); Result(reply, 65407, ERROR.Ok); break;
                 case 32: ReleaseForces(service, reply); break;
                 case 40: ReadValues(service, reply); break;
                 case 41:
@@ -482,6 +487,18 @@ namespace ELREVIA.Online.Services
             IDataNodeWriter own = reply.AddDataTag(4, ContentAlignment.Align40);
             own.Write(app.CodeId.ToByteArray());
             own.Write(app.DataId.ToByteArray());
+        }
+
+        private void ReadApplicationList(TaggedServiceWriter reply)
+        {
+            foreach (Application app in _applications)
+            {
+                IComplexNodeWriter entry = reply.AddComplexTag(129);
+                IDataNodeWriter name = entry.AddDataTag(16, ContentAlignment.Align40);
+                name.Write(app.Name, Encoding.ASCII);
+                name.AlignWithFillByte(0);
+                entry.AddDataTag(17, ContentAlignment.Align40).Write((ushort)app.State);
+            }
         }
 
         private void CreateApplication(IServiceReader service, TaggedServiceWriter reply)
@@ -820,6 +837,7 @@ namespace ELREVIA.Online.Services
 
         #region File system, settings, retains and backup (groups 0x1F, 0x20, 2/0x36 and 0x37)
 
+        private const ushort FileServiceGroup = 8;
         private const ushort BackupServiceGroup = 0x20;
         private const ushort SettingsServiceGroup = 0x1F;
         private const ushort SaveRetainsService = 0x36;
@@ -882,6 +900,53 @@ namespace ELREVIA.Online.Services
             }
             // group 0x20: no backup services beyond the plain file system ("simple backup"): no capability flags
             return reply;
+        }
+
+        /// <summary>
+        /// The file at the path (tag 1), from the offset (tag 3): 1 lists the directory, an entry (tag
+        /// 130) each file or subdirectory (none when it holds no file); 2 writes the piece (tag 2) there;
+        /// 3 sends the size (tag 4) and a piece of half a frame.
+        /// </summary>
+        private void FileService(ServiceReader service, TaggedServiceWriter reply)
+        {
+            Dictionary<uint, IServiceTagReader> tags = Tags(service);
+            string stPath = Text(tags, 1);
+            int nOffset = tags.TryGetValue(3, out IServiceTagReader offset) ? offset.ReadInt() : 0;
+            Files.TryGetValue(stPath, out byte[] content);
+            switch (service.ServiceId)
+            {
+                case 1:
+                    var names = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+                    foreach (KeyValuePair<string, byte[]> file in Files.Where(f => f.Key.StartsWith(stPath + "/", StringComparison.OrdinalIgnoreCase)))
+                    {
+                        string[] rest = file.Key.Substring(stPath.Length + 1).Split(new[] { '/' }, 2);
+                        if (!names.Add(rest[0]))
+                            continue;
+                        IComplexNodeWriter entry = reply.AddComplexTag(130);
+                        IDataNodeWriter name = entry.AddDataTag(1, ContentAlignment.Align40);
+                        name.Write(rest[0], Encoding.UTF8);
+                        name.AlignWithFillByte(0);
+                        entry.AddDataTag(2, ContentAlignment.Align40).Write(rest.Length > 1 ? 2u : 0u);
+                        entry.AddDataTag(3, ContentAlignment.Align40).Write(rest.Length > 1 ? 0L : file.Value.Length);
+                    }
+                    Result(reply, 65407, ERROR.Ok);
+                    break;
+                case 2:
+                    byte[] piece = tags.TryGetValue(2, out IServiceTagReader data) ? data.ReadBytes() : new byte[0];
+                    Files[stPath] = (content ?? new byte[0]).Take(nOffset).Concat(piece).ToArray();
+                    Result(reply, 65407, ERROR.Ok);
+                    break;
+                case 3:
+                    Result(reply, 65407, content == null ? ERROR.NoObject : ERROR.Ok);
+                    if (content == null)
+                        break;
+                    reply.AddDataTag(4, ContentAlignment.Align40).Write(content.Length);
+                    reply.AddDataTag(2, ContentAlignment.Align40).Write(content.Skip(nOffset).Take(CommunicationBufferSize / 2).ToArray());
+                    break;
+                default:
+                    Result(reply, 65407, ERROR.L7UnknownCmd);
+                    break;
+            }
         }
 
         private static string Text(Dictionary<uint, IServiceTagReader> tags, uint nTag)
