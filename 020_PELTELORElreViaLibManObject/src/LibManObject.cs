@@ -23,6 +23,10 @@ namespace PELTELOR.ElreVia.LibManObject
 		[StorageVersion("3.3.0.0")]
 		private Dictionary<string, string> _redirections = new Dictionary<string, string>();
 
+		[DefaultSerialization("ParameterValues")]
+		[StorageVersion("3.3.0.0")]
+		private Dictionary<string, Dictionary<string, string>> _parameterValues = new Dictionary<string, Dictionary<string, string>>();
+
 		public LibManObject()
 		{
 		}
@@ -78,6 +82,8 @@ namespace PELTELOR.ElreVia.LibManObject
 				_items = new LibManItem[0];
 			if (_redirections == null)
 				_redirections = new Dictionary<string, string>();
+			if (_parameterValues == null)
+				_parameterValues = new Dictionary<string, Dictionary<string, string>>();
 			foreach (LibManItem item in _items)
 				item.Owner = this;
 		}
@@ -250,16 +256,35 @@ namespace PELTELOR.ElreVia.LibManObject
 		}
 
 		/// <summary>
-		/// The stand-in keeps no parameter lists: every library has none.
+		/// The values set for the constants of the library's parameter lists (by "List.Constant").
 		/// </summary>
 		public Dictionary<string, PELTELOR.ElreVia.Core.LanguageModel.IExpression> GetParameterValues(string stLibrary)
 		{
-			return new Dictionary<string, PELTELOR.ElreVia.Core.LanguageModel.IExpression>();
+			var result = new Dictionary<string, PELTELOR.ElreVia.Core.LanguageModel.IExpression>();
+			if (stLibrary != null && _parameterValues.TryGetValue(stLibrary, out Dictionary<string, string> values))
+			{
+				var builder = (PELTELOR.ElreVia.Core.LanguageModel.ILanguageModelBuilder4)APEnvironment.LanguageModelMgr.CreateLanguageModelBuilder();
+				foreach (KeyValuePair<string, string> value in values)
+					result[value.Key] = builder.ParseExpression(value.Value, false);
+			}
+			return result;
 		}
 
 		public IEnumerable<string> GetAllLibrariesWithParameterValues()
 		{
-			return Enumerable.Empty<string>();
+			return _parameterValues.Keys.ToArray();
+		}
+
+		/// <summary>
+		/// Sets the values of the library's parameters (expression texts by "List.Constant"); none
+		/// removes them.
+		/// </summary>
+		public void SetParameterValues(string stLibrary, Dictionary<string, string> values)
+		{
+			if (values == null || values.Count == 0)
+				_parameterValues.Remove(stLibrary);
+			else
+				_parameterValues[stLibrary] = new Dictionary<string, string>(values);
 		}
 
 		internal void RaiseItemContentChanged(ILibManItem item)

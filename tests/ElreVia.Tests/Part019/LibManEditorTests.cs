@@ -77,6 +77,10 @@ namespace ElreVia.Tests.Part019
         /// <summary>Saves a library project (in the pool its dependencies, in its information the
         /// categories) and installs it.</summary>
         private IManagedLibrary Install(string stTitle, string stVersion, Guid[] categories = null, params string[] dependencies)
+            => Install(stTitle, stVersion, categories, null, dependencies);
+
+        /// <summary>The same, the project with a global variable list "Settings" of that declaration.</summary>
+        private IManagedLibrary Install(string stTitle, string stVersion, Guid[] categories, string stGlobals, string[] dependencies)
         {
             string stPath = Path.Combine(_folder, stTitle + "_" + stVersion + ".library");
             IProject project = Engine.Instance.Projects.CreateProject(stPath, true);
@@ -93,6 +97,8 @@ namespace ElreVia.Tests.Part019
                 foreach (string stDependency in dependencies)
                     new LibraryLoader().LoadLibrary(stDependency, project.Handle, Guid.Empty, false);
             }
+            if (stGlobals != null)
+                Projects.ObjectManager.AddObject(project.Handle, Guid.Empty, Guid.NewGuid(), new PELTELOR.ElreVia.DUTObject.DUT { Declaration = stGlobals }, "Settings", -1);
             project.Save();
             project.Close();
             return _mgr.InstallLibrary(_repo, stPath, false);
@@ -460,6 +466,366 @@ namespace ElreVia.Tests.Part019
             Assert.False(comparer.Equals(new ManagedLibManItem(UTIL), new ManagedLibManItem(UTIL) { Namespace = "Util" }));
             Assert.True(comparer.Equals(new PlaceholderLibManItem("Ph", null, Guid.Empty), new PlaceholderLibManItem("Ph", null, Guid.Empty)));
             Assert.False(comparer.Equals(new PlaceholderLibManItem("Ph", null, Guid.Empty), new PlaceholderLibManItem("Ph", BASE, Guid.Empty)));
+        }
+
+        private static void Click(Form dialog, string stButton) => Field<Button>(dialog, stButton).PerformClick();
+
+        private static void SelectRow(TreeTableView tree, Func<ITreeTableNode, bool> match)
+        {
+            tree.ExpandAll();
+            Enumerable.Range(0, tree.VisibleRowCount).Select(tree.GetNodeAtRow).First(n => match(tree.GetModelNode(n))).Selected = true;
+        }
+
+        [Fact]
+        public void Job6_PlaceholdersDialog_RedirectsAndUpdatesAsOneUndoStep_NoLibraryNameRefused()
+        {
+            Install("Base", "2.0.0.0");
+            Install("Base", "2.1.0.0");
+            Install("Util", "1.0.0.0");
+            (int nHandle, Guid app, Guid libMan) = MakeProject();
+            var loader = new LibraryLoader();
+            loader.LoadPlaceholderLibrary("BasePh", BASE, nHandle, app, Guid.Empty, false);
+            loader.LoadPlaceholderLibrary("UtilPh", "Util, 0.9.0.0 (ACME)", nHandle, app, Guid.Empty, false);
+            LibManControl editor = OpenEditor(nHandle, libMan);
+            Assert.True(Field<ToolStripButton>(editor, "_placeholdersButton").Available);
+
+            string[] rows = null;
+            WhenShown<PELTELOR.ElreVia.LibManEditor.PlaceholdersDialog.PlaceholderDialog>(d =>
+            {
+                // an unresolved placeholder is updated to the newest installed version of its library
+                var update = Field<Button>(d, "_updateButton");
+                Assert.True(update.Enabled);
+                update.PerformClick();
+                Assert.False(update.Enabled);
+                var tree = Field<TreeTableView>(d, "_tree");
+                rows = Roots(tree.Model).Select(n => string.Join("|", Enumerable.Range(0, 5).Select(n.GetValue))).ToArray();
+                SelectRow(tree, n => (string)n.GetValue(0) == "BasePh");
+                Assert.Equal(new[] { "Base, 2.1.0.0 (ACME)", BASE }, Field<ComboBox>(d, "_redirectionBox").Items.Cast<string>());
+                Field<ComboBox>(d, "_redirectionBox").Text = "no library";
+                Click(d, "_setButton");
+                Click(d, "_okButton");
+                Assert.Equal(DialogResult.None, d.DialogResult);
+                Field<ComboBox>(d, "_redirectionBox").Text = "Base, 2.1.0.0 (ACME)";
+                Click(d, "_setButton");
+                Click(d, "_okButton");
+            });
+            editor.LibManViewListener.ShowPlaceholders();
+            Assert.Equal(new[] { "BasePh|" + BASE + "|||" + BASE + " (Default)", "UtilPh|Util, 0.9.0.0 (ACME)||Util, 1.0.0.0 (ACME)|Util, 0.9.0.0 (ACME) (Default)" }, rows);
+            Assert.Contains(_messages, m => m.Contains("no library"));
+            IPlaceholderRedirection redirection = ((ILibManObject5)Read(nHandle, libMan)).PlaceholderRedirection;
+            Assert.Equal("Base, 2.1.0.0 (ACME)", redirection.GetRedirectedPlaceholderResolution("BasePh"));
+            Assert.Equal("Util, 1.0.0.0 (ACME)", redirection.GetRedirectedPlaceholderResolution("UtilPh"));
+            Assert.Equal(new[] { "BasePh = Base, 2.1.0.0 (ACME)", "UtilPh = Util, 1.0.0.0 (ACME)" }, TopNodes(editor).Select(n => Info(n).NodeText));
+
+            Projects.ObjectManager.GetUndoManager(nHandle).Undo();
+            Assert.Empty(((ILibManObject5)Read(nHandle, libMan)).PlaceholderRedirection.GetRedirectedPlaceholderNames());
+            Assert.Equal("BasePh = " + BASE, Info(TopNodes(editor)[0]).NodeText);
+        }
+
+        [Fact]
+        public void Job7_PropertiesDialog_NamespaceAndAttributesAsOneUndoStep_HintBarLeavesTheTreeFree()
+        {
+            Install("Util", "1.0.0.0");
+            (int nHandle, Guid app, Guid libMan) = MakeProject();
+            new LibraryLoader().LoadLibrary(UTIL, nHandle, app, false);
+            LibManControl editor = OpenEditor(nHandle, libMan);
+            var tree = (TreeTableView)editor.Panes[0];
+            Assert.False(Field<CaptionStyleHintPanel>(editor, "_hintPanel").Bounds.IntersectsWith(tree.Bounds));
+
+            var properties = Field<ToolStripButton>(editor, "_propertiesButton");
+            Assert.False(properties.Enabled);
+            editor.SetSelectedNodes(new[] { TopNodes(editor)[0].ItemId });
+            Assert.True(properties.Enabled);
+            WhenShown<LibraryPropertiesDialog>(d =>
+            {
+                Assert.Equal("Util", Field<TextBox>(d, "_namespaceBox").Text);
+                Field<TextBox>(d, "_namespaceBox").Text = "U2";
+                Field<CheckBox>(d, "_optionalBox").Checked = true;
+                d.DialogResult = DialogResult.OK;
+            });
+            properties.PerformClick();
+            ILibManItem item = Read(nHandle, libMan).GetAllLibraries(false).Single();
+            Assert.Equal("U2", item.Namespace);
+            Assert.True(((IExtendedLibManItemAttributes5)item).Optional);
+            Assert.Equal(LibraryState.Available, Info(Selected(editor)).State);
+
+            Projects.ObjectManager.GetUndoManager(nHandle).Undo();
+            item = Read(nHandle, libMan).GetAllLibraries(false).Single();
+            Assert.Equal("Util", item.Namespace);
+            Assert.False(((IExtendedLibManItemAttributes5)item).Optional);
+        }
+
+        [Fact]
+        public void Job8_DownloadDialog_InstallsFromTheStore_MissingOneFails_UninstallAgain_TreeReloads()
+        {
+            string stVersionFolder = Path.Combine(_folder, "store", "ACME", "Util", "1.0.0.0");
+            Directory.CreateDirectory(stVersionFolder);
+            _mgr.UninstallLibrary(_repo, Install("Util", "1.0.0.0"));
+            File.Copy(Path.Combine(_folder, "Util_1.0.0.0.library"), Path.Combine(stVersionFolder, "Util.library"));
+            File.WriteAllText(Path.Combine(stVersionFolder, "index"), "Util.library\n");
+            (int nHandle, Guid app, Guid libMan) = MakeProject();
+            new LibraryLoader().LoadLibrary(UTIL, nHandle, app, false);
+            new LibraryLoader().LoadLibrary("Missing, 1.0.0.0 (ACME)", nHandle, app, false);
+            LibManControl editor = OpenEditor(nHandle, libMan);
+            Assert.True(Field<ToolStripButton>(editor, "_downloadMissingLibrariesButton").Enabled);
+
+            Environment.SetEnvironmentVariable("ELREVIA_LIBRARY_DOWNLOAD_URL", new Uri(Path.Combine(_folder, "store")).AbsoluteUri);
+            try
+            {
+                var states = new List<string>();
+                WhenShown<LibraryDownloadDialog>(d =>
+                {
+                    var tree = Field<TreeTableView>(d, "_tree");
+                    Func<string> rows = () => string.Join(", ", Roots(tree.Model).Select(n => n.GetValue(0) + " " + n.GetValue(1) + " " + n.GetValue(2)));
+                    states.Add(rows());
+                    Click(d, "_downloadButton");
+                    states.Add(rows());
+                    Assert.Null(_mgr.FindLibrary("Missing, 1.0.0.0 (ACME)", out _));
+                    // the downloaded library is uninstalled again, then downloaded once more
+                    SelectRow(tree, n => n.GetValue(1).ToString() == UTIL);
+                    Click(d, "_uninstallButton");
+                    states.Add(rows());
+                    Assert.Null(_mgr.FindLibrary(UTIL, out _));
+                    Click(d, "_downloadButton");
+                    states.Add(rows());
+                });
+                Field<ToolStripButton>(editor, "_downloadMissingLibrariesButton").PerformClick();
+                Assert.Equal(new[]
+                {
+                    "[x] Util, 1.0.0.0 (ACME) None, [x] Missing, 1.0.0.0 (ACME) None",
+                    "[x] Util, 1.0.0.0 (ACME) Installed, [x] Missing, 1.0.0.0 (ACME) DownloadingFailed",
+                    "[x] Util, 1.0.0.0 (ACME) None, [x] Missing, 1.0.0.0 (ACME) DownloadingFailed",
+                    "[x] Util, 1.0.0.0 (ACME) Installed, [x] Missing, 1.0.0.0 (ACME) DownloadingFailed",
+                }, states);
+                Assert.NotNull(_mgr.GetLibrary(_repo, UTIL));
+                Assert.Equal(new[] { LibraryState.Unavailable, LibraryState.Available }, TopNodes(editor).Select(n => Info(n).State).ToArray());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ELREVIA_LIBRARY_DOWNLOAD_URL", null);
+            }
+        }
+
+        [Fact]
+        public void Job9_SummaryDialog_ListsWhereEachLibraryIsUsed_ShowOccurrencesSelectsIt()
+        {
+            Install("Base", "2.0.0.0");
+            Install("Util", "1.0.0.0", null, BASE);
+            (int nHandle, Guid app, Guid libMan) = MakeProject();
+            new LibraryLoader().LoadLibrary(UTIL, nHandle, app, false);
+            new LibraryLoader().LoadLibrary(BASE, nHandle, app, false);
+            LibManControl editor = OpenEditor(nHandle, libMan);
+
+            string[] rows = null;
+            WhenShown<PELTELOR.ElreVia.LibManEditor.LibraryFinder.LibraryFinderDialog>(d =>
+            {
+                var tree = Field<TreeTableView>(d, "_tree");
+                tree.ExpandAll();
+                rows = Enumerable.Range(0, tree.VisibleRowCount).Select(i => tree.GetModelNode(tree.GetNodeAtRow(i))).Select(n => n.GetValue(0) + " | " + n.GetValue(1)).ToArray();
+                SelectRow(tree, n => n.Parent != null && (string)n.GetValue(0) == "Util, 1.0.0.0 (ACME)");
+                Click(d, "_showButton");
+            });
+            Field<ToolStripButton>(editor, "_summaryButton").PerformClick();
+            Assert.Equal(new[]
+            {
+                BASE + " | 2", UTIL + " | " + UTIL + " > " + BASE, Strings.LibraryManagerItself + " | " + BASE,
+                UTIL + " | 1", Strings.LibraryManagerItself + " | " + UTIL,
+            }, rows);
+            LibraryTreeNode selected = Selected(editor);
+            Assert.Equal(BASE, Info(selected).DisplayName);
+            Assert.Equal(UTIL, Info((LibraryTreeNode)selected.Parent).DisplayName);
+        }
+
+        private const string PAR = "Par, 1.0.0.0 (ACME)";
+        private const string GLOBALS = "VAR_GLOBAL CONSTANT\n  nSize : INT := 10; // buffer size\n  sName : STRING := 'abc';\nEND_VAR\nVAR_GLOBAL\n  nCounter : INT;\nEND_VAR\n";
+
+        private static string[] Rows(TreeTableView tree, int nColumns)
+        {
+            tree.ExpandAll();
+            return Enumerable.Range(0, tree.VisibleRowCount).Select(i => tree.GetModelNode(tree.GetNodeAtRow(i)))
+                .Select(n => string.Join("|", Enumerable.Range(0, nColumns).Select(n.GetValue))).ToArray();
+        }
+
+        private static Dictionary<string, string> ParameterValues(int nHandle, Guid libMan)
+            => ((ILibManObject11)Read(nHandle, libMan)).GetParameterValues(PAR).ToDictionary(v => v.Key, v => v.Value.ToString());
+
+        [Fact]
+        public void Job10_ParametersDialog_ConstantsOfTheParameterLists_EditResetAsUndoSteps_InvalidValueRefused()
+        {
+            Install("Par", "1.0.0.0", null, GLOBALS, new string[0]);
+            Install("Util", "1.0.0.0");
+            (int nHandle, Guid app, Guid libMan) = MakeProject();
+            new LibraryLoader().LoadLibrary(PAR, nHandle, app, false);
+            new LibraryLoader().LoadLibrary(UTIL, nHandle, app, false);
+            LibManControl editor = OpenEditor(nHandle, libMan);
+
+            string[] rows = null, documentation = null;
+            WhenShown<PELTELOR.ElreVia.LibManEditor.LibraryParameters.LibraryParameterDialog>(d =>
+            {
+                var tree = Field<TreeTableView>(d, "_tree");
+                rows = Rows(tree, 4);
+                SelectRow(tree, n => (string)n.GetValue(0) == "nSize");
+                documentation = Field<TextBox>(d, "_documentation").Lines;
+                Assert.Equal("10", Field<TextBox>(d, "_valueBox").Text);
+                Field<TextBox>(d, "_valueBox").Text = "1 +";
+                Click(d, "_setButton");
+                Click(d, "_okButton");
+                Assert.Equal(DialogResult.None, d.DialogResult);
+                Field<TextBox>(d, "_valueBox").Text = "20";
+                Click(d, "_setButton");
+                Click(d, "_okButton");
+            });
+            Field<ToolStripButton>(editor, "_parametersButton").PerformClick();
+            Assert.Equal(new[] { PAR + "|||", "Settings|||", "nSize|INT|10|10", "sName|STRING|'abc'|'abc'" }, rows);
+            Assert.Equal("nSize : INT := 10  // buffer size", documentation[1]);
+            Assert.Contains(_messages, m => m.Contains("1 +"));
+            Assert.Equal(new Dictionary<string, string> { { "Settings.nSize", "20" } }, ParameterValues(nHandle, libMan));
+
+            // the stored value is shown; reset gives the default value back, which removes it
+            WhenShown<PELTELOR.ElreVia.LibManEditor.LibraryParameters.LibraryParameterDialog>(d =>
+            {
+                var tree = Field<TreeTableView>(d, "_tree");
+                rows = Rows(tree, 4);
+                SelectRow(tree, n => (string)n.GetValue(0) == "Settings");
+                Click(d, "_resetButton");
+                Click(d, "_okButton");
+            });
+            editor.LibManViewListener.ShowParameterDialog();
+            Assert.Equal("nSize|INT|20|10", rows[2]);
+            Assert.Empty(ParameterValues(nHandle, libMan));
+            IUndoManager undo = Projects.ObjectManager.GetUndoManager(nHandle);
+            undo.Undo();
+            Assert.Equal(new Dictionary<string, string> { { "Settings.nSize", "20" } }, ParameterValues(nHandle, libMan));
+            undo.Undo();
+            Assert.Empty(ParameterValues(nHandle, libMan));
+        }
+
+        /// <summary>Requires the placeholder BasePh at Base 2.1 for every POU.</summary>
+        private sealed class PlaceholderConsumer : IRequiredLibraryConsumer
+        {
+            public string Consumer => "Test";
+            public Type ManagedObjectType => typeof(PELTELOR.ElreVia.POUObject.IPOUObject);
+            public IEnumerable<IRequiredLibrary> RequiredLibraries => new IRequiredLibrary[] { new RequiredPlaceholderLibrary { Placeholder = "BasePh", DefaultResolution = "Base, 2.1.0.0 (ACME)" } };
+        }
+
+        [Fact]
+        public void TooOldResolutions_AreRedirectedToTheNewestVersionFromThePlaceholdersDialog()
+        {
+            Install("Base", "2.0.0.0");
+            Install("Base", "2.1.0.0");
+            (int nHandle, Guid app, Guid libMan) = MakeProject();
+            new LibraryLoader().LoadPlaceholderLibrary("BasePh", BASE, nHandle, app, Guid.Empty, false);
+            Projects.Add(nHandle, "POU", "Dev.Plc.App", "P");
+            LibManControl editor = OpenEditor(nHandle, libMan);
+
+            // the system instance is told of the consumer as it would learn it at the start
+            object provider = PELTELOR.ElreVia.Core.ComponentModel.ComponentModel.Singleton.GetSharedInstance(typeof(RequiredLibraryProviderSystemInstance));
+            FieldInfo consumers = provider.GetType().GetField("_requiredLibraryConsumers", BindingFlags.NonPublic | BindingFlags.Instance);
+            FieldInfo initialized = provider.GetType().GetField("_bInitialized", BindingFlags.NonPublic | BindingFlags.Instance);
+            object oldConsumers = consumers.GetValue(provider), oldInitialized = initialized.GetValue(provider);
+            consumers.SetValue(provider, new IRequiredLibraryConsumer[] { new PlaceholderConsumer() });
+            initialized.SetValue(provider, true);
+            try
+            {
+                string[] tooOld = null, placeholders = null;
+                WhenShown<PELTELOR.ElreVia.LibManEditor.PlaceholdersDialog.PlaceholderDialog>(d =>
+                {
+                    WhenShown<PELTELOR.ElreVia.LibManEditor.Placeholder.RequiredLibraries.TooOldPlaceholderResolutionsDialog>(t =>
+                    {
+                        Click(t, "_newestButton");
+                        tooOld = Rows(Field<TreeTableView>(t, "_tree"), 4);
+                        Click(t, "_okButton");
+                    });
+                    Click(d, "_tooOldButton");
+                    placeholders = Rows(Field<TreeTableView>(d, "_tree"), 4);
+                    Assert.False(Field<Button>(d, "_tooOldButton").Enabled);
+                });
+                editor.LibManViewListener.ShowPlaceholders();
+                Assert.Equal(new[] { "BasePh|2.0.0.0|2.1.0.0|Base, 2.1.0.0 (ACME)" }, tooOld);
+                Assert.Equal(new[] { "BasePh|" + BASE + "||Base, 2.1.0.0 (ACME)" }, placeholders);
+                Assert.Equal("Base, 2.1.0.0 (ACME)", ((ILibManObject5)Read(nHandle, libMan)).PlaceholderRedirection.GetRedirectedPlaceholderResolution("BasePh"));
+            }
+            finally
+            {
+                consumers.SetValue(provider, oldConsumers);
+                initialized.SetValue(provider, oldInitialized);
+            }
+        }
+
+        /// <summary>The calls of the parameter model to its view: dialogs answered, the import summary kept.</summary>
+        private sealed class ParameterView : PELTELOR.ElreVia.LibManEditor.LibraryParameters.ILibraryParameterModelListener
+        {
+            public string Folder;
+            public string[] Issues;
+            public PELTELOR.ElreVia.LibManEditor.LibraryParameters.LibraryParameterTreeTableModel Model;
+            public void SetTableModel(PELTELOR.ElreVia.LibManEditor.LibraryParameters.LibraryParameterTreeTableModel tableModel) => Model = tableModel;
+            public void SetEnabled(PELTELOR.ElreVia.LibManEditor.LibraryParameters.EEditorPosition eEditorPosition, bool bEnable) { }
+            public void ShowDocumentation(SignatureOrPropertyInfo signatureInfo, bool bVerifiedLib, Guid gdApplication) { }
+            public bool DisplayExportSelectionDialog(Form dialog) => true;
+            public bool DisplayFolderBrowserDialog(out string stSelectedFolder) { stSelectedFolder = Folder; return true; }
+            public void DisplayImportSummaryDialog(Form dialog) => Issues = ((PELTELOR.ElreVia.LibManEditor.LibraryParameters.Import.ImportSummaryDialog)dialog).Issues.ToArray();
+            public void SetFrameCursor(Cursor cursor) { }
+            public void SelectNode(ITreeTableNode node) { }
+        }
+
+        [Fact]
+        public void Parameters_ExportedFileImportsAgain_LinesThatDoNotFitAreSummed()
+        {
+            Install("Par", "1.0.0.0", null, GLOBALS, new string[0]);
+            (int nHandle, Guid app, Guid libMan) = MakeProject();
+            new LibraryLoader().LoadLibrary(PAR, nHandle, app, false);
+            LibManControl editor = OpenEditor(nHandle, libMan);
+            var view = new ParameterView { Folder = _folder };
+            var parameters = new PELTELOR.ElreVia.LibManEditor.LibraryParameters.LibraryParameterController(view);
+            parameters.Initialize(new ProgressCallback(), editor, Read(nHandle, libMan));
+            Func<ITreeTableNode, string> value = n => (string)n.GetValue(2);
+            ITreeTableNode[] constants = { Roots(view.Model).Single().GetChild(0).GetChild(0), Roots(view.Model).Single().GetChild(0).GetChild(1) };
+            constants[0].SetValue(2, "30");
+            parameters.Export();
+            string stFile = Path.Combine(_folder, "Par.csv");
+            Assert.Equal(new[] { "Settings;nSize;INT;30", "Settings;sName;STRING;'abc'" }, File.ReadAllLines(stFile));
+
+            File.AppendAllLines(stFile, new[] { "Settings;sName;STRING;'x;y'", "Other;nSize;INT;1", "Settings;nOther;INT;1", "Settings;nSize;DINT;5", "Settings;nSize" });
+            File.WriteAllText(Path.Combine(_folder, "empty.csv"), "\n");
+            constants[0].SetValue(2, "");
+            parameters.Import(new[] { stFile, Path.Combine(_folder, "empty.csv"), Path.Combine(_folder, "none.csv") });
+            Assert.Equal(new[] { "30", "'x;y'" }, constants.Select(value));
+            Assert.Equal(new[]
+            {
+                stFile + ":4 ParameterlistNotFound", stFile + ":5 VariableNotFound", stFile + ":6 UnexpectedType", stFile + ":7 UnexpectedNumberOfColumns",
+                Path.Combine(_folder, "empty.csv") + ":0 EmptyFile", Path.Combine(_folder, "none.csv") + ":0 Exception",
+            }, view.Issues);
+            Assert.True(parameters.CanCloseDialog() && parameters.ApplyChanges());
+            Assert.Equal(new Dictionary<string, string> { { "Settings.nSize", "30" }, { "Settings.sName", "'x;y'" } }, ParameterValues(nHandle, libMan));
+        }
+
+        /// <summary>The calls of the download model to its view; a progress report cancels the download.</summary>
+        private sealed class DownloadView : PELTELOR.ElreVia.LibManEditor.ILibraryDownloadModelListener
+        {
+            public LibraryDownloadController Controller;
+            public readonly Dictionary<PELTELOR.ElreVia.LibManEditor.EEditorPosition, bool> Enabled = new Dictionary<PELTELOR.ElreVia.LibManEditor.EEditorPosition, bool>();
+            public LibraryDownloadTreeModel Model;
+            public void SetTableModel(LibraryDownloadTreeModel tableModel) => Model = tableModel;
+            public void SetEnabled(PELTELOR.ElreVia.LibManEditor.EEditorPosition eEditorPosition, bool bEnable) => Enabled[eEditorPosition] = bEnable;
+            public void SetVisible(PELTELOR.ElreVia.LibManEditor.EEditorPosition eEditorPosition, bool bVisible) { }
+            public void TaskProgress(int iProgress) { }
+            public void TaskProgress(int iValue, int iMinimum, int iMaximum) => Controller.CancelDownload();
+            public void EnsureVisible(ITreeTableNode node) { }
+        }
+
+        [Fact]
+        public void Download_CancelledBeforeTheFirstLibrary_AllEndCancelled_NothingInstalled()
+        {
+            (int nHandle, Guid app, Guid libMan) = MakeProject();
+            var view = new DownloadView();
+            view.Controller = new LibraryDownloadController(view);
+            var items = new[] { new LibraryDownloadItem { Title = "Util", Version = "1.0.0.0", Company = "ACME" }, new LibraryDownloadItem { Title = "Io", Version = "*", Company = "ACME" } };
+            view.Controller.Initialize(items, nHandle, libMan);
+            view.Controller.DownloadMissingLibrariesCompoundAction();
+            Assert.Equal(new[] { "Cancelled", "Cancelled" }, Roots(view.Model).Select(n => n.GetValue(2).ToString()));
+            Assert.Null(_mgr.FindLibrary(UTIL, out _));
+            Assert.True(view.Enabled[PELTELOR.ElreVia.LibManEditor.EEditorPosition.StartDownload]);
+            Assert.False(view.Enabled[PELTELOR.ElreVia.LibManEditor.EEditorPosition.CancelDownload]);
         }
     }
 }

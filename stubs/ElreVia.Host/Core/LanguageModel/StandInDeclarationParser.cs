@@ -1,6 +1,7 @@
 // Stand-in compiler: parses the ST declaration of a POU (PROGRAM, FUNCTION_BLOCK, FUNCTION,
 // METHOD, INTERFACE header), a data type (TYPE ... STRUCT / enumeration / alias) or a variable
-// list (VAR_GLOBAL) into a signature with its variables, attributes, comments and positions.
+// list (VAR_GLOBAL) into a signature with its variables (those of a CONSTANT block flagged),
+// attributes, comments and positions.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -29,6 +30,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             string pendingComment = null;
             bool headerSeen = false;
             VarFlag? block = null;
+            bool constant = false;
             int i = 0;
             while (i < all.Count)
             {
@@ -101,7 +103,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                             block = up == "VAR_INPUT" ? VarFlag.VARFLAG_INPUT : up == "VAR_OUTPUT" ? VarFlag.VARFLAG_RETVAL : up == "VAR_IN_OUT" ? VarFlag.VARFLAG_VARINOUT
                                 : up == "VAR_GLOBAL" ? VarFlag.VARFLAG_GLOBAL : up == "VAR_TEMP" ? VarFlag.VARFLAG_TEMP : up == "VAR_STAT" ? VarFlag.VARFLAG_STAT : VarFlag.VARFLAG_LOCAL;
                             i++;
-                            while (i < all.Count && all[i].Id == StandInLexer.Keyword && all[i].Text.ToUpperInvariant() != "END_VAR") i++; // CONSTANT, RETAIN...
+                            for (constant = false; i < all.Count && all[i].Id == StandInLexer.Keyword && all[i].Text.ToUpperInvariant() != "END_VAR"; i++) // CONSTANT, RETAIN...
+                                constant |= all[i].Text.ToUpperInvariant() == "CONSTANT";
                             continue;
                     }
                     i++;
@@ -113,7 +116,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     i++;
                     continue;
                 }
+                int declared = sig.Variables.Count;
                 i = ParseDeclaration(text, all, i, sig, block.Value, pendingAttributes, ref pendingComment, context, projectHandle, objectGuid, positionBase);
+                if (constant)
+                    sig.Variables.Skip(declared).ToList().ForEach(v => v.Flags.Add(VarFlag.ConstVar));
             }
             return sig;
         }

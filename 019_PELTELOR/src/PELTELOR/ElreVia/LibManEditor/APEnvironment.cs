@@ -66,6 +66,13 @@ namespace PELTELOR.ElreVia.LibManEditor
 
         public static ILibraryDownloadItem CreateLibraryDownloadItem() => s_bag.Value.LibraryDownloadItemProvider.Create();
 
+        public static ILibraryDownloadManager LibraryDownloadManager => s_bag.Value.LibraryDownloadManagerProvider.Value;
+
+        /// <summary>
+        /// The provider of the libraries that objects require, or null if none is registered.
+        /// </summary>
+        public static IRequiredLibraryProvider2 RequiredLibraryProviderOrNull => s_bag.Value.RequiredLibraryProviderProvider.Value;
+
         private static readonly Lazy<DependencyBag> s_bag = new Lazy<DependencyBag>(() => new DependencyBag());
     }
 }

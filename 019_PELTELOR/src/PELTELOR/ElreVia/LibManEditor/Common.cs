@@ -75,6 +75,17 @@ namespace PELTELOR.ElreVia.LibManEditor
             return stDisplayName != null && InternalDisplayNameParser.ParseDisplayName(stDisplayName, out stName, out version, out stCompany);
         }
 
+        /// <summary>
+        /// The newest installed version of the library the display name names (same title and
+        /// company), or null.
+        /// </summary>
+        internal static IManagedLibrary FindNewestLibrary(string stDisplayName)
+        {
+            if (!ParseDisplayName(stDisplayName, out string stName, out _, out string stCompany))
+                return null;
+            return APEnvironment.ManagedLibraryMgr.FindLibrary(stName + ", * (" + stCompany + ")", out _);
+        }
+
         internal static string NormalizePath(string stPath)
         {
             return string.IsNullOrEmpty(stPath) ? stPath : Path.GetFullPath(stPath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);

@@ -78,5 +78,11 @@ namespace PELTELOR.ElreVia.LibManEditor
 
         [InjectSingleInstance(Shared = false, Optional = false)]
         public ISingleInstanceProvider<ILibraryDownloadItem> LibraryDownloadItemProvider { get; private set; }
+
+        [InjectSingleInstance(Shared = true, Optional = false)]
+        public ISharedSingleInstanceProvider<ILibraryDownloadManager> LibraryDownloadManagerProvider { get; private set; }
+
+        [InjectSingleInstance(Shared = true, Optional = true)]
+        public ISharedSingleInstanceProvider<IRequiredLibraryProvider2> RequiredLibraryProviderProvider { get; private set; }
     }
 }

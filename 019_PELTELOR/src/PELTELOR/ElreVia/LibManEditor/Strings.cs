@@ -29,23 +29,73 @@ namespace PELTELOR.ElreVia.LibManEditor
 
 		internal static string AllManagedLibrariesRepositoryText => ResourceManager.GetString("AllManagedLibrariesRepositoryText", Culture);
 
+		internal static string AttributeHideWhenReferencedAsDependency => ResourceManager.GetString("AttributeHideWhenReferencedAsDependency", Culture);
+
+		internal static string AttributeLinkAllContent => ResourceManager.GetString("AttributeLinkAllContent", Culture);
+
+		internal static string AttributeOptional => ResourceManager.GetString("AttributeOptional", Culture);
+
+		internal static string AttributePublishSymbolsInContainer => ResourceManager.GetString("AttributePublishSymbolsInContainer", Culture);
+
+		internal static string AttributeQualifiedOnly => ResourceManager.GetString("AttributeQualifiedOnly", Culture);
+
+		internal static string AttributeSystemLibrary => ResourceManager.GetString("AttributeSystemLibrary", Culture);
+
 		internal static string Cancel => ResourceManager.GetString("Cancel", Culture);
+
+		internal static string CancelDownload => ResourceManager.GetString("CancelDownload", Culture);
 
 		internal static string CategoryMiscellaneous => ResourceManager.GetString("CategoryMiscellaneous", Culture);
 
 		internal static string CertificateIsExpired_Hint => ResourceManager.GetString("CertificateIsExpired_Hint", Culture);
 
+		internal static string CheckUncheck => ResourceManager.GetString("CheckUncheck", Culture);
+
 		internal static string Close => ResourceManager.GetString("Close", Culture);
 
 		internal static string ColumnCompany => ResourceManager.GetString("ColumnCompany", Culture);
 
+		internal static string ColumnDefaultValue => ResourceManager.GetString("ColumnDefaultValue", Culture);
+
+		internal static string ColumnDeviceResolution => ResourceManager.GetString("ColumnDeviceResolution", Culture);
+
+		internal static string ColumnDownload => ResourceManager.GetString("ColumnDownload", Culture);
+
+		internal static string ColumnEffectiveResolution => ResourceManager.GetString("ColumnEffectiveResolution", Culture);
+
 		internal static string ColumnEffectiveVersion => ResourceManager.GetString("ColumnEffectiveVersion", Culture);
+
+		internal static string ColumnExport => ResourceManager.GetString("ColumnExport", Culture);
+
+		internal static string ColumnFile => ResourceManager.GetString("ColumnFile", Culture);
+
+		internal static string ColumnIssue => ResourceManager.GetString("ColumnIssue", Culture);
 
 		internal static string ColumnLibrary => ResourceManager.GetString("ColumnLibrary", Culture);
 
+		internal static string ColumnLine => ResourceManager.GetString("ColumnLine", Culture);
+
+		internal static string ColumnName => ResourceManager.GetString("ColumnName", Culture);
+
 		internal static string ColumnNamespace => ResourceManager.GetString("ColumnNamespace", Culture);
 
+		internal static string ColumnNewResolution => ResourceManager.GetString("ColumnNewResolution", Culture);
+
+		internal static string ColumnState => ResourceManager.GetString("ColumnState", Culture);
+
+		internal static string ColumnText => ResourceManager.GetString("ColumnText", Culture);
+
+		internal static string ColumnType => ResourceManager.GetString("ColumnType", Culture);
+
+		internal static string ColumnUsedBy => ResourceManager.GetString("ColumnUsedBy", Culture);
+
+		internal static string ColumnValue => ResourceManager.GetString("ColumnValue", Culture);
+
 		internal static string ColumnVersion => ResourceManager.GetString("ColumnVersion", Culture);
+
+		internal static string ColumnVersionInUse => ResourceManager.GetString("ColumnVersionInUse", Culture);
+
+		internal static string ColumnVersionRequired => ResourceManager.GetString("ColumnVersionRequired", Culture);
 
 		internal static string DeleteLibrariesPrompt => ResourceManager.GetString("DeleteLibrariesPrompt", Culture);
 
@@ -83,11 +133,17 @@ namespace PELTELOR.ElreVia.LibManEditor
 
 		internal static string DiffRedirection => ResourceManager.GetString("DiffRedirection", Culture);
 
+		internal static string DownloadMissingLibrariesCaption => ResourceManager.GetString("DownloadMissingLibrariesCaption", Culture);
+
 		internal static string EditLocationsDialogCaption => ResourceManager.GetString("EditLocationsDialogCaption", Culture);
 
 		internal static string ExpiredTSACertificate_Hint => ResourceManager.GetString("ExpiredTSACertificate_Hint", Culture);
 
 		internal static string ExplicitlyRedirected => ResourceManager.GetString("ExplicitlyRedirected", Culture);
+
+		internal static string Export => ResourceManager.GetString("Export", Culture);
+
+		internal static string ExportParametersCaption => ResourceManager.GetString("ExportParametersCaption", Culture);
 
 		internal static string FindLibraryDialogCaption => ResourceManager.GetString("FindLibraryDialogCaption", Culture);
 
@@ -113,9 +169,19 @@ namespace PELTELOR.ElreVia.LibManEditor
 
 		internal static string IconExplanationUnsigned => ResourceManager.GetString("IconExplanationUnsigned", Culture);
 
+		internal static string Import => ResourceManager.GetString("Import", Culture);
+
+		internal static string ImportSummaryCaption => ResourceManager.GetString("ImportSummaryCaption", Culture);
+
+		internal static string InvalidParameterValue => ResourceManager.GetString("InvalidParameterValue", Culture);
+
+		internal static string InvalidPlaceholderResolution => ResourceManager.GetString("InvalidPlaceholderResolution", Culture);
+
 		internal static string LibManEditorName => ResourceManager.GetString("LibManEditorName", Culture);
 
 		internal static string LibraryFileFilter => ResourceManager.GetString("LibraryFileFilter", Culture);
+
+		internal static string LibraryManagerItself => ResourceManager.GetString("LibraryManagerItself", Culture);
 
 		internal static string LibraryRepositoryCommandDescription => ResourceManager.GetString("LibraryRepositoryCommandDescription", Culture);
 
@@ -145,11 +211,19 @@ namespace PELTELOR.ElreVia.LibManEditor
 
 		internal static string NoLibraryManagerEditor => ResourceManager.GetString("NoLibraryManagerEditor", Culture);
 
+		internal static string NoLibraryParameters => ResourceManager.GetString("NoLibraryParameters", Culture);
+
 		internal static string NotInstalledSuffix => ResourceManager.GetString("NotInstalledSuffix", Culture);
 
 		internal static string OK => ResourceManager.GetString("OK", Culture);
 
+		internal static string ParameterFileFilter => ResourceManager.GetString("ParameterFileFilter", Culture);
+
+		internal static string ParametersDialogCaption => ResourceManager.GetString("ParametersDialogCaption", Culture);
+
 		internal static string ParamListInPool => ResourceManager.GetString("ParamListInPool", Culture);
+
+		internal static string PlaceholdersDialogCaption => ResourceManager.GetString("PlaceholdersDialogCaption", Culture);
 
 		internal static string ProfileCompilerVersion => ResourceManager.GetString("ProfileCompilerVersion", Culture);
 
@@ -159,11 +233,17 @@ namespace PELTELOR.ElreVia.LibManEditor
 
 		internal static string ProfilesDialogCaption => ResourceManager.GetString("ProfilesDialogCaption", Culture);
 
+		internal static string PropertiesDialogCaption => ResourceManager.GetString("PropertiesDialogCaption", Culture);
+
+		internal static string ReadingLibraryParameters => ResourceManager.GetString("ReadingLibraryParameters", Culture);
+
 		internal static string RemoveLibrariesPrompt => ResourceManager.GetString("RemoveLibrariesPrompt", Culture);
 
 		internal static string RemoveLibraryPrompt => ResourceManager.GetString("RemoveLibraryPrompt", Culture);
 
 		internal static string RemoveLocation => ResourceManager.GetString("RemoveLocation", Culture);
+
+		internal static string Reset => ResourceManager.GetString("Reset", Culture);
 
 		internal static string ResolutionInDevice => ResourceManager.GetString("ResolutionInDevice", Culture);
 
@@ -177,13 +257,37 @@ namespace PELTELOR.ElreVia.LibManEditor
 
 		internal static string SelectingLibrariesProgress => ResourceManager.GetString("SelectingLibrariesProgress", Culture);
 
+		internal static string SetAllToNewest => ResourceManager.GetString("SetAllToNewest", Culture);
+
+		internal static string SetValue => ResourceManager.GetString("SetValue", Culture);
+
+		internal static string ShowOccurrences => ResourceManager.GetString("ShowOccurrences", Culture);
+
+		internal static string SignedLibrary => ResourceManager.GetString("SignedLibrary", Culture);
+
+		internal static string StartDownload => ResourceManager.GetString("StartDownload", Culture);
+
+		internal static string SummaryDialogCaption => ResourceManager.GetString("SummaryDialogCaption", Culture);
+
 		internal static string SystemRepositoryNotRemovable => ResourceManager.GetString("SystemRepositoryNotRemovable", Culture);
+
+		internal static string TooOldResolutions => ResourceManager.GetString("TooOldResolutions", Culture);
 
 		internal static string UndoAddLibrary => ResourceManager.GetString("UndoAddLibrary", Culture);
 
+		internal static string UndoChangeParameters => ResourceManager.GetString("UndoChangeParameters", Culture);
+
+		internal static string UndoChangePlaceholders => ResourceManager.GetString("UndoChangePlaceholders", Culture);
+
+		internal static string UndoChangeProperties => ResourceManager.GetString("UndoChangeProperties", Culture);
+
 		internal static string UndoDeleteLibrary => ResourceManager.GetString("UndoDeleteLibrary", Culture);
 
+		internal static string Uninstall => ResourceManager.GetString("Uninstall", Culture);
+
 		internal static string UntrustedSelfSignedCertificate_Hint => ResourceManager.GetString("UntrustedSelfSignedCertificate_Hint", Culture);
+
+		internal static string UpdatePlaceholders => ResourceManager.GetString("UpdatePlaceholders", Culture);
 
 		internal static System.Drawing.Bitmap AddLibrary => (System.Drawing.Bitmap)ResourceManager.GetObject("AddLibrary", Culture);
 

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.LibManEditor.AddManagedLibrary;
+using PELTELOR.ElreVia.LibManEditor.Placeholder;
 using PELTELOR.ElreVia.LibManObject;
 
 namespace PELTELOR.ElreVia.LibManEditor.LibManCtrl
@@ -76,6 +78,112 @@ namespace PELTELOR.ElreVia.LibManEditor.LibManCtrl
                 : _performer.DoAddManagedLibrary(_nItemId, _deletedItem.Name, _deletedItem.Namespace, attributes, null, false);
             return new[] { nId };
         }
+
+        public bool Merge(IUndoableAction action) => false;
+    }
+
+    /// <summary>
+    /// Sets the namespace and the extended attributes of an item; undo sets the former ones.
+    /// </summary>
+    internal class ChangeLibraryPropertiesAction : IUndoableAction
+    {
+        private readonly ILibManUndoRedoPerformer _performer;
+        private readonly long _nItemId;
+        private string _stNamespace;
+        private ExtendedLibManItemAttributes _attributes;
+
+        internal ChangeLibraryPropertiesAction(ILibManUndoRedoPerformer performer, long nItemId, string stNamespace, ExtendedLibManItemAttributes attributes)
+        {
+            _performer = performer;
+            _nItemId = nItemId;
+            _stNamespace = stNamespace;
+            _attributes = attributes;
+        }
+
+        public string Description => Strings.UndoChangeProperties;
+
+        /// <summary>
+        /// Sets the values kept and keeps the ones replaced, for the next call.
+        /// </summary>
+        private object Swap()
+        {
+            _stNamespace = _performer.DoChangeNamespace(_nItemId, _stNamespace);
+            _performer.DoChangeExtendedAttributes(_nItemId, _attributes, out _attributes);
+            return new[] { _nItemId };
+        }
+
+        public object Redo() => Swap();
+
+        public object Undo() => Swap();
+
+        public bool Merge(IUndoableAction action) => false;
+    }
+
+    /// <summary>
+    /// Changes the placeholder redirections of the library manager; undo sets the former ones.
+    /// </summary>
+    internal class ChangePlaceholderRedirectionAction : IUndoableAction
+    {
+        private readonly LibManUndoRedoPerformer _performer;
+        private readonly GenericPlaceholderRedirectionModifyingAction _action;
+        private Dictionary<string, string> _oldRedirections;
+
+        internal ChangePlaceholderRedirectionAction(LibManUndoRedoPerformer performer, GenericPlaceholderRedirectionModifyingAction action)
+        {
+            _performer = performer;
+            _action = action;
+        }
+
+        public string Description => Strings.UndoChangePlaceholders;
+
+        public object Redo()
+        {
+            _oldRedirections = _performer.DoChangePlaceholderRedirection(_action);
+            return new long[0];
+        }
+
+        public object Undo()
+        {
+            _performer.DoChangePlaceholderRedirection((lmo, redirection) =>
+            {
+                foreach (string stName in redirection.GetRedirectedPlaceholderNames())
+                    redirection.SetRedirectedPlaceholderResolution(stName, null);
+                foreach (KeyValuePair<string, string> entry in _oldRedirections)
+                    redirection.SetRedirectedPlaceholderResolution(entry.Key, entry.Value);
+                return true;
+            });
+            return new long[0];
+        }
+
+        public bool Merge(IUndoableAction action) => false;
+    }
+
+    /// <summary>
+    /// Sets the parameter values of libraries (by library, the expression texts by parameter);
+    /// undo sets the former ones.
+    /// </summary>
+    internal class ChangeLibraryParametersAction : IUndoableAction
+    {
+        private readonly LibManUndoRedoPerformer _performer;
+        private Dictionary<string, Dictionary<string, string>> _values;
+
+        internal ChangeLibraryParametersAction(LibManUndoRedoPerformer performer, Dictionary<string, Dictionary<string, string>> values)
+        {
+            _performer = performer;
+            _values = values;
+        }
+
+        public string Description => Strings.UndoChangeParameters;
+
+        private object Swap()
+        {
+            _values = _performer.DoChangeParameterValues(_values);
+            return new long[0];
+        }
+
+        public object Redo() => Swap();
+
+        public object Undo() => Swap();
 
         public bool Merge(IUndoableAction action) => false;
     }

@@ -281,8 +281,8 @@ namespace PELTELOR.ElreVia.LibManEditor.LibManCtrl
             // 
             // _topPanel
             // 
-            this._topPanel.Controls.Add(this._hintPanel);
             this._topPanel.Controls.Add(this._libraryTree);
+            this._topPanel.Controls.Add(this._hintPanel);
             this._topPanel.Controls.Add(this._toolStrip);
             resources.ApplyResources(this._topPanel, "_topPanel");
             this._topPanel.Name = "_topPanel";

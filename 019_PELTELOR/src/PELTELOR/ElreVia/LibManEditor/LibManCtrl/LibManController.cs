@@ -8,6 +8,9 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.LibManEditor.AddManagedLibrary;
 using PELTELOR.ElreVia.LibManEditor.LibraryFinder;
+using PELTELOR.ElreVia.LibManEditor.LibraryParameters;
+using PELTELOR.ElreVia.LibManEditor.Placeholder;
+using PELTELOR.ElreVia.LibManEditor.PlaceholdersDialog;
 using PELTELOR.ElreVia.LibManObject;
 
 namespace PELTELOR.ElreVia.LibManEditor.LibManCtrl
@@ -16,7 +19,7 @@ namespace PELTELOR.ElreVia.LibManEditor.LibManCtrl
     /// The controller of the library manager editor: builds the library tree, enables the toolbar
     /// for the selection and runs its actions, the changes as undoable actions.
     /// </summary>
-    internal class LibManController : ILibManViewListener
+    internal class LibManController : ILibManViewListener, IPlaceholderDialogConsumer
     {
         /// <summary>The batch command words of the add-library command.</summary>
         internal static readonly string[] BATCH_ADDLIBRARY = { "librarymanager", "addlibrary" };
@@ -60,15 +63,14 @@ namespace PELTELOR.ElreVia.LibManEditor.LibManCtrl
         }
 
         /// <summary>
-        /// The placeholder, parameter and download dialogs are not in this build: their buttons are
-        /// hidden. The editor shows the object (which builds the tree).
+        /// All buttons are shown; the editor shows the object (which builds the tree).
         /// </summary>
         public void PresentationLayerCreated()
         {
             _modelListener.SetVisible(EEditorPosition.Repository, true);
-            _modelListener.SetVisible(EEditorPosition.Placeholders, false);
-            _modelListener.SetVisible(EEditorPosition.Parameters, false);
-            _modelListener.SetVisible(EEditorPosition.DownloadMissingLibraries, false);
+            _modelListener.SetVisible(EEditorPosition.Placeholders, true);
+            _modelListener.SetVisible(EEditorPosition.Parameters, true);
+            _modelListener.SetVisible(EEditorPosition.DownloadMissingLibraries, true);
             _modelListener.SetVisible(EEditorPosition.TryToReload, true);
             _editor.Reload();
         }
@@ -77,20 +79,48 @@ namespace PELTELOR.ElreVia.LibManEditor.LibManCtrl
         {
         }
 
+        /// <summary>
+        /// The placeholders and their resolutions; the redirections changed there are one undo step.
+        /// </summary>
         public void ShowPlaceholders()
         {
+            using (var dialog = new PlaceholderDialog(GetLibManObject(false), this))
+                _modelListener.ShowDialog(dialog);
         }
 
+        public void ModifyPlaceholderRedirection(GenericPlaceholderRedirectionModifyingAction action)
+        {
+            ExecuteAndRecordAction(new ChangePlaceholderRedirectionAction(_performer, action));
+        }
+
+        /// <summary>
+        /// Where each library is used; the places chosen are selected by the consumer.
+        /// </summary>
         public void ShowSummary(ILibraryFinderConsumer consumer)
         {
+            using (var dialog = new LibraryFinderDialog(GetLibManObject(false).GetLibraryHierarchyCompact(), consumer))
+                _modelListener.ShowDialog(dialog);
         }
 
+        /// <summary>
+        /// The parameters of the libraries; the values stored there are one undo step.
+        /// </summary>
         public void ShowParameterDialog()
         {
+            using (var dialog = new LibraryParameterDialog(APEnvironment.Engine.StartLengthyOperation(), _editor, GetLibManObject(false)))
+                _modelListener.ShowDialog(dialog);
         }
 
+        /// <summary>
+        /// The libraries that are not installed, to download them; the tree is shown anew afterwards.
+        /// </summary>
         public void DownloadMissingLibraries()
         {
+            if (!(GetLibManObject(false) is PELTELOR.ElreVia.LibManObject.LibManObject libMan))
+                return;
+            using (var dialog = new LibraryDownloadDialog(libMan.GetUnavailableLibraries(), _editor.ProjectHandle, _editor.ObjectGuid))
+                _modelListener.ShowDialog(dialog);
+            _editor.Reload();
         }
 
         /// <summary>
@@ -115,8 +145,23 @@ namespace PELTELOR.ElreVia.LibManEditor.LibManCtrl
             _editor.Reload();
         }
 
+        /// <summary>
+        /// Namespace and attributes of the selected top-level library, changed as one undo step.
+        /// </summary>
         public void ShowPropertiesDialog()
         {
+            if (_selectedTopLevelNodes.Length != 1 || _selectedTopLevelNodes[0].Item == null)
+                return;
+            ILibManItem item = _selectedTopLevelNodes[0].Item;
+            using (var dialog = new LibraryPropertiesDialog(item))
+            {
+                if (_modelListener.ShowDialog(dialog) != DialogResult.OK)
+                    return;
+                string stNamespace = dialog.Namespace.Length > 0 ? dialog.Namespace : item.Namespace;
+                ExtendedLibManItemAttributes attributes = dialog.Attributes;
+                if (stNamespace != item.Namespace || !attributes.Equals(ExtendedLibManItemAttributes.CreateFromItem(item)))
+                    _modelListener.SetSelectedNodes(ExecuteAndRecordAction(new ChangeLibraryPropertiesAction(_performer, item.Id, stNamespace, attributes)));
+            }
         }
 
         public void ShowDetailsDialog()
@@ -232,7 +277,7 @@ namespace PELTELOR.ElreVia.LibManEditor.LibManCtrl
             _selectedNodes = selectedNodes.ToArray();
             SetEnabled(EEditorPosition.Delete, _selectedTopLevelNodes.Length > 0 && _selectedTopLevelNodes.Length == _selectedNodes.Length && _selectedTopLevelNodes.All(n => n.SupportsDelete));
             SetEnabled(EEditorPosition.Details, _selectedNodes.Length == 1 && _selectedNodes[0].SupportsDetails && Common.GetReferencedLibrary(_selectedNodes[0].Item, out _) != null);
-            SetEnabled(EEditorPosition.Properties, false);
+            SetEnabled(EEditorPosition.Properties, _selectedTopLevelNodes.Length == 1 && _selectedNodes.Length == 1);
         }
 
         private IManagedLibrary SelectedLibrary => _selectedNodes.Length == 1 && _selectedNodes[0].Item != null ? Common.GetReferencedLibrary(_selectedNodes[0].Item, out _) : null;
@@ -263,6 +308,7 @@ namespace PELTELOR.ElreVia.LibManEditor.LibManCtrl
         {
             var model = new LibraryTreeModel(this, new LibraryInfoTable(GetLibManObject(false)));
             _modelListener.SetTableModel(model);
+            SetEnabled(EEditorPosition.DownloadMissingLibraries, model.LibInfoTable.AllLibraryInfos.Any(i => i.State == LibraryState.Unavailable || i.State == LibraryState.UnavailableOptional));
         }
 
         public bool InCompoundAction => false;

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.LibManEditor.Placeholder;
 using PELTELOR.ElreVia.LibManObject;
 
 namespace PELTELOR.ElreVia.LibManEditor.LibManCtrl
@@ -158,6 +160,37 @@ namespace PELTELOR.ElreVia.LibManEditor.LibManCtrl
                 lmo.Remove(placeholder);
                 lmo.Add(item);
                 return placeholder.DefaultResolution;
+            });
+        }
+
+        /// <summary>
+        /// Changes the placeholder redirections; the redirections before are returned.
+        /// </summary>
+        internal Dictionary<string, string> DoChangePlaceholderRedirection(GenericPlaceholderRedirectionModifyingAction action)
+        {
+            return Modify(lmo =>
+            {
+                var lmo5 = (ILibManObject5)lmo;
+                IPlaceholderRedirection redirection = lmo5.PlaceholderRedirection;
+                Dictionary<string, string> old = redirection.GetRedirectedPlaceholderNames().ToDictionary(n => n, redirection.GetRedirectedPlaceholderResolution);
+                action(lmo5, redirection);
+                return old;
+            });
+        }
+
+        /// <summary>
+        /// Sets the parameter values of the libraries (by library, the expression texts by
+        /// parameter); the values before are returned the same way.
+        /// </summary>
+        internal Dictionary<string, Dictionary<string, string>> DoChangeParameterValues(Dictionary<string, Dictionary<string, string>> values)
+        {
+            return Modify(lmo =>
+            {
+                var libMan = (PELTELOR.ElreVia.LibManObject.LibManObject)lmo;
+                Dictionary<string, Dictionary<string, string>> old = values.Keys.ToDictionary(k => k, k => libMan.GetParameterValues(k).ToDictionary(v => v.Key, v => v.Value.ToString()));
+                foreach (KeyValuePair<string, Dictionary<string, string>> entry in values)
+                    libMan.SetParameterValues(entry.Key, entry.Value);
+                return old;
             });
         }
     }

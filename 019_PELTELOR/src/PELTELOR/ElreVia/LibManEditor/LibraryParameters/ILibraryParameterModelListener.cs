@@ -2,7 +2,7 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Resources;
-using PELTELOR.ElreVia.Core.Utilities;
+using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.LibManEditor.LibraryParameters
 {
