@@ -17,7 +17,7 @@ namespace PELTELOR.ElreVia.PLCopenXML;
 /// Imports POUs and data types of a PLCopen XML file into the primary project. Batch arguments:
 /// FILE [TARGET [Replace|Rename|Skip [NAME...]]]: TARGET is the dotted path of the object to add
 /// to (empty: the top), the rule resolves name conflicts (default Skip), the names choose the
-/// objects (default all). From the menu the file dialog and the import dialog give them.
+/// objects (default all). From the menu (no arguments) the file dialog and the import dialog ask.
 /// </summary>
 [TypeGuid("{A9A9FA09-C081-46E0-BEC7-B1B8275B2E3B}")]
 public class ImportPLCopenXMLCommand : IStandardCommand
@@ -43,37 +43,21 @@ public class ImportPLCopenXMLCommand : IStandardCommand
 
     public bool IsVisible(bool bContextMenu) => !bContextMenu;
 
-    /// <summary>Asks for the file and, in the import dialog, for the objects, the target and the rule.</summary>
-    public string[] CreateBatchArguments()
-    {
-        string path;
-        using (var fileDialog = new OpenFileDialog { Filter = Resources.ImportCommand_Filter })
-        {
-            if (fileDialog.ShowDialog() != DialogResult.OK)
-                throw new OperationCanceledException();
-            path = fileDialog.FileName;
-        }
-        IPLCopenXMLFile file = PLCopenXMLFile.Read(path);
-        using (var dialog = new ImportDialog())
-        {
-            dialog.Initialize(file);
-            if (dialog.ShowDialog() != DialogResult.OK)
-                throw new OperationCanceledException();
-            IProject project = APEnvironment.Engine.Projects.PrimaryProject;
-            Guid target = dialog.SelectedTargetObjectGuid;
-            List<PLCopenXMLImportObjectNode> selected = dialog.GetSelectedObjects().Cast<PLCopenXMLImportObjectNode>().ToList();
-            ConflictResolve resolve = selected.FirstOrDefault(n => n.HasConflict)?.Resolve ?? ConflictResolve.Skip;
-            var arguments = new List<string> { path, target == Guid.Empty ? string.Empty : APEnvironment.ObjectMgr.GetDottedFullName(project.Handle, target), resolve.ToString() };
-            arguments.AddRange(selected.Select(o => o.Name));
-            return arguments.ToArray();
-        }
-    }
+    /// <summary>The menu runs the command without arguments: ExecuteBatch asks through the dialogs.</summary>
+    public string[] CreateBatchArguments() => new string[0];
 
     public void ExecuteBatch(string[] arguments)
     {
-        if (arguments == null || arguments.Length < 1)
-            throw new BatchTooFewArgumentsException(BATCH_COMMAND, arguments?.Length ?? 0, 1);
+        if (arguments == null)
+            throw new ArgumentNullException(nameof(arguments));
+        if (arguments.Length == 0 && APEnvironment.Engine.Frame == null)
+            throw new BatchTooFewArgumentsException(BATCH_COMMAND, 0, 1);
         IProject project = APEnvironment.Engine.Projects.PrimaryProject ?? throw new InvalidOperationException("No project is open.");
+        if (arguments.Length == 0)
+        {
+            ImportInteractively(project);
+            return;
+        }
         ConflictResolve resolve = ConflictResolve.Skip;
         if (arguments.Length > 2 && !Enum.TryParse(arguments[2], true, out resolve))
             throw new BatchWrongArgumentTypeException(BATCH_COMMAND, 2, "Replace, Rename or Skip");
@@ -84,36 +68,67 @@ public class ImportPLCopenXMLCommand : IStandardCommand
         Guid target = FindObject(project.Handle, arguments.Length > 1 ? arguments[1] : string.Empty);
         model.Refill(project.Handle, target);
         model.SetConflictResolution(resolve);
-        IList<Guid> added = Import(model, project.Handle, target);
-        Console.WriteLine(Resources.ImportCommand_Imported, added.Count, arguments[0]);
+        IList<Guid> added = Import(model.GetCheckedObjects(), project.Handle, target);
+        APEnvironment.Engine.MessageService.Information(string.Format(Resources.ImportCommand_Imported, added.Count, arguments[0]));
     }
 
     /// <summary>
-    /// Adds the checked objects under the target as the stand-in's POU and data type objects:
-    /// conflicts are skipped, replace the existing object, or come in under their new name.
+    /// The file dialog, then the import dialog: the objects checked there come in as it shows them
+    /// (names typed there included) under its target. Cancelling either imports nothing.
     /// </summary>
-    internal static IList<Guid> Import(PLCopenXMLImportObjectsModel model, int nProjectHandle, Guid target)
+    private static void ImportInteractively(IProject project)
+    {
+        string path;
+        using (var fileDialog = new OpenFileDialog { Filter = Resources.ImportCommand_Filter })
+        {
+            if (fileDialog.ShowDialog() != DialogResult.OK)
+                return;
+            path = fileDialog.FileName;
+        }
+        using (var dialog = new ImportDialog())
+        {
+            dialog.Initialize(PLCopenXMLFile.Read(path));
+            if (dialog.ShowDialog() != DialogResult.OK)
+                return;
+            IList<Guid> added = Import(dialog.GetSelectedObjects(), project.Handle, dialog.SelectedTargetObjectGuid);
+            APEnvironment.Engine.MessageService.Information(string.Format(Resources.ImportCommand_Imported, added.Count, path));
+        }
+    }
+
+    /// <summary>
+    /// Adds the checked objects (rows of the import model) under the target as the stand-in's POU and
+    /// data type objects: conflicts are skipped, replace the existing object, or come in under their
+    /// new name. Every object is checked before the first is added: when one can't be placed there
+    /// or its name is taken, nothing is added and the exception says which.
+    /// </summary>
+    internal static IList<Guid> Import(ICollection<IPLCopenXMLImportObject> checkedObjects, int nProjectHandle, Guid target)
     {
         IObjectManager objectMgr = APEnvironment.ObjectMgr;
-        var added = new List<Guid>();
-        foreach (PLCopenXMLImportObjectNode node in model.GetCheckedObjects())
+        IObject parent = target == Guid.Empty ? null : objectMgr.GetObjectToRead(nProjectHandle, target).Object;
+        List<IMetaObjectStub> siblings = objectMgr.GetAllObjects(nProjectHandle).Select(g => objectMgr.GetMetaObjectStub(nProjectHandle, g))
+            .Where(s => s.ParentObjectGuid == target).ToList();
+        List<PLCopenXMLImportObjectNode> nodes = checkedObjects.Cast<PLCopenXMLImportObjectNode>()
+            .Where(n => !(n.HasConflict && n.Resolve == ConflictResolve.Skip)).ToList();
+        var names = new HashSet<string>(siblings.Select(s => s.Name), StringComparer.OrdinalIgnoreCase);
+        names.ExceptWith(nodes.Where(n => n.HasConflict && n.Resolve == ConflictResolve.Replace).Select(n => n.Name));
+        var objects = new List<IObject>();
+        foreach (PLCopenXMLImportObjectNode node in nodes)
         {
-            IPLCopenXMLImportObject importObject = node.ImportObject;
-            if (node.HasConflict && node.Resolve == ConflictResolve.Skip)
-                continue;
-            if (node.HasConflict && node.Resolve == ConflictResolve.Replace)
-            {
-                Guid existing = objectMgr.GetAllObjects(nProjectHandle).First(g =>
-                {
-                    IMetaObjectStub stub = objectMgr.GetMetaObjectStub(nProjectHandle, g);
-                    return stub.ParentObjectGuid == target && string.Equals(stub.Name, importObject.Name, StringComparison.OrdinalIgnoreCase);
-                });
-                objectMgr.RemoveObject(nProjectHandle, existing);
-            }
-            IObject obj = importObject.IsDataType
-                ? new DUT { Declaration = importObject.Declaration }
-                : new POU { Declaration = importObject.Declaration, ImplementationText = importObject.Implementation };
-            added.Add(objectMgr.AddObject(nProjectHandle, target, Guid.NewGuid(), obj, node.ImportName, -1));
+            IObject obj = node.IsDataType
+                ? new DUT { Declaration = node.Declaration }
+                : new POU { Declaration = node.Declaration, ImplementationText = node.Implementation };
+            if ((parent != null && !parent.AcceptsChildObject(obj.GetType())) || !obj.AcceptsParentObject(parent))
+                throw new InvalidOperationException(string.Format(Resources.ImportCommand_CannotPlace, node.ImportName));
+            if (!obj.CheckName(node.ImportName) || !names.Add(node.ImportName))
+                throw new InvalidOperationException(string.Format(Resources.ImportCommand_NameTaken, node.ImportName));
+            objects.Add(obj);
+        }
+        var added = new List<Guid>();
+        for (int i = 0; i < nodes.Count; i++)
+        {
+            if (nodes[i].HasConflict && nodes[i].Resolve == ConflictResolve.Replace)
+                objectMgr.RemoveObject(nProjectHandle, siblings.First(s => string.Equals(s.Name, nodes[i].Name, StringComparison.OrdinalIgnoreCase)).ObjectGuid);
+            added.Add(objectMgr.AddObject(nProjectHandle, target, Guid.NewGuid(), objects[i], nodes[i].ImportName, -1));
         }
         return added;
     }

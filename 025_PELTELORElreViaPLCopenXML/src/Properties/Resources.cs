@@ -30,5 +30,7 @@ internal static class Resources
     internal static string ImportCommand_Description => Get(nameof(ImportCommand_Description));
     internal static string ImportCommand_Filter => Get(nameof(ImportCommand_Filter));
     internal static string ImportCommand_Imported => Get(nameof(ImportCommand_Imported));
+    internal static string ImportCommand_CannotPlace => Get(nameof(ImportCommand_CannotPlace));
+    internal static string ImportCommand_NameTaken => Get(nameof(ImportCommand_NameTaken));
     internal static string Category_Text => Get(nameof(Category_Text));
 }

@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Timer = System.Windows.Forms.Timer;
 using ElreVia.Tests.Part022;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
@@ -104,6 +107,52 @@ namespace ElreVia.Tests.Part025
             }
         }
 
+        /// <summary>A left click of the user at a point of the tree table (the messages its tree gets).</summary>
+        private static void Click(TreeTableView view, Point point)
+        {
+            Control tree = view.Controls[0];
+            MethodInfo wndProc = tree.GetType().GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
+            foreach (int nMessage in new[] { 0x0201, 0x0202 })
+                wndProc.Invoke(tree, new object[] { Message.Create(tree.Handle, nMessage, (IntPtr)1, (IntPtr)((point.Y << 16) | point.X)) });
+            Application.DoEvents();
+        }
+
+        private static Point Inside(Rectangle bounds) => new Point(bounds.X + 3, bounds.Y + bounds.Height / 2);
+
+        [Fact]
+        public void ClickedChecksAndTypedNamesOfTheDialogAreWhatIsImported()
+        {
+            IProject project = NewProject();
+            Guid folder = Find(project, "F");
+            project.SelectedSVNodes = new ISVNode[] { new Target(project.Handle, folder) };
+            using (var dialog = new ImportDialog())
+            {
+                dialog.Initialize(PLCopenXMLFile.Read(WriteSample()));
+                dialog.Show();
+                Application.DoEvents();
+                var view = Find<TreeTableView>(dialog, "_treeTableView");
+                TreeTableViewNode Row(string stName) => view.Nodes.Single(n => ((PLCopenXMLImportObjectNode)view.GetModelNode(n)).Name == stName);
+                // A click on the check area of a selected row sets the check of every selected row.
+                Row("Prog1").Selected = true;
+                Row("Scale").Selected = true;
+                Click(view, Inside(Row("Scale").GetBounds(0, CellBoundsPortion.CellEntire)));
+                Assert.Equal(new[] { "ST_Point" }, dialog.GetSelectedObjects().Select(o => o.Name));
+
+                TreeTableViewNode point = Row("ST_Point");
+                Click(view, Inside(point.GetBounds(1, CellBoundsPortion.CellText)));
+                TextBox box = view.Controls[0].Controls.OfType<TextBox>().Single();
+                Assert.Equal("ST_Point", box.Text);
+                box.Text = "ST_Pos";
+                Find<Button>(dialog, "_okButton").Focus();
+                Application.DoEvents();
+                Assert.Equal("ST_Pos", ((PLCopenXMLImportObjectNode)dialog.GetSelectedObjects().First()).ImportName);
+
+                ImportPLCopenXMLCommand.Import(dialog.GetSelectedObjects(), project.Handle, dialog.SelectedTargetObjectGuid);
+                Assert.Equal(new[] { "Prog1", "ST_Pos" }, ObjectMgr.GetMetaObjectStub(project.Handle, folder).SubObjectGuids.Select(g => ObjectMgr.GetMetaObjectStub(project.Handle, g).Name));
+                dialog.Close();
+            }
+        }
+
         [Fact]
         public void ImportCommandAddsTheObjectsWithTheirTextsByTheConflictRule()
         {
@@ -130,6 +179,57 @@ namespace ElreVia.Tests.Part025
             (rc, output, error) = RunHost("--run", "plcopenxml", "import", "--", stFile, "F");
             Assert.True(rc == 0, error);
             Assert.Contains("Imported 0 object(s)", output);
+        }
+
+        [Fact]
+        public void ImportThatCannotPlaceAnObjectOrNameAddsNone()
+        {
+            IProject project = NewProject();
+            string stFile = WriteSample();
+            var (rc, _, error) = RunHost("--run", "plcopenxml", "import", "--", stFile, "");
+            Assert.Equal(1, rc);
+            Assert.Contains("Nothing was imported: 'Prog1' cannot be placed at the target.", error);
+            Assert.Equal(new[] { Find(project, "F") }, ObjectMgr.GetProjectStructure(project.Handle).Nodes.Select(n => n.ObjectGuid));
+
+            // A name typed in the dialog that an object has there already.
+            Guid folder = Find(project, "F");
+            var model = new PLCopenXMLImportObjectsModel(PLCopenXMLFile.Read(stFile), true);
+            model.Refill(project.Handle, folder);
+            model.Nodes.Single(n => n.Name == "Scale").SetValue(1, "prog1");
+            var ex = Assert.Throws<InvalidOperationException>(() => ImportPLCopenXMLCommand.Import(model.GetCheckedObjects(), project.Handle, folder));
+            Assert.Equal("Nothing was imported: the name 'prog1' is not valid or taken at the target.", ex.Message);
+            Assert.Single(ObjectMgr.GetMetaObjectStub(project.Handle, folder).SubObjectGuids);
+        }
+
+        [Fact]
+        public void CancelledFileDialogOfTheMenuShowsNoMessage()
+        {
+            NewProject();
+            var command = new ImportPLCopenXMLCommand();
+            var shown = new List<string>();
+            Action<string, string> onShown = (caption, text) => shown.Add(caption + ": " + text);
+            var timer = new Timer { Interval = 200 };
+            // The user closes the file dialog once it is shown.
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                {
+                    timer.Stop();
+                    form.Close();
+                }
+            };
+            MessageService.MessageShown += onShown;
+            try
+            {
+                timer.Start();
+                command.ExecuteBatch(command.CreateBatchArguments());
+            }
+            finally
+            {
+                MessageService.MessageShown -= onShown;
+                timer.Dispose();
+            }
+            Assert.Empty(shown);
         }
 
         [Fact]

@@ -1,9 +1,12 @@
 // Stand-in for the IDE's tree-table control (PELTELOR.ElreVia.Controls.Controls), built on a Windows
 // Forms TreeView: each model row is a tree node whose text is its cells' texts (columns joined by
-// " | "); selection and expansion work through the view nodes.
+// " | ") and whose tool tip is its cells' tool tips; selection (several rows where MultiSelect is
+// set: Ctrl and Shift clicks), expansion and editing a cell work through the view nodes. Clicks,
+// mouse buttons and double-clicks on the tree are the view's own events.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Controls.Collections;
 
@@ -11,14 +14,28 @@ namespace PELTELOR.ElreVia.Controls.Controls
 {
     public class TreeTableView : UserControl
     {
-        private readonly TreeView _tree = new TreeView { Dock = DockStyle.Fill, HideSelection = false };
+        private readonly TreeView _tree = new TreeView { Dock = DockStyle.Fill, HideSelection = false, ShowNodeToolTips = true };
         private readonly Dictionary<ITreeTableNode, TreeTableViewNode> _viewNodes = new Dictionary<ITreeTableNode, TreeTableViewNode>();
+        private readonly List<TreeNode> _selection = new List<TreeNode>();
+        private TreeNode _anchor;
+        private bool _bSelecting;
         private ITreeTableModel _model;
 
         public TreeTableView()
         {
             Controls.Add(_tree);
-            _tree.AfterSelect += (s, e) => SelectionChanged?.Invoke(this, EventArgs.Empty);
+            // Only the user's selection counts: the tree's own (on focus, collapse, removal) does not.
+            _tree.AfterSelect += (s, e) =>
+            {
+                if (_bSelecting || (e.Action != TreeViewAction.ByMouse && e.Action != TreeViewAction.ByKeyboard))
+                    return;
+                SelectByUser(e.Node);
+                SelectionChanged?.Invoke(this, EventArgs.Empty);
+            };
+            _tree.MouseDown += (s, e) => OnMouseDown(e);
+            _tree.MouseUp += (s, e) => OnMouseUp(e);
+            _tree.Click += (s, e) => OnClick(e);
+            _tree.DoubleClick += (s, e) => OnDoubleClick(e);
         }
 
         public event EventHandler SelectionChanged;
@@ -57,12 +74,9 @@ namespace PELTELOR.ElreVia.Controls.Controls
         public void EndUpdate()
         {
             bool expanded = _tree.Nodes.Count > 0 && _tree.Nodes[0].IsExpanded;
-            ITreeTableNode selected = (_tree.SelectedNode?.Tag as TreeTableViewNode)?.ModelNode;
             Reload();
             if (expanded)
                 _tree.ExpandAll();
-            if (selected != null && _viewNodes.TryGetValue(selected, out TreeTableViewNode node))
-                node.Selected = true;
             _tree.EndUpdate();
         }
 
@@ -76,30 +90,33 @@ namespace PELTELOR.ElreVia.Controls.Controls
         {
         }
 
-        /// <summary>Shows the rows again, keeping the selected and the expanded rows that are still there.</summary>
-        private void OnStructureChanged(object sender, EventArgs e)
-        {
-            ITreeTableNode selected = (_tree.SelectedNode?.Tag as TreeTableViewNode)?.ModelNode;
-            var expanded = new HashSet<ITreeTableNode>();
-            foreach (KeyValuePair<ITreeTableNode, TreeTableViewNode> pair in _viewNodes)
-                if (pair.Value.Expanded)
-                    expanded.Add(pair.Key);
-            Reload();
-            foreach (KeyValuePair<ITreeTableNode, TreeTableViewNode> pair in _viewNodes)
-                if (expanded.Contains(pair.Key))
-                    pair.Value.Expand();
-            if (selected != null && _viewNodes.TryGetValue(selected, out TreeTableViewNode node))
-                node.Selected = true;
-        }
+        private void OnStructureChanged(object sender, EventArgs e) => Reload();
 
+        /// <summary>Shows the rows again: a row whose model node stays keeps its tree node, and the
+        /// selected and expanded rows that are still there stay so.</summary>
         private void Reload()
         {
+            List<ITreeTableNode> selected = _selection.Select(n => ((TreeTableViewNode)n.Tag).ModelNode).ToList();
+            ITreeTableNode focused = (_tree.SelectedNode?.Tag as TreeTableViewNode)?.ModelNode;
+            List<ITreeTableNode> expanded = _viewNodes.Where(p => p.Value.Expanded).Select(p => p.Key).ToList();
             _viewNodes.Clear();
-            _tree.Nodes.Clear();
             while (Columns.Count < (_model?.ColumnCount ?? 0))
                 Columns.Add(new TreeTableViewColumn());
-            if (_model != null)
-                Fill(_tree.Nodes, _model.Sentinel);
+            _bSelecting = true;
+            try
+            {
+                Fill(_tree.Nodes, _model?.Sentinel);
+                foreach (ITreeTableNode node in expanded)
+                    GetViewNode(node)?.Expand();
+                _selection.Clear();
+                _selection.AddRange(selected.Select(GetViewNode).Where(n => n != null).Select(n => n.TreeNode));
+                _tree.SelectedNode = GetViewNode(focused)?.TreeNode ?? _selection.LastOrDefault();
+            }
+            finally
+            {
+                _bSelecting = false;
+            }
+            PaintSelection();
         }
 
         public SelectedTreeTableViewNodeCollection SelectedNodes
@@ -107,8 +124,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
             get
             {
                 var nodes = new SelectedTreeTableViewNodeCollection();
-                if (_tree.SelectedNode?.Tag is TreeTableViewNode node)
-                    nodes.Add(node);
+                nodes.AddRange(_selection.Select(n => (TreeTableViewNode)n.Tag));
                 return nodes;
             }
         }
@@ -149,7 +165,17 @@ namespace PELTELOR.ElreVia.Controls.Controls
             }
         }
 
-        public void DeselectAll() => _tree.SelectedNode = null;
+        public void DeselectAll()
+        {
+            if (_selection.Count == 0)
+                return;
+            _selection.Clear();
+            _bSelecting = true;
+            _tree.SelectedNode = null;
+            _bSelecting = false;
+            PaintSelection();
+            SelectionChanged?.Invoke(this, EventArgs.Empty);
+        }
 
         public bool AllowColumnReorder { get; set; }
         public bool AutoRestoreSelection { get; set; }
@@ -173,41 +199,156 @@ namespace PELTELOR.ElreVia.Controls.Controls
         public bool ShowRootLines { get => _tree.ShowRootLines; set => _tree.ShowRootLines = value; }
         public bool ToggleOnDblClk { get; set; }
 
+        /// <summary>The tree nodes of the children of parent (none for null), keeping the tree node at a
+        /// position where it shows the same model node.</summary>
         private void Fill(TreeNodeCollection nodes, ITreeTableNode parent)
         {
-            for (int i = 0; i < parent.ChildCount; i++)
+            int count = parent?.ChildCount ?? 0;
+            for (int i = 0; i < count; i++)
             {
                 ITreeTableNode child = parent.GetChild(i);
-                var treeNode = new TreeNode(CellText(child));
-                var viewNode = new TreeTableViewNode(this, child, treeNode);
-                treeNode.Tag = viewNode;
-                _viewNodes[child] = viewNode;
-                nodes.Add(treeNode);
+                TreeNode treeNode = i < nodes.Count && ((TreeTableViewNode)nodes[i].Tag).ModelNode == child ? nodes[i] : null;
+                if (treeNode == null)
+                {
+                    treeNode = new TreeNode();
+                    treeNode.Tag = new TreeTableViewNode(this, child, treeNode);
+                    nodes.Insert(i, treeNode);
+                }
+                treeNode.Text = CellText(child);
+                treeNode.ToolTipText = ToolTipText(child);
+                _viewNodes[child] = (TreeTableViewNode)treeNode.Tag;
                 Fill(treeNode.Nodes, child);
             }
+            while (nodes.Count > count)
+                nodes.RemoveAt(count);
         }
 
         private string CellText(ITreeTableNode node)
         {
-            int columns = Math.Max(1, _model.ColumnCount);
             var cells = new List<string>();
-            for (int c = 0; c < columns; c++)
-            {
-                object value = node.GetValue(c);
-                cells.Add((_model as AbstractTreeTableModel)?.GetColumnRenderer(c) is LabelTreeTableViewRenderer renderer ? renderer.GetCellText(value) : Convert.ToString(value));
-            }
+            for (int c = 0; c < Math.Max(1, _model.ColumnCount); c++)
+                cells.Add(CellText(node, c));
             return string.Join(" | ", cells);
         }
 
-        internal void Select(TreeNode node, bool selected)
+        private string CellText(ITreeTableNode node, int nColumnIndex)
         {
-            if (selected)
-                _tree.SelectedNode = node;
-            else if (_tree.SelectedNode == node)
-                _tree.SelectedNode = null;
+            object value = node.GetValue(nColumnIndex);
+            return (_model as AbstractTreeTableModel)?.GetColumnRenderer(nColumnIndex) is LabelTreeTableViewRenderer renderer ? renderer.GetCellText(value) : Convert.ToString(value);
         }
 
-        internal bool IsSelected(TreeNode node) => _tree.SelectedNode == node;
+        /// <summary>The tool tips of the row's cells, one a line.</summary>
+        private string ToolTipText(ITreeTableNode node)
+        {
+            if (!(node is ITreeTableNode2 node2))
+                return string.Empty;
+            IEnumerable<string> tips = Enumerable.Range(0, Math.Max(1, _model.ColumnCount)).Select(node2.GetToolTipText);
+            return string.Join(Environment.NewLine, tips.Where(t => !string.IsNullOrEmpty(t)).Distinct());
+        }
+
+        /// <summary>A row the user selected: with MultiSelect, Ctrl adds or removes it and Shift selects
+        /// the rows from the last one clicked; else it is the one selected row.</summary>
+        private void SelectByUser(TreeNode node)
+        {
+            if (MultiSelect && (ModifierKeys & Keys.Control) != 0)
+            {
+                if (!_selection.Remove(node))
+                    _selection.Add(node);
+            }
+            else if (MultiSelect && (ModifierKeys & Keys.Shift) != 0 && _anchor != null)
+            {
+                List<TreeNode> rows = VisibleRows();
+                int nFrom = Math.Max(0, rows.IndexOf(_anchor)), nTo = rows.IndexOf(node);
+                _selection.Clear();
+                _selection.AddRange(rows.GetRange(Math.Min(nFrom, nTo), Math.Abs(nTo - nFrom) + 1));
+            }
+            else
+            {
+                _selection.Clear();
+                _selection.Add(node);
+                _anchor = node;
+            }
+            PaintSelection();
+        }
+
+        /// <summary>Selects or deselects a row from code; with MultiSelect the other rows stay selected.</summary>
+        internal void Select(TreeNode node, bool selected)
+        {
+            bool bUnchanged = selected ? _selection.Contains(node) && (MultiSelect || _selection.Count == 1) : !_selection.Contains(node);
+            if (bUnchanged)
+                return;
+            _bSelecting = true;
+            try
+            {
+                if (selected && !MultiSelect)
+                    _selection.Clear();
+                _selection.Remove(node);
+                if (selected)
+                {
+                    _selection.Add(node);
+                    _anchor = node;
+                    _tree.SelectedNode = node;
+                }
+                else if (_tree.SelectedNode == node)
+                    _tree.SelectedNode = _selection.LastOrDefault();
+            }
+            finally
+            {
+                _bSelecting = false;
+            }
+            PaintSelection();
+            SelectionChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>The selected rows are shown highlighted (the tree shows only its one selected node so).</summary>
+        private void PaintSelection()
+        {
+            foreach (TreeTableViewNode viewNode in _viewNodes.Values)
+            {
+                bool bSelected = _selection.Contains(viewNode.TreeNode);
+                viewNode.TreeNode.BackColor = bSelected ? SystemColors.Highlight : Color.Empty;
+                viewNode.TreeNode.ForeColor = bSelected ? SystemColors.HighlightText : Color.Empty;
+            }
+        }
+
+        internal bool IsSelected(TreeNode node) => _selection.Contains(node);
+
+        /// <summary>Edits the cell in a text box over it: Enter or leaving the box hands the text to the
+        /// node's SetValue, Escape drops it.</summary>
+        internal void BeginEdit(TreeTableViewNode node, int nColumnIndex)
+        {
+            if (ReadOnly || !node.ModelNode.IsEditable(nColumnIndex))
+                return;
+            var box = new CellEditBox { Bounds = node.GetBounds(nColumnIndex, CellBoundsPortion.CellText), Text = CellText(node.ModelNode, nColumnIndex) };
+            bool bDone = false;
+            void End(bool bCommit)
+            {
+                if (bDone)
+                    return;
+                bDone = true;
+                if (bCommit)
+                    node.ModelNode.SetValue(nColumnIndex, box.Text);
+                _tree.Controls.Remove(box);
+                box.Dispose();
+                if (bCommit)
+                    Reload();
+            }
+            box.KeyDown += (s, e) =>
+            {
+                if (e.KeyCode == Keys.Enter || e.KeyCode == Keys.Escape)
+                    End(e.KeyCode == Keys.Enter);
+            };
+            box.Leave += (s, e) => End(true);
+            _tree.Controls.Add(box);
+            box.Focus();
+            box.SelectAll();
+        }
+
+        /// <summary>The cell editor: Enter and Escape end the edit, not the dialog around it.</summary>
+        private class CellEditBox : TextBox
+        {
+            protected override bool IsInputKey(Keys keyData) => keyData == Keys.Enter || keyData == Keys.Escape || base.IsInputKey(keyData);
+        }
     }
 
     public class TreeTableViewNode
@@ -223,6 +364,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
         }
 
         internal ITreeTableNode ModelNode { get; }
+
+        internal TreeNode TreeNode => _node;
 
         public bool Selected
         {
@@ -250,10 +393,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
         /// <summary>The parent row, or null for a top-level row.</summary>
         public TreeTableViewNode Parent => _node.Parent?.Tag as TreeTableViewNode;
 
-        /// <summary>The stand-in has no cell editors: editing a cell in place does nothing.</summary>
-        public void BeginEdit(int nColumnIndex)
-        {
-        }
+        public void BeginEdit(int nColumnIndex) => _view.BeginEdit(this, nColumnIndex);
 
         public TreeTableView View => _view;
 
