@@ -7,6 +7,8 @@ using System.Linq;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.ComponentModel;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.ImplementationObject;
+using PELTELOR.ElreVia.STObject;
 
 namespace PELTELOR.ElreVia.HostProgram
 {
@@ -89,6 +91,8 @@ namespace PELTELOR.ElreVia.HostProgram
                     .FirstOrDefault(t => string.Equals(t.Name, stType, StringComparison.OrdinalIgnoreCase) || string.Equals(t.FullName, stType, StringComparison.OrdinalIgnoreCase))
                     ?? throw new ArgumentException("There is no object factory or object type '" + stType + "'.");
                 obj = (IObject)ComponentModel.Singleton.CreateInstance(type);
+                // an object that takes an implementation (an SFC transition) gets an ST one, as the IDE's editors give it
+                type.GetMethod("SetImplementation", new[] { typeof(IImplementationObject) })?.Invoke(obj, new object[] { new STImplementationObjectFactory().Create() });
             }
             Guid objectGuid = objectManager.AddObject(nProjectHandle, parentGuid, Guid.NewGuid(), obj, stName, -1);
             factory?.ObjectCreated(nProjectHandle, objectGuid);

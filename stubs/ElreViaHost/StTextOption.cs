@@ -1,10 +1,13 @@
 // --st PATH DECLFILE IMPLFILE: sets the ST declaration and implementation of the object at the
 // dotted PATH (a POU of the stand-in) from two text files ("-" keeps a part as it is), as typing
-// them into the stand-in text editor would. Runs after --add and before --run.
+// them into the stand-in text editor would; of an object with an embedded ST body and no
+// declaration (an SFC transition: its condition) the body. Runs after --add and before --run.
 using System;
 using System.IO;
+using System.Linq;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.POUObject;
+using PELTELOR.ElreVia.STObject;
 
 namespace PELTELOR.ElreVia.HostProgram
 {
@@ -23,15 +26,23 @@ namespace PELTELOR.ElreVia.HostProgram
             int handle = Projects.RequirePrimary().Handle;
             Guid guid = Projects.FindObject(handle, arguments[0]);
             IMetaObject mo = Projects.ObjectManager.GetObjectToModify(handle, guid);
-            if (!(mo.Object is POU pou))
+            var pou = mo.Object as POU;
+            ISTImplementationObject body = pou == null ? mo.Object.EmbeddedObjects?.OfType<ISTImplementationObject>().FirstOrDefault() : null;
+            if (pou == null && (body == null || arguments[1] != "-"))
             {
                 Projects.ObjectManager.SetObject(mo, false);
-                throw new ArgumentException(arguments[0] + " is no POU");
+                throw new ArgumentException(arguments[0] + (body == null ? " is no POU" : " has no declaration"));
             }
             if (arguments[1] != "-")
                 pou.Declaration = File.ReadAllText(arguments[1]);
             if (arguments[2] != "-")
-                pou.ImplementationText = File.ReadAllText(arguments[2]);
+            {
+                string stText = File.ReadAllText(arguments[2]);
+                if (pou != null)
+                    pou.ImplementationText = stText;
+                else
+                    body.TextDocument.Text = stText;
+            }
             Projects.ObjectManager.SetObject(mo, true);
             Console.WriteLine("Set the text of " + arguments[0]);
         });

@@ -57,7 +57,7 @@ namespace PELTELOR.ElreVia.Core
         }
 
         /// <summary>An object opens in the editor of the view factory (empty: the first registered
-        /// IEditorViewFactory that accepts its type); objects with ST text and no such factory open in
+        /// IEditorViewFactory that accepts its type); objects with ST text (or an ST body) and no such factory open in
         /// the stand-in text editor (an open one is brought to front); other objects: nothing opens.</summary>
         public IEditorView OpenEditorView(Objects.IMetaObjectStub metaObjectStub, Guid viewFactoryGuid, string instance)
         {
@@ -81,7 +81,7 @@ namespace PELTELOR.ElreVia.Core
                 AddView(editorView);
                 return editorView;
             }
-            if (t == null || !(typeof(POUObject.IPOUObject).IsAssignableFrom(t) || typeof(VarDeclObject.ITextVarDeclObject).IsAssignableFrom(t)))
+            if (t == null || !(typeof(POUObject.IPOUObject).IsAssignableFrom(t) || typeof(VarDeclObject.ITextVarDeclObject).IsAssignableFrom(t) || HasStBody(metaObjectStub)))
                 return null;
             // a compiled library's objects have no source to show
             if (Engine.Instance.Projects.GetProjectByHandle(metaObjectStub.ProjectHandle)?.HasAttribute(ProjectAttributes.CompiledLibrary) == true)
@@ -90,6 +90,11 @@ namespace PELTELOR.ElreVia.Core
             AddView(view);
             return view;
         }
+
+        /// <summary>Whether the object embeds an ST body (an SFC transition's condition): the text editor edits it.</summary>
+        private static bool HasStBody(Objects.IMetaObjectStub metaObjectStub)
+            => (ComponentModel.ComponentModel.Singleton.Resolve(typeof(Objects.IObjectManager), true, true) as Objects.IObjectManager)
+                ?.GetObjectToRead(metaObjectStub.ProjectHandle, metaObjectStub.ObjectGuid).Object?.EmbeddedObjects?.OfType<STObject.ISTImplementationObject>().Any() == true;
 
         /// <summary>The stand-in builds no context menus: nothing is shown.</summary>
         public void DisplayContextMenu(Guid contextMenuGuid, object commandFilter, object commandContext, System.Windows.Forms.Control control, System.Drawing.Point position)

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
@@ -8,6 +9,7 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.ComponentModel;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.ImplementationObject;
 using PELTELOR.ElreVia.STObject;
 using PELTELOR.ElreVia.TransitionObject;
@@ -76,6 +78,42 @@ namespace ElreVia.Tests.Part028
             string stDeclaration = transition.GetImplicitDeclarationSnippet();
             Assert.Contains("{attribute 'monitoring' := 'call'}", stDeclaration);
             Assert.Contains("T1 : BOOL;\r\nEND_VAR", stDeclaration);
+        }
+
+        [Fact]
+        public void AddedTransitionHasAnStConditionThatStSetsAndTheBuildTakes()
+        {
+            string stCondition = PathOf("condition.st");
+            File.WriteAllText(stCondition, "x > 5");
+            var (rc, output, error) = RunHost("--project", PathOf("a.project"), "--add", "Folder", "", "F", "--add", "POU", "F", "SFC",
+                "--add", "TransitionObject", "F.SFC", "T1", "--st", "F.SFC.T1", "-", stCondition, "--run", "build", "--", "--dump-lm");
+            Assert.True(rc == 0, error);
+            Assert.Contains("METHOD __getT1 : BOOL", output);
+            Assert.Contains("T1 := x &gt; 5;", output);
+            Assert.Contains("Build: 0 error(s)", output);
+            Assert.Equal("x > 5", ((ISTImplementationObject)Read(Engine.Instance.Projects.PrimaryProject, "T1").Implementation).TextDocument.Text);
+
+            (rc, _, error) = RunHost("--project", PathOf("a.project"), "--st", "F.SFC.T1", stCondition, "-");
+            Assert.Equal(1, rc);
+            Assert.Contains("F.SFC.T1 has no declaration", error);
+        }
+
+        [Fact]
+        public void TextEditorOfATransitionEditsItsCondition()
+        {
+            IProject project = NewProject("e.project", "x > 5");
+            var frame = (Frame)Engine.Instance.Frame;
+            var view = (StandInTextEditorView)frame.OpenEditorView(ObjectMgr.GetMetaObjectStub(project.Handle, Find(project, "F.SFC.T1")), Guid.Empty, null);
+            try
+            {
+                Assert.Equal("x > 5", view.ImplementationEditor.Text);
+                view.ImplementationEditor.Text = "y AND z";
+                Assert.Contains("T1 := y AND z;", Body(Read(project, "T1")));
+            }
+            finally
+            {
+                frame.CloseView(view);
+            }
         }
 
         [Fact]

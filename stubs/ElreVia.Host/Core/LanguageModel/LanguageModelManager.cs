@@ -150,6 +150,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 case IPropertyAccessorObject accessor:
                     impl = accessor.Implementation;
                     break;
+                default:
+                    impl = obj?.EmbeddedObjects?.OfType<ISTImplementationObject>().FirstOrDefault();
+                    break;
             }
             stImplementation = (impl as ISTImplementationObject)?.TextDocument?.Text;
         }

@@ -5,6 +5,7 @@
 // back to the object through the object manager.
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core.LanguageModel;
@@ -116,6 +117,9 @@ namespace PELTELOR.ElreVia.Core.Views
                         break;
                     case ITextVarDeclObject declObject:
                         declObject.TextDocument.Text = DeclarationEditor.Text.Replace("\r\n", "\n");
+                        break;
+                    case IObject other when other.EmbeddedObjects?.OfType<ISTImplementationObject>().FirstOrDefault() is ISTImplementationObject body:
+                        body.TextDocument.Text = ImplementationEditor.Text.Replace("\r\n", "\n");
                         break;
                 }
                 ObjectManager.SetObject(mo, true, _editor);
