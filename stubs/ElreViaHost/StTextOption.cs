@@ -1,12 +1,15 @@
 // --st PATH DECLFILE IMPLFILE: sets the ST declaration and implementation of the object at the
 // dotted PATH (a POU of the stand-in) from two text files ("-" keeps a part as it is), as typing
 // them into the stand-in text editor would; an object with a declaration only (a variable list, a
-// data type) takes DECLFILE. Runs after --add and before --run.
+// data type) takes DECLFILE; of an object with an embedded ST body and no declaration (an SFC
+// transition: its condition) IMPLFILE the body. Runs after --add and before --run.
 using System;
 using System.IO;
+using System.Linq;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.POUObject;
 using PELTELOR.ElreVia.VarDeclObject;
+using PELTELOR.ElreVia.STObject;
 
 namespace PELTELOR.ElreVia.HostProgram
 {
@@ -27,17 +30,24 @@ namespace PELTELOR.ElreVia.HostProgram
             IMetaObject mo = Projects.ObjectManager.GetObjectToModify(handle, guid);
             var pou = mo.Object as POU;
             var declaration = mo.Object as ITextVarDeclObject;
-            if (pou == null && declaration == null)
+            ISTImplementationObject body = pou == null && declaration == null ? mo.Object.EmbeddedObjects?.OfType<ISTImplementationObject>().FirstOrDefault() : null;
+            if (pou == null && declaration == null && (body == null || arguments[1] != "-"))
             {
                 Projects.ObjectManager.SetObject(mo, false);
-                throw new ArgumentException(arguments[0] + " is no POU");
+                throw new ArgumentException(arguments[0] + (body == null ? " is no POU" : " has no declaration"));
             }
             if (arguments[1] != "-" && pou != null)
                 pou.Declaration = File.ReadAllText(arguments[1]);
-            else if (arguments[1] != "-")
+            else if (arguments[1] != "-" && declaration != null)
                 declaration.TextDocument.Text = File.ReadAllText(arguments[1]);
-            if (arguments[2] != "-" && pou != null)
-                pou.ImplementationText = File.ReadAllText(arguments[2]);
+            if (arguments[2] != "-" && (pou != null || body != null))
+            {
+                string stText = File.ReadAllText(arguments[2]);
+                if (pou != null)
+                    pou.ImplementationText = stText;
+                else
+                    body.TextDocument.Text = stText;
+            }
             Projects.ObjectManager.SetObject(mo, true);
             Console.WriteLine("Set the text of " + arguments[0]);
         });
