@@ -64,11 +64,23 @@ namespace PELTELOR.ElreVia.HostProgram
             Batch = chosen.Any(c => c.Item1.Batch);
             Core.MessageService.Interactive = false;
             ComponentModel.Singleton.InitializeSystemInstances();
-            foreach (var (option, optionArgs) in chosen.OrderBy(c => c.Item1.Order))
+            // In batch the engine has no frame: the parts' own guards take their batch path. The
+            // frame comes back when the options are done (the engine is shared in one process).
+            IFrame frame = Engine.Instance.Frame;
+            if (Batch)
+                Engine.Instance.Frame = null;
+            try
             {
-                int result = option.Run(optionArgs);
-                if (result != 0)
-                    return result;
+                foreach (var (option, optionArgs) in chosen.OrderBy(c => c.Item1.Order))
+                {
+                    int result = option.Run(optionArgs);
+                    if (result != 0)
+                        return result;
+                }
+            }
+            finally
+            {
+                Engine.Instance.Frame = frame;
             }
             if (!Batch)
                 return MainWindow.ShowMainWindow();

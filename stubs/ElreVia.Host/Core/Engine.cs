@@ -11,7 +11,7 @@ namespace PELTELOR.ElreVia.Core
 
         public IResourceManager ResourceManager { get; } = new ResourceManager();
 
-        /// <summary>The main window when the host program shows one; a windowless frame in batch.</summary>
+        /// <summary>The main window's frame; null in batch (the host program's batch options).</summary>
         public IFrame Frame { get; set; } = new Frame();
 
         public IProjectManager Projects { get; set; } = new ProjectManager();

@@ -25,6 +25,24 @@ namespace ElreVia.Tests.Host
         }
 
         [Fact]
+        public void BatchHasNoFrameSoACommandThatNeedsTheWindowSaysSoInsteadOfOpeningADialog()
+        {
+            TextWriter saved = Console.Error;
+            var error = new StringWriter();
+            Console.SetError(error);
+            try
+            {
+                Assert.Equal(1, Program.Run(new[] { "--run", "breakpoints", "new" }));
+            }
+            finally
+            {
+                Console.SetError(saved);
+            }
+            Assert.Contains("breakpoints new: needs the user interface", error.ToString());
+            Assert.NotNull(PELTELOR.ElreVia.Core.Engine.Instance.Frame);
+        }
+
+        [Fact]
         public void ListPrintsThePartsTypeGuids()
         {
             TextWriter saved = Console.Out;

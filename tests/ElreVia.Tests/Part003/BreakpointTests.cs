@@ -91,8 +91,8 @@ namespace ElreVia.Tests.Part003
         public void ViewsOpenAndListTheBreakpoints()
         {
             SetBreakpointAt(1);
-            RunHost("--run", "view", "breakpoints");
-            RunHost("--run", "view", "callstack");
+            RunInWindow("view", "breakpoints");
+            RunInWindow("view", "callstack");
             IView[] views = Engine.Instance.Frame.GetViews();
             BreakpointView breakpointView = views.OfType<BreakpointView>().Single();
             Assert.Single(views.OfType<CallstackView>());
@@ -137,19 +137,19 @@ namespace ElreVia.Tests.Part003
         public void ToggleEnableDisableAndClearAtTheCursor()
         {
             OpenEditorAt(0);
-            RunHost("--run", "breakpoints", "toggle");
+            RunInWindow("breakpoints", "toggle");
             IBP bp = BPMgr.GetBreakpoints(_appGuid).Single();
             Assert.True(bp.IsEnabled);
             Assert.Single(OnDevice.Breakpoints);
 
-            RunHost("--run", "breakpoints", "disable");
+            RunInWindow("breakpoints", "disable");
             Assert.False(bp.IsEnabled);
             Assert.Empty(OnDevice.Breakpoints);
-            RunHost("--run", "breakpoints", "enable");
+            RunInWindow("breakpoints", "enable");
             Assert.True(bp.IsEnabled);
             Assert.Single(OnDevice.Breakpoints);
 
-            RunHost("--run", "breakpoints", "toggle");
+            RunInWindow("breakpoints", "toggle");
             Assert.Empty(BPMgr.GetBreakpoints(_appGuid));
             Assert.Empty(OnDevice.Breakpoints);
         }

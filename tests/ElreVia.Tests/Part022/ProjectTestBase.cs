@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.HostProgram;
 using Xunit;
@@ -50,6 +51,14 @@ namespace ElreVia.Tests.Part022
                 Console.SetOut(savedOut);
                 Console.SetError(savedError);
             }
+        }
+
+        /// <summary>Runs the command with those batch words as the main window's menu does: with the
+        /// frame, on the arguments that the command asks for itself.</summary>
+        protected static void RunInWindow(params string[] words)
+        {
+            IStandardCommand command = RunOption.FindCommand(words);
+            command.ExecuteBatch(command.CreateBatchArguments() ?? new string[0]);
         }
 
         protected static void CloseAll()

@@ -43,6 +43,8 @@ namespace PELTELOR.ElreVia.LibManEditor.Commands
         {
             if (arguments != null && arguments.Length > 0)
                 throw new BatchTooManyArgumentsException(BatchCommand, arguments.Length, 0);
+            if (APEnvironment.Engine.Frame == null)
+                throw new BatchInteractiveException(BatchCommand);
             using (var dialog = new LibraryRepositoryDialog())
                 dialog.ShowDialog(APEnvironment.FrameForm);
         }
