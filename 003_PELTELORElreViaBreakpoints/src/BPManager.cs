@@ -211,11 +211,15 @@ namespace PELTELOR.ElreVia.Breakpoints
 
         public bool CanStepOut(Guid applicationGuid) => IsHalted(applicationGuid);
 
-        public void StepInto(Guid applicationGuid) => ((IDebuggableOnlineApplication2)LoggedInApplication(applicationGuid)).StepInto();
+        public void StepInto(Guid applicationGuid) => SteppedApplication(applicationGuid).StepInto();
 
-        public void StepOver(Guid applicationGuid) => ((IDebuggableOnlineApplication2)LoggedInApplication(applicationGuid)).StepOver();
+        public void StepOver(Guid applicationGuid) => SteppedApplication(applicationGuid).StepOver();
 
-        public void StepOut(Guid applicationGuid) => ((IDebuggableOnlineApplication2)LoggedInApplication(applicationGuid)).StepOut();
+        public void StepOut(Guid applicationGuid) => SteppedApplication(applicationGuid).StepOut();
+
+        /// <summary>The application to step; throws when it is not logged in.</summary>
+        private static IDebuggableOnlineApplication2 SteppedApplication(Guid applicationGuid)
+            => (IDebuggableOnlineApplication2)LoggedInApplication(applicationGuid) ?? throw new ApplicationNotLoggedInException(Strings.NoApplicationLoggedIn);
 
         public bool CanRunToCursor(Guid applicationGuid) => LoggedInApplication(applicationGuid) != null;
 

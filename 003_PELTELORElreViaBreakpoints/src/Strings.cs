@@ -85,6 +85,8 @@ namespace PELTELOR.ElreVia.Breakpoints
 
 		internal static string NoBreakpointAtCursor => ResourceManager.GetString("NoBreakpointAtCursor", Culture);
 
+		internal static string NoApplicationLoggedIn => ResourceManager.GetString("NoApplicationLoggedIn", Culture);
+
 		internal static string DisableBreakpointCommandName => ResourceManager.GetString("DisableBreakpointCommandName", Culture);
 
 		internal static string DisableBreakpointCommandDescription => ResourceManager.GetString("DisableBreakpointCommandDescription", Culture);

@@ -192,6 +192,15 @@ namespace ElreVia.Tests.Part003
         }
 
         [Fact]
+        public void SteppingWhenNotLoggedInSaysSo()
+        {
+            App.Logout();
+            var (rc, _, error) = RunHost("--run", "breakpoints", "stepover");
+            Assert.Equal(1, rc);
+            Assert.Contains(Strings.NoApplicationLoggedIn, error);
+        }
+
+        [Fact]
         public void DataBreakpointsKeepToTheLimitsOfTheDevice()
         {
             var dialog = new BreakpointDialog();
