@@ -184,9 +184,9 @@ namespace ElreVia.Tests.Part003
             BPMgr.GetCurrentStatement(_appGuid, out _, out _, out nPosition, out _, out _, out _, out _);
             Assert.Equal(Line(2), nPosition);
 
-            BPMgr.GetBreakpointByCurrentEditorPosition(out ICompiledPOU cpou, out _);
-            IBreakpoint first = cpou.BreakpointList.Breakpoints[0];
-            App.SetNextStatement(first, cpou);
+            // Set next statement, at the breakpoint of the first line.
+            OpenEditorAt(0);
+            RunInWindow("breakpoints", "setnextstatement");
             BPMgr.GetCurrentStatement(_appGuid, out _, out _, out nPosition, out _, out _, out _, out _);
             Assert.Equal(Line(0), nPosition);
         }

@@ -54,10 +54,11 @@ namespace ElreVia.Tests.Part022
         }
 
         /// <summary>Runs the command with those batch words as the main window's menu does: with the
-        /// frame, on the arguments that the command asks for itself.</summary>
+        /// frame, when it is enabled, on the arguments that the command asks for itself.</summary>
         protected static void RunInWindow(params string[] words)
         {
             IStandardCommand command = RunOption.FindCommand(words);
+            Assert.True(command.Enabled, string.Join(" ", words) + " is not enabled.");
             command.ExecuteBatch(command.CreateBatchArguments() ?? new string[0]);
         }
 

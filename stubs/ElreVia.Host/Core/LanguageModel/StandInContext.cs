@@ -66,6 +66,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         internal List<StandInSource> Sources { get; }
 
+        /// <summary>The compiled POUs of the application once they were asked for (StandInOnlineModel.Compile).</summary>
+        internal List<StandInOnlineModel.CompiledPOU> CompiledPOUs { get; set; }
+
         internal IEnumerable<StandInSignature> Signatures => _signatures;
 
         public Guid ApplicationGuid { get; }

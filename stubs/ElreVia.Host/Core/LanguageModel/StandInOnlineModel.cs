@@ -24,13 +24,16 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>
         /// The compiled POUs of the application's sources in code area 0, one after the other on
         /// 16-byte bounds, each holding its ST text (the stand-in generates no machine code); every
-        /// non-empty implementation line is one statement with a breakpoint position.
+        /// non-empty implementation line is one statement with a breakpoint position. They are made
+        /// once for a context (a changed source makes a new one), so each look-up hands out the same.
         /// </summary>
         internal static List<CompiledPOU> Compile(StandInContext context)
         {
             var result = new List<CompiledPOU>();
             if (context == null)
                 return result;
+            if (context.CompiledPOUs != null)
+                return context.CompiledPOUs;
             int nOffset = 0;
             foreach (StandInSource source in context.Sources.Where(s => s.ApplicationGuid == context.ApplicationGuid && context.ApplicationGuid != Guid.Empty))
             {
@@ -39,7 +42,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 nOffset += (Math.Max(code.Length, pou.Breakpoints.Count * StatementSize) + 15) & ~15;
                 result.Add(pou);
             }
-            return result;
+            lock (context)
+                return context.CompiledPOUs ?? (context.CompiledPOUs = result);
         }
 
         internal static IBreakpoint GetBreakpointByCodePosition(StandInContext context, ushort area, uint offset, out ICompiledPOU compiledPOU)
