@@ -73,7 +73,6 @@ namespace ElreVia.Tests.Part003
         private StandInTextEditorView OpenEditorAt(int nLine)
         {
             var view = (StandInTextEditorView)Engine.Instance.Frame.OpenEditorView(ObjectMgr.GetMetaObjectStub(_project.Handle, _pouGuid), Guid.Empty, null);
-            view.OnlineState = new OnlineState { OnlineApplication = _appGuid, InstancePath = string.Empty };
             Engine.Instance.Frame.ActiveView = view;
             view.Select(Line(nLine), 0);
             return view;
@@ -189,6 +188,18 @@ namespace ElreVia.Tests.Part003
             RunInWindow("breakpoints", "setnextstatement");
             BPMgr.GetCurrentStatement(_appGuid, out _, out _, out nPosition, out _, out _, out _, out _);
             Assert.Equal(Line(0), nPosition);
+        }
+
+        [Fact]
+        public void AnEditorIsOnlineWithItsApplicationWhileThatIsLoggedIn()
+        {
+            StandInTextEditorView view = OpenEditorAt(0);
+            Assert.Equal(_appGuid, view.OnlineState.OnlineApplication);
+            App.Logout();
+            Assert.Equal(Guid.Empty, view.OnlineState.OnlineApplication);
+            App.Login();
+            RunInWindow("breakpoints", "toggle");
+            Assert.Single(OnDevice.Breakpoints);
         }
 
         [Fact]

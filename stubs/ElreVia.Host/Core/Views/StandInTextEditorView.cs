@@ -2,13 +2,16 @@
 // the declaration above one for the implementation (the vendor editor control stand-in). Positions
 // are the stand-in compiler's: declaration line n is position id n, implementation line n is
 // LanguageModelManager.ImplementationPositionBase + n; the offset is the column. Edits are written
-// back to the object through the object manager.
+// back to the object through the object manager. The editor is online (OnlineState) with the
+// application of its object while that is logged in.
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.OnlineUI;
 using PELTELOR.ElreVia.POUObject;
 using PELTELOR.ElreVia.STObject;
@@ -40,9 +43,49 @@ namespace PELTELOR.ElreVia.Core.Views
             Reload();
             if (ObjectManager != null)
                 ObjectManager.ObjectModified += OnObjectModified;
+            _application = ApplicationOf(metaObjectStub);
+            var onlineMgr = (IOnlineManager)ComponentModel.ComponentModel.Singleton.Resolve(typeof(IOnlineManager), true, true);
+            if (_application == Guid.Empty || onlineMgr == null)
+                return;
+            if (onlineMgr.GetApplication(_application)?.IsLoggedIn == true)
+                OnLogin(this, new OnlineEventArgs(_application));
+            onlineMgr.AfterApplicationLogin += OnLogin;
+            onlineMgr.AfterApplicationLogout += OnLogout;
+            _split.Disposed += (s, e) =>
+            {
+                onlineMgr.AfterApplicationLogin -= OnLogin;
+                onlineMgr.AfterApplicationLogout -= OnLogout;
+            };
         }
 
         private static IObjectManager ObjectManager => (IObjectManager)ComponentModel.ComponentModel.Singleton.Resolve(typeof(IObjectManager), true, true);
+
+        /// <summary>The application the object lies below; Guid.Empty if none.</summary>
+        private readonly Guid _application;
+
+        private static Guid ApplicationOf(IMetaObjectStub stub)
+        {
+            while (stub != null && stub.ParentObjectGuid != Guid.Empty)
+            {
+                stub = ObjectManager.GetMetaObjectStub(stub.ProjectHandle, stub.ParentObjectGuid);
+                if (stub.ObjectType != null && stub.ObjectType.GetInterfaces().Any(i => i.Name == "IApplicationObject"))
+                    return stub.ObjectGuid;
+            }
+            return Guid.Empty;
+        }
+
+        /// <summary>The editor is online with its application while that is logged in.</summary>
+        private void OnLogin(object sender, OnlineEventArgs e)
+        {
+            if (e.GuidApplication == _application)
+                OnlineState = new OnlineState { OnlineApplication = _application, InstancePath = string.Empty };
+        }
+
+        private void OnLogout(object sender, OnlineEventArgs e)
+        {
+            if (e.GuidApplication == _application)
+                OnlineState = new OnlineState();
+        }
 
         public SynEdControl DeclarationEditor { get; }
 
