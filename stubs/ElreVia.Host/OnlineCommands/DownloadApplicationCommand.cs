@@ -1,9 +1,11 @@
 // Stand-in for the IDE's download commands (PELTELOR.ElreVia.OnlineCommands): "online download"
 // and "online onlinechange" send the active application's code to the device (logged in first);
 // "online bootproject FILE" writes the boot project to a file; "online deleteapp NAME" deletes an
-// application from the device.
+// application from the device. In the window the last two ask for the file and the application.
+using PELTELOR.ElreVia.Controls.Common;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Online;
+using System.Windows.Forms;
 
 namespace PELTELOR.ElreVia.OnlineCommands
 {
@@ -43,6 +45,15 @@ namespace PELTELOR.ElreVia.OnlineCommands
         public override string Name => "Create boot project";
         public override string[] BatchCommand => new[] { "online", "bootproject" };
 
+        public override string[] CreateBatchArguments()
+        {
+            using (var dialog = new SaveFileDialog { Title = Name, Filter = "Boot applications (*.app)|*.app|All files (*.*)|*.*", DefaultExt = "app" })
+            {
+                string[] files = dialog.ShowFileDialog(Core.ComponentModel.ComponentModel.Singleton.FrameForm?.Form);
+                return files.Length == 1 ? files : null;
+            }
+        }
+
         public override void ExecuteBatch(string[] arguments)
         {
             CheckArguments(arguments, 1, 1);
@@ -56,6 +67,11 @@ namespace PELTELOR.ElreVia.OnlineCommands
     {
         public override string Name => "Delete application from device";
         public override string[] BatchCommand => new[] { "online", "deleteapp" };
+
+        /// <summary>The application to delete; the active one's name is proposed.</summary>
+        public override string[] CreateBatchArguments()
+            => ArgumentsDialog.Ask(Name, new[] { "Application" },
+                ObjectManager.GetMetaObjectStub(Core.Engine.Instance.Projects.PrimaryProject.Handle, ActiveApplicationGuid(null)).Name);
 
         public override void ExecuteBatch(string[] arguments)
         {

@@ -23,7 +23,7 @@ namespace PELTELOR.ElreVia.OnlineCommands
         public Icon LargeIcon => null;
         public abstract string[] BatchCommand { get; }
         public virtual bool Enabled => ActiveApplicationGuid(null) != Guid.Empty;
-        public string[] CreateBatchArguments() => new string[0];
+        public virtual string[] CreateBatchArguments() => new string[0];
         public void AddedToUI() { }
         public void RemovedFromUI() { }
         public bool IsVisible(bool bContextMenu) => !bContextMenu;
@@ -33,7 +33,7 @@ namespace PELTELOR.ElreVia.OnlineCommands
         public static IOnlineManager OnlineManager
             => (IOnlineManager)ComponentModel.Singleton.Resolve(typeof(IOnlineManager), true, false);
 
-        private static IObjectManager ObjectManager
+        protected static IObjectManager ObjectManager
             => (IObjectManager)ComponentModel.Singleton.Resolve(typeof(IObjectManager), true, true);
 
         /// <summary>The application at the dotted path (e.g. "Device.PLC_Logic.Application"), or the

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using ELREVIA.Online.Services;
+using PELTELOR.ElreVia.Controls.Common;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.ComponentModel;
 using PELTELOR.ElreVia.Core.Device;
@@ -9,6 +10,7 @@ using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Online.OnlineManager;
+using PELTELOR.ElreVia.OnlineCommands;
 using PELTELOR.ElreVia.OnlineManager;
 using PELTELOR.ElreVia.POUObject;
 using Xunit;
@@ -119,7 +121,16 @@ namespace ElreVia.Tests.Part024
         {
             App.Login();
             string stFile = PathOf("boot.app");
-            App.CreateBootProject(stFile);
+            // In the window the command asks for the file.
+            FileDialogHelper.BatchFileNames = dialog => new[] { stFile };
+            try
+            {
+                RunInWindow("online", "bootproject");
+            }
+            finally
+            {
+                FileDialogHelper.BatchFileNames = null;
+            }
 
             using (BinaryReader reader = new BinaryReader(File.OpenRead(stFile)))
             {
@@ -204,10 +215,45 @@ namespace ElreVia.Tests.Part024
         }
 
         [Fact]
+        public void WriteForceAndReleaseFromTheProgram()
+        {
+            IOnlineVarRef watch = null;
+            short Value()
+            {
+                if (watch == null)
+                    watch = OnlineMgr.CreateWatch(((ILanguageModelManager)ComponentModel.Singleton.Resolve(typeof(ILanguageModelManager), true, false)).GetVarReference(_appGuid, "PLC_PRG.x"));
+                ((IOnlineApplication18)App).UpdateMonitoringValues();
+                return (short)watch.Value;
+            }
+            Assert.Equal(0, RunHost("--run", "online", "write", "--", "PLC_PRG.x", "5").Item1);
+            Assert.Equal(5, Value());
+            Assert.Equal(0, RunHost("--run", "online", "force", "--", "PLC_PRG.x", "7").Item1);
+            RunHost("--run", "online", "write", "--", "PLC_PRG.x", "9");
+            Assert.Equal(7, Value());
+            Assert.Equal(0, RunHost("--run", "online", "release").Item1);
+            Assert.Equal(9, Value());
+            var (rc, _, error) = RunHost("--run", "online", "write", "--", "PLC_PRG.x", "TRUE");
+            Assert.Equal(1, rc);
+            Assert.Contains("online write: argument 1 is not a value of the variable's type", error);
+        }
+
+        [Fact]
         public void DeleteApplicationFromTheDevice()
         {
             App.Login();
-            App.OnlineDevice.DeleteApplication("App");
+            // In the window the command asks for the application, proposing the active one.
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (ArgumentsDialog dialog in System.Windows.Forms.Application.OpenForms.OfType<ArgumentsDialog>().ToArray())
+                {
+                    timer.Stop();
+                    ((System.Windows.Forms.Button)dialog.AcceptButton).PerformClick();
+                }
+            };
+            timer.Start();
+            using (timer)
+                RunInWindow("online", "deleteapp");
             Assert.Null(Device.FindApplication("App"));
             // An application the device does not have is no error.
             App.OnlineDevice.DeleteApplication("App");
