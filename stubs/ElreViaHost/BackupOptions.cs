@@ -2,7 +2,8 @@
 // as the device editor's backup page calls it, without a user interface:
 //   --device-file DEVICE DEVICEPATH HOSTFILE  puts a file on the stand-in device of the device object DEVICE;
 //   --backup DEVICE FILE    backs the files under $PlcLogic$ up into the .tbf FILE and prints its metadata;
-//   --restore DEVICE FILE   restores the .tbf FILE to the device.
+//   --restore DEVICE FILE   restores the .tbf FILE to the device, unless it was made for another device type.
+// They are batch options: no window opens after them.
 using System;
 using System.Collections;
 using System.IO;
@@ -23,6 +24,7 @@ namespace PELTELOR.ElreVia.HostProgram
         public override string Help => "--device-file DEVICE DEVICEPATH HOSTFILE";
         public override int ArgumentCount => 3;
         public override int Order => 340;
+        public override bool Batch => true;
 
         public override int Run(string[] arguments)
         {
@@ -40,6 +42,7 @@ namespace PELTELOR.ElreVia.HostProgram
         public override string Help => "--backup DEVICE FILE";
         public override int ArgumentCount => 2;
         public override int Order => 350;
+        public override bool Batch => true;
 
         public override int Run(string[] arguments) => Projects.Guarded(() =>
         {
@@ -57,11 +60,17 @@ namespace PELTELOR.ElreVia.HostProgram
         public override string Help => "--restore DEVICE FILE";
         public override int ArgumentCount => 2;
         public override int Order => 360;
+        public override bool Batch => true;
 
         public override int Run(string[] arguments) => Projects.Guarded(() =>
         {
             object service = BackupService.Create(arguments[0], out Type type);
             object info = type.GetMethod("GetInformationFromBackupFile").Invoke(service, new object[] { arguments[1] });
+            // as the device editor's page: a backup for another device type is refused
+            var id = (IDeviceIdentification)info.GetType().GetInterfaces().First(i => i.Name == "IBackupAndRestoreInformation").GetProperty("DeviceIdentification").GetValue(info);
+            IDeviceIdentification target = BackupService.TargetIdent(arguments[0]);
+            if (target == null || id.Type != target.Type || id.Id != target.Id)
+                throw new InvalidOperationException(Engine.Instance.ResourceManager.GetString(type.Assembly.GetType("PELTELOR.ElreVia.DeviceCommunicationEditor.Strings"), "BackupAndRestore_InvalidDeviceIdent"));
             type.GetMethod("StartRestoreToDeviceNoUI").Invoke(service, new[] { false, true, info });
             type.GetMethod("EndRestoreToDeviceNoUI").Invoke(service, new object[] { false });
             Console.WriteLine("Restored " + arguments[1]);
@@ -74,12 +83,33 @@ namespace PELTELOR.ElreVia.HostProgram
         internal static object Create(string stDevice, out Type type)
         {
             type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType("PELTELOR.ElreVia.DeviceCommunicationEditor.IBackupAndRestoreService")).First(t => t != null);
-            IProject project = Engine.Instance.Projects.PrimaryProject;
-            var manager = (IOnlineManager)ComponentModel.Singleton.Resolve(typeof(IOnlineManager), true, false);
-            object online = manager.GetOnlineDevice(Projects.FindObject(project.Handle, stDevice));
+            object online = OnlineDevice(stDevice);
             object service = ComponentModel.Singleton.Resolve(type, false, false);
             type.GetMethod("Invoke").Invoke(service, new[] { online, true });
             return service;
+        }
+
+        private static IOnlineDevice11 OnlineDevice(string stDevice)
+        {
+            IProject project = Engine.Instance.Projects.PrimaryProject;
+            var manager = (IOnlineManager)ComponentModel.Singleton.Resolve(typeof(IOnlineManager), true, false);
+            return (IOnlineDevice11)manager.GetOnlineDevice(Projects.FindObject(project.Handle, stDevice));
+        }
+
+        /// <summary>The identification the device reports.</summary>
+        internal static IDeviceIdentification TargetIdent(string stDevice)
+        {
+            IOnlineDevice11 online = OnlineDevice(stDevice);
+            object key = new object();
+            online.SharedConnect(key);
+            try
+            {
+                return online.GetTargetIdent(out _, out _, out _);
+            }
+            finally
+            {
+                online.SharedDisconnect(key);
+            }
         }
 
         internal static void Print(object info)

@@ -94,20 +94,9 @@ namespace ElreVia.Tests.Part007
             var service = (BackupAndRestoreService)ComponentModel.Singleton.Resolve(typeof(IBackupAndRestoreService), false, false);
             service.Invoke(_online, false);
             var page = (BackupAndRestoreControl)service.Control;
-            string stFile = PathOf("page.tbf"), stOther = PathOf("other.tbf");
+            string stFile = PathOf("page.tbf");
             Assert.True(page.Backup(stFile));
-            File.Copy(stFile, stOther);
-            using (var zip = new ZipArchive(File.Open(stOther, FileMode.Open), ZipArchiveMode.Update))
-            {
-                ZipArchiveEntry meta = zip.GetEntry("meta.info");
-                string[] lines;
-                using (var reader = new StreamReader(meta.Open()))
-                    lines = reader.ReadToEnd().Split(new[] { Environment.NewLine }, StringSplitOptions.None);
-                lines[0] = "DEVICE_TYPE=" + (Device.DeviceType + 1);
-                meta.Delete();
-                using (var writer = new StreamWriter(zip.CreateEntry("meta.info").Open()))
-                    writer.Write(string.Join(Environment.NewLine, lines));
-            }
+            string stOther = OfAnotherDeviceType(stFile);
             Device.Files.Clear();
 
             TextWriter saved = Console.Out;
@@ -126,6 +115,40 @@ namespace ElreVia.Tests.Part007
             Assert.True(page.Restore(stFile));
             Assert.Equal(3, Device.Files.Count);
             Assert.Equal(3, page.Files.Items.Count);
+        }
+
+        /// <summary>A copy of the backup file that says it was made for another device type.</summary>
+        private string OfAnotherDeviceType(string stFile)
+        {
+            string stOther = PathOf("other.tbf");
+            File.Copy(stFile, stOther);
+            using (var zip = new ZipArchive(File.Open(stOther, FileMode.Open), ZipArchiveMode.Update))
+            {
+                ZipArchiveEntry meta = zip.GetEntry("meta.info");
+                string[] lines;
+                using (var reader = new StreamReader(meta.Open()))
+                    lines = reader.ReadToEnd().Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+                lines[0] = "DEVICE_TYPE=" + (Device.DeviceType + 1);
+                meta.Delete();
+                using (var writer = new StreamWriter(zip.CreateEntry("meta.info").Open()))
+                    writer.Write(string.Join(Environment.NewLine, lines));
+            }
+            return stOther;
+        }
+
+        [Fact]
+        public void RestoreOptionRefusesABackupOfAnotherDeviceTypeAndOpensNoWindow()
+        {
+            string stFile = Backup();
+            Device.Files.Clear();
+            var (rc, _, error) = RunHost("--restore", "PLC", OfAnotherDeviceType(stFile));
+            Assert.Equal(1, rc);
+            Assert.Contains(Strings.BackupAndRestore_InvalidDeviceIdent, error);
+            Assert.Empty(Device.Files);
+            Assert.Equal(0, Device.ResetOrigins);
+            // a batch option: the program ends after it
+            Assert.Equal(0, RunHost("--restore", "PLC", stFile).Item1);
+            Assert.Equal(3, Device.Files.Count);
         }
 
         [Fact]
