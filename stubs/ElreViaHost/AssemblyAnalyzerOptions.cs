@@ -1,6 +1,6 @@
 // --plugininfo ASSEMBLY OUT.xml and --interfaceinfo ASSEMBLY OUT.xml: run part 016's assembly
 // analyzer on a file, as the IDE does when it builds its plug-in cache. On failure the analyzer
-// writes OUT.xml.exception, which is printed; the program then ends with 1.
+// writes OUT.xml.exception, which is printed; the program then ends with 1. OUT.xml is replaced.
 using System;
 using System.IO;
 using System.Reflection;
@@ -25,6 +25,9 @@ namespace PELTELOR.ElreVia.HostProgram
             string exceptionFile = output + ".exception";
             if (File.Exists(exceptionFile))
                 File.Delete(exceptionFile);
+            // the analyzer writes into the file: the option replaces it
+            if (File.Exists(output))
+                File.Delete(output);
             Type analyzer = Assembly.Load("ElreVia").GetType("ELREVIA.AssemblyAnalyzer.AssemblyAnalyzer", true);
             var (method, args) = Call(assembly, Path.GetDirectoryName(assembly), output, exceptionFile);
             bool ok;

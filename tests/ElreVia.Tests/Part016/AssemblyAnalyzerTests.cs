@@ -49,6 +49,8 @@ namespace ElreVia.Tests.Part016
         public void InterfaceInfoWritesChecksumsOfReleasedTypes()
         {
             string output = Path.Combine(_dir, "itf.xml");
+            // an older, longer file is replaced
+            Assert.Equal(0, RunHost("--plugininfo", PartsDll, output));
             Assert.Equal(0, RunHost("--interfaceinfo", PartsDll, output));
             var types = XDocument.Load(output).Root.Element("TypeInfos").Elements("TypeInformation").ToList();
             XElement visitor2 = types.Single(t => t.Element("TypeName").Value == "PELTELOR.ElreVia.CFCObject.ICFCItemVisitor2");
