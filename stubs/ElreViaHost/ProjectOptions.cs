@@ -90,10 +90,14 @@ namespace PELTELOR.ElreVia.HostProgram
                     ?? throw new ArgumentException("There is no object factory or object type '" + stType + "'.");
                 obj = (IObject)ComponentModel.Singleton.CreateInstance(type);
             }
-            Guid objectGuid = objectManager.AddObject(nProjectHandle, parentGuid, Guid.NewGuid(), obj, stName, -1);
+            Guid objectGuid = objectManager.AddObject(nProjectHandle, parentGuid, NewObjectGuid(obj), obj, stName, -1);
             factory?.ObjectCreated(nProjectHandle, objectGuid);
             return objectGuid;
         }
+
+        /// <summary>The GUID of a new object: the project information's fixed one (as in the IDE), else a new one.</summary>
+        public static Guid NewObjectGuid(IObject obj)
+            => obj is ProjectInfoObject.IProjectInfoObject ? ProjectInfoObject.ProjectInformationObject.ObjectGuid : Guid.NewGuid();
 
         /// <summary>The objects of the project as an indented tree: "name (type)".</summary>
         public static void WriteTree(int nProjectHandle, TextWriter writer)

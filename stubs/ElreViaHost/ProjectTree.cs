@@ -164,7 +164,8 @@ namespace PELTELOR.ElreVia.HostProgram
             IObject parentObject = parent == null ? null : Projects.ObjectManager.GetObjectToRead(Project.Handle, parent.ObjectGuid).Object;
             if (!factory.AcceptsParentObject(parentObject))
                 throw new InvalidOperationException("A " + factory.Name + " cannot be added here.");
-            Guid objectGuid = Projects.ObjectManager.AddObject(Project.Handle, parent?.ObjectGuid ?? Guid.Empty, Guid.NewGuid(), factory.Create(), stName, -1);
+            IObject obj = factory.Create();
+            Guid objectGuid = Projects.ObjectManager.AddObject(Project.Handle, parent?.ObjectGuid ?? Guid.Empty, Projects.NewObjectGuid(obj), obj, stName, -1);
             factory.ObjectCreated(Project.Handle, objectGuid);
             return objectGuid;
         }

@@ -48,5 +48,14 @@ namespace PELTELOR.ElreVia.ProjectInfoObject
         public void RemoveValue(string stName) => _values.Remove(stName);
 
         public string[] GetValueNames() => new List<string>(_values.Keys).ToArray();
+
+        /// <summary>A value given as text (--set, the editor): Version as a version value, true or false
+        /// as a flag, else the text.</summary>
+        public static object ParseValue(string stName, string stText)
+        {
+            if (stName == "Version")
+                return new VersionImpl(Version.Parse(stText.Trim()));
+            return bool.TryParse(stText, out bool bFlag) ? bFlag : (object)stText;
+        }
     }
 }

@@ -6,6 +6,7 @@ using PELTELOR.ElreVia.BuildCommands;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.ComponentModel;
 using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.HostProgram;
 using PELTELOR.ElreVia.LibManObject;
 using PELTELOR.ElreVia.POUObject;
@@ -22,18 +23,31 @@ namespace ElreVia.Tests.Part005
         private string MakeLibrary(string stFile, string stVersion, string stFbDeclaration)
         {
             string stPath = PathOf(stFile);
-            IProject project = Engine.Instance.Projects.CreateProject(stPath, true);
-            var info = new ProjectInformationObject();
-            info.SetValue("Title", "Motors");
-            info.SetValue("Version", new VersionImpl(new Version(stVersion)));
-            info.SetValue("Company", "ACME");
-            ObjectMgr.AddObject(project.Handle, Guid.Empty, ProjectInformationObject.ObjectGuid, info, "Project Information", -1);
-            Guid folder = Projects.Add(project.Handle, "Folder", "", "F");
+            var (rc, _, error) = RunHost("--project", stPath, "--add", "ProjectInformationObject", "", "Project Information", "--add", "Folder", "", "F",
+                "--set", "Project Information", "Title=Motors", "--set", "Project Information", "Version=" + stVersion, "--set", "Project Information", "Company=ACME", "--list-objects");
+            Assert.True(rc == 0, error);
+            IProject project = Engine.Instance.Projects.PrimaryProject;
             var pou = new POU { Declaration = stFbDeclaration, ImplementationText = FbImplementation };
-            ObjectMgr.AddObject(project.Handle, folder, Guid.NewGuid(), pou, "FB_Motor", -1);
+            ObjectMgr.AddObject(project.Handle, Find(project, "F"), Guid.NewGuid(), pou, "FB_Motor", -1);
             project.Save();
             project.Close();
             return stPath;
+        }
+
+        [Fact]
+        public void ProjectInformationIsMadeInTheTreeAndFilledInItsEditor()
+        {
+            IProject project = Engine.Instance.Projects.CreateProject(PathOf("lib.library"), true);
+            var tree = new ProjectTreeView(null);
+            Assert.Equal(ProjectInformationObject.ObjectGuid, tree.Add(new ProjectInformationObjectFactory(), null, "Project Information"));
+            var editor = (ProjectInformationEditorView)tree.Open((ISVNode)tree.FindNode(ProjectInformationObject.ObjectGuid).Tag);
+            var grid = (System.Windows.Forms.DataGridView)editor.Control;
+            grid.Rows[0].Cells[1].Value = "Motors";
+            grid.Rows[2].Cells[1].Value = "1.2.3.4";
+            var info = (IProjectInfoObject)ObjectMgr.GetObjectToRead(project.Handle, ProjectInformationObject.ObjectGuid).Object;
+            Assert.Equal("Motors", info.GetValue("Title"));
+            Assert.Equal(new Version(1, 2, 3, 4), ((IVersion)info.GetValue("Version")).ToVersion());
+            ((Frame)Engine.Instance.Frame).CloseView(editor);
         }
 
         [Fact]
