@@ -2,10 +2,10 @@
 // and "online onlinechange" send the active application's code to the device (logged in first);
 // "online bootproject FILE" writes the boot project to a file; "online deleteapp NAME" deletes an
 // application from the device. In the window the last two ask for the file and the application.
+using System.Windows.Forms;
 using PELTELOR.ElreVia.Controls.Common;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Online;
-using System.Windows.Forms;
 
 namespace PELTELOR.ElreVia.OnlineCommands
 {
