@@ -74,7 +74,6 @@ namespace ElreVia.Tests.Part003
         private StandInTextEditorView OpenEditorAt(int nLine)
         {
             var view = (StandInTextEditorView)Engine.Instance.Frame.OpenEditorView(ObjectMgr.GetMetaObjectStub(_project.Handle, _pouGuid), Guid.Empty, null);
-            view.OnlineState = new OnlineState { OnlineApplication = _appGuid, InstancePath = string.Empty };
             Engine.Instance.Frame.ActiveView = view;
             view.Select(Line(nLine), 0);
             return view;
@@ -92,8 +91,8 @@ namespace ElreVia.Tests.Part003
         public void ViewsOpenAndListTheBreakpoints()
         {
             SetBreakpointAt(1);
-            RunHost("--run", "view", "breakpoints");
-            RunHost("--run", "view", "callstack");
+            RunInWindow("view", "breakpoints");
+            RunInWindow("view", "callstack");
             IView[] views = Engine.Instance.Frame.GetViews();
             BreakpointView breakpointView = views.OfType<BreakpointView>().Single();
             Assert.Single(views.OfType<CallstackView>());
@@ -138,19 +137,19 @@ namespace ElreVia.Tests.Part003
         public void ToggleEnableDisableAndClearAtTheCursor()
         {
             OpenEditorAt(0);
-            RunHost("--run", "breakpoints", "toggle");
+            RunInWindow("breakpoints", "toggle");
             IBP bp = BPMgr.GetBreakpoints(_appGuid).Single();
             Assert.True(bp.IsEnabled);
             Assert.Single(OnDevice.Breakpoints);
 
-            RunHost("--run", "breakpoints", "disable");
+            RunInWindow("breakpoints", "disable");
             Assert.False(bp.IsEnabled);
             Assert.Empty(OnDevice.Breakpoints);
-            RunHost("--run", "breakpoints", "enable");
+            RunInWindow("breakpoints", "enable");
             Assert.True(bp.IsEnabled);
             Assert.Single(OnDevice.Breakpoints);
 
-            RunHost("--run", "breakpoints", "toggle");
+            RunInWindow("breakpoints", "toggle");
             Assert.Empty(BPMgr.GetBreakpoints(_appGuid));
             Assert.Empty(OnDevice.Breakpoints);
         }
@@ -203,11 +202,32 @@ namespace ElreVia.Tests.Part003
             BPMgr.GetCurrentStatement(_appGuid, out _, out _, out nPosition, out _, out _, out _, out _);
             Assert.Equal(Line(2), nPosition);
 
-            BPMgr.GetBreakpointByCurrentEditorPosition(out ICompiledPOU cpou, out _);
-            IBreakpoint first = cpou.BreakpointList.Breakpoints[0];
-            App.SetNextStatement(first, cpou);
+            // Set next statement, at the breakpoint of the first line.
+            OpenEditorAt(0);
+            RunInWindow("breakpoints", "setnextstatement");
             BPMgr.GetCurrentStatement(_appGuid, out _, out _, out nPosition, out _, out _, out _, out _);
             Assert.Equal(Line(0), nPosition);
+        }
+
+        [Fact]
+        public void AnEditorIsOnlineWithItsApplicationWhileThatIsLoggedIn()
+        {
+            StandInTextEditorView view = OpenEditorAt(0);
+            Assert.Equal(_appGuid, view.OnlineState.OnlineApplication);
+            App.Logout();
+            Assert.Equal(Guid.Empty, view.OnlineState.OnlineApplication);
+            App.Login();
+            RunInWindow("breakpoints", "toggle");
+            Assert.Single(OnDevice.Breakpoints);
+        }
+
+        [Fact]
+        public void SteppingWhenNotLoggedInSaysSo()
+        {
+            App.Logout();
+            var (rc, _, error) = RunHost("--run", "breakpoints", "stepover");
+            Assert.Equal(1, rc);
+            Assert.Contains(Strings.NoApplicationLoggedIn, error);
         }
 
         [Fact]
