@@ -162,7 +162,13 @@ namespace PELTELOR.ElreVia.HostProgram
             }
         }
 
-        private void Execute(IStandardCommand command) => Guarded(() => command.ExecuteBatch(command.CreateBatchArguments() ?? new string[0]));
+        /// <summary>Runs the command with the arguments it asks for; none (null) means the user cancelled.</summary>
+        public void Execute(IStandardCommand command) => Guarded(() =>
+        {
+            string[] arguments = command.CreateBatchArguments();
+            if (arguments != null)
+                command.ExecuteBatch(arguments);
+        });
 
         /// <summary>Runs an action of the window; an exception becomes an error message.</summary>
         public void Guarded(Action action)

@@ -32,11 +32,11 @@ namespace PELTELOR.ElreVia.HostProgram
                     });
                     window.Timer.Tick += tick;
                     label.DoubleClickEnabled = true;
-                    label.DoubleClick += (s, e) => window.Guarded(() =>
+                    label.DoubleClick += (s, e) =>
                     {
                         if (field.DoubleClickCommand is IStandardCommand command)
-                            command.ExecuteBatch(command.CreateBatchArguments() ?? new string[0]);
-                    });
+                            window.Execute(command);
+                    };
                 });
             }
         }

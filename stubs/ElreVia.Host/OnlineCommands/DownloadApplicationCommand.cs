@@ -77,8 +77,7 @@ namespace PELTELOR.ElreVia.OnlineCommands
         {
             CheckArguments(arguments, 1, 1);
             IOnlineDevice device = ActiveApplication(null).OnlineDevice;
-            if (UserName != null)
-                device.SetCredentials(UserName, Password);
+            SetCredentials(device);
             device.Connect();
             device.DeleteApplication(arguments[0]);
             Report("Deleted " + arguments[0] + " from the device.");
