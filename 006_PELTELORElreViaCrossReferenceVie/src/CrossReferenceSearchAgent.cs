@@ -65,11 +65,11 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 					// current request stops the progress and clears _runningRequest.
 					if ( ReferenceEquals(source, _runningRequest) )
 					{
+						Progress.Stop();
 						if (rootNodes != null)
 							searchDone.Invoke(new object[] { rootNodes });
 						else
 							searchCancelled.Invoke();
-						Progress.Stop();
 						_runningRequest = null;
 					}
 				}); 

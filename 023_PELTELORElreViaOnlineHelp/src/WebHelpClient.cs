@@ -263,7 +263,7 @@ namespace PELTELOR.ElreVia.OnlineHelp
             WebClient wcli = null;
             try
             {
-                wcli = new WebClient();
+                wcli = new TimedWebClient();
                 // listoffiles.json is fetched in the configured help language, so the mapping
                 // follows that language.
                 var stLanguageCode = DetermineLanguageCode(PELTELOR.ElreVia.OnlineHelp.OptionsHelper.OnlineHelpCulture);
@@ -339,7 +339,7 @@ namespace PELTELOR.ElreVia.OnlineHelp
             WebClient wcli = null;
             try
             {
-                wcli = new WebClient();
+                wcli = new TimedWebClient();
                 // Library paths are always read from the English list, whatever UI language is in
                 // use.
                 var stLanguageCode = "en"; // must be fixed to english
@@ -511,7 +511,7 @@ namespace PELTELOR.ElreVia.OnlineHelp
             WebClient wcli = null;
             try
             {
-                wcli = new WebClient();
+                wcli = new TimedWebClient();
                 if (wcli != null)
                 {
                     bSomethingHasBeenOpened = TryDisplayInBrowser(uriBase, stLibName, stLanguageCode, wcli);
@@ -885,6 +885,19 @@ namespace PELTELOR.ElreVia.OnlineHelp
         /// "cmpiectask" turns back into the server's own casing.
         /// </summary>
         private static Dictionary<string, string> _dictServerLibraries = new Dictionary<string, string>();
+
+        /// <summary>
+        /// A web client whose downloads give up after the same time as the availability check.
+        /// </summary>
+        private class TimedWebClient : WebClient
+        {
+            protected override WebRequest GetWebRequest(Uri address)
+            {
+                var request = base.GetWebRequest(address);
+                request.Timeout = WebHelpClient.OnlineTimeoutSeconds * 1000;
+                return request;
+            }
+        }
     }// end of class WebHelpClient
 
     /// <summary>

@@ -92,10 +92,12 @@ namespace ElreVia.Tests.Part023
     }
 
     /// <summary>A web help server on 127.0.0.1: answers HEAD and GET with 200 for "/" and its pages,
-    /// 404 otherwise; Stop makes the port refuse connections, Start serves it again.</summary>
+    /// 404 otherwise, and keeps connections open; Stop closes them and makes the port refuse
+    /// connections, Start serves it again.</summary>
     public sealed class LocalHelpServer
     {
         private TcpListener _listener;
+        private readonly List<TcpClient> _clients = new List<TcpClient>();
 
         public Dictionary<string, string> Pages { get; } = new Dictionary<string, string>
         {
@@ -129,6 +131,12 @@ namespace ElreVia.Tests.Part023
         {
             _listener?.Stop();
             _listener = null;
+            lock (_clients)
+            {
+                foreach (TcpClient client in _clients)
+                    client.Close();
+                _clients.Clear();
+            }
         }
 
         private void Serve(TcpListener listener)
@@ -138,30 +146,41 @@ namespace ElreVia.Tests.Part023
                 TcpClient client;
                 try { client = listener.AcceptTcpClient(); }
                 catch (Exception) { return; }
-                using (client)
-                using (NetworkStream stream = client.GetStream())
+                lock (_clients)
+                    _clients.Add(client);
+                new Thread(() => Answer(client)) { IsBackground = true }.Start();
+            }
+        }
+
+        private void Answer(TcpClient client)
+        {
+            try
+            {
+                NetworkStream stream = client.GetStream();
+                var reader = new StreamReader(stream, Encoding.ASCII);
+                string line;
+                while ((line = reader.ReadLine()) != null)
                 {
-                    var reader = new StreamReader(stream, Encoding.ASCII);
-                    string[] request = (reader.ReadLine() ?? string.Empty).Split(' ');
+                    string[] request = line.Split(' ');
                     while (!string.IsNullOrEmpty(reader.ReadLine()))
                     {
                     }
                     string path = request.Length > 1 ? Uri.UnescapeDataString(request[1]) : "/";
                     bool found = path == "/" || Pages.ContainsKey(path);
                     byte[] body = Encoding.UTF8.GetBytes(found && path != "/" ? Pages[path] : string.Empty);
-                    string head = (found ? "HTTP/1.1 200 OK" : "HTTP/1.1 404 Not Found") + "\r\nContent-Type: text/html\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n";
+                    string head = (found ? "HTTP/1.1 200 OK" : "HTTP/1.1 404 Not Found") + "\r\nContent-Type: text/html\r\nContent-Length: " + body.Length + "\r\n\r\n";
                     byte[] headBytes = Encoding.ASCII.GetBytes(head);
                     stream.Write(headBytes, 0, headBytes.Length);
                     if (request[0] != "HEAD")
                         stream.Write(body, 0, body.Length);
-                    // Close gracefully: a socket closed with unread bytes resets the connection,
-                    // and the client may see the reset before the reply.
-                    client.Client.Shutdown(SocketShutdown.Send);
-                    client.Client.ReceiveTimeout = 1000;
-                    try { while (stream.Read(new byte[256], 0, 256) > 0) { } }
-                    catch (IOException) { }
                 }
             }
+            catch (Exception)
+            {
+            }
+            lock (_clients)
+                _clients.Remove(client);
+            client.Close();
         }
     }
 }
