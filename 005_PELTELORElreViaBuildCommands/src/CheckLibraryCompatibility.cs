@@ -65,7 +65,12 @@ namespace PELTELOR.ElreVia.BuildCommands
 			#endregion
 
 			var managedLibraryCurrent = GetLastLibrary();
-			Debug.Assert(managedLibraryCurrent != null);
+			if (managedLibraryCurrent == null)
+			{
+				APEnvironment.MessageStorage.ClearMessages(MessageCategory);
+				APEnvironment.MessageStorage.AddMessage(MessageCategory, new CheckLibraryCompatibilityMessage(I18N("NothingToCompare")));
+				return;
+			}
 
 			String stTitle, stCompany;
 			Version vProject;

@@ -99,5 +99,14 @@ namespace ElreVia.Tests.Part005
                 mgr.RemoveRepository(repo, true);
             }
         }
+
+        [Fact]
+        public void CheckLibraryCompatibilitySaysSoWhenNoOtherVersionIsInstalled()
+        {
+            Environment.SetEnvironmentVariable("ELREVIA_LIBRARY_REPOSITORIES", Path.Combine(Folder, "Repositories"));
+            var (rc, output, error) = RunHost("--project", MakeLibrary("Motors.library", "2.0.0.0", FbDeclaration), "--run", "project", "checklibrarycompatibility");
+            Assert.True(rc == 0, error);
+            Assert.Contains("Information: No other version of this library is installed: there is nothing to compare with.", output);
+        }
     }
 }
