@@ -3,15 +3,19 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
 
 namespace PELTELOR.ElreVia.CrossReferenceView
 {
 	/// <summary>
 	/// Searches the cross references of a symbol, a pattern with * and ?, or an address (%...) and
 	/// lists the places in the "Cross references" messages: symbol, POU, access, type, code snippet
-	/// and location.
+	/// and location. Run from the window, it asks for the text and lists them in the cross
+	/// reference view.
 	/// </summary>
 	[TypeGuid("{6B0E4D2A-3C81-4F5E-9A17-D2C4E8F0B135}")]
 	public class FindCrossReferencesCommand : IStandardCommand
@@ -22,6 +26,7 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 
 		private readonly ManualResetEventSlim _finished = new ManualResetEventSlim();
 		private CrossRefNode[] _result;
+		private bool _bShowInView;
 
 		public Guid Category
 		{
@@ -63,9 +68,32 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 			get { return BATCH_COMMAND; }
 		}
 
+		/// <summary>
+		/// Asks for the search text, offering the word at the cursor of the editor in front (or its
+		/// selection). Returns null when the user cancels or leaves the text empty. The search that
+		/// follows shows its places in the cross reference view.
+		/// </summary>
 		public string[] CreateBatchArguments()
 		{
-			return null;
+			using (var dialog = new FindCrossReferencesDialog(WordAtCursor()))
+			{
+				if (dialog.ShowDialog() != DialogResult.OK || dialog.SearchText.Length == 0)
+					return null;
+				_bShowInView = true;
+				return new string[] { dialog.SearchText };
+			}
+		}
+
+		private static string WordAtCursor()
+		{
+			IEditorView view = APEnvironment.Engine.Frame.EditorViewInFront;
+			if (view == null || view.Editor == null)
+				return string.Empty;
+			long nPosition;
+			int nLength;
+			view.GetSelection(out nPosition, out nLength);
+			IMetaObject mo = APEnvironment.ObjectMgr.GetObjectToRead(view.Editor.ProjectHandle, view.Editor.ObjectGuid);
+			return (mo != null ? mo.Object.GetContentString(ref nPosition, ref nLength, true) : null) ?? string.Empty;
 		}
 
 		public void AddedToUI()
@@ -89,6 +117,15 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 				throw new BatchTooFewArgumentsException(BATCH_COMMAND, arguments.Length, 1);
 			if (arguments.Length > 1)
 				throw new BatchTooManyArgumentsException(BATCH_COMMAND, arguments.Length, 1);
+
+			if (_bShowInView)
+			{
+				_bShowInView = false;
+				var view = APEnvironment.Engine.Frame.GetViews().OfType<CrossRefView>().FirstOrDefault()
+					?? (CrossRefView)APEnvironment.Engine.Frame.OpenView(CrossRefViewFactory.GUID, null);
+				view.Search(arguments[0]);
+				return;
+			}
 
 			var agent = new CrossReferenceSearchAgent();
 			agent.Done += OnDone;

@@ -2,10 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using ElreVia.Tests.Part002;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.ComponentModel;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.CrossReferenceView;
 using PELTELOR.ElreVia.LanguageModelUtilities;
 using Xunit;
@@ -48,6 +52,57 @@ namespace ElreVia.Tests.Part006
             places = Find("FB_Motor.nSpeed");
             Assert.Equal(3, places.Length);
             Assert.All(places.Take(2), p => Assert.StartsWith("FB_Motor.nSpeed", p));
+        }
+
+        private sealed class FrameWindow : Form, IWinFormWrapper
+        {
+            public Form Form => this;
+        }
+
+        [Fact]
+        public void InTheWindowTheSearchTextIsAskedWithTheWordAtTheCursorAndThePlacesShowInTheView()
+        {
+            CreateProject(true);
+            // the frame shows the views in a window, whose thread the search's results reach
+            var window = new FrameWindow();
+            Action<IView> savedShowView = Frame.ShowView;
+            Frame.ShowView = view => { view.Control.Dock = DockStyle.Fill; window.Controls.Add(view.Control); window.Show(); };
+            ComponentModel.Singleton.FrameForm = window;
+            try
+            {
+                // the cursor in "fbMotor(bStart := xIn);"
+                OpenEditor(Prg).Select(Position(true, 0, 3), 0);
+                var command = new FindCrossReferencesCommand();
+                string offered = null;
+                void Answer(object sender, EventArgs e)
+                {
+                    FindCrossReferencesDialog dialog = Application.OpenForms.OfType<FindCrossReferencesDialog>().FirstOrDefault(f => f.Visible);
+                    if (dialog == null)
+                        return;
+                    Application.Idle -= Answer;
+                    offered = dialog.SearchText;
+                    dialog.DialogResult = DialogResult.OK;
+                }
+                Application.Idle += Answer;
+                string[] arguments = command.CreateBatchArguments();
+                Assert.Equal("fbMotor", offered);
+
+                command.ExecuteBatch(arguments);
+                var tree = (TreeTableView)Engine.Instance.Frame.GetViews().OfType<CrossRefView>().Single().Control;
+                for (int i = 0; i < 200 && tree.VisibleRowCount == 0; i++)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(50);
+                }
+                string[] rows = Enumerable.Range(0, tree.VisibleRowCount).Select(i => (string)tree.GetNodeAtRow(i).CellValues[(int)Common.COLUMN_INDEXES.ACCESS]).ToArray();
+                Assert.Equal(new[] { "Declaration", "Call", "Read" }, rows);
+            }
+            finally
+            {
+                ComponentModel.Singleton.FrameForm = null;
+                Frame.ShowView = savedShowView;
+                window.Dispose();
+            }
         }
 
         private class Listener
