@@ -65,7 +65,8 @@ namespace PELTELOR.ElreVia.LibManObject
 		}
 
 		/// <summary>
-		/// Checks that the referenced library is installed and may be used.
+		/// Checks that the referenced library is installed and may be used, and opens it for the
+		/// language model.
 		/// </summary>
 		protected virtual void Load(ILibraryResolutionContext ctx)
 		{
@@ -74,6 +75,7 @@ namespace PELTELOR.ElreVia.LibManObject
 				throw new ManagedLibraryNotInstalledException(Name);
 			if (APEnvironment.ManagedLibraryMgr.LibraryProfileMgr.Blacklist.Contains(library.DisplayName))
 				throw new ManagedLibraryIsInBlacklistException(library.DisplayName);
+			LibraryLoader.LoadLibraryProject(library);
 		}
 
 		public Exception TryLoad()

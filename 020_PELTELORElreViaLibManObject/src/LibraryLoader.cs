@@ -81,8 +81,9 @@ namespace PELTELOR.ElreVia.LibManObject
 		}
 
 		/// <summary>
-		/// Adds the library to the library manager of the application, unless it is there already.
-		/// Returns the display name, or null if there is no library manager.
+		/// Adds the library to the library manager of the application, unless it is there already,
+		/// and loads the libraries of the library manager. Returns the display name, or null if
+		/// there is no library manager.
 		/// </summary>
 		public string LoadLibraryInternal(string stDisplayName, int nProjectHandle, Guid applicationGuid, ELoadLibraryParameters eParameters)
 		{
@@ -103,7 +104,47 @@ namespace PELTELOR.ElreVia.LibManObject
 				stResult = stDisplayName;
 				return existing == null;
 			});
+			if (stResult != null)
+				LoadLibraries(GetLibManObject(nProjectHandle, applicationGuid, false));
 			return stResult;
+		}
+
+		/// <summary>
+		/// Loads the libraries that the library managers of the project reference.
+		/// </summary>
+		internal void LoadReferencedLibraries(int nProjectHandle)
+		{
+			foreach (Guid objectGuid in APEnvironment.ObjectMgr.GetAllObjects(nProjectHandle))
+			{
+				IMetaObjectStub mos = APEnvironment.ObjectMgr.GetMetaObjectStub(nProjectHandle, objectGuid);
+				if (typeof(ILibManObject).IsAssignableFrom(mos.ObjectType))
+					LoadLibraries(APEnvironment.ObjectMgr.GetObjectToRead(nProjectHandle, objectGuid).Object as ILibManObject);
+			}
+		}
+
+		/// <summary>
+		/// Loads the libraries of the library manager with their dependencies; one that cannot be
+		/// loaded is left out.
+		/// </summary>
+		private static void LoadLibraries(ILibManObject libManObject)
+		{
+			foreach (ILibManItem item in libManObject.GetAllLibraries(true))
+				item.TryLoad();
+		}
+
+		/// <summary>
+		/// Opens the installed library as a read-only library project that provides a language
+		/// model, unless it is open. Its id is the project handle, as for a temporary library.
+		/// </summary>
+		internal static void LoadLibraryProject(IManagedLibrary library)
+		{
+			string stPath = APEnvironment.ManagedLibraryMgr.GetFilePath(library);
+			if (APEnvironment.Engine.Projects.GetProjectByPath(stPath) != null)
+				return;
+			var attributes = new List<Guid> { ProjectAttributes.Library, ProjectAttributes.ProvidesLanguageModel, ProjectAttributes.ReadOnly };
+			if (ProjectStructureHelper.IsCompiledLibrary(stPath))
+				attributes.Add(ProjectAttributes.CompiledLibrary);
+			APEnvironment.Engine.Projects.OpenProject(stPath, attributes.ToArray());
 		}
 
 		public string LoadPlaceholderLibrary(string stPlaceholderName, string stDefaultResolution, int nProjectHandle, Guid applicationGuid, Guid resolverGuid, bool bSystemLibrary)

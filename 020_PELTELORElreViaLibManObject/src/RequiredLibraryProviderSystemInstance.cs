@@ -77,6 +77,7 @@ namespace PELTELOR.ElreVia.LibManObject
             if ((APEnvironment.Engine.Projects?.PrimaryProject != null) && (e.ProjectHandle == APEnvironment.Engine.Projects.PrimaryProject.Handle))
             {
                 _requiredLibraryProvider.OnProjectLoadFinished(e.ProjectHandle, _requiredLibraryConsumers);
+                APEnvironment.LibraryLoader.LoadReferencedLibraries(e.ProjectHandle);
             }
         }
 

@@ -35,6 +35,13 @@ namespace ElreVia.Tests.Part004
             ((IEditorView)Engine.Instance.Frame.ActiveView).GetSelection(out position, out length);
             Assert.Equal(Prg, ((IEditorView)Engine.Instance.Frame.ActiveView).Editor.ObjectGuid);
             Assert.Equal(Position(false, 2, 1), position);
+
+            // on a formal parameter of a call: the input's declaration in the function block
+            OpenEditor(Prg).Select(Position(true, 0, 10), 0);
+            new GoToDefinitionCommand().ExecuteBatch(new string[0]);
+            ((IEditorView)Engine.Instance.Frame.ActiveView).GetSelection(out position, out length);
+            Assert.Equal(Fb, ((IEditorView)Engine.Instance.Frame.ActiveView).Editor.ObjectGuid);
+            Assert.Equal(Position(false, 3, 1), position);
             Assert.Throws<PELTELOR.ElreVia.Core.Commands.BatchTooManyArgumentsException>(() => new GoToDefinitionCommand().ExecuteBatch(new[] { "x" }));
         }
 

@@ -35,7 +35,7 @@ namespace ElreVia.Tests.Part004
             Frame.ShowView = view => { view.Control.Dock = DockStyle.Fill; form.Controls.Add(view.Control); form.Show(); Application.DoEvents(); };
             try
             {
-                // a library Lib with FB_Lib, installed, loaded into the application and opened as compiled library
+                // a library Lib with FB_Lib, installed and loaded into the application
                 string stPath = PathOf("Lib.library");
                 IProject lib = Engine.Instance.Projects.CreateProject(stPath, true);
                 var info = new ProjectInformationObject();
@@ -57,7 +57,6 @@ namespace ElreVia.Tests.Part004
                 Guid app = Find(Project, "PLC.Plc Logic.App");
                 Projects.Add(Project.Handle, "LibManObjectFactory", "PLC.Plc Logic.App", "Library Manager");
                 new LibraryLoader().LoadLibrary(LIB, Project.Handle, app, false);
-                Engine.Instance.Projects.OpenProject(mgr.GetFilePath(installed), new[] { ProjectAttributes.Library, ProjectAttributes.CompiledLibrary, ProjectAttributes.ProvidesLanguageModel, ProjectAttributes.ReadOnly });
                 SetTexts(Prg, "PROGRAM PLC_PRG\nVAR\n\tfbLib : FB_Lib;\nEND_VAR\n", "fbLib.bIn := TRUE;\n");
 
                 // the cursor on bIn in "fbLib.bIn := TRUE;"
@@ -69,6 +68,14 @@ namespace ElreVia.Tests.Part004
                 var tree = (PELTELOR.ElreVia.Controls.Controls.TreeTableView)editor.Panes[0];
                 var selected = (LibraryTreeNode)tree.GetModelNode(tree.SelectedNodes.Single());
                 Assert.Equal(LIB, ((LibraryTreeNodeData)selected.GetValue(0)).Info.DisplayName);
+
+                // opened again, the project loads the libraries of its library managers
+                form.Dispose();
+                Project.Save();
+                CloseAll();
+                var (rc, _, error) = RunHost("--project", PathOf("p.project"), "--list-objects");
+                Assert.True(rc == 0, error);
+                Assert.Contains(Engine.Instance.Projects.Projects, p => p.HasAttribute(ProjectAttributes.CompiledLibrary) && p.Path == mgr.GetFilePath(installed));
             }
             finally
             {

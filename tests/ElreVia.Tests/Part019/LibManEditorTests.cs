@@ -281,6 +281,8 @@ namespace ElreVia.Tests.Part019
             // adding what the dialog chose (and a placeholder) shows it in the tree, selected
             editor.LibManViewListener.AddNewLibraries(null, dialog.AddResult);
             Assert.Equal(UTIL, Info(Selected(editor)).NodeText);
+            // the added library is loaded for the language model
+            Assert.Contains(Engine.Instance.Projects.Projects, p => p.HasAttribute(ProjectAttributes.ProvidesLanguageModel) && p.Path.EndsWith("Util_1.0.0.0.library"));
             editor.LibManViewListener.AddNewLibraries(null, new[] { new AddPlaceholderInfo("BasePh", BASE, null, null) });
             Assert.Equal(new[] { "BasePh = " + BASE, UTIL }, TopNodes(editor).Select(n => Info(n).NodeText));
             Assert.Equal(new[] { "Base", "Util" }, Read(nHandle, pool).GetAllLibraries(false).Select(i => i.Namespace).OrderBy(n => n));

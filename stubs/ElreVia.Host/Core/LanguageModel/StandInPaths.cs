@@ -1,5 +1,6 @@
-// Stand-in compiler: the access path (a.b[i]^.c, THIS^.x) that ends with the identifier at a
-// column of a line, as the IDE finds the expression under the cursor.
+// Stand-in compiler: the access path (a.b[i]^.c, THIS^.x; fb.bIn for the formal parameter bIn of a
+// call of fb) that ends with the identifier at a column of a line, as the IDE finds the expression
+// under the cursor.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -47,6 +48,26 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             }
             int last = index;
             while (last + 1 < tokens.Count && tokens[last + 1].Text == "^") last++;
+            // a formal parameter of a call (fb(bIn := ...), fb(bOut => ...)) is the callee's input or output
+            if (first == index && last + 1 < tokens.Count && (tokens[last + 1].Text == ":=" || tokens[last + 1].Text == "=>"))
+            {
+                int depth = 0;
+                for (int k = index - 1; k > 0; k--)
+                {
+                    if (tokens[k].Text == ")")
+                        depth++;
+                    else if (tokens[k].Text == "(" && depth-- == 0)
+                    {
+                        string callee = PathAt(line, tokens[k - 1].Start, false, out int _);
+                        if (callee != null)
+                        {
+                            start = tokens[index].Start;
+                            return callee + "." + tokens[index].Text;
+                        }
+                        break;
+                    }
+                }
+            }
             start = tokens[first].Start;
             int end = tokens[last].Start + tokens[last].Length;
             if (bAssignment && last + 1 < tokens.Count && tokens[last + 1].Text == ":=")
