@@ -1,12 +1,17 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using ElreVia.Tests.Part002;
 using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.ComponentModel;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.IECTextEditor;
+using PELTELOR.ElreVia.OnlineUI;
 using Xunit;
 
 namespace ElreVia.Tests.Part018
@@ -78,6 +83,57 @@ namespace ElreVia.Tests.Part018
             Assert.Equal("FUNCTION FB_Motor: INT", tip.HeaderLines[0].Text);
             Assert.Equal("VAR_INPUT|n|INT|", string.Join("|", tip.ParameterLines[0].Cells.Select(c => c.Text)));
             Assert.Null(QuickTipBuilder.Instance.GetQuickTipData(Prg, "nothing", out sign));
+        }
+
+        private static T Field<T>(object obj, string stName) => (T)obj.GetType().GetField(stName, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(obj);
+
+        [Fact]
+        public void TheTextEditorShowsTheQuickTipUnderTheMouseAndWhileLoggedInTheValuesOfItsVariables()
+        {
+            CreateProject(true);
+            var online = (IOnlineManager)ComponentModel.Singleton.Resolve(typeof(IOnlineManager), true, false);
+            IOnlineApplication application = online.GetApplication(Project.ActiveApplication);
+            var form = new Form();
+            Action<IView> savedShowView = Frame.ShowView;
+            Frame.ShowView = view => { view.Control.Dock = DockStyle.Fill; form.Controls.Add(view.Control); form.Show(); Application.DoEvents(); };
+            try
+            {
+                StandInTextEditorView editor = OpenEditor(Prg);
+                // the mouse on fbMotor in "fbMotor(bStart := xIn);"
+                SynEdControl text = editor.ImplementationEditor;
+                Point at = text.GetPositionFromCharIndex(text.GetCharIndex(0, 3));
+                typeof(Control).GetMethod("OnMouseMove", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(text, new object[] { new MouseEventArgs(MouseButtons.None, 0, at.X + 1, at.Y + 1, 0) });
+                Assert.StartsWith("FUNCTION_BLOCK FB_Motor\nDrives the motor.\nVAR_INPUT | bStart", Field<ToolTip>(editor, "_quickTip").GetToolTip(text));
+
+                // logged in: a box for xIn (line 1) and fbMotor.nSpeed (line 2), painted with the device's values
+                application.Login();
+                editor.OnlineState = new OnlineState { OnlineApplication = Project.ActiveApplication, InstancePath = string.Empty };
+                IInlineTextBox[] boxes = Field<IInlineTextBox[]>(editor, "_inlineTextBoxes");
+                Assert.Equal(new[] { 0, 1 }, boxes.Select(b => b.Line));
+                var speed = (PELTELOR.ElreVia.OnlineManager.OnlineVarRef)((WatchBox)boxes[1]).OnlineVarRef;
+                speed.PreparedValue = (short)7;
+                speed.PreparedRawValue = BitConverter.GetBytes((short)7);
+                ((IOnlineApplication18)application).WriteVariables(new IMonitoringExpression[] { speed });
+                speed.PreparedValue = null;
+                speed.PreparedRawValue = null;
+                ((IOnlineApplication18)application).UpdateMonitoringValues();
+                Assert.Equal("7", ((WatchBox)boxes[1]).GetValueString());
+                Panel panel = Field<Panel>(editor, "_monitoringPanel");
+                using (var bitmap = new Bitmap(panel.Width, panel.Height))
+                {
+                    panel.DrawToBitmap(bitmap, new Rectangle(Point.Empty, bitmap.Size));
+                    Assert.Contains(Enumerable.Range(0, bitmap.Width), x => bitmap.GetPixel(x, text.Font.Height * 3 / 2).ToArgb() != panel.BackColor.ToArgb());
+                }
+                editor.OnlineState = new OnlineState();
+                Assert.All(boxes, b => Assert.True(b.IsReleased()));
+                Assert.Empty(Field<IInlineTextBox[]>(editor, "_inlineTextBoxes"));
+            }
+            finally
+            {
+                application.Logout();
+                Frame.ShowView = savedShowView;
+                form.Dispose();
+            }
         }
 
         [Fact]

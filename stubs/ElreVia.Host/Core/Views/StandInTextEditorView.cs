@@ -32,6 +32,12 @@ namespace PELTELOR.ElreVia.Core.Views
             ImplementationEditor = new SynEdControl { Dock = DockStyle.Fill };
             _split.Panel1.Controls.Add(DeclarationEditor);
             _split.Panel2.Controls.Add(ImplementationEditor);
+            _split.Panel2.Controls.Add(_monitoringPanel);
+            _monitoringPanel.Paint += OnMonitoringPanelPaint;
+            _monitoringTimer.Tick += (s, e) => _monitoringPanel.Invalidate();
+            _split.Disposed += (s, e) => _monitoringTimer.Dispose();
+            DeclarationEditor.MouseMove += (s, e) => ShowQuickTip(DeclarationEditor, true, e.Location);
+            ImplementationEditor.MouseMove += (s, e) => ShowQuickTip(ImplementationEditor, false, e.Location);
             _active = ImplementationEditor;
             DeclarationEditor.Enter += (s, e) => _active = DeclarationEditor;
             ImplementationEditor.Enter += (s, e) => _active = ImplementationEditor;
@@ -50,7 +56,17 @@ namespace PELTELOR.ElreVia.Core.Views
 
         public IEditor Editor => _editor;
 
-        public OnlineState OnlineState { get; set; }
+        /// <summary>While the editor is online, the values of the variables of its implementation
+        /// show beside their lines.</summary>
+        public OnlineState OnlineState
+        {
+            get => _onlineState;
+            set
+            {
+                _onlineState = value;
+                ShowInlineMonitoring();
+            }
+        }
 
         /// <summary>Positions of one text compare by line (position id), then column.</summary>
         public int ComparePositions(long nPosition1, long nPosition2) => nPosition1.CompareTo(nPosition2);
@@ -146,6 +162,49 @@ namespace PELTELOR.ElreVia.Core.Views
             _active = box;
             if (box.CanFocus)
                 box.Focus();
+        }
+
+        // The IEC helpers of the text editor (ITextEditorHelper): the quick tip of the identifier
+        // under the mouse, and while online the monitoring boxes of the implementation, painted
+        // beside their lines and again every half second.
+        private readonly Panel _monitoringPanel = new Panel { Dock = DockStyle.Right, Width = 0 };
+        private readonly System.Windows.Forms.Timer _monitoringTimer = new System.Windows.Forms.Timer { Interval = 500 };
+        private readonly ToolTip _quickTip = new ToolTip();
+        private IInlineTextBox[] _inlineTextBoxes = new IInlineTextBox[0];
+        private OnlineState _onlineState;
+
+        private static ITextEditorHelper Helper => (ITextEditorHelper)ComponentModel.ComponentModel.Singleton.Resolve(typeof(ITextEditorHelper), true, true);
+
+        private void ShowQuickTip(SynEdControl box, bool bDeclaration, Point location)
+        {
+            box.GetLineAndColumn(box.GetCharIndexFromPosition(location), out int nLine, out int nColumn);
+            string stTip = Helper?.GetQuickTip(box, bDeclaration, _editor.ObjectGuid, nLine, nColumn)?.ToString() ?? string.Empty;
+            if (_quickTip.GetToolTip(box) != stTip)
+                _quickTip.SetToolTip(box, stTip);
+        }
+
+        private void ShowInlineMonitoring()
+        {
+            foreach (IInlineTextBox box in _inlineTextBoxes)
+                box.Release();
+            _inlineTextBoxes = _onlineState.OnlineApplication == Guid.Empty || Helper == null ? new IInlineTextBox[0]
+                : Helper.CreateInlineTextBoxes(ImplementationEditor, _editor.ObjectGuid, _onlineState.OnlineApplication, _onlineState.InstancePath);
+            _monitoringPanel.Width = _inlineTextBoxes.Length > 0 ? 160 : 0;
+            _monitoringTimer.Enabled = _inlineTextBoxes.Length > 0;
+            _monitoringPanel.Invalidate();
+        }
+
+        private void OnMonitoringPanelPaint(object sender, PaintEventArgs e)
+        {
+            var x = new int[ImplementationEditor.Lines.Length];
+            foreach (IInlineTextBox box in _inlineTextBoxes)
+            {
+                if (box.Line >= x.Length)
+                    continue;
+                int y = ImplementationEditor.GetPositionFromCharIndex(ImplementationEditor.GetFirstCharIndexFromLine(box.Line)).Y;
+                box.Paint(e.Graphics, 2 + x[box.Line], y, ImplementationEditor.Font.Height, _monitoringPanel.BackColor);
+                x[box.Line] += box.CalculateWidth(e.Graphics) + 4;
+            }
         }
 
         private class StandInEditor : IEditor
