@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Views;
@@ -10,7 +11,7 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 	[TypeGuid("{3F9A6C21-7D4E-4B8A-9E15-C62D0B4F8A73}")]
 	public class CrossRefViewFactory : IViewFactory
 	{
-		internal static readonly System.Guid GUID = new System.Guid("{3F9A6C21-7D4E-4B8A-9E15-C62D0B4F8A73}");
+		internal static readonly Guid GUID = new Guid("{3F9A6C21-7D4E-4B8A-9E15-C62D0B4F8A73}");
 
 		public string Name
 		{
