@@ -287,6 +287,8 @@ namespace PELTELOR.ElreVia.LibManObject
             string stTitle;
             Version verVersion;
             stLibDocRootPath = LibraryRootPath(stDisplayName, out nProjectHandle, out stTitle, out stCompany, out verVersion);
+            if (verVersion == null)
+                throw new ManagedLibraryNotInstalledException(stDisplayName);
 
             bool bManifestFoundmsp3;
             Version versionNewestAvailable;

@@ -194,11 +194,18 @@ namespace PELTELOR.ElreVia.LibManObject
 		}
 
 		/// <summary>
-		/// The items that the device of the application adds; the stand-in device adds none.
+		/// The placeholders that the device above this library manager names in its target settings,
+		/// as items resolving to the libraries the device gives.
 		/// </summary>
 		internal IEnumerable<ILibManItem> GetAllDeviceResolvedItems(ILibraryResolutionContext ctx)
 		{
-			return Enumerable.Empty<ILibManItem>();
+			if (MetaObject == null)
+				return Enumerable.Empty<ILibManItem>();
+			var resolution = new PlaceholderResolution();
+			var targetSettings = PlaceholderResolution.GetTargetSettingsOfDevice(MetaObject.ProjectHandle, MetaObject.ObjectGuid);
+			return resolution.GetPlaceholderNames(targetSettings)
+				.Select(stName => new PlaceholderLibManItem(stName, resolution.ResolvePlaceholder(targetSettings, stName), APEnvironment.LibraryLoader.DefaultPlaceholderResolverTypeGuid) { Owner = this })
+				.ToArray();
 		}
 
 		/// <summary>

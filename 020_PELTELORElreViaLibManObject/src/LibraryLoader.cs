@@ -269,11 +269,14 @@ namespace PELTELOR.ElreVia.LibManObject
 		}
 
 		/// <summary>
-		/// True if the device of the application resolves the placeholder; the stand-in device resolves none.
+		/// True if the device above the library manager names the placeholder in its target settings
+		/// (resolved by the default resolver).
 		/// </summary>
 		public bool IsDevicePlaceholder(int nProjectHandle, Guid libManObjectGuid, string stPlaceholderName, Guid resolverGuid)
 		{
-			return false;
+			if (resolverGuid != Guid.Empty && resolverGuid != DefaultPlaceholderResolverTypeGuid)
+				return false;
+			return new PlaceholderResolution().ResolvePlaceholder(PlaceholderResolution.GetTargetSettingsOfDevice(nProjectHandle, libManObjectGuid), stPlaceholderName) != null;
 		}
 
 		/// <summary>

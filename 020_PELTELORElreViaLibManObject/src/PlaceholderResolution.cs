@@ -3,16 +3,15 @@ namespace PELTELOR.ElreVia.LibManObject
 	using System;
 	using System.Collections.Generic;
 	using System.Linq;
+	using PELTELOR.ElreVia.Core.Device;
 	using PELTELOR.ElreVia.Core.TargetSettings;
 
 	/// <summary>
-	/// The placeholders a target knows, with the libraries they resolve to ("library-management/placeholder-libraries"
-	/// of the target settings; none without a target).
+	/// The placeholders a target knows, with the libraries they resolve to (the settings of the section
+	/// "library-management\placeholder-libraries" of the target settings; none without a target).
 	/// </summary>
 	internal class PlaceholderResolution
 	{
-		internal const string PLACEHOLDER_SETTINGS = "library-management\\placeholder-libraries";
-
 		internal string[] GetPlaceholderNames(ITargetSettings targetSettings)
 		{
 			return GetResolutions(targetSettings).Keys.ToArray();
@@ -27,18 +26,28 @@ namespace PELTELOR.ElreVia.LibManObject
 			return stResolution;
 		}
 
+		/// <summary>
+		/// The target settings of the device above the object; null outside a device.
+		/// </summary>
+		internal static ITargetSettings GetTargetSettingsOfDevice(int nProjectHandle, Guid objectGuid)
+		{
+			IDeviceIdentification deviceId = Common.GetDeviceIdentification(Common.GetParentDeviceObject(nProjectHandle, objectGuid));
+			return deviceId != null ? APEnvironment.TargetSettingsMgr.Settings.GetTargetSettingsById(deviceId) : null;
+		}
+
+		/// <summary>
+		/// One setting a placeholder: "library-management\placeholder-libraries\NAME" = "Title, Version (Company)".
+		/// </summary>
 		private static Dictionary<string, string> GetResolutions(ITargetSettings targetSettings)
 		{
 			var result = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-			string stValue = targetSettings?.GetValue(PLACEHOLDER_SETTINGS);
-			if (!string.IsNullOrEmpty(stValue))
+			ITargetSection section = targetSettings?.Sections?["library-management"]?.SubSections?["placeholder-libraries"];
+			if (section?.Settings == null)
+				return result;
+			foreach (ITargetSetting setting in section.Settings)
 			{
-				foreach (string stEntry in stValue.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
-				{
-					int nPos = stEntry.IndexOf('=');
-					if (nPos > 0)
-						result[stEntry.Substring(0, nPos).Trim()] = stEntry.Substring(nPos + 1).Trim();
-				}
+				if (!string.IsNullOrEmpty(setting.Value))
+					result[setting.Name.Trim()] = setting.Value.Trim();
 			}
 			return result;
 		}

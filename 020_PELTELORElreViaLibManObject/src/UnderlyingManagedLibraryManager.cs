@@ -8,6 +8,7 @@ namespace PELTELOR.ElreVia.LibManObject
 	using PELTELOR.ElreVia.Core;
 	using PELTELOR.ElreVia.Core.Components;
 	using PELTELOR.ElreVia.Core.Objects;
+	using PELTELOR.ElreVia.Core.Options;
 	using PELTELOR.ElreVia.Core.Security;
 	using PELTELOR.ElreVia.ProjectInfoObject;
 
@@ -15,7 +16,9 @@ namespace PELTELOR.ElreVia.LibManObject
 	/// The managed library manager of the process: every <see cref="ManagedLibraryManager"/> forwards
 	/// to it. It holds the repositories in priority order (the user repository under the user's
 	/// application data, or under the folder that ELREVIA_LIBRARY_REPOSITORIES names), installs,
-	/// finds and uninstalls libraries, and saves the primary project as compiled library.
+	/// finds and uninstalls libraries, and saves the primary project as compiled library. The name,
+	/// folder and order of the repositories that are neither system nor virtual ones are kept in the
+	/// option storage and read again at start.
 	/// </summary>
 	internal class UnderlyingManagedLibraryManager
 	{
@@ -32,9 +35,28 @@ namespace PELTELOR.ElreVia.LibManObject
 		private readonly LibraryProfileManager _libraryProfileManager = new LibraryProfileManager();
 		private DocumentationProvider _documentationProvider;
 
+		internal const string OPTION_KEY = "LibraryRepositories";
+
 		internal UnderlyingManagedLibraryManager()
 		{
-			_repositories.Insert(0, new FileBasedManagedLibraryRepository(USER_REPOSITORY_NAME, Path.Combine(RepositoriesRoot, USER_REPOSITORY_NAME), false));
+			string[] names = RepositoryOptions["Names"] as string[];
+			string[] folders = RepositoryOptions["Folders"] as string[];
+			if (names == null || folders == null || names.Length == 0 || names.Length != folders.Length)
+			{
+				_repositories.Insert(0, new FileBasedManagedLibraryRepository(USER_REPOSITORY_NAME, Path.Combine(RepositoriesRoot, USER_REPOSITORY_NAME), false));
+				return;
+			}
+			for (int i = 0; i < names.Length; i++)
+				_repositories.Insert(i, new FileBasedManagedLibraryRepository(names[i], folders[i], false));
+		}
+
+		private static IOptionKey RepositoryOptions => APEnvironment.OptionStorage.GetRootKey(OptionRoot.User).CreateSubKey(OPTION_KEY);
+
+		private void SaveRepositoryLocations()
+		{
+			FileBasedManagedLibraryRepository[] repositories = _repositories.OfType<FileBasedManagedLibraryRepository>().Where(r => !r.IsSystemRepository).ToArray();
+			RepositoryOptions["Names"] = repositories.Select(r => r.Name).ToArray();
+			RepositoryOptions["Folders"] = repositories.Select(r => r.RootFolder).ToArray();
 		}
 
 		/// <summary>
@@ -164,6 +186,7 @@ namespace PELTELOR.ElreVia.LibManObject
 		{
 			var repository = new FileBasedManagedLibraryRepository(stName, stRootFolder, false);
 			_repositories.Insert(nIndex, repository);
+			SaveRepositoryLocations();
 			return repository;
 		}
 
@@ -172,6 +195,7 @@ namespace PELTELOR.ElreVia.LibManObject
 			if (!(repos is AbstractManagedLibraryRepository))
 				throw new ArgumentException("Not a repository of the library manager", nameof(repos));
 			_repositories.Insert(nIndex, repos);
+			SaveRepositoryLocations();
 		}
 
 		internal IManagedLibraryRepository InsertSystemRepository(int nIndex, string stRootFolder, string stName)
@@ -193,12 +217,14 @@ namespace PELTELOR.ElreVia.LibManObject
 			_repositories.Remove(repos);
 			if (bDestroy)
 				(repos as AbstractManagedLibraryRepository)?.DeleteCache();
+			SaveRepositoryLocations();
 		}
 
 		internal void MoveRepository(IManagedLibraryRepository repos, int nNewIndex)
 		{
 			if (_repositories.Remove(repos))
 				_repositories.Insert(nNewIndex, repos);
+			SaveRepositoryLocations();
 		}
 
 		private static AbstractManagedLibraryRepository Check(IManagedLibraryRepository repos)

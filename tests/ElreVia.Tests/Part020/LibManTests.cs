@@ -358,6 +358,7 @@ namespace ElreVia.Tests.Part020
 
                 Environment.SetEnvironmentVariable("ELREVIA_LIBDOC_EXECUTABLE", Path.Combine(_folder, "missing"));
                 Assert.Throws<DocumentationScriptingNotAvailableException>(() => docs.GetLibraryDocumentation("Gen, 1.0.0.0 (ACME)", Guid.Empty, true, null));
+                Assert.Throws<ManagedLibraryNotInstalledException>(() => docs.GetLibraryDocumentation("None, 1.0.0.0 (ACME)", Guid.Empty, false, null));
             }
             finally
             {
@@ -387,7 +388,7 @@ namespace ElreVia.Tests.Part020
             using (var stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(xml)))
                 _mgr.LibraryProfileMgr.Import(stream, (a, b) => true);
             string stSettings = Path.Combine(_folder, "device.settings");
-            File.WriteAllText(stSettings, "library-management\\placeholder-libraries=P7=Util, 1.0.0.0 (ACME)\n");
+            File.WriteAllText(stSettings, "library-management\\placeholder-libraries\\P7=Util, 1.0.0.0 (ACME)\n");
             PELTELOR.ElreVia.Core.TargetSettings.StandInTargetSettings.TargetSettingsFile = stSettings;
             try
             {
@@ -436,6 +437,58 @@ namespace ElreVia.Tests.Part020
             finally
             {
                 PELTELOR.ElreVia.Core.TargetSettings.StandInTargetSettings.TargetSettingsFile = null;
+            }
+        }
+
+        [Fact]
+        public void Job7_DevicePlaceholdersAreReadFromTheDeviceOfTheLibraryManager()
+        {
+            string stSettings = Path.Combine(_folder, "device.settings");
+            File.WriteAllText(stSettings, "library-management\\placeholder-libraries\\P7=Util, 1.0.0.0 (ACME)\nlibrary-management\\placeholder-libraries\\P8=Missing, 1.0.0.0 (ACME)\n");
+            PELTELOR.ElreVia.Core.TargetSettings.StandInTargetSettings.TargetSettingsFile = stSettings;
+            try
+            {
+                _mgr.InstallLibrary(_repo, MakeLibrary("Util.library", "Util", "1.0.0.0", "ACME", "Base, 2.0.0.0 (ACME)"), false);
+                IProject project = Projects.OpenOrCreate(Path.Combine(_folder, "app.project"));
+                Guid pool = Projects.Add(project.Handle, "Library Manager", "", "Library Manager");
+                Projects.Add(project.Handle, "Device", "", "Dev");
+                Projects.Add(project.Handle, "PlcLogic", "Dev", "Plc");
+                Projects.Add(project.Handle, "ApplicationObject", "Dev.Plc", "App");
+                Guid libMan = Projects.Add(project.Handle, "Library Manager", "Dev.Plc.App", "Library Manager");
+                var loader = new LibraryLoader();
+                Assert.True(loader.IsDevicePlaceholder(project.Handle, libMan, "p7", Guid.Empty));
+                Assert.False(loader.IsDevicePlaceholder(project.Handle, libMan, "P7", Guid.NewGuid()));
+                Assert.False(loader.IsDevicePlaceholder(project.Handle, libMan, "Other", Guid.Empty));
+                Assert.False(loader.IsDevicePlaceholder(project.Handle, pool, "P7", Guid.Empty));
+
+                var lmo = (LibManObject)Projects.ObjectManager.GetObjectToRead(project.Handle, libMan).Object;
+                Assert.Equal(new[] { "P7", "P8" }, lmo.GetAllDeviceResolvedItems(null).Cast<IPlaceholderLibManItem>().Select(i => i.PlaceholderName).OrderBy(n => n));
+                // the device's P7 resolves to Util, which needs the missing Base
+                Assert.Equal(new[] { "Base 2.0.0.0" }, lmo.GetUnavailableLibraries().Select(i => i.Title + " " + i.Version));
+                Assert.Empty(((LibManObject)Projects.ObjectManager.GetObjectToRead(project.Handle, pool).Object).GetAllDeviceResolvedItems(null));
+            }
+            finally
+            {
+                PELTELOR.ElreVia.Core.TargetSettings.StandInTargetSettings.TargetSettingsFile = null;
+            }
+        }
+
+        [Fact]
+        public void Job2_RepositoryLocationsAreReadAgainAtStart()
+        {
+            IManagedLibraryRepository second = _mgr.InsertRepository(1, Path.Combine(_folder, "second"), "Second");
+            _mgr.MoveRepository(second, 0);
+            _mgr.InsertVirtualRepository(0, "Virtual");
+            try
+            {
+                string[] expected = _mgr.GetAllRepositories().Where(r => r.RootFolder != null).Select(r => r.Name + "=" + r.RootFolder).ToArray();
+                Assert.Equal("Second", expected[0].Split('=')[0]);
+                Assert.Equal(expected, new UnderlyingManagedLibraryManager().GetAllRepositories().Select(r => r.Name + "=" + r.RootFolder));
+            }
+            finally
+            {
+                _mgr.RemoveRepository(second, false);
+                _mgr.RemoveRepository(_mgr.GetRepository(0), false);
             }
         }
 

@@ -16,7 +16,6 @@ namespace PELTELOR.ElreVia.LibManEditor
     internal static class Common
     {
         private const string SECTION_LIBRARYMANAGEMENT = "library-management";
-        private const string SECTION_PLACEHOLDERS = "placeholder-libraries";
         private const string SECTION_BLACKLIST = "library-blacklist";
 
         internal static ILibraryProfileManager LibraryProfileMgr => APEnvironment.ManagedLibraryMgr.LibraryProfileMgr;
@@ -127,20 +126,21 @@ namespace PELTELOR.ElreVia.LibManEditor
 
         /// <summary>
         /// The placeholder of the device description that stands for the library (same title and
-        /// company); namespace and settings server are not given by the stand-in device.
+        /// company), read as 020 reads it; namespace and settings server are not given by the stand-in device.
         /// </summary>
         internal static bool FindPlaceholderForLibrary(ITargetSettings ts, string stDisplayName, out string stPlaceholder, out string stNamespace, out string stSettingsServer)
         {
             stPlaceholder = stNamespace = stSettingsServer = null;
             if (!ParseDisplayName(stDisplayName, out string stName, out _, out string stCompany))
                 return false;
-            foreach (ITargetSetting setting in GetLibraryManagementSettings(ts, SECTION_PLACEHOLDERS))
+            var resolution = new PlaceholderResolution();
+            foreach (string stPlaceholderName in resolution.GetPlaceholderNames(ts))
             {
-                if (ParseDisplayName(setting.Value, out string stPhName, out _, out string stPhCompany)
+                if (ParseDisplayName(resolution.ResolvePlaceholder(ts, stPlaceholderName), out string stPhName, out _, out string stPhCompany)
                     && string.Equals(stName, stPhName, StringComparison.OrdinalIgnoreCase)
                     && string.Equals(stCompany, stPhCompany, StringComparison.OrdinalIgnoreCase))
                 {
-                    stPlaceholder = setting.Name;
+                    stPlaceholder = stPlaceholderName;
                     return true;
                 }
             }
