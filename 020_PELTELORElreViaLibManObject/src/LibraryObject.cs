@@ -89,8 +89,8 @@ namespace PELTELOR.ElreVia.LibManObject
 		#region IRelationships implementation
 		public bool AcceptsParentObject(IObject parentObject)
 		{
-			// Requires MetaObject to be set first, otherwise _metaObject is null and this throws.
-			return Common.AcceptsParentObject(_metaObject.ProjectHandle, parentObject);
+			// Before the object is added it has no MetaObject: it goes into the primary project.
+			return Common.AcceptsParentObject(_metaObject?.ProjectHandle ?? APEnvironment.Engine.Projects.PrimaryProject.Handle, parentObject);
 		}
 
 		public bool AcceptsChildObject(Type childObjectType)

@@ -315,7 +315,13 @@ namespace ElreVia.Tests.Part019
             Install("Base", "2.0.0.0");
             string stUtil = Path.Combine(_folder, "Util_1.0.0.0.library");
             _mgr.UninstallLibrary(_repo, Install("Util", "1.0.0.0", null, BASE));
+            // opening, the dialog checks the repositories and deletes a corrupt library after the prompt
+            string stCorrupt = Path.Combine(_repo.RootFolder, "ACME", "Broken", "1.0.0.0");
+            Directory.CreateDirectory(stCorrupt);
+            File.WriteAllText(Path.Combine(stCorrupt, "Broken.library"), "x");
+            MessageService.BatchAnswer = (stMessage, choice) => stMessage.Contains("Broken.library") ? PromptResult.Yes : (PromptResult?)null;
             var dialog = Shown(new LibraryRepositoryDialog());
+            Assert.False(Directory.Exists(stCorrupt));
             var combo = Field<ComboBox>(dialog, "_locationComboBox");
             combo.SelectedItem = _repo;
             var browser = Field<LibraryBrowserControl>(dialog, "_browser");
@@ -423,14 +429,33 @@ namespace ElreVia.Tests.Part019
             Assert.Throws<ArgumentException>(() => AbstractAddInfo.ParseBatchArgumentsList(command, new[] { "AddLibraryInfo", UTIL }));
             Assert.Throws<ArgumentException>(() => AbstractAddInfo.ParseBatchArgumentsList(command, arguments.Concat(new[] { "x" }).ToArray()));
 
-            // the add-library command of the editor in front takes the same arguments
+            // the add-library command: without an editor on the library manager of the active
+            // application, or of the path given first; the menu's arguments are the dialog's choices
             Install("Base", "2.0.0.0");
             (int nHandle, Guid _, Guid libMan) = MakeProject();
-            OpenEditor(nHandle, libMan);
+            Guid pool = Projects.Add(nHandle, "LibManObjectFactory", "", "Pool");
             var add = new AddLibraryCommand();
             Assert.Equal(command, add.BatchCommand);
+            add.ExecuteBatch(new AddLibraryInfo(UTIL, "").CreateBatchArguments());
+            add.ExecuteBatch(new[] { "pool" }.Concat(new AddLibraryInfo(BASE, "B").CreateBatchArguments()).ToArray());
+            Assert.Equal(new[] { UTIL + " Util" }, Read(nHandle, libMan).GetAllLibraries(false).Select(i => i.Name + " " + i.Namespace));
+            Assert.Equal(new[] { BASE + " B" }, Read(nHandle, pool).GetAllLibraries(false).Select(i => i.Name + " " + i.Namespace));
+            Assert.Throws<ArgumentException>(() => add.ExecuteBatch(new[] { "Dev.Plc" }.Concat(new AddLibraryInfo(BASE, "").CreateBatchArguments()).ToArray()));
+            WhenShown<AddManagedLibraryDialog>(d =>
+            {
+                var view = Field<TreeTableView>(d.Browser, "_resultView");
+                ITreeTableNode node = Roots(view.Model).Single();
+                view.GetViewNode(node.HasChildren ? node.GetChild(0) : node).Selected = true;
+                Field<Button>(d, "_okButton").PerformClick();
+            });
+            Assert.Equal(new AddLibraryInfo(BASE, null).CreateBatchArguments(), add.CreateBatchArguments());
+
+            // the editor in front takes the same arguments
+            Projects.ObjectManager.RemoveObject(nHandle, pool);
+            LibManControl editor = OpenEditor(nHandle, libMan);
+            editor.LibManViewListener.Delete();
             add.ExecuteBatch(new AddPlaceholderInfo("BasePh", BASE, "", "").CreateBatchArguments());
-            var item = (IPlaceholderLibManItem)Read(nHandle, libMan).GetAllLibraries(false).Single();
+            var item = (IPlaceholderLibManItem)Read(nHandle, libMan).GetAllLibraries(false).Last();
             Assert.Equal(new[] { "BasePh", BASE, "Base" }, new[] { item.PlaceholderName, item.DefaultResolution, item.Namespace });
         }
 

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.HostProgram;
 using PELTELOR.ElreVia.LibManObject;
@@ -552,6 +554,43 @@ namespace ElreVia.Tests.Part020
             INamespaceConflictIssue conflict = Assert.Single(_mgr.CheckConflictingNamespace("UTIL"));
             Assert.Equal("Util, 1.0.0.0 (ACME)", conflict.Library);
             Assert.Null(_mgr.CheckConflictingNamespace("Other"));
+
+            // the build reports both checks (a POU named like the library's namespace)
+            Projects.Add(project.Handle, "POU", "Pool", "UTIL");
+            string[] texts = StandInBuildCommand.Build(project.Handle, null).Select(m => m.Text).ToArray();
+            Assert.Contains("FB_A is declared outside of a namespace in a container library.", texts);
+            Assert.Contains("The library Util, 1.0.0.0 (ACME) of the container library does not publish its symbols.", texts);
+            Assert.Contains("The name UTIL is also the namespace of the library Util, 1.0.0.0 (ACME).", texts);
+        }
+
+        [Fact]
+        public void Job3_FileMenuCommandsSaveTheCompiledLibraryAndTheArchiveWithItsLibrariesThatExtractsAgain()
+        {
+            string stCompiled = Path.Combine(_folder, "Comp.compiled-library");
+            Assert.Equal(0, Program.Run(new[] { "--project", Path.Combine(_folder, "Comp.library"), "--project-info", "Title=Comp", "--project-info", "Version=1.2.0.0",
+                "--project-info", "Company=ACME", "--add", "FolderObject", "", "F", "--add", "POU", "F", "FB_Comp", "--run", "file", "savecompiledlibrary", "--", stCompiled }));
+            IManagedLibrary comp = _mgr.InstallLibrary(_repo, stCompiled, false);
+            Assert.Equal("Comp, 1.2.0.0 (ACME)", comp.DisplayName);
+            CloseAll();
+
+            // a legacy library object references the installed library: the build loads it (or says it cannot)
+            string stArchive = Path.Combine(_folder, "app.projectarchive");
+            Assert.Equal(0, Program.Run(new[] { "--project", Path.Combine(_folder, "app.project"), "--add", "LibraryObject", "", "Legacy",
+                "--set", "Legacy", "LibraryPath=" + _mgr.GetFilePath(comp), "--add", "LibraryObject", "", "Missing", "--set", "Missing", "LibraryPath=" + Path.Combine(_folder, "none.library"), "--run", "build" }));
+            var storage = (IMessageStorage)PELTELOR.ElreVia.Core.ComponentModel.ComponentModel.Singleton.Resolve(typeof(IMessageStorage), true, false);
+            IMessage[] messages = storage.GetMessages(BuildMessageCategory.Instance);
+            Assert.Equal(Path.Combine(_folder, "none.library"), Assert.Single(messages).Text.Split(' ')[2]);
+            Assert.True(Engine.Instance.Projects.GetProjectByPath(_mgr.GetFilePath(comp)).HasAttribute(ProjectAttributes.Library));
+            Assert.Equal(0, Program.Run(new[] { "--run", "file", "saveprojectarchive", "--", stArchive }));
+            using (var zip = System.IO.Compression.ZipFile.OpenRead(stArchive))
+                Assert.Equal(new[] { "project/app.project", "items/0", "items.xml" }, zip.Entries.Select(e => e.FullName));
+            CloseAll();
+
+            _mgr.UninstallLibrary(_repo, comp);
+            Assert.Equal(0, Program.Run(new[] { "--run", "file", "extractprojectarchive", "--", stArchive, Path.Combine(_folder, "extracted") }));
+            Assert.True(File.Exists(Path.Combine(_folder, "extracted", "app.project")));
+            Assert.NotNull(_mgr.FindLibrary("Comp, 1.2.0.0 (ACME)", out _));
+            Assert.Equal(1, Program.Run(new[] { "--run", "file", "saveprojectarchive", "--", stArchive, "NoSuchCategory" }));
         }
 
         [Fact]

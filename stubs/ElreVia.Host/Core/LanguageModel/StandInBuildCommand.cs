@@ -1,12 +1,16 @@
-// Stand-in for the IDE's build: the host command "build" (--run build [-- --dump-lm]) hands every
-// object's language model to the language-model manager and reports the {error '...'} and
-// {warning '...'} pragmas in them (at the object of the last {messageguid} and the position of the
-// last {p n}) in the message view under "Build". It compiles nothing. --dump-lm also prints the
-// language models.
+// Stand-in for the IDE's build: the host command "build" (--run build [-- --dump-lm]) loads the
+// libraries that legacy library objects of the project reference (objects of a plug-in's type with
+// the interface ILibraryObject: their LibraryHandle), hands every object's language model to the
+// language-model manager and reports the {error '...'} and {warning '...'} pragmas in them (at the
+// object of the last {messageguid} and the position of the last {p n}) in the message view under
+// "Build", with what the plug-ins' checks find (IContainerLibraryChecker once,
+// INamespaceConflictChecker for the name of each signature of the project's objects). It compiles
+// nothing. --dump-lm also prints the language models.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml;
 using PELTELOR.ElreVia.Core.Commands;
@@ -59,9 +63,15 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             var storage = (IMessageStorage)model.Resolve(typeof(IMessageStorage), true, false);
             storage.ClearMessages(BuildMessageCategory.Instance);
             var result = new List<IMessage>();
+            var names = new List<string>();
             foreach (Guid guid in objectMgr.GetAllObjects(nProjectHandle))
             {
-                if (!(objectMgr.GetObjectToRead(nProjectHandle, guid).Object is ILanguageModelProvider provider))
+                IObject obj = objectMgr.GetObjectToRead(nProjectHandle, guid).Object;
+                if (obj.GetType().GetInterface("ILibraryObject") != null && (int)obj.GetType().GetProperty("LibraryHandle").GetValue(obj) == int.MinValue)
+                    result.Add(new BuildMessage(nProjectHandle, guid, 0, "The library " + obj.GetType().GetProperty("LibraryPath").GetValue(obj) + " cannot be loaded.", Severity.Error));
+                if (lmm.FindSignature(guid, out _) is ISignature signature)
+                    names.Add(signature.OrgName);
+                if (!(obj is ILanguageModelProvider provider))
                     continue;
                 lmm.PutLanguageModel(provider, true);
                 string stModel = null;
@@ -74,16 +84,46 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     dump.WriteLine("--- language model of " + stName + " ---");
                     dump.WriteLine(stModel);
                 }
-                foreach (IMessage message in ReadMessages(nProjectHandle, guid, stModel))
-                {
-                    result.Add(message);
-                    storage.AddMessage(BuildMessageCategory.Instance, message);
-                    if (bShowLocation)
-                        Console.WriteLine("    at " + SafeName(objectMgr, nProjectHandle, message.ObjectGuid, stName) + ", position " + message.Position);
-                }
+                result.AddRange(ReadMessages(nProjectHandle, guid, stModel));
+            }
+            result.AddRange(PluginIssues(lmm, names));
+            foreach (IMessage message in result)
+            {
+                storage.AddMessage(BuildMessageCategory.Instance, message);
+                if (bShowLocation)
+                    Console.WriteLine("    at " + SafeName(objectMgr, nProjectHandle, message.ObjectGuid, "?") + ", position " + message.Position);
             }
             return result;
         }
+
+        /// <summary>What the checks of the plug-ins find: the faults of a container library, the
+        /// libraries whose namespace is the name of a signature.</summary>
+        private static IEnumerable<IMessage> PluginIssues(ILanguageModelManager lmm, IEnumerable<string> names)
+        {
+            var model = ComponentModel.ComponentModel.Singleton;
+            var cas = lmm.GetCompileContext(Guid.Empty) as ILMCompiledApplicationSet;
+            foreach (IContainerLibraryChecker checker in model.ResolveAll(typeof(IContainerLibraryChecker), true, true))
+            {
+                foreach (IContainerLibIssue issue in checker.CheckContainerLibrary(true, cas) ?? Enumerable.Empty<IContainerLibIssue>())
+                {
+                    string stText = issue is INotAllowedSignatureInContainerLibIssue signatureIssue
+                        ? signatureIssue.Signature?.OrgName + " is declared outside of a namespace in a container library."
+                        : "The library " + (issue as IMissingPublishSymbolsInContainerIssue)?.Library + " of the container library does not publish its symbols.";
+                    yield return IssueMessage(issue, stText);
+                }
+            }
+            foreach (INamespaceConflictChecker checker in model.ResolveAll(typeof(INamespaceConflictChecker), true, true))
+            {
+                foreach (string stName in names.Distinct(StringComparer.OrdinalIgnoreCase))
+                {
+                    foreach (INamespaceConflictIssue issue in checker.CheckConflictingNamespace(stName) ?? Enumerable.Empty<INamespaceConflictIssue>())
+                        yield return IssueMessage(issue, "The name " + issue.Namespace + " is also the namespace of the library " + issue.Library + ".");
+                }
+            }
+        }
+
+        private static IMessage IssueMessage(IExternalPluginFoundIssue issue, string stText)
+            => new BuildMessage(issue.Position?.ProjectHandle ?? -1, issue.Position?.ObjectGuid ?? Guid.Empty, issue.Position?.PositionId ?? 0, stText, issue.Severity);
 
         /// <summary>The error and warning pragmas of a language model, in text order.</summary>
         public static IList<IMessage> ReadMessages(int nProjectHandle, Guid objectGuid, string stModel)

@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.LibManObject;
+using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.LibManEditor.BrowserControl;
 using PELTELOR.ElreVia.Utilities;
@@ -79,6 +80,7 @@ namespace PELTELOR.ElreVia.LibManEditor
             // Must run before RefillLocations, because selecting a combo item fires
             // SelectedIndexChanged, which calls SetRepositoryFilter on the browser.
             _browser.Initialize(false, false, GUID_PERSISTENCYKEY, null, null);
+            CheckRepositoryConsistency();
             RefillLocations();
             UpdateControlStates();
             // Subscribed only after the browser is initialized, so a trust event can never reach
@@ -99,6 +101,21 @@ namespace PELTELOR.ElreVia.LibManEditor
         #endregion
 
         #region Private methods
+
+        /// <summary>
+        /// The repositories are checked when the dialog opens; the corrupt library folders found go
+        /// to the message view and are deleted when the prompt says so.
+        /// </summary>
+        private void CheckRepositoryConsistency()
+        {
+            IRepositoryConsistencyChecker checker = APEnvironment.ManagedLibraryMgr.GetRepositoryConsistencyChecker();
+            string[] corrupt = checker.CheckConsistencyOfAllRepositories().Where(m => m.Severity == Severity.Error).Select(m => m.Text).ToArray();
+            if (corrupt.Length > 0 && APEnvironment.MessageService.Prompt(string.Format(Strings.DeleteCorruptedLibrariesPrompt, Environment.NewLine, string.Join(Environment.NewLine, corrupt)),
+                PromptChoice.YesNo, PromptResult.No) == PromptResult.Yes)
+            {
+                checker.DeleteCorruptedLibraries();
+            }
+        }
 
         /// <summary>
         /// This method is used to refill the location ComboBox.

@@ -47,6 +47,10 @@ namespace PELTELOR.ElreVia.LibManEditor
 
 		internal static string ColumnVersion => ResourceManager.GetString("ColumnVersion", Culture);
 
+		internal static string CompiledLibrarySaved => ResourceManager.GetString("CompiledLibrarySaved", Culture);
+
+		internal static string DeleteCorruptedLibrariesPrompt => ResourceManager.GetString("DeleteCorruptedLibrariesPrompt", Culture);
+
 		internal static string DeleteLibrariesPrompt => ResourceManager.GetString("DeleteLibrariesPrompt", Culture);
 
 		internal static string DeleteLibraryPrompt => ResourceManager.GetString("DeleteLibraryPrompt", Culture);
@@ -143,7 +147,9 @@ namespace PELTELOR.ElreVia.LibManEditor
 
 		internal static string NoLibraryConverter => ResourceManager.GetString("NoLibraryConverter", Culture);
 
-		internal static string NoLibraryManagerEditor => ResourceManager.GetString("NoLibraryManagerEditor", Culture);
+		internal static string NoLibraryManager => ResourceManager.GetString("NoLibraryManager", Culture);
+
+		internal static string NoLibraryManagerAt => ResourceManager.GetString("NoLibraryManagerAt", Culture);
 
 		internal static string NotInstalledSuffix => ResourceManager.GetString("NotInstalledSuffix", Culture);
 
@@ -172,6 +178,10 @@ namespace PELTELOR.ElreVia.LibManEditor
 		internal static string RevocationStatusUnknownOffline_Hint => ResourceManager.GetString("RevocationStatusUnknownOffline_Hint", Culture);
 
 		internal static string RevocationStatusUnknown_Hint => ResourceManager.GetString("RevocationStatusUnknown_Hint", Culture);
+
+		internal static string SaveAsCompiledLibraryCommandDescription => ResourceManager.GetString("SaveAsCompiledLibraryCommandDescription", Culture);
+
+		internal static string SaveAsCompiledLibraryCommandName => ResourceManager.GetString("SaveAsCompiledLibraryCommandName", Culture);
 
 		internal static string SearchCue => ResourceManager.GetString("SearchCue", Culture);
 

@@ -1,9 +1,0 @@
-namespace PELTELOR.ElreVia.LibManObject
-{
-	using System.Collections.Generic;
-
-	public interface INamespaceConflictChecker
-	{
-		IEnumerable<INamespaceConflictIssue> CheckConflictingNamespace(string stNamespace);
-	}
-}
