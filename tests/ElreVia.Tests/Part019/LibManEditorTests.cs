@@ -412,6 +412,53 @@ namespace ElreVia.Tests.Part019
         }
 
         [Fact]
+        public void Job4_HostComparesTheOpenProjectWithAnotherFile()
+        {
+            Install("Base", "2.0.0.0");
+            (int nHandle, Guid app, Guid _) = MakeProject("left.project");
+            Engine.Instance.Projects.PrimaryProject.Save();
+            string stRight = Path.Combine(_folder, "right.project");
+            File.Copy(Path.Combine(_folder, "left.project"), stRight);
+            new LibraryLoader().LoadLibrary(BASE, nHandle, app, false);
+            Projects.Add(nHandle, "FolderObject", "", "Extra");
+
+            TextWriter saved = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                Assert.Equal(0, Program.Run(new[] { "--compare", stRight }));
+            }
+            finally
+            {
+                Console.SetOut(saved);
+            }
+            string[] lines = output.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal(new[] { "<> Dev.Plc.App.Library Manager (LibManObject)", "      <> | " + BASE + " | Namespace: Base | ", "<  Extra (FolderObject)" }, lines.Take(3));
+            Assert.StartsWith("2 difference(s)", lines[3]);
+            Assert.Single(Engine.Instance.Projects.Projects);
+
+            // the window: File > Compare with Project... opens a tab; a differing object shows its diff view
+            FileDialogHelper.BatchFileNames = d => new[] { stRight };
+            using (var window = new MainWindow())
+            {
+                try
+                {
+                    window.Show();
+                    window.GetMenu("File").DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Text == "Compare with Project...").PerformClick();
+                    var split = (SplitContainer)window.Documents.SelectedTab.Controls[0];
+                    var list = (ListView)split.Panel1.Controls[0];
+                    list.Items.Cast<ListViewItem>().First(i => i.Text == "<>").Selected = true;
+                    Assert.Equal(BASE, ((ListView)split.Panel2.Controls[0]).Items[0].SubItems[1].Text);
+                }
+                finally
+                {
+                    Frame.ShowView = null;
+                }
+            }
+        }
+
+        [Fact]
         public void Job5_BatchArgumentsRoundTrip_TooFewOrTooManyAreRefused()
         {
             AbstractAddInfo[] infos = { new AddLibraryInfo(UTIL, "U"), new AddPlaceholderInfo("BasePh", BASE, null, "Server") };
