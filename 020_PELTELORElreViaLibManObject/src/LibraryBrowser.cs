@@ -1,11 +1,15 @@
 namespace PELTELOR.ElreVia.LibManObject
 {
+	using System;
 	using System.Collections.Generic;
 	using System.Linq;
 	using PELTELOR.ElreVia.Core;
+	using PELTELOR.ElreVia.Core.LanguageModel;
 
 	/// <summary>
-	/// The installed libraries with the objects that their browser caches tell.
+	/// The installed libraries with their objects: those that the browser cache of a compiled library
+	/// tells, else those of the library project (opened read-only for it, unless it is open), read
+	/// when they are first asked for.
 	/// </summary>
 	internal class LibraryBrowser : ILibraryBrowser
 	{
@@ -22,7 +26,8 @@ namespace PELTELOR.ElreVia.LibManObject
 				var managedLibrary = library as ManagedLibrary;
 				LibraryBrowserLibrary browserLibrary = managedLibrary != null && managedLibrary.IsCompiledLibrary()
 					? LibraryBrowserLibrary.TryLoad(managedLibrary.Path) : null;
-				_nodes[library] = browserLibrary?.Nodes.ToArray<ILibraryBrowserNode>();
+				if (browserLibrary != null)
+					_nodes[library] = browserLibrary.Nodes.ToArray<ILibraryBrowserNode>();
 				callback?.TaskProgress(library.DisplayName);
 			}
 			callback?.Finish();
@@ -32,7 +37,43 @@ namespace PELTELOR.ElreVia.LibManObject
 
 		public ILibraryBrowserNode[] GetNodes(IManagedLibrary library)
 		{
-			return library != null && _nodes.TryGetValue(library, out ILibraryBrowserNode[] nodes) ? nodes : null;
+			if (library == null || !Libraries.Contains(library))
+				return null;
+			if (!_nodes.TryGetValue(library, out ILibraryBrowserNode[] nodes))
+				_nodes[library] = nodes = ReadLibraryProject(library as ManagedLibrary);
+			return nodes;
+		}
+
+		/// <summary>
+		/// The objects of the library project; null if it cannot be opened.
+		/// </summary>
+		private static ILibraryBrowserNode[] ReadLibraryProject(ManagedLibrary library)
+		{
+			if (library?.Path == null)
+				return null;
+			IProject project = APEnvironment.Engine.Projects.GetProjectByPath(library.Path);
+			bool bOpened = project == null;
+			try
+			{
+				if (bOpened)
+					project = APEnvironment.Engine.Projects.OpenProject(library.Path, new[] { ProjectAttributes.Library, ProjectAttributes.ReadOnly });
+				IPreCompileContext pcc = null;
+				foreach (Guid objectGuid in APEnvironment.ObjectMgr.GetAllObjects(project.Handle))
+				{
+					if (APEnvironment.LanguageModelMgr.FindSignature(objectGuid, out pcc) != null)
+						break;
+				}
+				return new LibraryBrowserLibrary(project.Handle, pcc, library.Title).Nodes.ToArray<ILibraryBrowserNode>();
+			}
+			catch (Exception)
+			{
+				return null;
+			}
+			finally
+			{
+				if (bOpened)
+					project?.Close();
+			}
 		}
 	}
 }

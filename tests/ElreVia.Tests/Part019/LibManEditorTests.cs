@@ -245,6 +245,113 @@ namespace ElreVia.Tests.Part019
             Assert.True(new FileInfo(pages[0]).Length > 0);
         }
 
+        /// <summary>A library Blocks (the version given) with FB_Base and FB_User (whose input fb is an
+        /// FB_Base) in the folder F, installed from source or compiled.</summary>
+        private void InstallBlocks(string stVersion, bool bCompiled)
+        {
+            string stPath = Path.Combine(_folder, "Blocks_" + stVersion + ".library");
+            IProject project = Engine.Instance.Projects.CreateProject(stPath, true);
+            var info = new ProjectInformationObject();
+            info.SetValue("Title", "Blocks");
+            info.SetValue("Version", new VersionImpl(new Version(stVersion)));
+            info.SetValue("Company", "ACME");
+            Projects.ObjectManager.AddObject(project.Handle, Guid.Empty, ProjectInformationObject.ObjectGuid, info, "Project Information", -1);
+            Projects.Add(project.Handle, "FolderObject", "", "F");
+            foreach (string stDeclaration in new[] { "FUNCTION_BLOCK FB_Base\nVAR_INPUT\n\txIn : BOOL;\nEND_VAR\nVAR_OUTPUT\n\txOut : BOOL;\nEND_VAR\n",
+                "FUNCTION_BLOCK FB_User\nVAR_INPUT\n\tfb : FB_Base;\n\tn : INT := 3;\nEND_VAR\n" })
+            {
+                Guid pou = Projects.Add(project.Handle, "POU", "F", stDeclaration.Split(' ', '\n')[1]);
+                IMetaObject mo = Projects.ObjectManager.GetObjectToModify(project.Handle, pou);
+                ((PELTELOR.ElreVia.POUObject.POU)mo.Object).Declaration = stDeclaration;
+                Projects.ObjectManager.SetObject(mo, true);
+            }
+            project.Save();
+            if (bCompiled)
+                _mgr.SavePrimaryProjectAsCompiledLibrary(stPath = Path.ChangeExtension(stPath, "compiled-library"));
+            project.Close();
+            _mgr.InstallLibrary(_repo, stPath, false);
+        }
+
+        private static void UserSelects(LibraryContentsControl contents, string stName)
+        {
+            var navigator = Field<TreeView>(contents, "_navigator");
+            navigator.SelectedNode = AllTreeNodes(navigator.Nodes).Single(n => n.Text == stName);
+            contents.GetType().GetMethod("OnNavigatorAfterSelect", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(contents, new object[] { navigator, new TreeViewEventArgs(navigator.SelectedNode, TreeViewAction.ByMouse) });
+        }
+
+        private static IEnumerable<TreeNode> AllTreeNodes(TreeNodeCollection nodes) => nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(AllTreeNodes(n.Nodes)));
+
+        [Fact]
+        public void Job1_ContentsOfSourceAndCompiledLibraries_InputsOutputsPreviewDocumentation_BackForward()
+        {
+            const string BLOCKS1 = "Blocks, 1.0.0.0 (ACME)", BLOCKS2 = "Blocks, 2.0.0.0 (ACME)";
+            InstallBlocks("1.0.0.0", false);
+            InstallBlocks("2.0.0.0", true);
+            (int nHandle, Guid app, Guid libMan) = MakeProject();
+            new LibraryLoader().LoadLibrary(BLOCKS1, nHandle, app, false);
+            new LibraryLoader().LoadLibrary(BLOCKS2, nHandle, app, false);
+            LibManControl editor = OpenEditor(nHandle, libMan);
+            var contents = Field<LibraryContentsControl>(editor, "_contentsControl");
+            var navigator = Field<TreeView>(contents, "_navigator");
+            foreach (LibraryTreeNode node in Enumerable.Reverse(TopNodes(editor)))
+            {
+                editor.SetSelectedNodes(new[] { node.ItemId });
+                Assert.Equal(new[] { "F", "FB_Base", "FB_User", "Project Information" }, contents.NavigatorNames.OrderBy(n => n));
+            }
+            Assert.Equal(BLOCKS1, Info(Selected(editor)).DisplayName);
+
+            // the inputs and outputs of FB_User, the preview, the link to the type FB_Base
+            UserSelects(contents, "FB_User");
+            ITreeTableNode inputs = Roots(contents.InputsOutputs.TableModel).Single();
+            Assert.Equal(new[] { "fb | FB_Base", "n | INT | 3" }, Enumerable.Range(0, inputs.ChildCount)
+                .Select(i => string.Join(" | ", Enumerable.Range(0, 3).Select(c => inputs.GetChild(i).GetValue(c)).Where(v => !string.IsNullOrEmpty((string)v)))));
+            Assert.Equal("FB_User    " + Strings.CaptionTypes + " FB_Base", contents.InputsOutputs.Caption.Text);
+            var preview = Field<Panel>(contents, "_graphicalView");
+            using (var bitmap = new System.Drawing.Bitmap(300, 200))
+            using (var graphics = System.Drawing.Graphics.FromImage(bitmap))
+            {
+                Field<GraphicalViewPainter>(contents, "_painter").Paint(preview, new PaintEventArgs(graphics, new System.Drawing.Rectangle(0, 0, 300, 200)));
+                Assert.NotEqual(bitmap.GetPixel(20, 20), bitmap.GetPixel(0, 0));
+            }
+            LinkLabel caption = contents.InputsOutputs.Caption;
+            caption.GetType().GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(caption, new object[] { new LinkLabelLinkClickedEventArgs(caption.Links[0]) });
+            Assert.Equal("FB_Base", navigator.SelectedNode.Text);
+
+            // Back and Forward go through the objects navigated to
+            var back = Field<ToolStripButton>(editor, "_NavigateBackButton");
+            var forward = Field<ToolStripButton>(editor, "_NavigateForwardButton");
+            Assert.NotNull(back.Image);
+            back.PerformClick();
+            Assert.Equal("FB_User", navigator.SelectedNode.Text);
+            forward.PerformClick();
+            Assert.Equal("FB_Base", navigator.SelectedNode.Text);
+
+            // the documentation of the library, from the provider's folder
+            string stRoot = PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.RootFolder;
+            Directory.CreateDirectory(Path.Combine(_folder, "Settings"));
+            File.WriteAllText(Path.Combine(_folder, "Settings", "RepositoryLocations.ini"), "[Default]\nLibrary Documentation=../LibDoc\n");
+            string stDoc = Path.Combine(_folder, "LibDoc", "ACME", "Blocks", "1.0.0.0", "Default");
+            Directory.CreateDirectory(Path.Combine(stDoc, "pages"));
+            File.WriteAllText(Path.Combine(stDoc, "manifest.json"), "{\"library\":{\"version\":\"1.0.0.0\"},\"inventory\":{\"label\":{\"index\":{\"location\":\"pages/index.html\"}}}}");
+            File.WriteAllText(Path.Combine(stDoc, "pages", "index.html"), "<html><body><h1>Blocks</h1><p>Basic blocks.</p></body></html>");
+            PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.RootFolder = _folder;
+            FieldInfo location = typeof(DocumentationProvider).GetField("s_stRepositoryLocation", BindingFlags.NonPublic | BindingFlags.Static);
+            location.SetValue(null, null);
+            try
+            {
+                navigator.SelectedNode = null;
+                var tabs = Field<TabControl>(contents, "_tabs");
+                tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(p => p.Text == Strings.TabDocumentation);
+                Assert.StartsWith(Path.Combine(stDoc, "pages", "index.html"), contents.DocumentationText);
+                Assert.Contains("Basic blocks.", contents.DocumentationText);
+            }
+            finally
+            {
+                PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.RootFolder = stRoot;
+                location.SetValue(null, null);
+            }
+        }
+
         [Fact]
         public void Job2_AddDialogListsFilteredLibraries_AddDeleteUndoRedo()
         {
@@ -268,7 +375,7 @@ namespace ElreVia.Tests.Part019
             Field<ToolStripButton>(dialog.Browser, "_listViewButton").PerformClick();
             Assert.Equal(new[] { "Base, 2.0.0.0", "Util, 1.0.0.0" }, Roots(view.Model).Select(n => n.GetValue(0)));
             Field<ToolStripTextBox>(dialog.Browser, "_fullTextSearchTextBox").Text = "Io";
-            Assert.Empty(Roots(view.Model));
+            Assert.Equal(new[] { "Project Information", "Project Information" }, Roots(view.Model).Select(n => n.GetChild(0).GetValue(0)));
             Field<ToolStripTextBox>(dialog.Browser, "_fullTextSearchTextBox").Text = "util";
             ITreeTableNode found = Roots(view.Model).Single();
             Assert.False(Field<Button>(dialog, "_okButton").Enabled);
@@ -327,6 +434,15 @@ namespace ElreVia.Tests.Part019
             var browser = Field<LibraryBrowserControl>(dialog, "_browser");
             browser.GetDisplayedLibraries(out IManagedLibrary[] shown, out _);
             Assert.Equal(new[] { BASE }, shown.Select(l => l.DisplayName));
+
+            // grouped by category; the companies to choose from; no expert mode without simple mode
+            var groupByCategory = Field<ToolStripButton>(browser, "_groupByCategoryButton");
+            groupByCategory.PerformClick();
+            Assert.Equal(new[] { Strings.CategoryMiscellaneous + "/Base" }, Roots(Field<TreeTableView>(browser, "_view").Model).Select(n => n.GetValue(0) + "/" + n.GetChild(0).GetValue(0)));
+            var companies = Field<ToolStripComboBox>(browser, "_companyComboBox");
+            Assert.Equal(new[] { Strings.AllCompanies, "ACME" }, companies.Items.Cast<string>());
+            groupByCategory.PerformClick();
+            Assert.False(Field<ToolStripButton>(browser, "_expertModeButton").Visible);
 
             // install: the chosen file goes into the selected repository and is selected
             FileDialogHelper.BatchFileNames = d => new[] { stUtil };

@@ -128,7 +128,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             public long Position => PositionId;
             public short PositionOffset { get; }
             public short Length { get; }
-            public long PositionCombination => Utilities.PositionHelper.CombinePosition(PositionId, PositionOffset);
+            public long PositionCombination => PELTELOR.ElreVia.Utilities.PositionHelper.CombinePosition(PositionId, PositionOffset);
         }
 
         /// <summary>Code and data ids of the application's current sources (Guid.Empty twice without sources).</summary>

@@ -27,9 +27,13 @@ namespace PELTELOR.ElreVia.LibManEditor
 
 		internal static string AddLocation => ResourceManager.GetString("AddLocation", Culture);
 
+		internal static string AllCompanies => ResourceManager.GetString("AllCompanies", Culture);
+
 		internal static string AllManagedLibrariesRepositoryText => ResourceManager.GetString("AllManagedLibrariesRepositoryText", Culture);
 
 		internal static string Cancel => ResourceManager.GetString("Cancel", Culture);
+
+		internal static string CaptionTypes => ResourceManager.GetString("CaptionTypes", Culture);
 
 		internal static string CategoryMiscellaneous => ResourceManager.GetString("CategoryMiscellaneous", Culture);
 
@@ -37,13 +41,21 @@ namespace PELTELOR.ElreVia.LibManEditor
 
 		internal static string Close => ResourceManager.GetString("Close", Culture);
 
+		internal static string ColumnComment => ResourceManager.GetString("ColumnComment", Culture);
+
 		internal static string ColumnCompany => ResourceManager.GetString("ColumnCompany", Culture);
 
 		internal static string ColumnEffectiveVersion => ResourceManager.GetString("ColumnEffectiveVersion", Culture);
 
+		internal static string ColumnInitialValue => ResourceManager.GetString("ColumnInitialValue", Culture);
+
 		internal static string ColumnLibrary => ResourceManager.GetString("ColumnLibrary", Culture);
 
+		internal static string ColumnName => ResourceManager.GetString("ColumnName", Culture);
+
 		internal static string ColumnNamespace => ResourceManager.GetString("ColumnNamespace", Culture);
+
+		internal static string ColumnType => ResourceManager.GetString("ColumnType", Culture);
 
 		internal static string ColumnVersion => ResourceManager.GetString("ColumnVersion", Culture);
 
@@ -89,11 +101,23 @@ namespace PELTELOR.ElreVia.LibManEditor
 
 		internal static string EditLocationsDialogCaption => ResourceManager.GetString("EditLocationsDialogCaption", Culture);
 
+		internal static string ExpertMode => ResourceManager.GetString("ExpertMode", Culture);
+
 		internal static string ExpiredTSACertificate_Hint => ResourceManager.GetString("ExpiredTSACertificate_Hint", Culture);
 
 		internal static string ExplicitlyRedirected => ResourceManager.GetString("ExplicitlyRedirected", Culture);
 
 		internal static string FindLibraryDialogCaption => ResourceManager.GetString("FindLibraryDialogCaption", Culture);
+
+		internal static string GroupByCategory => ResourceManager.GetString("GroupByCategory", Culture);
+
+		internal static string GroupInOuts => ResourceManager.GetString("GroupInOuts", Culture);
+
+		internal static string GroupInputs => ResourceManager.GetString("GroupInputs", Culture);
+
+		internal static string GroupOutputs => ResourceManager.GetString("GroupOutputs", Culture);
+
+		internal static string HintNoSignature => ResourceManager.GetString("HintNoSignature", Culture);
 
 		internal static string HintWhichLibManApp => ResourceManager.GetString("HintWhichLibManApp", Culture);
 
@@ -145,6 +169,8 @@ namespace PELTELOR.ElreVia.LibManEditor
 
 		internal static string NoDependencies => ResourceManager.GetString("NoDependencies", Culture);
 
+		internal static string NoDocumentation => ResourceManager.GetString("NoDocumentation", Culture);
+
 		internal static string NoLibraryConverter => ResourceManager.GetString("NoLibraryConverter", Culture);
 
 		internal static string NoLibraryManager => ResourceManager.GetString("NoLibraryManager", Culture);
@@ -188,6 +214,14 @@ namespace PELTELOR.ElreVia.LibManEditor
 		internal static string SelectingLibrariesProgress => ResourceManager.GetString("SelectingLibrariesProgress", Culture);
 
 		internal static string SystemRepositoryNotRemovable => ResourceManager.GetString("SystemRepositoryNotRemovable", Culture);
+
+		internal static string TabDetails => ResourceManager.GetString("TabDetails", Culture);
+
+		internal static string TabDocumentation => ResourceManager.GetString("TabDocumentation", Culture);
+
+		internal static string TabGraphical => ResourceManager.GetString("TabGraphical", Culture);
+
+		internal static string TabInputsOutputs => ResourceManager.GetString("TabInputsOutputs", Culture);
 
 		internal static string UndoAddLibrary => ResourceManager.GetString("UndoAddLibrary", Culture);
 

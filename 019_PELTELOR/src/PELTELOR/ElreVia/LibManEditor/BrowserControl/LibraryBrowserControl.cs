@@ -9,121 +9,137 @@ using PELTELOR.ElreVia.LibManObject;
 namespace PELTELOR.ElreVia.LibManEditor.BrowserControl
 {
     /// <summary>
-    /// The libraries of the repositories (or of one) as a list of title, version and company,
-    /// filtered by the callbacks and the search text; it follows installs and uninstalls.
+    /// The libraries of the repositories (or of one) as a list of title, version and company, or
+    /// grouped by category; with a choice of the company and, in simple mode, of all versions (expert
+    /// mode). What it shows is decided by its controller.
     /// </summary>
-    public class LibraryBrowserControl : UserControl, ILibraryBrowserControl
+    public class LibraryBrowserControl : UserControl, ILibraryBrowserControl, ILibraryBrowserModelListener
     {
         private readonly TreeTableView _view = new TreeTableView { Dock = DockStyle.Fill, MultiSelect = true };
-        private LibraryBrowserFilterCallback _filterCallback;
-        private LibraryBrowserBlacklistCallback _blacklistCallback;
-        private IManagedLibraryRepository _repositoryFilter;
-        private string _stSearch = string.Empty;
-        private string[] _libraryFilter;
-        private bool _bSubscribed;
+        private readonly ToolStrip _toolStrip = new ToolStrip { Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden };
+        private readonly ToolStripButton _groupByCategoryButton = new ToolStripButton(Strings.GroupByCategory) { CheckOnClick = true };
+        private readonly ToolStripButton _expertModeButton = new ToolStripButton(Strings.ExpertMode) { CheckOnClick = true };
+        private readonly ToolStripComboBox _companyComboBox = new ToolStripComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
+        private readonly LibraryBrowserController _controller;
+        private bool _bShowing;
 
         public LibraryBrowserControl()
         {
+            _toolStrip.Items.AddRange(new ToolStripItem[] { _groupByCategoryButton, _expertModeButton, _companyComboBox });
             Controls.Add(_view);
+            Controls.Add(_toolStrip);
+            _controller = new LibraryBrowserController(this);
             _view.SelectionChanged += (s, e) => SelectionChanged?.Invoke(this, EventArgs.Empty);
+            _groupByCategoryButton.CheckedChanged += (s, e) => { if (!_bShowing) _controller.GroupByCategoryChanged(_groupByCategoryButton.Checked); };
+            _expertModeButton.CheckedChanged += (s, e) => { if (!_bShowing) _controller.ExpertModeChanged(_expertModeButton.Checked); };
+            _companyComboBox.SelectedIndexChanged += (s, e) => { if (!_bShowing) _controller.CompanyChanged((string)_companyComboBox.SelectedItem, _companyComboBox.SelectedIndex); };
         }
 
         public event EventHandler SelectionChanged;
 
         public void Initialize(bool bInsertMode, bool bEnableSimpleMode, Guid persistencyKey, LibraryBrowserFilterCallback filterCallback, LibraryBrowserBlacklistCallback blacklistCallback)
         {
-            _filterCallback = filterCallback;
-            _blacklistCallback = blacklistCallback;
-            if (!_bSubscribed)
-            {
-                APEnvironment.ManagedLibraryMgr.Installed += OnRepositoryChanged;
-                APEnvironment.ManagedLibraryMgr.Uninstalled += OnRepositoryChanged;
-                _bSubscribed = true;
-            }
-            Refill();
+            _controller.Initialize(bInsertMode, bEnableSimpleMode, persistencyKey, filterCallback, blacklistCallback);
         }
 
         protected override void Dispose(bool disposing)
         {
-            if (disposing && _bSubscribed)
-            {
-                APEnvironment.ManagedLibraryMgr.Installed -= OnRepositoryChanged;
-                APEnvironment.ManagedLibraryMgr.Uninstalled -= OnRepositoryChanged;
-                _bSubscribed = false;
-            }
+            if (disposing)
+                _controller.PresentationLayerDestroyed();
             base.Dispose(disposing);
         }
 
-        private void OnRepositoryChanged(object sender, GlobalManagedLibraryEventArgs e)
+        #region ILibraryBrowserModelListener
+
+        public void SetVisible(EEditorPosition eEditorPosition, bool bVisible)
         {
-            if (!IsDisposed)
-                Refill();
+            if (eEditorPosition == EEditorPosition.ExpertMode)
+                _expertModeButton.Visible = bVisible;
         }
 
-        private Model CurrentModel => _view.Model as Model;
+        public void ShowGroupByCategory(bool bGroupByCategory) => Showing(() => _groupByCategoryButton.Checked = bGroupByCategory);
+
+        public void ShowExpertMode(bool bExpertMode) => Showing(() => _expertModeButton.Checked = bExpertMode);
+
+        public void ShowCompanies(IEnumerable<string> companies, int iIndexToSelect) => Showing(() =>
+        {
+            _companyComboBox.Items.Clear();
+            _companyComboBox.Items.AddRange(companies.Cast<object>().ToArray());
+            _companyComboBox.SelectedIndex = iIndexToSelect;
+        });
+
+        public void ShowTableModel(LibraryBrowserModel model)
+        {
+            _view.Model = model;
+            _view.ExpandAll();
+        }
 
         /// <summary>
-        /// The libraries to show: of the repository filter (else all repositories), accepted by the
-        /// callbacks, containing the search text and, if given, named in the library filter.
+        /// The libraries selected before stay selected where they are shown after the action.
         /// </summary>
-        private void Refill()
+        public void UpdateLibrarySelection(GenericLibrarySelectionModifyingAction action, bool bShowWaitCursor = true)
         {
-            IManagedLibraryManager mgr = APEnvironment.ManagedLibraryMgr;
-            IManagedLibraryRepository[] repositories = _repositoryFilter != null ? new[] { _repositoryFilter } : mgr.GetAllRepositories();
-            var entries = new List<Node>();
-            foreach (IManagedLibraryRepository repository in repositories)
+            Cursor cursor = Cursor;
+            if (bShowWaitCursor)
+                Cursor = Cursors.WaitCursor;
+            try
             {
-                foreach (IManagedLibrary library in mgr.GetAllLibraries(repository) ?? new IManagedLibrary[0])
-                {
-                    if (_filterCallback != null && !_filterCallback(library, mgr, true))
-                        continue;
-                    if (_blacklistCallback != null && !_blacklistCallback(library.DisplayName))
-                        continue;
-                    if (_stSearch.Length > 0 && library.DisplayName.IndexOf(_stSearch, StringComparison.OrdinalIgnoreCase) < 0)
-                        continue;
-                    if (_libraryFilter != null && !_libraryFilter.Contains(library.DisplayName, StringComparer.OrdinalIgnoreCase))
-                        continue;
-                    entries.Add(new Node(library, repository));
-                }
+                GetSelectedLibraries(out IManagedLibrary[] libraries, out IManagedLibraryRepository[] repositories);
+                action();
+                SetSelectedLibraries(libraries, repositories, false);
             }
-            IManagedLibrary[] selected = GetSelectedNodes().Select(n => n.Library).ToArray();
-            _view.Model = new Model(entries.OrderBy(n => n.Library.Title, StringComparer.OrdinalIgnoreCase).ThenByDescending(n => n.Library.Version));
-            Node toSelect = CurrentModel.Nodes.FirstOrDefault(n => selected.Any(l => SameLibrary(l, n.Library)));
-            if (toSelect != null)
-                _view.GetViewNode(toSelect).Selected = true;
+            finally
+            {
+                Cursor = cursor;
+            }
         }
+
+        private void Showing(Action show)
+        {
+            _bShowing = true;
+            try
+            {
+                show();
+            }
+            finally
+            {
+                _bShowing = false;
+            }
+        }
+
+        #endregion
+
+        private LibraryBrowserModel CurrentModel => _view.Model as LibraryBrowserModel;
 
         private static bool SameLibrary(IManagedLibrary left, IManagedLibrary right)
         {
             return string.Equals(left.DisplayName, right.DisplayName, StringComparison.OrdinalIgnoreCase);
         }
 
-        private IEnumerable<Node> GetSelectedNodes()
+        private IEnumerable<LibraryBrowserModel.Node> GetSelectedNodes()
         {
-            return _view.SelectedNodes.Select(v => _view.GetModelNode(v)).OfType<Node>();
+            return _view.SelectedNodes.Select(v => _view.GetModelNode(v)).OfType<LibraryBrowserModel.Node>().Where(n => n.Library != null);
         }
 
         public string[] SelectedDisplayNames => GetSelectedNodes().Select(n => n.Library.DisplayName).ToArray();
 
         public void GetSelectedLibraries(out IManagedLibrary[] libraries, out IManagedLibraryRepository[] repositories)
         {
-            Node[] nodes = GetSelectedNodes().ToArray();
+            LibraryBrowserModel.Node[] nodes = GetSelectedNodes().ToArray();
             libraries = nodes.Select(n => n.Library).ToArray();
             repositories = nodes.Select(n => n.Repository).ToArray();
         }
 
         public void GetDisplayedLibraries(out IManagedLibrary[] libraries, out IManagedLibraryRepository[] repositories)
         {
-            Node[] nodes = CurrentModel?.Nodes.ToArray() ?? new Node[0];
+            LibraryBrowserModel.Node[] nodes = CurrentModel?.Nodes.GroupBy(n => n.Library).Select(g => g.First()).ToArray() ?? new LibraryBrowserModel.Node[0];
             libraries = nodes.Select(n => n.Library).ToArray();
             repositories = nodes.Select(n => n.Repository).ToArray();
         }
 
         public void SetFulltextSearchString(string findWhat, string[] libraryFilter)
         {
-            _stSearch = findWhat ?? string.Empty;
-            _libraryFilter = libraryFilter;
-            Refill();
+            _controller.SetSearch(findWhat, libraryFilter);
         }
 
         /// <summary>
@@ -131,15 +147,12 @@ namespace PELTELOR.ElreVia.LibManEditor.BrowserControl
         /// </summary>
         public void SetRepositoryFilter(IManagedLibraryRepository repository)
         {
-            _repositoryFilter = repository;
-            Refill();
+            _controller.RepositoryFilterChanged(repository);
         }
 
         public void AddedOrRemovedLibraryRepository()
         {
-            if (_repositoryFilter != null && !APEnvironment.ManagedLibraryMgr.GetAllRepositories().Contains(_repositoryFilter))
-                _repositoryFilter = null;
-            Refill();
+            _controller.AddedOrRemovedLibraryRepository();
         }
 
         /// <summary>
@@ -147,7 +160,7 @@ namespace PELTELOR.ElreVia.LibManEditor.BrowserControl
         /// </summary>
         public void RaiseChanged(X509Certificate2 certificate)
         {
-            Refill();
+            _controller.Refill();
         }
 
         /// <summary>
@@ -158,7 +171,7 @@ namespace PELTELOR.ElreVia.LibManEditor.BrowserControl
             _view.DeselectAll();
             for (int i = 0; i < libraries.Length; i++)
             {
-                Node node = CurrentModel?.Nodes.FirstOrDefault(n => SameLibrary(n.Library, libraries[i]) && (repositories == null || n.Repository == repositories[i]));
+                LibraryBrowserModel.Node node = CurrentModel?.Nodes.FirstOrDefault(n => SameLibrary(n.Library, libraries[i]) && (repositories == null || n.Repository == repositories[i]));
                 TreeTableViewNode viewNode = node != null ? _view.GetViewNode(node) : null;
                 if (viewNode == null)
                     continue;
@@ -169,67 +182,13 @@ namespace PELTELOR.ElreVia.LibManEditor.BrowserControl
             }
         }
 
-        internal Node FindNode(IManagedLibrary library)
+        internal LibraryBrowserModel.Node FindNode(IManagedLibrary library)
         {
             return CurrentModel?.Nodes.FirstOrDefault(n => SameLibrary(n.Library, library));
         }
 
         public void Cancel()
         {
-        }
-
-        internal class Node : ITreeTableNode
-        {
-            internal Node(IManagedLibrary library, IManagedLibraryRepository repository)
-            {
-                Library = library;
-                Repository = repository;
-            }
-
-            internal IManagedLibrary Library { get; }
-
-            internal IManagedLibraryRepository Repository { get; }
-
-            /// <summary>
-            /// The icon shows the trust state, which may have changed; the list has no icons.
-            /// </summary>
-            internal void InvalidateIcon()
-            {
-            }
-
-            public bool HasChildren => false;
-            public int ChildCount => 0;
-            public ITreeTableNode Parent => null;
-            public ITreeTableNode GetChild(int nIndex) => throw new ArgumentOutOfRangeException(nameof(nIndex));
-            public int GetIndex(ITreeTableNode node) => -1;
-            public bool IsEditable(int nColumnIndex) => false;
-            public void SetValue(int nColumnIndex, object value) => throw new InvalidOperationException();
-            public void SwapChildren(int nIndex1, int nIndex2) { }
-
-            public object GetValue(int nColumnIndex)
-            {
-                switch (nColumnIndex)
-                {
-                    case 0: return Library.Title;
-                    case 1: return Library.Version?.ToString();
-                    default: return Library.Company;
-                }
-            }
-        }
-
-        private class Model : AbstractTreeTableModel
-        {
-            internal Model(IEnumerable<Node> nodes)
-            {
-                UnderlyingModel.AddColumn(Strings.ColumnLibrary, HorizontalAlignment.Left, LabelTreeTableViewRenderer.NormalString, null, true);
-                UnderlyingModel.AddColumn(Strings.ColumnVersion, HorizontalAlignment.Left, LabelTreeTableViewRenderer.NormalString, null, true);
-                UnderlyingModel.AddColumn(Strings.ColumnCompany, HorizontalAlignment.Left, LabelTreeTableViewRenderer.NormalString, null, true);
-                Nodes = nodes.ToList();
-                foreach (Node node in Nodes)
-                    UnderlyingModel.AddRootNode(node);
-            }
-
-            internal List<Node> Nodes { get; }
         }
     }
 }
