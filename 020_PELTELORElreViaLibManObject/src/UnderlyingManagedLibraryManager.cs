@@ -43,7 +43,10 @@ namespace PELTELOR.ElreVia.LibManObject
 			string[] folders = RepositoryOptions["Folders"] as string[];
 			if (names == null || folders == null || names.Length == 0 || names.Length != folders.Length)
 			{
-				_repositories.Insert(0, new FileBasedManagedLibraryRepository(USER_REPOSITORY_NAME, Path.Combine(RepositoriesRoot, USER_REPOSITORY_NAME), false));
+				// the user repository is there from the start, as after an installation
+				string stUserFolder = Path.Combine(RepositoriesRoot, USER_REPOSITORY_NAME);
+				Directory.CreateDirectory(stUserFolder);
+				_repositories.Insert(0, new FileBasedManagedLibraryRepository(USER_REPOSITORY_NAME, stUserFolder, false));
 				return;
 			}
 			for (int i = 0; i < names.Length; i++)
