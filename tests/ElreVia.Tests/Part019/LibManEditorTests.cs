@@ -481,6 +481,7 @@ namespace ElreVia.Tests.Part019
             // repository locations: add one, it is offered; remove it again
             var locations = new EditRepositoryLocationsDialog();
             IManagedLibraryRepository added = locations.AddLocation("Second", Path.Combine(_folder, "second"));
+            Assert.True(Directory.Exists(added.RootFolder));
             Assert.Contains(added, _mgr.GetAllRepositories());
             locations.RemoveLocation(added);
             Assert.DoesNotContain(added, _mgr.GetAllRepositories());

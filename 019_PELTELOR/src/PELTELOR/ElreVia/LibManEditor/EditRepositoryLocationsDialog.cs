@@ -71,6 +71,7 @@ namespace PELTELOR.ElreVia.LibManEditor
             if (string.IsNullOrWhiteSpace(stName) || string.IsNullOrWhiteSpace(stFolder))
                 throw new ArgumentException(Strings.LocationNameAndFolderRequired);
             IManagedLibraryManager mgr = APEnvironment.ManagedLibraryMgr;
+            System.IO.Directory.CreateDirectory(stFolder.Trim());
             IManagedLibraryRepository repository = mgr.InsertRepository(mgr.RepositoryCount, stFolder.Trim(), stName.Trim());
             Refill();
             return repository;
