@@ -240,7 +240,8 @@ namespace PELTELOR.ElreVia.LibManEditor.LibManCtrl
             _details.Text = sb.ToString();
             ISignature signature = SelectedSignature;
             _inputsOutputs.ViewListener.Initialize(node != null ? new SignatureOrPropertyInfo(signature) : null, _stVariable, Guid.Empty, out Control focus);
-            _painter = signature != null && _nLibraryHandle >= 0 ? new GraphicalViewPainter(signature, _nLibraryHandle, node.ObjectGuid, Guid.Empty) : null;
+            _painter = signature != null && _nLibraryHandle >= 0 && APEnvironment.ObjectMgr.ExistsObject(_nLibraryHandle, node.ObjectGuid)
+                ? new GraphicalViewPainter(signature, _nLibraryHandle, node.ObjectGuid, Guid.Empty) : null;
             _graphicalView.Invalidate();
             _documentation.Text = string.Empty;
             ShowDocumentation();
