@@ -251,6 +251,113 @@ namespace ElreVia.Tests.Part019
             Assert.True(new FileInfo(pages[0]).Length > 0);
         }
 
+        /// <summary>A library Blocks (the version given) with FB_Base and FB_User (whose input fb is an
+        /// FB_Base) in the folder F, installed from source or compiled.</summary>
+        private void InstallBlocks(string stVersion, bool bCompiled)
+        {
+            string stPath = Path.Combine(_folder, "Blocks_" + stVersion + ".library");
+            IProject project = Engine.Instance.Projects.CreateProject(stPath, true);
+            var info = new ProjectInformationObject();
+            info.SetValue("Title", "Blocks");
+            info.SetValue("Version", new VersionImpl(new Version(stVersion)));
+            info.SetValue("Company", "ACME");
+            Projects.ObjectManager.AddObject(project.Handle, Guid.Empty, ProjectInformationObject.ObjectGuid, info, "Project Information", -1);
+            Projects.Add(project.Handle, "FolderObject", "", "F");
+            foreach (string stDeclaration in new[] { "FUNCTION_BLOCK FB_Base\nVAR_INPUT\n\txIn : BOOL;\nEND_VAR\nVAR_OUTPUT\n\txOut : BOOL;\nEND_VAR\n",
+                "FUNCTION_BLOCK FB_User\nVAR_INPUT\n\tfb : FB_Base;\n\tn : INT := 3;\nEND_VAR\n" })
+            {
+                Guid pou = Projects.Add(project.Handle, "POU", "F", stDeclaration.Split(' ', '\n')[1]);
+                IMetaObject mo = Projects.ObjectManager.GetObjectToModify(project.Handle, pou);
+                ((PELTELOR.ElreVia.POUObject.POU)mo.Object).Declaration = stDeclaration;
+                Projects.ObjectManager.SetObject(mo, true);
+            }
+            project.Save();
+            if (bCompiled)
+                _mgr.SavePrimaryProjectAsCompiledLibrary(stPath = Path.ChangeExtension(stPath, "compiled-library"));
+            project.Close();
+            _mgr.InstallLibrary(_repo, stPath, false);
+        }
+
+        private static void UserSelects(LibraryContentsControl contents, string stName)
+        {
+            var navigator = Field<TreeView>(contents, "_navigator");
+            navigator.SelectedNode = AllTreeNodes(navigator.Nodes).Single(n => n.Text == stName);
+            contents.GetType().GetMethod("OnNavigatorAfterSelect", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(contents, new object[] { navigator, new TreeViewEventArgs(navigator.SelectedNode, TreeViewAction.ByMouse) });
+        }
+
+        private static IEnumerable<TreeNode> AllTreeNodes(TreeNodeCollection nodes) => nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(AllTreeNodes(n.Nodes)));
+
+        [Fact]
+        public void Job1_ContentsOfSourceAndCompiledLibraries_InputsOutputsPreviewDocumentation_BackForward()
+        {
+            const string BLOCKS1 = "Blocks, 1.0.0.0 (ACME)", BLOCKS2 = "Blocks, 2.0.0.0 (ACME)";
+            InstallBlocks("1.0.0.0", false);
+            InstallBlocks("2.0.0.0", true);
+            (int nHandle, Guid app, Guid libMan) = MakeProject();
+            new LibraryLoader().LoadLibrary(BLOCKS1, nHandle, app, false);
+            new LibraryLoader().LoadLibrary(BLOCKS2, nHandle, app, false);
+            LibManControl editor = OpenEditor(nHandle, libMan);
+            var contents = Field<LibraryContentsControl>(editor, "_contentsControl");
+            var navigator = Field<TreeView>(contents, "_navigator");
+            foreach (LibraryTreeNode node in Enumerable.Reverse(TopNodes(editor)))
+            {
+                editor.SetSelectedNodes(new[] { node.ItemId });
+                Assert.Equal(new[] { "F", "FB_Base", "FB_User", "Project Information" }, contents.NavigatorNames.OrderBy(n => n));
+            }
+            Assert.Equal(BLOCKS1, Info(Selected(editor)).DisplayName);
+
+            // the inputs and outputs of FB_User, the preview, the link to the type FB_Base
+            UserSelects(contents, "FB_User");
+            ITreeTableNode inputs = Roots(contents.InputsOutputs.TableModel).Single();
+            Assert.Equal(new[] { "fb | FB_Base", "n | INT | 3" }, Enumerable.Range(0, inputs.ChildCount)
+                .Select(i => string.Join(" | ", Enumerable.Range(0, 3).Select(c => inputs.GetChild(i).GetValue(c)).Where(v => !string.IsNullOrEmpty((string)v)))));
+            Assert.Equal("FB_User    " + Strings.CaptionTypes + " FB_Base", contents.InputsOutputs.Caption.Text);
+            var preview = Field<Panel>(contents, "_graphicalView");
+            using (var bitmap = new System.Drawing.Bitmap(300, 200))
+            using (var graphics = System.Drawing.Graphics.FromImage(bitmap))
+            {
+                Field<GraphicalViewPainter>(contents, "_painter").Paint(preview, new PaintEventArgs(graphics, new System.Drawing.Rectangle(0, 0, 300, 200)));
+                Assert.NotEqual(bitmap.GetPixel(20, 20), bitmap.GetPixel(0, 0));
+            }
+            LinkLabel caption = contents.InputsOutputs.Caption;
+            caption.GetType().GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(caption, new object[] { new LinkLabelLinkClickedEventArgs(caption.Links[0]) });
+            Assert.Equal("FB_Base", navigator.SelectedNode.Text);
+
+            // Back and Forward go through the objects navigated to
+            var back = Field<ToolStripButton>(editor, "_NavigateBackButton");
+            var forward = Field<ToolStripButton>(editor, "_NavigateForwardButton");
+            Assert.NotNull(back.Image);
+            back.PerformClick();
+            Assert.Equal("FB_User", navigator.SelectedNode.Text);
+            forward.PerformClick();
+            Assert.Equal("FB_Base", navigator.SelectedNode.Text);
+
+            // the documentation of the library, from the provider's folder
+            string stRoot = PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.RootFolder;
+            Directory.CreateDirectory(Path.Combine(_folder, "Settings"));
+            File.WriteAllText(Path.Combine(_folder, "Settings", "RepositoryLocations.ini"), "[Default]\nLibrary Documentation=../LibDoc\n");
+            string stDoc = Path.Combine(_folder, "LibDoc", "ACME", "Blocks", "1.0.0.0", "Default");
+            Directory.CreateDirectory(Path.Combine(stDoc, "pages"));
+            File.WriteAllText(Path.Combine(stDoc, "manifest.json"), "{\"library\":{\"version\":\"1.0.0.0\"},\"inventory\":{\"label\":{\"index\":{\"location\":\"pages/index.html\"}}}}");
+            File.WriteAllText(Path.Combine(stDoc, "pages", "index.html"), "<html><body><h1>Blocks</h1><p>Basic blocks.</p></body></html>");
+            PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.RootFolder = _folder;
+            FieldInfo location = typeof(DocumentationProvider).GetField("s_stRepositoryLocation", BindingFlags.NonPublic | BindingFlags.Static);
+            location.SetValue(null, null);
+            try
+            {
+                navigator.SelectedNode = null;
+                var tabs = Field<TabControl>(contents, "_tabs");
+                tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(p => p.Text == Strings.TabDocumentation);
+                Assert.StartsWith(Path.Combine(stDoc, "pages", "index.html"), contents.DocumentationText);
+                Assert.Contains("Basic blocks.", contents.DocumentationText);
+            }
+            finally
+            {
+                PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.RootFolder = stRoot;
+                location.SetValue(null, null);
+            }
+        }
+
         [Fact]
         public void Job2_AddDialogListsFilteredLibraries_AddDeleteUndoRedo()
         {
@@ -277,7 +384,7 @@ namespace ElreVia.Tests.Part019
             Field<ToolStripButton>(dialog.Browser, "_listViewButton").PerformClick();
             Assert.Equal(new[] { "Base, 2.0.0.0", "Util, 1.0.0.0" }, Roots(view.Model).Select(n => n.GetValue(0)));
             Field<ToolStripTextBox>(dialog.Browser, "_fullTextSearchTextBox").Text = "Io";
-            Assert.Empty(Roots(view.Model));
+            Assert.Equal(new[] { "Project Information", "Project Information" }, Roots(view.Model).Select(n => n.GetChild(0).GetValue(0)));
             Field<ToolStripTextBox>(dialog.Browser, "_fullTextSearchTextBox").Text = "util";
             ITreeTableNode found = Roots(view.Model).Single();
             Assert.False(Field<Button>(dialog, "_okButton").Enabled);
@@ -326,12 +433,27 @@ namespace ElreVia.Tests.Part019
             Install("Base", "2.0.0.0");
             string stUtil = Path.Combine(_folder, "Util_1.0.0.0.library");
             _mgr.UninstallLibrary(_repo, Install("Util", "1.0.0.0", null, BASE));
+            // opening, the dialog checks the repositories and deletes a corrupt library after the prompt
+            string stCorrupt = Path.Combine(_repo.RootFolder, "ACME", "Broken", "1.0.0.0");
+            Directory.CreateDirectory(stCorrupt);
+            File.WriteAllText(Path.Combine(stCorrupt, "Broken.library"), "x");
+            MessageService.BatchAnswer = (stMessage, choice) => stMessage.Contains("Broken.library") ? PromptResult.Yes : (PromptResult?)null;
             var dialog = Shown(new LibraryRepositoryDialog());
+            Assert.False(Directory.Exists(stCorrupt));
             var combo = Field<ComboBox>(dialog, "_locationComboBox");
             combo.SelectedItem = _repo;
             var browser = Field<LibraryBrowserControl>(dialog, "_browser");
             browser.GetDisplayedLibraries(out IManagedLibrary[] shown, out _);
             Assert.Equal(new[] { BASE }, shown.Select(l => l.DisplayName));
+
+            // grouped by category; the companies to choose from; no expert mode without simple mode
+            var groupByCategory = Field<ToolStripButton>(browser, "_groupByCategoryButton");
+            groupByCategory.PerformClick();
+            Assert.Equal(new[] { Strings.CategoryMiscellaneous + "/Base" }, Roots(Field<TreeTableView>(browser, "_view").Model).Select(n => n.GetValue(0) + "/" + n.GetChild(0).GetValue(0)));
+            var companies = Field<ToolStripComboBox>(browser, "_companyComboBox");
+            Assert.Equal(new[] { Strings.AllCompanies, "ACME" }, companies.Items.Cast<string>());
+            groupByCategory.PerformClick();
+            Assert.False(Field<ToolStripButton>(browser, "_expertModeButton").Visible);
 
             // install: the chosen file goes into the selected repository and is selected
             FileDialogHelper.BatchFileNames = d => new[] { stUtil };
@@ -370,6 +492,7 @@ namespace ElreVia.Tests.Part019
             // repository locations: add one, it is offered; remove it again
             var locations = new EditRepositoryLocationsDialog();
             IManagedLibraryRepository added = locations.AddLocation("Second", Path.Combine(_folder, "second"));
+            Assert.True(Directory.Exists(added.RootFolder));
             Assert.Contains(added, _mgr.GetAllRepositories());
             locations.RemoveLocation(added);
             Assert.DoesNotContain(added, _mgr.GetAllRepositories());
@@ -417,6 +540,53 @@ namespace ElreVia.Tests.Part019
         }
 
         [Fact]
+        public void Job4_HostComparesTheOpenProjectWithAnotherFile()
+        {
+            Install("Base", "2.0.0.0");
+            (int nHandle, Guid app, Guid _) = MakeProject("left.project");
+            Engine.Instance.Projects.PrimaryProject.Save();
+            string stRight = Path.Combine(_folder, "right.project");
+            File.Copy(Path.Combine(_folder, "left.project"), stRight);
+            new LibraryLoader().LoadLibrary(BASE, nHandle, app, false);
+            Projects.Add(nHandle, "FolderObject", "", "Extra");
+
+            TextWriter saved = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                Assert.Equal(0, Program.Run(new[] { "--compare", stRight }));
+            }
+            finally
+            {
+                Console.SetOut(saved);
+            }
+            string[] lines = output.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal(new[] { "<> Dev.Plc.App.Library Manager (LibManObject)", "      <> | " + BASE + " | Namespace: Base | ", "<  Extra (FolderObject)" }, lines.Take(3));
+            Assert.StartsWith("2 difference(s)", lines[3]);
+            Assert.Single(Engine.Instance.Projects.Projects);
+
+            // the window: File > Compare with Project... opens a tab; a differing object shows its diff view
+            FileDialogHelper.BatchFileNames = d => new[] { stRight };
+            using (var window = new MainWindow())
+            {
+                try
+                {
+                    window.Show();
+                    window.GetMenu("File").DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Text == "Compare with Project...").PerformClick();
+                    var split = (SplitContainer)window.Documents.SelectedTab.Controls[0];
+                    var list = (ListView)split.Panel1.Controls[0];
+                    list.Items.Cast<ListViewItem>().First(i => i.Text == "<>").Selected = true;
+                    Assert.Equal(BASE, ((ListView)split.Panel2.Controls[0]).Items[0].SubItems[1].Text);
+                }
+                finally
+                {
+                    Frame.ShowView = null;
+                }
+            }
+        }
+
+        [Fact]
         public void Job5_BatchArgumentsRoundTrip_TooFewOrTooManyAreRefused()
         {
             AbstractAddInfo[] infos = { new AddLibraryInfo(UTIL, "U"), new AddPlaceholderInfo("BasePh", BASE, null, "Server") };
@@ -434,14 +604,33 @@ namespace ElreVia.Tests.Part019
             Assert.Throws<ArgumentException>(() => AbstractAddInfo.ParseBatchArgumentsList(command, new[] { "AddLibraryInfo", UTIL }));
             Assert.Throws<ArgumentException>(() => AbstractAddInfo.ParseBatchArgumentsList(command, arguments.Concat(new[] { "x" }).ToArray()));
 
-            // the add-library command of the editor in front takes the same arguments
+            // the add-library command: without an editor on the library manager of the active
+            // application, or of the path given first; the menu's arguments are the dialog's choices
             Install("Base", "2.0.0.0");
             (int nHandle, Guid _, Guid libMan) = MakeProject();
-            OpenEditor(nHandle, libMan);
+            Guid pool = Projects.Add(nHandle, "LibManObjectFactory", "", "Pool");
             var add = new AddLibraryCommand();
             Assert.Equal(command, add.BatchCommand);
+            add.ExecuteBatch(new AddLibraryInfo(UTIL, "").CreateBatchArguments());
+            add.ExecuteBatch(new[] { "pool" }.Concat(new AddLibraryInfo(BASE, "B").CreateBatchArguments()).ToArray());
+            Assert.Equal(new[] { UTIL + " Util" }, Read(nHandle, libMan).GetAllLibraries(false).Select(i => i.Name + " " + i.Namespace));
+            Assert.Equal(new[] { BASE + " B" }, Read(nHandle, pool).GetAllLibraries(false).Select(i => i.Name + " " + i.Namespace));
+            Assert.Throws<ArgumentException>(() => add.ExecuteBatch(new[] { "Dev.Plc" }.Concat(new AddLibraryInfo(BASE, "").CreateBatchArguments()).ToArray()));
+            WhenShown<AddManagedLibraryDialog>(d =>
+            {
+                var view = Field<TreeTableView>(d.Browser, "_resultView");
+                ITreeTableNode node = Roots(view.Model).Single();
+                view.GetViewNode(node.HasChildren ? node.GetChild(0) : node).Selected = true;
+                Field<Button>(d, "_okButton").PerformClick();
+            });
+            Assert.Equal(new AddLibraryInfo(BASE, null).CreateBatchArguments(), add.CreateBatchArguments());
+
+            // the editor in front takes the same arguments
+            Projects.ObjectManager.RemoveObject(nHandle, pool);
+            LibManControl editor = OpenEditor(nHandle, libMan);
+            editor.LibManViewListener.Delete();
             add.ExecuteBatch(new AddPlaceholderInfo("BasePh", BASE, "", "").CreateBatchArguments());
-            var item = (IPlaceholderLibManItem)Read(nHandle, libMan).GetAllLibraries(false).Single();
+            var item = (IPlaceholderLibManItem)Read(nHandle, libMan).GetAllLibraries(false).Last();
             Assert.Equal(new[] { "BasePh", BASE, "Base" }, new[] { item.PlaceholderName, item.DefaultResolution, item.Namespace });
         }
 

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.HostProgram;
 using PELTELOR.ElreVia.LibManObject;
@@ -358,6 +360,7 @@ namespace ElreVia.Tests.Part020
 
                 Environment.SetEnvironmentVariable("ELREVIA_LIBDOC_EXECUTABLE", Path.Combine(_folder, "missing"));
                 Assert.Throws<DocumentationScriptingNotAvailableException>(() => docs.GetLibraryDocumentation("Gen, 1.0.0.0 (ACME)", Guid.Empty, true, null));
+                Assert.Throws<ManagedLibraryNotInstalledException>(() => docs.GetLibraryDocumentation("None, 1.0.0.0 (ACME)", Guid.Empty, false, null));
             }
             finally
             {
@@ -387,7 +390,7 @@ namespace ElreVia.Tests.Part020
             using (var stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(xml)))
                 _mgr.LibraryProfileMgr.Import(stream, (a, b) => true);
             string stSettings = Path.Combine(_folder, "device.settings");
-            File.WriteAllText(stSettings, "library-management\\placeholder-libraries=P7=Util, 1.0.0.0 (ACME)\n");
+            File.WriteAllText(stSettings, "library-management\\placeholder-libraries\\P7=Util, 1.0.0.0 (ACME)\n");
             PELTELOR.ElreVia.Core.TargetSettings.StandInTargetSettings.TargetSettingsFile = stSettings;
             try
             {
@@ -436,6 +439,58 @@ namespace ElreVia.Tests.Part020
             finally
             {
                 PELTELOR.ElreVia.Core.TargetSettings.StandInTargetSettings.TargetSettingsFile = null;
+            }
+        }
+
+        [Fact]
+        public void Job7_DevicePlaceholdersAreReadFromTheDeviceOfTheLibraryManager()
+        {
+            string stSettings = Path.Combine(_folder, "device.settings");
+            File.WriteAllText(stSettings, "library-management\\placeholder-libraries\\P7=Util, 1.0.0.0 (ACME)\nlibrary-management\\placeholder-libraries\\P8=Missing, 1.0.0.0 (ACME)\n");
+            PELTELOR.ElreVia.Core.TargetSettings.StandInTargetSettings.TargetSettingsFile = stSettings;
+            try
+            {
+                _mgr.InstallLibrary(_repo, MakeLibrary("Util.library", "Util", "1.0.0.0", "ACME", "Base, 2.0.0.0 (ACME)"), false);
+                IProject project = Projects.OpenOrCreate(Path.Combine(_folder, "app.project"));
+                Guid pool = Projects.Add(project.Handle, "Library Manager", "", "Library Manager");
+                Projects.Add(project.Handle, "Device", "", "Dev");
+                Projects.Add(project.Handle, "PlcLogic", "Dev", "Plc");
+                Projects.Add(project.Handle, "ApplicationObject", "Dev.Plc", "App");
+                Guid libMan = Projects.Add(project.Handle, "Library Manager", "Dev.Plc.App", "Library Manager");
+                var loader = new LibraryLoader();
+                Assert.True(loader.IsDevicePlaceholder(project.Handle, libMan, "p7", Guid.Empty));
+                Assert.False(loader.IsDevicePlaceholder(project.Handle, libMan, "P7", Guid.NewGuid()));
+                Assert.False(loader.IsDevicePlaceholder(project.Handle, libMan, "Other", Guid.Empty));
+                Assert.False(loader.IsDevicePlaceholder(project.Handle, pool, "P7", Guid.Empty));
+
+                var lmo = (LibManObject)Projects.ObjectManager.GetObjectToRead(project.Handle, libMan).Object;
+                Assert.Equal(new[] { "P7", "P8" }, lmo.GetAllDeviceResolvedItems(null).Cast<IPlaceholderLibManItem>().Select(i => i.PlaceholderName).OrderBy(n => n));
+                // the device's P7 resolves to Util, which needs the missing Base
+                Assert.Equal(new[] { "Base 2.0.0.0" }, lmo.GetUnavailableLibraries().Select(i => i.Title + " " + i.Version));
+                Assert.Empty(((LibManObject)Projects.ObjectManager.GetObjectToRead(project.Handle, pool).Object).GetAllDeviceResolvedItems(null));
+            }
+            finally
+            {
+                PELTELOR.ElreVia.Core.TargetSettings.StandInTargetSettings.TargetSettingsFile = null;
+            }
+        }
+
+        [Fact]
+        public void Job2_RepositoryLocationsAreReadAgainAtStart()
+        {
+            IManagedLibraryRepository second = _mgr.InsertRepository(1, Path.Combine(_folder, "second"), "Second");
+            _mgr.MoveRepository(second, 0);
+            _mgr.InsertVirtualRepository(0, "Virtual");
+            try
+            {
+                string[] expected = _mgr.GetAllRepositories().Where(r => r.RootFolder != null).Select(r => r.Name + "=" + r.RootFolder).ToArray();
+                Assert.Equal("Second", expected[0].Split('=')[0]);
+                Assert.Equal(expected, new UnderlyingManagedLibraryManager().GetAllRepositories().Select(r => r.Name + "=" + r.RootFolder));
+            }
+            finally
+            {
+                _mgr.RemoveRepository(second, false);
+                _mgr.RemoveRepository(_mgr.GetRepository(0), false);
             }
         }
 
@@ -499,6 +554,43 @@ namespace ElreVia.Tests.Part020
             INamespaceConflictIssue conflict = Assert.Single(_mgr.CheckConflictingNamespace("UTIL"));
             Assert.Equal("Util, 1.0.0.0 (ACME)", conflict.Library);
             Assert.Null(_mgr.CheckConflictingNamespace("Other"));
+
+            // the build reports both checks (a POU named like the library's namespace)
+            Projects.Add(project.Handle, "POU", "Pool", "UTIL");
+            string[] texts = StandInBuildCommand.Build(project.Handle, null).Select(m => m.Text).ToArray();
+            Assert.Contains("FB_A is declared outside of a namespace in a container library.", texts);
+            Assert.Contains("The library Util, 1.0.0.0 (ACME) of the container library does not publish its symbols.", texts);
+            Assert.Contains("The name UTIL is also the namespace of the library Util, 1.0.0.0 (ACME).", texts);
+        }
+
+        [Fact]
+        public void Job3_FileMenuCommandsSaveTheCompiledLibraryAndTheArchiveWithItsLibrariesThatExtractsAgain()
+        {
+            string stCompiled = Path.Combine(_folder, "Comp.compiled-library");
+            Assert.Equal(0, Program.Run(new[] { "--project", Path.Combine(_folder, "Comp.library"), "--project-info", "Title=Comp", "--project-info", "Version=1.2.0.0",
+                "--project-info", "Company=ACME", "--add", "FolderObject", "", "F", "--add", "POU", "F", "FB_Comp", "--run", "file", "savecompiledlibrary", "--", stCompiled }));
+            IManagedLibrary comp = _mgr.InstallLibrary(_repo, stCompiled, false);
+            Assert.Equal("Comp, 1.2.0.0 (ACME)", comp.DisplayName);
+            CloseAll();
+
+            // a legacy library object references the installed library: the build loads it (or says it cannot)
+            string stArchive = Path.Combine(_folder, "app.projectarchive");
+            Assert.Equal(0, Program.Run(new[] { "--project", Path.Combine(_folder, "app.project"), "--add", "LibraryObject", "", "Legacy",
+                "--set", "Legacy", "LibraryPath=" + _mgr.GetFilePath(comp), "--add", "LibraryObject", "", "Missing", "--set", "Missing", "LibraryPath=" + Path.Combine(_folder, "none.library"), "--run", "build" }));
+            var storage = (IMessageStorage)PELTELOR.ElreVia.Core.ComponentModel.ComponentModel.Singleton.Resolve(typeof(IMessageStorage), true, false);
+            IMessage[] messages = storage.GetMessages(BuildMessageCategory.Instance);
+            Assert.Equal(Path.Combine(_folder, "none.library"), Assert.Single(messages).Text.Split(' ')[2]);
+            Assert.True(Engine.Instance.Projects.GetProjectByPath(_mgr.GetFilePath(comp)).HasAttribute(ProjectAttributes.Library));
+            Assert.Equal(0, Program.Run(new[] { "--run", "file", "saveprojectarchive", "--", stArchive }));
+            using (var zip = System.IO.Compression.ZipFile.OpenRead(stArchive))
+                Assert.Equal(new[] { "project/app.project", "items/0", "items.xml" }, zip.Entries.Select(e => e.FullName));
+            CloseAll();
+
+            _mgr.UninstallLibrary(_repo, comp);
+            Assert.Equal(0, Program.Run(new[] { "--run", "file", "extractprojectarchive", "--", stArchive, Path.Combine(_folder, "extracted") }));
+            Assert.True(File.Exists(Path.Combine(_folder, "extracted", "app.project")));
+            Assert.NotNull(_mgr.FindLibrary("Comp, 1.2.0.0 (ACME)", out _));
+            Assert.Equal(1, Program.Run(new[] { "--run", "file", "saveprojectarchive", "--", stArchive, "NoSuchCategory" }));
         }
 
         [Fact]

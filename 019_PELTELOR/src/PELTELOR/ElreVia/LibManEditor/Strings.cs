@@ -27,6 +27,8 @@ namespace PELTELOR.ElreVia.LibManEditor
 
 		internal static string AddLocation => ResourceManager.GetString("AddLocation", Culture);
 
+		internal static string AllCompanies => ResourceManager.GetString("AllCompanies", Culture);
+
 		internal static string AllManagedLibrariesRepositoryText => ResourceManager.GetString("AllManagedLibrariesRepositoryText", Culture);
 
 		internal static string AttributeHideWhenReferencedAsDependency => ResourceManager.GetString("AttributeHideWhenReferencedAsDependency", Culture);
@@ -45,6 +47,8 @@ namespace PELTELOR.ElreVia.LibManEditor
 
 		internal static string CancelDownload => ResourceManager.GetString("CancelDownload", Culture);
 
+		internal static string CaptionTypes => ResourceManager.GetString("CaptionTypes", Culture);
+
 		internal static string CategoryMiscellaneous => ResourceManager.GetString("CategoryMiscellaneous", Culture);
 
 		internal static string CertificateIsExpired_Hint => ResourceManager.GetString("CertificateIsExpired_Hint", Culture);
@@ -52,6 +56,8 @@ namespace PELTELOR.ElreVia.LibManEditor
 		internal static string CheckUncheck => ResourceManager.GetString("CheckUncheck", Culture);
 
 		internal static string Close => ResourceManager.GetString("Close", Culture);
+
+		internal static string ColumnComment => ResourceManager.GetString("ColumnComment", Culture);
 
 		internal static string ColumnCompany => ResourceManager.GetString("ColumnCompany", Culture);
 
@@ -69,12 +75,13 @@ namespace PELTELOR.ElreVia.LibManEditor
 
 		internal static string ColumnFile => ResourceManager.GetString("ColumnFile", Culture);
 
+		internal static string ColumnInitialValue => ResourceManager.GetString("ColumnInitialValue", Culture);
+
 		internal static string ColumnIssue => ResourceManager.GetString("ColumnIssue", Culture);
 
 		internal static string ColumnLibrary => ResourceManager.GetString("ColumnLibrary", Culture);
 
 		internal static string ColumnLine => ResourceManager.GetString("ColumnLine", Culture);
-
 		internal static string ColumnName => ResourceManager.GetString("ColumnName", Culture);
 
 		internal static string ColumnNamespace => ResourceManager.GetString("ColumnNamespace", Culture);
@@ -96,6 +103,10 @@ namespace PELTELOR.ElreVia.LibManEditor
 		internal static string ColumnVersionInUse => ResourceManager.GetString("ColumnVersionInUse", Culture);
 
 		internal static string ColumnVersionRequired => ResourceManager.GetString("ColumnVersionRequired", Culture);
+
+		internal static string CompiledLibrarySaved => ResourceManager.GetString("CompiledLibrarySaved", Culture);
+
+		internal static string DeleteCorruptedLibrariesPrompt => ResourceManager.GetString("DeleteCorruptedLibrariesPrompt", Culture);
 
 		internal static string DeleteLibrariesPrompt => ResourceManager.GetString("DeleteLibrariesPrompt", Culture);
 
@@ -137,6 +148,8 @@ namespace PELTELOR.ElreVia.LibManEditor
 
 		internal static string EditLocationsDialogCaption => ResourceManager.GetString("EditLocationsDialogCaption", Culture);
 
+		internal static string ExpertMode => ResourceManager.GetString("ExpertMode", Culture);
+
 		internal static string ExpiredTSACertificate_Hint => ResourceManager.GetString("ExpiredTSACertificate_Hint", Culture);
 
 		internal static string ExplicitlyRedirected => ResourceManager.GetString("ExplicitlyRedirected", Culture);
@@ -146,6 +159,16 @@ namespace PELTELOR.ElreVia.LibManEditor
 		internal static string ExportParametersCaption => ResourceManager.GetString("ExportParametersCaption", Culture);
 
 		internal static string FindLibraryDialogCaption => ResourceManager.GetString("FindLibraryDialogCaption", Culture);
+
+		internal static string GroupByCategory => ResourceManager.GetString("GroupByCategory", Culture);
+
+		internal static string GroupInOuts => ResourceManager.GetString("GroupInOuts", Culture);
+
+		internal static string GroupInputs => ResourceManager.GetString("GroupInputs", Culture);
+
+		internal static string GroupOutputs => ResourceManager.GetString("GroupOutputs", Culture);
+
+		internal static string HintNoSignature => ResourceManager.GetString("HintNoSignature", Culture);
 
 		internal static string HintWhichLibManApp => ResourceManager.GetString("HintWhichLibManApp", Culture);
 
@@ -207,9 +230,13 @@ namespace PELTELOR.ElreVia.LibManEditor
 
 		internal static string NoDependencies => ResourceManager.GetString("NoDependencies", Culture);
 
+		internal static string NoDocumentation => ResourceManager.GetString("NoDocumentation", Culture);
+
 		internal static string NoLibraryConverter => ResourceManager.GetString("NoLibraryConverter", Culture);
 
-		internal static string NoLibraryManagerEditor => ResourceManager.GetString("NoLibraryManagerEditor", Culture);
+		internal static string NoLibraryManager => ResourceManager.GetString("NoLibraryManager", Culture);
+
+		internal static string NoLibraryManagerAt => ResourceManager.GetString("NoLibraryManagerAt", Culture);
 
 		internal static string NoLibraryParameters => ResourceManager.GetString("NoLibraryParameters", Culture);
 
@@ -253,6 +280,10 @@ namespace PELTELOR.ElreVia.LibManEditor
 
 		internal static string RevocationStatusUnknown_Hint => ResourceManager.GetString("RevocationStatusUnknown_Hint", Culture);
 
+		internal static string SaveAsCompiledLibraryCommandDescription => ResourceManager.GetString("SaveAsCompiledLibraryCommandDescription", Culture);
+
+		internal static string SaveAsCompiledLibraryCommandName => ResourceManager.GetString("SaveAsCompiledLibraryCommandName", Culture);
+
 		internal static string SearchCue => ResourceManager.GetString("SearchCue", Culture);
 
 		internal static string SelectingLibrariesProgress => ResourceManager.GetString("SelectingLibrariesProgress", Culture);
@@ -270,6 +301,14 @@ namespace PELTELOR.ElreVia.LibManEditor
 		internal static string SummaryDialogCaption => ResourceManager.GetString("SummaryDialogCaption", Culture);
 
 		internal static string SystemRepositoryNotRemovable => ResourceManager.GetString("SystemRepositoryNotRemovable", Culture);
+
+		internal static string TabDetails => ResourceManager.GetString("TabDetails", Culture);
+
+		internal static string TabDocumentation => ResourceManager.GetString("TabDocumentation", Culture);
+
+		internal static string TabGraphical => ResourceManager.GetString("TabGraphical", Culture);
+
+		internal static string TabInputsOutputs => ResourceManager.GetString("TabInputsOutputs", Culture);
 
 		internal static string TooOldResolutions => ResourceManager.GetString("TooOldResolutions", Culture);
 
