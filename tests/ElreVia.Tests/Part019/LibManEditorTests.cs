@@ -564,7 +564,7 @@ namespace ElreVia.Tests.Part019
             string[] lines = output.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
             Assert.Equal(new[] { "<> Dev.Plc.App.Library Manager (LibManObject)", "      <> | " + BASE + " | Namespace: Base | ", "<  Extra (FolderObject)" }, lines.Take(3));
             Assert.StartsWith("2 difference(s)", lines[3]);
-            Assert.Single(Engine.Instance.Projects.Projects);
+            Assert.DoesNotContain(Engine.Instance.Projects.Projects, p => p.Path == stRight);
 
             // the window: File > Compare with Project... opens a tab; a differing object shows its diff view
             FileDialogHelper.BatchFileNames = d => new[] { stRight };

@@ -567,8 +567,8 @@ namespace ElreVia.Tests.Part020
         public void Job3_FileMenuCommandsSaveTheCompiledLibraryAndTheArchiveWithItsLibrariesThatExtractsAgain()
         {
             string stCompiled = Path.Combine(_folder, "Comp.compiled-library");
-            Assert.Equal(0, Program.Run(new[] { "--project", Path.Combine(_folder, "Comp.library"), "--project-info", "Title=Comp", "--project-info", "Version=1.2.0.0",
-                "--project-info", "Company=ACME", "--add", "FolderObject", "", "F", "--add", "POU", "F", "FB_Comp", "--run", "file", "savecompiledlibrary", "--", stCompiled }));
+            Assert.Equal(0, Program.Run(new[] { "--project", Path.Combine(_folder, "Comp.library"), "--add", "ProjectInformationObject", "", "Project Information",
+                "--set", "Project Information", "Title=Comp", "--set", "Project Information", "Version=1.2.0.0", "--set", "Project Information", "Company=ACME", "--add", "FolderObject", "", "F", "--add", "POU", "F", "FB_Comp", "--run", "file", "savecompiledlibrary", "--", stCompiled }));
             IManagedLibrary comp = _mgr.InstallLibrary(_repo, stCompiled, false);
             Assert.Equal("Comp, 1.2.0.0 (ACME)", comp.DisplayName);
             CloseAll();
