@@ -322,6 +322,7 @@ namespace ElreVia.Tests.Part019
             LinkLabel caption = contents.InputsOutputs.Caption;
             caption.GetType().GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(caption, new object[] { new LinkLabelLinkClickedEventArgs(caption.Links[0]) });
             Assert.Equal("FB_Base", navigator.SelectedNode.Text);
+            Assert.Equal(new[] { "xIn", "xOut" }, Roots(contents.InputsOutputs.TableModel).Select(group => group.GetChild(0).GetValue(0)));
 
             // Back and Forward go through the objects navigated to
             var back = Field<ToolStripButton>(editor, "_NavigateBackButton");
@@ -604,14 +605,14 @@ namespace ElreVia.Tests.Part019
             Assert.Throws<ArgumentException>(() => AbstractAddInfo.ParseBatchArgumentsList(command, new[] { "AddLibraryInfo", UTIL }));
             Assert.Throws<ArgumentException>(() => AbstractAddInfo.ParseBatchArgumentsList(command, arguments.Concat(new[] { "x" }).ToArray()));
 
-            // the add-library command: without an editor on the library manager of the active
-            // application, or of the path given first; the menu's arguments are the dialog's choices
+            // the add-library command: without an editor (--run has no frame) on the library manager of
+            // the active application, or of the path given first; the menu's arguments are the dialog's choices
             Install("Base", "2.0.0.0");
             (int nHandle, Guid _, Guid libMan) = MakeProject();
             Guid pool = Projects.Add(nHandle, "LibManObjectFactory", "", "Pool");
             var add = new AddLibraryCommand();
             Assert.Equal(command, add.BatchCommand);
-            add.ExecuteBatch(new AddLibraryInfo(UTIL, "").CreateBatchArguments());
+            Assert.Equal(0, Program.Run(new[] { "--run", "librarymanager", "addlibrary", "--" }.Concat(new AddLibraryInfo(UTIL, "").CreateBatchArguments()).ToArray()));
             add.ExecuteBatch(new[] { "pool" }.Concat(new AddLibraryInfo(BASE, "B").CreateBatchArguments()).ToArray());
             Assert.Equal(new[] { UTIL + " Util" }, Read(nHandle, libMan).GetAllLibraries(false).Select(i => i.Name + " " + i.Namespace));
             Assert.Equal(new[] { BASE + " B" }, Read(nHandle, pool).GetAllLibraries(false).Select(i => i.Name + " " + i.Namespace));

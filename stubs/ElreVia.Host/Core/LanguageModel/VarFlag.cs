@@ -13,11 +13,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         VARFLAG_CONSTANT,
         /// <summary>A jump label.</summary>
         Jump,
-        VARFLAG_OUTPUT,
         StaticVar = VARFLAG_STAT,
         ConstVar = VARFLAG_CONSTANT,
         Input = VARFLAG_INPUT,
         InOut = VARFLAG_VARINOUT,
-        Output = VARFLAG_OUTPUT
+        Output = VARFLAG_RETVAL
     }
 }

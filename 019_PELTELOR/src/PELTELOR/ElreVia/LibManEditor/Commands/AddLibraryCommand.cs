@@ -37,7 +37,7 @@ namespace PELTELOR.ElreVia.LibManEditor.Commands
 
         public Icon LargeIcon => SmallIcon;
 
-        private static LibManControl Editor => APEnvironment.Engine.Frame.EditorViewInFront as LibManControl;
+        private static LibManControl Editor => APEnvironment.Engine.Frame?.EditorViewInFront as LibManControl;
 
         public bool Enabled => Editor != null || APEnvironment.Engine.Projects.PrimaryProject != null;
 
