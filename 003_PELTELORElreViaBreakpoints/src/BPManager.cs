@@ -235,7 +235,7 @@ namespace PELTELOR.ElreVia.Breakpoints
             app.Start();
         }
 
-        /// <summary>The breakpoint position at the cursor of the front editor, with its POU and the breakpoint set there (or null).</summary>
+        /// <summary>The breakpoint position at the cursor of the front editor, with its POU and the breakpoint set there (or a new, not set one at that position).</summary>
         public IBreakpoint GetBreakpointByCurrentEditorPosition(out ICompiledPOU compiledPOU, out IBP bp)
         {
             compiledPOU = null;
@@ -250,7 +250,8 @@ namespace PELTELOR.ElreVia.Breakpoints
             IBreakpoint compiled = compiledPOU?.BreakpointList?.FindBySourcePosition(new MySourcePosition(view.Editor.ProjectHandle, view.Editor.ObjectGuid, nPosition));
             if (compiled != null)
                 bp = GetBreakpoints(online.OnlineState.OnlineApplication, view.Editor.ProjectHandle, view.Editor.ObjectGuid)
-                    .FirstOrDefault(b => b.Position == compiled.Position.PositionCombination);
+                    .FirstOrDefault(b => b.Position == compiled.Position.PositionCombination)
+                    ?? new BP(online.OnlineState.OnlineApplication, view.Editor.ProjectHandle, view.Editor.ObjectGuid, compiled.Position.PositionCombination, 0);
             return compiled;
         }
 

@@ -210,6 +210,17 @@ namespace ElreVia.Tests.Part003
         }
 
         [Fact]
+        public void SetNextStatementMovesTheHaltToALineWithoutABreakpoint()
+        {
+            SetBreakpointAt(0);
+            App.Start();
+            OpenEditorAt(2);
+            RunInWindow("breakpoints", "setnextstatement");
+            BPMgr.GetCurrentStatement(_appGuid, out _, out _, out long nPosition, out _, out _, out _, out _);
+            Assert.Equal(Line(2), nPosition);
+        }
+
+        [Fact]
         public void AnEditorIsOnlineWithItsApplicationWhileThatIsLoggedIn()
         {
             StandInTextEditorView view = OpenEditorAt(0);
