@@ -127,6 +127,11 @@ namespace ElreVia.Tests.Part018
                 editor.OnlineState = new OnlineState();
                 Assert.All(boxes, b => Assert.True(b.IsReleased()));
                 Assert.Empty(Field<IInlineTextBox[]>(editor, "_inlineTextBoxes"));
+
+                // an empty pane has no tip
+                text.Text = string.Empty;
+                typeof(Control).GetMethod("OnMouseMove", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(text, new object[] { new MouseEventArgs(MouseButtons.None, 0, 5, 5, 0) });
+                Assert.Equal(string.Empty, Field<ToolTip>(editor, "_quickTip").GetToolTip(text));
             }
             finally
             {

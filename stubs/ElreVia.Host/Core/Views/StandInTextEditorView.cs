@@ -223,8 +223,14 @@ namespace PELTELOR.ElreVia.Core.Views
 
         private void ShowQuickTip(SynEdControl box, bool bDeclaration, Point location)
         {
-            box.GetLineAndColumn(box.GetCharIndexFromPosition(location), out int nLine, out int nColumn);
-            string stTip = Helper?.GetQuickTip(box, bDeclaration, _editor.ObjectGuid, nLine, nColumn)?.ToString() ?? string.Empty;
+            // An empty pane (char index -1) has no tip.
+            int nCharIndex = box.GetCharIndexFromPosition(location);
+            string stTip = string.Empty;
+            if (nCharIndex >= 0)
+            {
+                box.GetLineAndColumn(nCharIndex, out int nLine, out int nColumn);
+                stTip = Helper?.GetQuickTip(box, bDeclaration, _editor.ObjectGuid, nLine, nColumn)?.ToString() ?? string.Empty;
+            }
             if (_quickTip.GetToolTip(box) != stTip)
                 _quickTip.SetToolTip(box, stTip);
         }
