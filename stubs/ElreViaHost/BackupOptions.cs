@@ -3,6 +3,7 @@
 //   --device-file DEVICE DEVICEPATH HOSTFILE  puts a file on the stand-in device of the device object DEVICE;
 //   --backup DEVICE FILE    backs the files under $PlcLogic$ up into the .tbf FILE and prints its metadata;
 //   --restore DEVICE FILE   restores the .tbf FILE to the device, unless it was made for another device type.
+// Both log in to the device with --credentials.
 // They are batch options: no window opens after them.
 using System;
 using System.Collections;
@@ -15,6 +16,7 @@ using PELTELOR.ElreVia.Core.ComponentModel;
 using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.OnlineCommands;
 
 namespace PELTELOR.ElreVia.HostProgram
 {
@@ -93,7 +95,9 @@ namespace PELTELOR.ElreVia.HostProgram
         {
             IProject project = Engine.Instance.Projects.PrimaryProject;
             var manager = (IOnlineManager)ComponentModel.Singleton.Resolve(typeof(IOnlineManager), true, false);
-            return (IOnlineDevice11)manager.GetOnlineDevice(Projects.FindObject(project.Handle, stDevice));
+            var online = (IOnlineDevice11)manager.GetOnlineDevice(Projects.FindObject(project.Handle, stDevice));
+            OnlineCommandBase.SetCredentials(online);
+            return online;
         }
 
         /// <summary>The identification the device reports.</summary>

@@ -174,6 +174,21 @@ namespace ElreVia.Tests.Part007
         }
 
         [Fact]
+        public void BackupOptionLogsInWithTheCredentials()
+        {
+            Device.Users["admin"] = "secret";
+            try
+            {
+                var (rc, _, error) = RunHost("--credentials", "admin", "secret", "--backup", "PLC", PathOf("b.tbf"));
+                Assert.True(rc == 0, error);
+            }
+            finally
+            {
+                PELTELOR.ElreVia.OnlineCommands.OnlineCommandBase.UserName = null;
+            }
+        }
+
+        [Fact]
         public void BrokenBackupFileIsRefused()
         {
             File.WriteAllText(PathOf("bad.tbf"), "no zip");
