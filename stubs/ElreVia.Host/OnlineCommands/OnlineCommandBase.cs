@@ -8,6 +8,8 @@ using System.Linq;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.ComponentModel;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
 
@@ -100,6 +102,13 @@ namespace PELTELOR.ElreVia.OnlineCommands
                 throw new BatchTooManyArgumentsException(BatchCommand, n, nMax);
         }
 
-        protected static void Report(string stText) => Console.WriteLine(stText);
+        /// <summary>A result: in the window on the message view, in batch on standard output.</summary>
+        protected static void Report(string stText)
+        {
+            if (Core.MessageService.Interactive)
+                ((IMessageStorage)ComponentModel.Singleton.Resolve(typeof(IMessageStorage), true, false)).AddMessage(new OnlineCommandCategory(), new StandInMessage(Severity.Information, stText));
+            else
+                Console.WriteLine(stText);
+        }
     }
 }

@@ -96,6 +96,9 @@ namespace ElreVia.Tests.Part010
                 login.ExecuteBatch(login.CreateBatchArguments());
                 Assert.True(app.IsLoggedIn);
                 Assert.Equal("secret", store.GetPassword("Device/PLC/Login", "admin", "Master"));
+                // in the window the result goes to the message view
+                var messages = (PELTELOR.ElreVia.Core.Messages.IMessageStorage)ComponentModel.Singleton.Resolve(typeof(PELTELOR.ElreVia.Core.Messages.IMessageStorage), true, false);
+                Assert.StartsWith("Logged in", messages.GetMessages(new OnlineCommandCategory()).Last().Text);
                 logout(app);
 
                 // The next session: the stored credentials fill the dialog once the master password is given; a wrong one can't be confirmed.
