@@ -242,6 +242,39 @@ namespace ElreVia.Tests.Part024
         }
 
         [Fact]
+        public void WritesOfTwoRunsAreReadBackInAThird()
+        {
+            // Each run of the program is a process of its own; the device keeps its state in the folder.
+            SetCode("PROGRAM PLC_PRG\nVAR\n\tx : INT;\n\ty : INT;\nEND_VAR\n", "x := y;");
+            Assert.Equal(0, RunHost("--save").Item1);
+            string stState = PathOf("device");
+            foreach (string stWrite in new[] { "PLC_PRG.x 5", "PLC_PRG.y 7" })
+            {
+                using (var process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ElreViaHost.exe")
+                    + "\" --project \"" + PathOf("p.project") + "\" --device-state \"" + stState + "\" --run online write -- " + stWrite) { UseShellExecute = false, RedirectStandardError = true }))
+                {
+                    process.WaitForExit();
+                    Assert.True(process.ExitCode == 0, process.StandardError.ReadToEnd());
+                }
+            }
+            StandInDevice.Reset();
+            StandInDevice.StateFolder = stState;
+            try
+            {
+                App.Login();
+                var languageModel = (ILanguageModelManager)ComponentModel.Singleton.Resolve(typeof(ILanguageModelManager), true, false);
+                IOnlineVarRef y = OnlineMgr.CreateWatch(languageModel.GetVarReference(_appGuid, "PLC_PRG.y"));
+                IOnlineVarRef x = OnlineMgr.CreateWatch(languageModel.GetVarReference(_appGuid, "PLC_PRG.x"));
+                ((IOnlineApplication18)App).UpdateMonitoringValues();
+                Assert.Equal(((short)5, (short)7), ((short)x.Value, (short)y.Value));
+            }
+            finally
+            {
+                StandInDevice.StateFolder = null;
+            }
+        }
+
+        [Fact]
         public void DeleteApplicationFromTheDevice()
         {
             App.Login();

@@ -1,7 +1,9 @@
 // Stand-in compiler: what the online layer asks of it. Variables get absolute addresses in data
-// area 1, handed out in the order they are first watched (size by type: BOOL/BYTE 1, INT/WORD 2,
-// DINT/REAL/TIME 4, LINT/LREAL 8, STRING(n) n+1, WSTRING(n) 2(n+1)); the code and data ids of an
-// application are name-based GUIDs of its sources, so they change when the code changes.
+// area 1, laid out by the declarations (size by type: BOOL/BYTE 1, INT/WORD 2, DINT/REAL/TIME 4,
+// LINT/LREAL 8, STRING(n) n+1, WSTRING(n) 2(n+1); in the layout arrays and structures hold their
+// elements); what the layout has no place for is handed out after it in the order it is first
+// watched. The code and data ids of an application are name-based GUIDs of its sources, so they
+// change when the code changes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -169,20 +171,129 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             IType type = expression?.Type;
             if (expression == null || messages.Any() || type == null)
                 return null;
-            string stKey = guidApplication + "|" + stExpression.Trim().ToUpperInvariant();
+            var context = manager.GetCompileContext(guidApplication) as StandInContext;
+            GetDownloadIds(context, out _, out Guid dataId);
+            string stKey = guidApplication + "|" + dataId + "|" + stExpression.Trim().ToUpperInvariant();
             lock (s_varRefs)
             {
                 if (!s_varRefs.TryGetValue(stKey, out StandInVarRef varRef))
                 {
                     int nSize = SizeOf(type);
-                    s_nextOffset.TryGetValue(guidApplication, out int nOffset);
-                    s_nextOffset[guidApplication] = nOffset + ((nSize + 3) & ~3);
+                    int nOffset = context == null ? -1 : OffsetOf(context, expression as StandInExpression);
+                    if (nOffset < 0)
+                    {
+                        s_nextOffset.TryGetValue(guidApplication, out nOffset);
+                        nOffset = Math.Max(nOffset, context == null ? 0 : InstanceOffset(context, Guid.Empty));
+                        s_nextOffset[guidApplication] = nOffset + Aligned(nSize);
+                    }
                     varRef = new StandInVarRef(guidApplication, expression, new StandInAddress(1, nOffset, nSize));
                     s_varRefs[stKey] = varRef;
                 }
                 return varRef;
             }
         }
+
+        /// <summary>
+        /// The offset of a variable (or of a part of it) in the application's data, laid out by the
+        /// declarations: the programs and variable lists one after the other (by object id), each
+        /// holding its variables in declaration order; -1 where the layout has no place for it.
+        /// </summary>
+        private static int OffsetOf(StandInContext context, StandInExpression expr)
+        {
+            StandInIdentifierInfo info = expr?.Info;
+            switch (expr)
+            {
+                case StandInVariableExpression _ when info?.Signature is StandInSignature root && info.Variable == null:
+                    return InstanceOffset(context, root.ObjectGuid);
+                case StandInVariableExpression _ when info?.Signature is StandInSignature list && (info.Flags & IdentifierInfoFlag.GlobalVariable) != 0:
+                    return Plus(InstanceOffset(context, list.ObjectGuid), MemberOffset(context, info.Variable as StandInVariable));
+                case StandInCompoAccessExpression c:
+                    return Plus(OffsetOf(context, c.LeftExpression), MemberOffset(context, c.RightExpression.Info?.Variable as StandInVariable));
+                case StandInIndexAccessExpression ix:
+                    StandInType arrayType = ix.VarExpression.Info?.CompiledType;
+                    int[][] bounds = Bounds(arrayType);
+                    if (bounds == null || bounds.Length != ix.AccessExpressions.Length)
+                        return -1;
+                    long nIndex = 0;
+                    for (int i = 0; i < bounds.Length; i++)
+                    {
+                        if (!(ix.AccessExpressions[i] is StandInLiteralExpression literal) || !literal.GetInt(out long l) || l < bounds[i][0] || l > bounds[i][1])
+                            return -1;
+                        nIndex = nIndex * (bounds[i][1] - bounds[i][0] + 1) + l - bounds[i][0];
+                    }
+                    return Plus(OffsetOf(context, ix.VarExpression), (int)nIndex * SizeOf(context, arrayType.ElementType, new HashSet<StandInSignature>()));
+            }
+            return -1;
+        }
+
+        /// <summary>The offset of the program or variable list with that object id; for Guid.Empty the end of them all.</summary>
+        private static int InstanceOffset(StandInContext context, Guid objectGuid)
+        {
+            int nOffset = 0;
+            foreach (StandInSignature sig in context.Signatures.Where(s => s.POUType == Operator.Program || s.POUType == Operator.GVL).OrderBy(s => s.ObjectGuid))
+            {
+                if (sig.ObjectGuid == objectGuid)
+                    return nOffset;
+                nOffset += SizeOf(context, DataOf(context, sig), new HashSet<StandInSignature> { sig });
+            }
+            return objectGuid == Guid.Empty ? nOffset : -1;
+        }
+
+        /// <summary>The offset of a variable in its POU, structure or list.</summary>
+        private static int MemberOffset(StandInContext context, StandInVariable variable)
+        {
+            List<StandInVariable> data = variable?.Owner == null ? null : DataOf(context, variable.Owner);
+            int nIndex = data?.IndexOf(variable) ?? -1;
+            return nIndex < 0 ? -1 : SizeOf(context, data.Take(nIndex), new HashSet<StandInSignature> { variable.Owner });
+        }
+
+        /// <summary>The variables of a signature in layout order: those of its bases first.</summary>
+        private static List<StandInVariable> DataOf(StandInContext context, StandInSignature sig)
+        {
+            var result = new List<StandInVariable>();
+            var seen = new HashSet<StandInSignature>();
+            for (; sig != null && seen.Add(sig); sig = context.GetSignatureById(sig.PrecompileBaseSignatureId) as StandInSignature)
+                result.InsertRange(0, sig.Variables);
+            return result;
+        }
+
+        private static int SizeOf(StandInContext context, IEnumerable<StandInVariable> variables, HashSet<StandInSignature> outer)
+            => variables.Sum(v => Aligned(SizeOf(context, v.CompiledType, outer)));
+
+        /// <summary>The size of a type in the layout: arrays and structures (function block instances) hold their elements.</summary>
+        private static int SizeOf(StandInContext context, StandInType type, HashSet<StandInSignature> outer)
+        {
+            if (type?.Class == TypeClass.Array && Bounds(type) is int[][] bounds)
+                return bounds.Aggregate(1, (n, b) => n * (b[1] - b[0] + 1)) * SizeOf(context, type.ElementType, outer);
+            if (type?.Class == TypeClass.Userdef && context.SignatureOfType(type) is StandInSignature sig && !sig.GetFlag(SignatureFlag.IsEnum) && outer.Add(sig))
+            {
+                int nSize = SizeOf(context, DataOf(context, sig), outer);
+                outer.Remove(sig);
+                return nSize;
+            }
+            return type == null ? 4 : SizeOf(type);
+        }
+
+        /// <summary>The bounds of each dimension of an array with literal bounds; null otherwise.</summary>
+        private static int[][] Bounds(StandInType type)
+        {
+            Match m = Regex.Match(type?.Text ?? string.Empty, @"^ARRAY\s*\[([^\]]*)\]", RegexOptions.IgnoreCase);
+            if (!m.Success)
+                return null;
+            var result = new List<int[]>();
+            foreach (string stRange in m.Groups[1].Value.Split(','))
+            {
+                Match r = Regex.Match(stRange, @"^\s*(-?\d+)\s*\.\.\s*(-?\d+)\s*$");
+                if (!r.Success || int.Parse(r.Groups[2].Value) < int.Parse(r.Groups[1].Value))
+                    return null;
+                result.Add(new[] { int.Parse(r.Groups[1].Value), int.Parse(r.Groups[2].Value) });
+            }
+            return result.ToArray();
+        }
+
+        private static int Aligned(int nSize) => (nSize + 3) & ~3;
+
+        private static int Plus(int nOffset, int nMember) => nOffset < 0 || nMember < 0 ? -1 : nOffset + nMember;
 
         private static int SizeOf(IType type)
         {
