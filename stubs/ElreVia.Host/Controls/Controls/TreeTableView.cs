@@ -19,20 +19,38 @@ namespace PELTELOR.ElreVia.Controls.Controls
         private readonly List<TreeNode> _selection = new List<TreeNode>();
         private TreeNode _anchor;
         private bool _bSelecting;
+        private TreeNode _keyFrom;
         private ITreeTableModel _model;
 
         public TreeTableView()
         {
             Controls.Add(_tree);
-            // Only the user's selection counts: the tree's own (on focus, collapse, removal) does not.
+            // Only the user's selection counts: a press on a row's text (after the view's MouseDown, even
+            // on the row the tree selected by itself) and a key that moves the tree's selection (Mono
+            // moves it before KeyDown, as Unknown); the tree's own (on focus, collapse, removal) does not.
+            _tree.PreviewKeyDown += (s, e) => _keyFrom = _tree.SelectedNode;
+            _tree.KeyDown += (s, e) =>
+            {
+                if (_tree.SelectedNode is TreeNode node && node != _keyFrom)
+                    SelectByUser(node);
+            };
             _tree.AfterSelect += (s, e) =>
             {
-                if (_bSelecting || (e.Action != TreeViewAction.ByMouse && e.Action != TreeViewAction.ByKeyboard))
-                    return;
-                SelectByUser(e.Node);
-                SelectionChanged?.Invoke(this, EventArgs.Empty);
+                if (!_bSelecting && e.Action == TreeViewAction.ByKeyboard)
+                    SelectByUser(e.Node);
             };
-            _tree.MouseDown += (s, e) => OnMouseDown(e);
+            _tree.MouseDown += (s, e) =>
+            {
+                OnMouseDown(e);
+                TreeViewHitTestInfo hit = _tree.HitTest(e.Location);
+                if (e.Button == MouseButtons.Left && (hit.Location == TreeViewHitTestLocations.Label || hit.Location == TreeViewHitTestLocations.Image))
+                {
+                    _bSelecting = true;
+                    _tree.SelectedNode = hit.Node;
+                    _bSelecting = false;
+                    SelectByUser(hit.Node);
+                }
+            };
             _tree.MouseUp += (s, e) => OnMouseUp(e);
             _tree.Click += (s, e) => OnClick(e);
             _tree.DoubleClick += (s, e) => OnDoubleClick(e);
@@ -247,9 +265,10 @@ namespace PELTELOR.ElreVia.Controls.Controls
         }
 
         /// <summary>A row the user selected: with MultiSelect, Ctrl adds or removes it and Shift selects
-        /// the rows from the last one clicked; else it is the one selected row.</summary>
+        /// the rows from the last one clicked; else it is the one selected row. SelectionChanged tells of a change.</summary>
         private void SelectByUser(TreeNode node)
         {
+            List<TreeNode> previous = _selection.ToList();
             if (MultiSelect && (ModifierKeys & Keys.Control) != 0)
             {
                 if (!_selection.Remove(node))
@@ -269,6 +288,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
                 _anchor = node;
             }
             PaintSelection();
+            if (!_selection.SequenceEqual(previous))
+                SelectionChanged?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>Selects or deselects a row from code; with MultiSelect the other rows stay selected.</summary>
