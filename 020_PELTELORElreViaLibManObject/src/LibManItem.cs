@@ -126,7 +126,10 @@ namespace PELTELOR.ElreVia.LibManObject
 			if (_dependencyItems == null)
 				_dependencyItems = new Dictionary<string, ManagedLibManItem>(StringComparer.OrdinalIgnoreCase);
 			if (!_dependencyItems.TryGetValue(stDisplayName, out ManagedLibManItem item))
+			{
 				_dependencyItems[stDisplayName] = item = new ManagedLibManItem(stDisplayName) { Owner = Owner };
+				item.Namespace = LibraryLoader.DefaultNamespaceOf(item.ManagedLibrary, stDisplayName);
+			}
 			return item;
 		}
 

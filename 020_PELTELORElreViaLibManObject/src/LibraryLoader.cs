@@ -98,7 +98,7 @@ namespace PELTELOR.ElreVia.LibManObject
 					var item = new ManagedLibManItem(stDisplayName);
 					ApplyParameters(item, eParameters);
 					IManagedLibrary library = item.ManagedLibrary;
-					item.Namespace = library != null ? Common.GetDefaultNamespace(library) : DefaultNamespaceOf(stDisplayName);
+					item.Namespace = DefaultNamespaceOf(library, stDisplayName);
 					libManObject.Add(item);
 				}
 				stResult = stDisplayName;
@@ -224,6 +224,15 @@ namespace PELTELOR.ElreVia.LibManObject
 		{
 			item.SystemLibrary = (eParameters & ELoadLibraryParameters.SystemLibrary) != 0;
 			item.LinkAllContent = (eParameters & ELoadLibraryParameters.LinkAllContent) != 0;
+		}
+
+		/// <summary>
+		/// The namespace of an item that references a library: the installed library's default
+		/// namespace, else the title of the display name.
+		/// </summary>
+		internal static string DefaultNamespaceOf(IManagedLibrary library, string stDisplayName)
+		{
+			return library != null ? Common.GetDefaultNamespace(library) : DefaultNamespaceOf(stDisplayName);
 		}
 
 		private static string DefaultNamespaceOf(string stDisplayName)

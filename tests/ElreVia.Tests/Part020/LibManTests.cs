@@ -117,6 +117,22 @@ namespace ElreVia.Tests.Part020
         }
 
         [Fact]
+        public void Job9_BuildWithALibraryThatHasDependenciesChecksTheirNamespacesToo()
+        {
+            _mgr.InstallLibrary(_repo, MakeLibrary("Base.library", "Base", "2.0.0.0", "ACME"), false);
+            _mgr.InstallLibrary(_repo, MakeLibrary("Util.library", "Util", "1.0.0.0", "ACME", "Base, 2.0.0.0 (ACME)"), false);
+            Assert.Equal(0, Program.Run(new[] { "--project", Path.Combine(_folder, "p.project"), "--add", "Device", "", "Dev", "--add", "PlcLogic", "Dev", "Plc",
+                "--add", "ApplicationObject", "Dev.Plc", "App", "--add", "Library Manager", "Dev.Plc.App", "Library Manager", "--save",
+                "--run", "librarymanager", "addlibrary", "--", "AddLibraryInfo", "Util, 1.0.0.0 (ACME)", "" }));
+            var storage = (IMessageStorage)PELTELOR.ElreVia.Core.ComponentModel.ComponentModel.Singleton.Resolve(typeof(IMessageStorage), true, false);
+            Assert.Equal(0, Program.Run(new[] { "--run", "build" }));
+            Assert.Empty(storage.GetMessages(BuildMessageCategory.Instance));
+
+            Assert.Equal(0, Program.Run(new[] { "--add", "POU", "Dev.Plc.App", "Base", "--run", "build" }));
+            Assert.Contains("The name Base is also the namespace of the library Base, 2.0.0.0 (ACME).", storage.GetMessages(BuildMessageCategory.Instance).Select(m => m.Text));
+        }
+
+        [Fact]
         public void Job2_FilesThatAreNoLibraryAreRefusedWithTheReason()
         {
             string stText = Path.Combine(_folder, "readme.txt");
