@@ -112,8 +112,7 @@ namespace PELTELOR.ElreVia.AutoDeclare
       if (arguments == null)
         throw new ArgumentNullException("arguments");
 
-      // At most one argument is accepted; an empty array passes this check but then fails at the
-      // index below.
+      // At most one argument is accepted; an empty array declares at the cursor.
       if (arguments.Length > 1)
         throw new BatchTooManyArgumentsException(this.BatchCommand, arguments.Length, 1);
 
@@ -129,7 +128,7 @@ namespace PELTELOR.ElreVia.AutoDeclare
       editorView.GetSelection(out position, out length);
       // "-1" moves the position one column left, e.g. line 5 column 8 becomes line 5 column 7, so
       // the identifier ending at the cursor is found.
-      if (arguments[0] == "-1")
+      if (arguments.Length > 0 && arguments[0] == "-1")
       {
         long lLine;
         short shColumn;
