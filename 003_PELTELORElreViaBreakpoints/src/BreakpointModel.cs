@@ -90,7 +90,12 @@ namespace PELTELOR.ElreVia.Breakpoints
                 if (bps != null)
                 {                    
                     foreach (IBP bp in bps)
+                    {
+                        IBP5 bp5 = bp as IBP5;
+                        if (bp5 != null && bp5.Visible == false)
+                            continue;
                         AddBreakpointNode(bp);
+                    }
                 }
             }
             catch (Exception ex)
