@@ -48,6 +48,8 @@ namespace PELTELOR.ElreVia.Breakpoints
 
       // These are subscribed only after _model exists, because the handlers call into it.
       APEnvironment.Engine.Projects.PrimaryProjectSwitched += OnPrimaryProjectSwitched;
+      if (APEnvironment.Engine.Projects.PrimaryProject != null)
+        APEnvironment.Engine.Projects.PrimaryProject.ActiveApplicationChanged += OnActiveApplicationChanged;
       APEnvironment.ObjectMgr.ObjectAdded += OnObjectAdded;
       APEnvironment.ObjectMgr.ObjectRemoved += OnObjectRemoved;
       APEnvironment.ObjectMgr.ObjectMoved += OnObjectMoved;
@@ -68,6 +70,8 @@ namespace PELTELOR.ElreVia.Breakpoints
       base.OnHandleDestroyed (e);
 
       APEnvironment.Engine.Projects.PrimaryProjectSwitched -= OnPrimaryProjectSwitched;
+      if (APEnvironment.Engine.Projects.PrimaryProject != null)
+        APEnvironment.Engine.Projects.PrimaryProject.ActiveApplicationChanged -= OnActiveApplicationChanged;
       APEnvironment.ObjectMgr.ObjectAdded -= OnObjectAdded;
       APEnvironment.ObjectMgr.ObjectRemoved -= OnObjectRemoved;
       APEnvironment.ObjectMgr.ObjectMoved -= OnObjectMoved;
@@ -497,9 +501,9 @@ namespace PELTELOR.ElreVia.Breakpoints
 
     public bool CanExecuteStandardCommand(Guid commandGuid)
     {
-      // Only the delete command is handled, and only while breakpoints are selected; it maps to
+      // Only the delete command is handled, and only while Clear is enabled; it maps to
       // Clear.
-      return commandGuid == GUID_EDITDELETE && SelectedBreakpoints.Length > 0;
+      return commandGuid == GUID_EDITDELETE && _clearButtonItem.Enabled;
     }
 
     public Control[] Panes
@@ -878,7 +882,8 @@ namespace PELTELOR.ElreVia.Breakpoints
           // breakpoint is set as a new entry.
           APEnvironment.BPMgr.ClearBreakpoint(bpa[0]);
           
-          APEnvironment.BPMgr.SetBreakpoint(dialog.Breakpoint);
+          if (!APEnvironment.BPMgr.SetBreakpoint(dialog.Breakpoint))
+            return;
           if (e1)
             APEnvironment.BPMgr.EnableBreakpoint(dialog.Breakpoint);
           else
