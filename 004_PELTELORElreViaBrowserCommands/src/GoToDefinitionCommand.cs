@@ -341,7 +341,7 @@ namespace PELTELOR.ElreVia.BrowserCommands
                         else
                         {
                             stInstancePath = comnGeneralLD.OnlineState.InstancePath;
-                            if (stInstancePath != null && stInstancePath.StartsWith(appName))
+                            if (stInstancePath != null && stInstancePath.StartsWith(appName) && stInstancePath.Length > appName.Length)
                             {
                                 // Drops the application name and the dot after it; for "App.Prg"
                                 // with appName "App" this yields "Prg".
