@@ -215,8 +215,11 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 						list.Add(n.Name);
 					}
 
-					// A guid that no longer exists leaves n null, so the walk depends on the chain
-					// only containing objects that exist.
+					// A guid that no longer exists leaves n null, and the walk stops there.
+					if (n == null)
+					{
+						break;
+					}
 					g = n.ParentObjectGuid;
 				}
 
