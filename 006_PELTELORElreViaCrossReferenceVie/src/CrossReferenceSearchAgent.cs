@@ -67,9 +67,9 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 					{
 						Progress.Stop();
 						if (rootNodes != null)
-							searchDone.Invoke(new object[] { rootNodes });
+							searchDone?.Invoke(new object[] { rootNodes });
 						else
-							searchCancelled.Invoke();
+							searchCancelled?.Invoke();
 						_runningRequest = null;
 					}
 				}); 
