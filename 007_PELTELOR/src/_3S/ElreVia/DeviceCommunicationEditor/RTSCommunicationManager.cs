@@ -621,7 +621,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
         }
 
         private readonly IOnlineDevice5 _onlineDevice;
-        private readonly object _owner;
+        private readonly object _owner = new object();
         /// <summary>
         /// Error code on which a connection is retried with encrypted communication.
         /// </summary>
