@@ -62,9 +62,9 @@ namespace ELREVIA.AssemblyAnalyzer
 			catch (BadImageFormatException e)
 			{
 				// The BIFE| prefix lets the caller tell a non-.NET or corrupt image apart from
-				// other failures. OpenWrite does not truncate, so a shorter message leaves old
-				// bytes from a previous run behind.
-				using (var fs = AuthFile.OpenWrite(stExceptionFile))
+				// other failures. FileMode.Create truncates, so no bytes from a previous run stay
+				// behind.
+				using (var fs = new AuthFileStream(stExceptionFile, FileMode.Create, FileAccess.Write))
 				using (var sw = new StreamWriter(fs))
 				{
 					sw.Write("BIFE|" + Helper.GetExceptionText(e));
@@ -73,7 +73,7 @@ namespace ELREVIA.AssemblyAnalyzer
 			}
 			catch (Exception e)
 			{
-				using (var fs = AuthFile.OpenWrite(stExceptionFile))
+				using (var fs = new AuthFileStream(stExceptionFile, FileMode.Create, FileAccess.Write))
 				using (var sw = new StreamWriter(fs))
 				{
 					sw.Write(Helper.GetExceptionText(e));
@@ -93,7 +93,7 @@ namespace ELREVIA.AssemblyAnalyzer
 				// First() throws InvalidOperationException, which the general catch reports, so
 				// the null check below never sees null.
 				var interfaceAssembly = analyzedAssms.Values.First(ai => ai.Location == stInterfacePath);
-				using (var fs = AuthFile.OpenWrite(stOutputFile))
+				using (var fs = new AuthFileStream(stOutputFile, FileMode.Create, FileAccess.Write))
 				using (var xmlWriter = new XmlTextWriter(fs, null))
 				{
 					xmlWriter.Formatting = Formatting.Indented;
@@ -123,7 +123,7 @@ namespace ELREVIA.AssemblyAnalyzer
 			}
 			catch (BadImageFormatException e)
 			{
-				using (var fs = AuthFile.OpenWrite(stExceptionFile))
+				using (var fs = new AuthFileStream(stExceptionFile, FileMode.Create, FileAccess.Write))
 				using (var sw = new StreamWriter(fs))
 				{
 					sw.Write("BIFE|" + Helper.GetExceptionText(e));
@@ -132,7 +132,7 @@ namespace ELREVIA.AssemblyAnalyzer
 			}
 			catch (Exception e)
 			{
-				using (var fs = AuthFile.OpenWrite(stExceptionFile))
+				using (var fs = new AuthFileStream(stExceptionFile, FileMode.Create, FileAccess.Write))
 				using (var sw = new StreamWriter(fs))
 				{
 					sw.Write(Helper.GetExceptionText(e));
@@ -385,7 +385,7 @@ namespace ELREVIA.AssemblyAnalyzer
 			Dictionary<string, Exception> exceptions = new Dictionary<string, Exception>();
 			try
 			{
-				using (var fs = AuthFile.OpenWrite(outputFile))
+				using (var fs = new AuthFileStream(outputFile, FileMode.Create, FileAccess.Write))
 				using (var xmlWriter = new XmlTextWriter(fs, null))
 				{
 					xmlWriter.Formatting = Formatting.Indented;
@@ -457,7 +457,7 @@ namespace ELREVIA.AssemblyAnalyzer
 			// entries get the BIFE| marker after the colon.
 			if (exceptions.Any())
 			{
-				using (var fs = AuthFile.OpenWrite(exceptionFile))
+				using (var fs = new AuthFileStream(exceptionFile, FileMode.Create, FileAccess.Write))
 				using (var sw = new StreamWriter(fs))
 					foreach (var pair in exceptions)
 					{
@@ -503,7 +503,7 @@ namespace ELREVIA.AssemblyAnalyzer
 			}
 			catch (BadImageFormatException e)
 			{
-				using (var fs = AuthFile.OpenWrite(stExceptionFile))
+				using (var fs = new AuthFileStream(stExceptionFile, FileMode.Create, FileAccess.Write))
 				using (var sw = new StreamWriter(fs))
 				{
 					sw.Write("BIFE|" + Helper.GetExceptionText(e));
