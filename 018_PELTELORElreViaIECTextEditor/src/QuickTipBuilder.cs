@@ -122,7 +122,7 @@ namespace PELTELOR.ElreVia.IECTextEditor
 				}
 				else
 				{
-					stCommentValue = sign.GetAttributeValue("''NORMAL_COMMENT");
+					stCommentValue = sign.GetAttributeValue("''NORMAL__COMMENT");
 				}
 
 				// An empty attribute value falls back to the signature's own comment, when the
