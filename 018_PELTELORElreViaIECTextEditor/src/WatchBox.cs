@@ -389,7 +389,7 @@ namespace PELTELOR.ElreVia.IECTextEditor
 			Paint_PreProcessMonitoringValue(ref stMonitoringValue, ref stPreparedValue, ref bMonitoringValueShortened, ref bPreparedValueShortened);
 
 			// Do all the painting.
-			s_font = new Font(s_font.FontFamily, ((float)0.75 * OptionsHelper.FontSize) * ZoomFactor);
+			Font zoomedFont = new Font(s_font.FontFamily, ((float)0.75 * OptionsHelper.FontSize) * ZoomFactor);
 			Size textBoxSize = GetSize(gfx);
 			textBoxSize = textBoxSize.Multiply(ZoomFactor);
 			// This centres the box vertically within the line height.
@@ -449,19 +449,20 @@ namespace PELTELOR.ElreVia.IECTextEditor
 			}
 
 			// The colour is taken from the brush because TextRenderer needs a Color, not a Brush.
-			TextRenderer.DrawText(gfx, strText, s_font, valueRectangle, GetForegroundBrush().Color, s_textFormatFlags);
+			TextRenderer.DrawText(gfx, strText, zoomedFont, valueRectangle, GetForegroundBrush().Color, s_textFormatFlags);
 
 			if (_onlineVarRef.Forced)
 			{
 				gfx.FillEllipse(Brushes.DarkRed, overrideIconRectangle);
-				gfx.DrawString("F", s_font, Brushes.White, overrideIconRectangle, s_stringFormat);
+				gfx.DrawString("F", zoomedFont, Brushes.White, overrideIconRectangle, s_stringFormat);
 			}
 
 			if (_varRef.GetFlag(VarRefFlag.VariableOverride))
 			{
 				gfx.FillEllipse(Brushes.Green, overrideIconRectangle);
-				gfx.DrawString("C", s_font, Brushes.White, overrideIconRectangle, s_stringFormat);
+				gfx.DrawString("C", zoomedFont, Brushes.White, overrideIconRectangle, s_stringFormat);
 			}
+			zoomedFont.Dispose();
 		}
 
 		private void Paint_PreProcessMonitoringValue(ref string stMonitoringValue, ref string stPreparedValue, ref bool bMonitoringValueShortened, ref bool bPreparedValueShortened)
