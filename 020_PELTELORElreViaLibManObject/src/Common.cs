@@ -245,10 +245,10 @@ namespace PELTELOR.ElreVia.LibManObject
                         dirs.RemoveAt(i);
                         --i;
                     }
-                    else if (dirs[i] == "..")
+                    else if (dirs[i] == ".." && i > 0 && dirs[i - 1] != "..")
                     {
-                        // Removes the ".." and the segment before it. A leading ".." has no
-                        // predecessor, so RemoveAt(-1) throws.
+                        // Removes the ".." and the segment before it. A ".." with no name before
+                        // it is kept as is.
                         dirs.RemoveAt(i);
                         dirs.RemoveAt(i - 1);
                         i -= 2;
