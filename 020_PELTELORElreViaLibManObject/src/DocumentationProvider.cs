@@ -1081,6 +1081,8 @@ namespace PELTELOR.ElreVia.LibManObject
             if (basePath != null)
             {
                 string manifestPath = Path.Combine(basePath, MANIFEST_FILENAME);
+                if (!AuthFile.Exists(manifestPath))
+                    return null;
                 LibDocManifest mnfest = null;
                 string json = AuthFile.ReadAllText(manifestPath, Encoding.UTF8);
                 try
