@@ -318,14 +318,16 @@ namespace PELTELOR.ElreVia.LibManEditor
 				_nLastDownloadProgressPercentageReported = 0;
 
 				item.DownloadState = ELibraryDownloadState.Downloading;
+				_bDownloadCompleted = false;
 				// The item is passed as user state so OnWebClientDownloadFileCompleted can mark
 				// that same object Downloaded.
 				client.DownloadFileAsync(downloadUrl, stPath, item);
 
 				// The completion handler sets Downloaded only on success; on error it sets
-				// _bDownloadError instead, which also ends this loop. Cancelling sets the state to
-				// Cancelled, so the loop exits on the next check.
-				while (item.DownloadState == ELibraryDownloadState.Downloading && !_bDownloadError)
+				// _bDownloadError instead. The loop runs until the completion handler has run, so
+				// the client is idle before the next download. Cancelling sets the state to
+				// Cancelled and the loop exits once the cancelled request completes.
+				while (!_bDownloadCompleted)
 				{
 					if (bReportDownloadProgress)
 					{
@@ -488,21 +490,23 @@ namespace PELTELOR.ElreVia.LibManEditor
 		}
 
 		/// <summary>
-		/// On error the item state stays Downloading; DownloadFile leaves its loop because of the
-		/// error flag instead.
+		/// On error the item state stays Downloading and the error flag is set; in every case the
+		/// completed flag ends the wait loop in DownloadFile.
 		/// </summary>
 		void OnWebClientDownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
 		{
 			ILibraryDownloadItem item = e.UserState as ILibraryDownloadItem;
 
-			if (e.Error != null)
+			if (e.Error != null || e.Cancelled)
 			{
 				_bDownloadError = true;
+				_bDownloadCompleted = true;
 				return;
 			}
 
 			item.DownloadState = ELibraryDownloadState.Downloaded;
 			_currentDownloadProgressPercentage = 100;
+			_bDownloadCompleted = true;
 		}
 
 		/// <summary>
@@ -547,6 +551,11 @@ namespace PELTELOR.ElreVia.LibManEditor
 		/// Specifies if a download error occured.
 		/// </summary>
 		private bool _bDownloadError = false;
+
+		/// <summary>
+		/// Indicates if the current asynchronous download has raised its completion event.
+		/// </summary>
+		private bool _bDownloadCompleted = false;
 		#endregion
 	}
 }
