@@ -278,8 +278,14 @@ namespace PELTELOR.ElreVia.LibManObject
                     // may stay behind if its handle is still held after that.
                     for (int i = 0; i < 10; i++)
                     {
-                        if (AuthFile.Exists(libFilePath))
-                            AuthFile.Delete(libFilePath);
+                        try
+                        {
+                            if (AuthFile.Exists(libFilePath))
+                                AuthFile.Delete(libFilePath);
+                        }
+                        catch (IOException)
+                        {
+                        }
                         if (!AuthFile.Exists(libFilePath))
                             break;
                         System.Threading.Thread.Sleep(250);
