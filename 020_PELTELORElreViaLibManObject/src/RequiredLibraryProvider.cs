@@ -28,8 +28,7 @@ namespace PELTELOR.ElreVia.LibManObject
         /// </summary>
         private readonly Dictionary<Guid, IEnumerable<IRequiredLibrary>> _htRequiredLibrariesOfRemovedObject;
         /// <summary>
-        /// Replaced by every public entry point except OnObjectRemoving, so the removing step uses
-        /// the set passed by the previous call.
+        /// Replaced by every public entry point, so each step uses the set passed to that call.
         /// </summary>
         private IEnumerable<IRequiredLibraryConsumer> _requiredLibraryConsumers;
 
@@ -90,6 +89,7 @@ namespace PELTELOR.ElreVia.LibManObject
         {
             // This must run while the object still exists, because after removal its consumers can
             // no longer filter by it; the result is cached for OnObjectRemoved.
+            _requiredLibraryConsumers = requiredLibraryConsumers;
             HandleRemovingLibraryRequiringObject(e.ProjectHandle, e.ObjectGuid);
         }
 
