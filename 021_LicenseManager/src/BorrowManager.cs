@@ -52,15 +52,25 @@ namespace LicenseManager
             // step 2: iterate through all servers and get all required information
             foreach (var serverString in allServerStrings)
             {
-                // GetHandleSubsystem throws when a server cannot be reached, so a single
-                // unreachable remote server makes the whole listing fail.
-                var hcmseSubsystem = GetHandleSubsystem(new CmServer(serverString));
-                var fullVersion = _cmApi.CmGetVersion(hcmseSubsystem);
-                // The subsystem handle is only needed for the version query and is released right
-                // away.
-                _cmApi.CmRelease(hcmseSubsystem);
+                // GetHandleSubsystem throws when a server cannot be reached; an unreachable
+                // remote server is skipped, while a failing localhost still fails the listing.
+                try
+                {
+                    var hcmseSubsystem = GetHandleSubsystem(new CmServer(serverString));
+                    var fullVersion = _cmApi.CmGetVersion(hcmseSubsystem);
+                    // The subsystem handle is only needed for the version query and is released right
+                    // away.
+                    _cmApi.CmRelease(hcmseSubsystem);
 
-                cmServers.Add(new CmServer(serverString, fullVersion));
+                    cmServers.Add(new CmServer(serverString, fullVersion));
+                }
+                catch (Exception)
+                {
+                    if (serverString == "localhost")
+                    {
+                        throw;
+                    }
+                }
             }
 
             return cmServers;
@@ -253,10 +263,8 @@ namespace LicenseManager
                             // stays empty when there is none.
                             if (CmConvert.ToGlobalEntryOption(item.Ctrl) == GlobalEntryOption.CM_GE_USERDATA)
                             {
-                                // The bytes are decoded as UTF-16 and then cut to DataLen
-                                // characters, so DataLen must not be larger than the decoded
-                                // length or Substring throws.
-                                customer = System.Text.Encoding.Unicode.GetString(item.Data).Substring(0, (int)item.DataLen);
+                                // The first DataLen bytes are decoded as UTF-16.
+                                customer = System.Text.Encoding.Unicode.GetString(item.Data, 0, (int)item.DataLen);
                             }
                         }
 
