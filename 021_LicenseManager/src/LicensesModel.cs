@@ -208,9 +208,8 @@ namespace LicenseManager
                 throw new ArgumentNullException("license");
             }
             _license = license;
-            // The parent argument is ignored here, so Parent is always null even when a container
-            // is passed in.
-            Parent = null;
+            // Parent is the container passed in, or null when none is given.
+            Parent = parent;
         }
 
         public object GetValue(int nColumnIndex)
