@@ -454,10 +454,10 @@ namespace PELTELOR.ElreVia.ObjectManager
         {
             get
             {
-                return (_parentNode != null)
-                    ? _parentNode.ObjectGuid
-                    : ((_parent != null)
-                        ? _parent.ExpectedGuid
+                return (_parent != null)
+                    ? _parent.ExpectedGuid
+                    : ((_parentNode != null)
+                        ? _parentNode.ObjectGuid
                         : Guid.Empty);
             }
         }
