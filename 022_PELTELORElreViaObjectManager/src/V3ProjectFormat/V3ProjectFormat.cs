@@ -2000,17 +2000,20 @@ namespace PELTELOR.ElreVia.ObjectManager.V3ProjectFormat
                 {
                     inStream = new AuthFileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read, bSequentialAccess: true);
                 }
-                inStream = TryToVerifySignedArchive(inStream, useCase, ref certs);
+                Stream verifiedStream = TryToVerifySignedArchive(inStream, useCase, ref certs);
+                if (!ReferenceEquals(verifiedStream, inStream))
+                {
+                    verifiedStream.Dispose();
+                }
 
                 projectVerificationInformation.Name = stName;
                 projectVerificationInformation.Certs = certs;
                 projectVerificationInformation.TimeStampUtc = timeStampUtc;
                 inStream.Dispose();
             }
-            catch
+            finally
             {
                 inStream?.Dispose();
-                throw;
             }
         }
 
