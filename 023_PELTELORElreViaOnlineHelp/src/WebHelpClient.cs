@@ -193,7 +193,7 @@ namespace PELTELOR.ElreVia.OnlineHelp
                     {
                         // When OpenLibraryHelp has shown or selected something, the method returns
                         // at once and the search page is not opened.
-                        return false;
+                        return true;
                     }
                 }
             }
