@@ -106,7 +106,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 			if (activeStackEntryIndex != null && activeStackEntryIndex < stack.Length)
 			{
 				ICallStackEntry2 entry2 = stack[activeStackEntryIndex.Value] as ICallStackEntry2;
-				if (entry2 != null)
+				if (entry2 != null && entry2.LocationInformation != null)
 				{
 					ISignature stackSign = comcon.GetSignatureById(entry2.LocationInformation.CompiledPOU.SignatureId);
 					if (declaringSignOfVar != null && declaringSignOfVar.Id == stackSign.Id)
