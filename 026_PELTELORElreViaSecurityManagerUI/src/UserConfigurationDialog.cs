@@ -366,8 +366,10 @@ namespace PELTELOR.ElreVia.SecurityManager.UI
 			// bNoneSyntacticalInvalid becomes true as soon as any check fails, and the method
 			// returns its negation. The strength control added in Initialize is read from index 0,
 			// and if that child is not an IPasswordPolicyUIControl, the result counts as invalid.
-			IPasswordPolicyUIControl ctrl = (this._panPasswordStrength.Controls[0] as IPasswordPolicyUIControl);
-			bool bNoneSyntacticalInvalid = ( 
+			// When the panel is empty, no strength check applies.
+			bool bHasStrengthControl = (this._panPasswordStrength.Controls.Count > 0);
+			IPasswordPolicyUIControl ctrl = bHasStrengthControl ? (this._panPasswordStrength.Controls[0] as IPasswordPolicyUIControl) : null;
+			bool bNoneSyntacticalInvalid = bHasStrengthControl && ( 
 				(null == ctrl) || 
 				!ctrl.IsValidPasswordAndUpdateControl(this._passwordTextBox.Text)
 				);
