@@ -118,11 +118,12 @@ namespace PELTELOR.ElreVia.TaskConfigObject
               if(objectToModify == null)
                 return;
               tco = objectToModify.Object as TaskConfigObject;
-              // GUIDs are only regenerated when the task kind GUID is empty. If only a profiler
-              // GUID is empty, the object is still written back but keeps its existing GUIDs.
-              if(tco.KIND_OF_TASK_ENUM_GUID == Guid.Empty)
+              // GUIDs are regenerated whenever one of the checked GUIDs is empty. The shared
+              // models of older projects are only removed when the task kind GUID was empty.
+              bool bKindOfTaskMissing = tco.KIND_OF_TASK_ENUM_GUID == Guid.Empty;
+              CreateNewGuids(tco);
+              if(bKindOfTaskMissing)
               {
-                CreateNewGuids(tco);
                 // Older projects stored these models under fixed identifiers shared by every
                 // object. They are removed so that they do not coexist with the per-object ones
                 // just created.
