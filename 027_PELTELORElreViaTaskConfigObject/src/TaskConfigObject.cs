@@ -1134,7 +1134,7 @@ namespace PELTELOR.ElreVia.TaskConfigObject
             bool bSimplified = Simplified();
 
             // Generation can re-enter for the same object; the nested call returns an empty model
-            // instead of recursing. _currentGuid is cleared at the end, but not if generation
+            // instead of recursing. _currentGuid is cleared when generation ends, also when it
             // throws.
             if (_currentGuid == _metaObject.ObjectGuid)
             {
@@ -1144,6 +1144,8 @@ namespace PELTELOR.ElreVia.TaskConfigObject
 
             _currentGuid = _metaObject.ObjectGuid;
 
+            try
+            {
             Guid myAppGuid = metaAppl.ObjectGuid;
 
 			// The error POU needs a stable id before it is written or removed below.
@@ -1888,9 +1890,12 @@ namespace PELTELOR.ElreVia.TaskConfigObject
 			xmlwriter.Flush();
 			xmlwriter.Close();
 
-            _currentGuid = Guid.Empty;
-
             return output.ToString();
+            }
+            finally
+            {
+                _currentGuid = Guid.Empty;
+            }
 		}
 
         /// <summary>
