@@ -177,6 +177,17 @@ namespace ElreVia.Tests.Part006
             }
         }
 
+        [Fact]
+        public void ARowWhosePouWasDeletedHasAnEmptyPouColumn()
+        {
+            CreateProject(true);
+            var service = (ICrossReferenceService)ComponentModel.Singleton.Resolve(typeof(ICrossReferenceService), true, false);
+            var row = new CrossRefNode(service.FindCrossReferences(CrossRefCommon.Contexts.First(), "nSpeed").Single(n => n.AccessText == "Read"));
+            ObjectMgr.RemoveObject(Project.Handle, Prg);
+
+            Assert.Equal(string.Empty, row.GetStringValue((int)Common.COLUMN_INDEXES.POU, false));
+        }
+
         /// <summary>The precompile contexts that the view searches.</summary>
         private static class CrossRefCommon
         {
