@@ -25,9 +25,6 @@ namespace PELTELOR.ElreVia.HostProgram
             string exceptionFile = output + ".exception";
             if (File.Exists(exceptionFile))
                 File.Delete(exceptionFile);
-            // the analyzer writes into the file: the option replaces it
-            if (File.Exists(output))
-                File.Delete(output);
             Type analyzer = Assembly.Load("ElreVia").GetType("ELREVIA.AssemblyAnalyzer.AssemblyAnalyzer", true);
             var (method, args) = Call(assembly, Path.GetDirectoryName(assembly), output, exceptionFile);
             bool ok;
