@@ -28,7 +28,7 @@ namespace ElreVia.Tests.Part012
             => ((IMessageStorage)ComponentModel.Singleton.Resolve(typeof(IMessageStorage), true, false)).GetMessages(ExportImportMessageCategory.Singleton);
 
         [Fact]
-        public void Job1_ExportWritesOneFilePerSubtreeOrOneFileAndKeepsAnExistingFileOnNo()
+        public void ExportWritesOneFilePerSubtreeOrOneFileAndKeepsAnExistingFileOnNo()
         {
             string folder = PathOf("out");
             Directory.CreateDirectory(folder);
@@ -51,7 +51,7 @@ namespace ElreVia.Tests.Part012
         }
 
         [Fact]
-        public void Job2_ImportThroughTheEntryDialogRecreatesTheObjectsUnderTheChosenTarget()
+        public void ImportThroughTheEntryDialogRecreatesTheObjectsUnderTheChosenTarget()
         {
             string file = Export("F1");
             Guid target = Find(Dst, Guid.Empty, "Target");
@@ -96,7 +96,7 @@ namespace ElreVia.Tests.Part012
         }
 
         [Fact]
-        public void Job3_OldImportPastesIntoTheStructuredViewAndReportsAFileThatIsNoExport()
+        public void OldImportPastesIntoTheStructuredViewAndReportsAFileThatIsNoExport()
         {
             string file = Export("F1", "F2");
             DialogDriver.OpenInFolderOf(file);

@@ -194,7 +194,7 @@ namespace ElreVia.Tests.Part019
         }
 
         [Fact]
-        public void Job1_EditorShowsLibrariesAndPlaceholders_SelectionShowsContents_BackForward_Print()
+        public void EditorShowsLibrariesAndPlaceholders_SelectionShowsContents_BackForward_Print()
         {
             Install("Base", "2.0.0.0");
             Install("Util", "1.0.0.0", null, BASE);
@@ -288,7 +288,7 @@ namespace ElreVia.Tests.Part019
         private static IEnumerable<TreeNode> AllTreeNodes(TreeNodeCollection nodes) => nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(AllTreeNodes(n.Nodes)));
 
         [Fact]
-        public void Job1_ContentsOfSourceAndCompiledLibraries_InputsOutputsPreviewDocumentation_BackForward()
+        public void ContentsOfSourceAndCompiledLibraries_InputsOutputsPreviewDocumentation_BackForward()
         {
             const string BLOCKS1 = "Blocks, 1.0.0.0 (ACME)", BLOCKS2 = "Blocks, 2.0.0.0 (ACME)";
             InstallBlocks("1.0.0.0", false);
@@ -360,7 +360,7 @@ namespace ElreVia.Tests.Part019
         }
 
         [Fact]
-        public void Job2_AddDialogListsFilteredLibraries_AddDeleteUndoRedo()
+        public void AddDialogListsFilteredLibraries_AddDeleteUndoRedo()
         {
             Guid target = Guid.NewGuid(), utilities = Guid.NewGuid();
             Directory.CreateDirectory(_repo.RootFolder);
@@ -429,7 +429,7 @@ namespace ElreVia.Tests.Part019
         }
 
         [Fact]
-        public void Job3_RepositoryDialog_InstallDetailsDependenciesUninstallLocations_NonLibraryRefused()
+        public void RepositoryDialog_InstallDetailsDependenciesUninstallLocations_NonLibraryRefused()
         {
             Install("Base", "2.0.0.0");
             string stUtil = Path.Combine(_folder, "Util_1.0.0.0.library");
@@ -509,7 +509,7 @@ namespace ElreVia.Tests.Part019
         }
 
         [Fact]
-        public void Job4_ComparerTellsEqualFromDifferent_DiffViewerShowsTheDifference()
+        public void ComparerTellsEqualFromDifferent_DiffViewerShowsTheDifference()
         {
             Install("Base", "2.0.0.0");
             (int nLeft, Guid appLeft, Guid left) = MakeProject("left.project");
@@ -541,7 +541,7 @@ namespace ElreVia.Tests.Part019
         }
 
         [Fact]
-        public void Job4_HostComparesTheOpenProjectWithAnotherFile()
+        public void HostComparesTheOpenProjectWithAnotherFile()
         {
             Install("Base", "2.0.0.0");
             (int nHandle, Guid app, Guid _) = MakeProject("left.project");
@@ -588,7 +588,7 @@ namespace ElreVia.Tests.Part019
         }
 
         [Fact]
-        public void Job5_BatchArgumentsRoundTrip_TooFewOrTooManyAreRefused()
+        public void BatchArgumentsRoundTrip_TooFewOrTooManyAreRefused()
         {
             AbstractAddInfo[] infos = { new AddLibraryInfo(UTIL, "U"), new AddPlaceholderInfo("BasePh", BASE, null, "Server") };
             string[] arguments = infos.SelectMany(i => i.CreateBatchArguments()).Select(a => a ?? "").ToArray();
@@ -672,7 +672,7 @@ namespace ElreVia.Tests.Part019
         }
 
         [Fact]
-        public void Job6_PlaceholdersDialog_RedirectsAndUpdatesAsOneUndoStep_NoLibraryNameRefused()
+        public void PlaceholdersDialog_RedirectsAndUpdatesAsOneUndoStep_NoLibraryNameRefused()
         {
             Install("Base", "2.0.0.0");
             Install("Base", "2.1.0.0");
@@ -718,7 +718,7 @@ namespace ElreVia.Tests.Part019
         }
 
         [Fact]
-        public void Job7_PropertiesDialog_NamespaceAndAttributesAsOneUndoStep_HintBarLeavesTheTreeFree()
+        public void PropertiesDialog_NamespaceAndAttributesAsOneUndoStep_HintBarLeavesTheTreeFree()
         {
             Install("Util", "1.0.0.0");
             (int nHandle, Guid app, Guid libMan) = MakeProject();
@@ -751,7 +751,7 @@ namespace ElreVia.Tests.Part019
         }
 
         [Fact]
-        public void Job8_DownloadDialog_InstallsFromTheStore_MissingOneFails_UninstallAgain_TreeReloads()
+        public void DownloadDialog_InstallsFromTheStore_MissingOneFails_UninstallAgain_TreeReloads()
         {
             string stVersionFolder = Path.Combine(_folder, "store", "ACME", "Util", "1.0.0.0");
             Directory.CreateDirectory(stVersionFolder);
@@ -802,7 +802,7 @@ namespace ElreVia.Tests.Part019
         }
 
         [Fact]
-        public void Job9_SummaryDialog_ListsWhereEachLibraryIsUsed_ShowOccurrencesSelectsIt()
+        public void SummaryDialog_ListsWhereEachLibraryIsUsed_ShowOccurrencesSelectsIt()
         {
             Install("Base", "2.0.0.0");
             Install("Util", "1.0.0.0", null, BASE);
@@ -845,7 +845,7 @@ namespace ElreVia.Tests.Part019
             => ((ILibManObject11)Read(nHandle, libMan)).GetParameterValues(PAR).ToDictionary(v => v.Key, v => v.Value.ToString());
 
         [Fact]
-        public void Job10_ParametersDialog_ConstantsOfTheParameterLists_EditResetAsUndoSteps_InvalidValueRefused()
+        public void ParametersDialog_ConstantsOfTheParameterLists_EditResetAsUndoSteps_InvalidValueRefused()
         {
             Install("Par", "1.0.0.0", null, GLOBALS, new string[0]);
             Install("Util", "1.0.0.0");

@@ -70,7 +70,7 @@ namespace ElreVia.Tests.Part020
         }
 
         [Fact]
-        public void Job1_LibraryManagerIsAddedOnceSavedAndReopened()
+        public void LibraryManagerIsAddedOnceSavedAndReopened()
         {
             string stPath = Path.Combine(_folder, "p.project");
             IProject project = Projects.OpenOrCreate(stPath);
@@ -87,7 +87,7 @@ namespace ElreVia.Tests.Part020
         }
 
         [Fact]
-        public void Job2_InstallFindListUninstall()
+        public void InstallFindListUninstall()
         {
             string stBase = MakeLibrary("Base.library", "Base", "2.0.0.0", "ACME");
             string stUtil = MakeLibrary("Util.library", "Util", "1.0.0.0", "ACME", "Base, 2.0.0.0 (ACME)");
@@ -117,7 +117,7 @@ namespace ElreVia.Tests.Part020
         }
 
         [Fact]
-        public void Job9_BuildWithALibraryThatHasDependenciesChecksTheirNamespacesToo()
+        public void BuildWithALibraryThatHasDependenciesChecksTheirNamespacesToo()
         {
             _mgr.InstallLibrary(_repo, MakeLibrary("Base.library", "Base", "2.0.0.0", "ACME"), false);
             _mgr.InstallLibrary(_repo, MakeLibrary("Util.library", "Util", "1.0.0.0", "ACME", "Base, 2.0.0.0 (ACME)"), false);
@@ -133,7 +133,7 @@ namespace ElreVia.Tests.Part020
         }
 
         [Fact]
-        public void Job2_FilesThatAreNoLibraryAreRefusedWithTheReason()
+        public void FilesThatAreNoLibraryAreRefusedWithTheReason()
         {
             string stText = Path.Combine(_folder, "readme.txt");
             File.WriteAllText(stText, "text");
@@ -186,7 +186,7 @@ namespace ElreVia.Tests.Part020
         }
 
         [Fact]
-        public void Job3_SavedAsCompiledLibraryUnsignedInstallsAndLoadsAgain()
+        public void SavedAsCompiledLibraryUnsignedInstallsAndLoadsAgain()
         {
             string stCompiled = SaveCompiled("Comp.compiled-library");
             string[] entries = EntryNames(stCompiled);
@@ -203,7 +203,7 @@ namespace ElreVia.Tests.Part020
         }
 
         [Fact]
-        public void Job3_WithoutSecurityManagerTheNewFormatIsSavedUnsigned_WithoutProjectInfoNothingIsSaved()
+        public void WithoutSecurityManagerTheNewFormatIsSavedUnsigned_WithoutProjectInfoNothingIsSaved()
         {
             object bag = ((Lazy<DependencyBag>)typeof(APEnvironment).GetField("s_bag", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Value;
             var provider = typeof(DependencyBag).GetProperty("SecurityMgrProvider");
@@ -229,7 +229,7 @@ namespace ElreVia.Tests.Part020
         }
 
         [Fact]
-        public void Job4_LibrariesAndPlaceholdersLoadIntoAnApplication()
+        public void LibrariesAndPlaceholdersLoadIntoAnApplication()
         {
             _mgr.InstallLibrary(_repo, MakeLibrary("Util.library", "Util", "1.0.0.0", "ACME"), false);
             IProject project = Projects.OpenOrCreate(Path.Combine(_folder, "app.project"));
@@ -263,7 +263,7 @@ namespace ElreVia.Tests.Part020
         }
 
         [Fact]
-        public void Job4_PlaceholderResolvesThroughProfileForCompilerVersionAndExportImport()
+        public void PlaceholderResolvesThroughProfileForCompilerVersionAndExportImport()
         {
             var profile = (ILibraryProfileManager3)_mgr.LibraryProfileMgr;
             string xml = "<LibraryProfile><Resolution PlaceholderName=\"P1\" CompilerVersion=\"0.0.0.0-0.0.0.1\">Old, 1.0.0.0 (ACME)</Resolution>"
@@ -289,7 +289,7 @@ namespace ElreVia.Tests.Part020
         }
 
         [Fact]
-        public void Job4_BlacklistedLibraryIsQuarantined()
+        public void BlacklistedLibraryIsQuarantined()
         {
             _mgr.InstallLibrary(_repo, MakeLibrary("Bad.library", "Bad", "1.0.0.0", "ACME"), false);
             _mgr.LibraryProfileMgr.Blacklist.Add("Bad, 1.0.0.0 (ACME)");
@@ -307,7 +307,7 @@ namespace ElreVia.Tests.Part020
         }
 
         [Fact]
-        public void Job5_CorruptLibraryFolderIsReportedAndDeleted()
+        public void CorruptLibraryFolderIsReportedAndDeleted()
         {
             IManagedLibrary good = _mgr.InstallLibrary(_repo, MakeLibrary("Good.library", "Good", "1.0.0.0", "ACME"), false);
             string stCorrupt = Path.Combine(_repo.RootFolder, "ACME", "Broken", "1.0.0.0");
@@ -335,7 +335,7 @@ namespace ElreVia.Tests.Part020
         }
 
         [Fact]
-        public void Job6_DocumentationIsFoundOrMadeByTheConfiguredToolAndIndexed()
+        public void DocumentationIsFoundOrMadeByTheConfiguredToolAndIndexed()
         {
             const string stManifest = "{\"library\":{\"version\":\"1.0.0.0\"},\"inventory\":{\"label\":{\"index\":{\"location\":\"pages/index.html\"}}}}";
             string stRoot = PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.RootFolder;
@@ -399,7 +399,7 @@ namespace ElreVia.Tests.Part020
         }
 
         [Fact]
-        public void Job7_ProjectArchiveHoldsLibrariesAndProfileEntriesAndExtractingReinstallsThem()
+        public void ProjectArchiveHoldsLibrariesAndProfileEntriesAndExtractingReinstallsThem()
         {
             IManagedLibrary util = _mgr.InstallLibrary(_repo, MakeLibrary("Util.library", "Util", "1.0.0.0", "ACME"), false);
             string xml = "<LibraryProfile><Resolution PlaceholderName=\"P7\" CompilerVersion=\"1.0.0.0\">Util, 1.0.0.0 (ACME)</Resolution></LibraryProfile>";
@@ -459,7 +459,7 @@ namespace ElreVia.Tests.Part020
         }
 
         [Fact]
-        public void Job7_DevicePlaceholdersAreReadFromTheDeviceOfTheLibraryManager()
+        public void DevicePlaceholdersAreReadFromTheDeviceOfTheLibraryManager()
         {
             string stSettings = Path.Combine(_folder, "device.settings");
             File.WriteAllText(stSettings, "library-management\\placeholder-libraries\\P7=Util, 1.0.0.0 (ACME)\nlibrary-management\\placeholder-libraries\\P8=Missing, 1.0.0.0 (ACME)\n");
@@ -492,7 +492,7 @@ namespace ElreVia.Tests.Part020
         }
 
         [Fact]
-        public void Job2_RepositoryLocationsAreReadAgainAtStart()
+        public void RepositoryLocationsAreReadAgainAtStart()
         {
             IManagedLibraryRepository second = _mgr.InsertRepository(1, Path.Combine(_folder, "second"), "Second");
             _mgr.MoveRepository(second, 0);
@@ -511,7 +511,7 @@ namespace ElreVia.Tests.Part020
         }
 
         [Fact]
-        public void Job8_MissingLibrariesAreDownloadedFromTheConfiguredFolderAndInstalled()
+        public void MissingLibrariesAreDownloadedFromTheConfiguredFolderAndInstalled()
         {
             string stStore = Path.Combine(_folder, "store");
             string stVersionFolder = Path.Combine(stStore, "ACME", "Util", "1.0.0.0");
@@ -546,7 +546,7 @@ namespace ElreVia.Tests.Part020
         }
 
         [Fact]
-        public void Job9_ContainerAndNamespaceChecksReportTheirIssues()
+        public void ContainerAndNamespaceChecksReportTheirIssues()
         {
             IProject project = Engine.Instance.Projects.CreateProject(Path.Combine(_folder, "Cont.library"), true);
             var info = new ProjectInformationObject();
@@ -580,7 +580,7 @@ namespace ElreVia.Tests.Part020
         }
 
         [Fact]
-        public void Job3_FileMenuCommandsSaveTheCompiledLibraryAndTheArchiveWithItsLibrariesThatExtractsAgain()
+        public void FileMenuCommandsSaveTheCompiledLibraryAndTheArchiveWithItsLibrariesThatExtractsAgain()
         {
             string stCompiled = Path.Combine(_folder, "Comp.compiled-library");
             Assert.Equal(0, Program.Run(new[] { "--project", Path.Combine(_folder, "Comp.library"), "--add", "ProjectInformationObject", "", "Project Information",
@@ -610,7 +610,7 @@ namespace ElreVia.Tests.Part020
         }
 
         [Fact]
-        public void Job9_LegacyLibraryObjectLoadsTheReferencedLibraryProject()
+        public void LegacyLibraryObjectLoadsTheReferencedLibraryProject()
         {
             string stPath = MakeLibrary("9My__Lib.library", "Legacy", "1.0.0.0", "ACME");
             var list = new LibraryList();
@@ -638,7 +638,7 @@ namespace ElreVia.Tests.Part020
         }
 
         [Fact]
-        public void Job10_RequiredLibrariesComeAndGoWithObjects_LibraryManagersMerge()
+        public void RequiredLibrariesComeAndGoWithObjects_LibraryManagersMerge()
         {
             IProject project = Projects.OpenOrCreate(Path.Combine(_folder, "app.project"));
             Projects.Add(project.Handle, "Device", "", "Dev");
@@ -682,7 +682,7 @@ namespace ElreVia.Tests.Part020
         }
 
         [Fact]
-        public void Job10_SmallServices()
+        public void SmallServices()
         {
             var checker = new LibraryPropertyCheckerService();
             Assert.Equal(new[] { ELibraryPropertyCheckResult.Regular }, checker.CheckTitle("Util").ToArray());

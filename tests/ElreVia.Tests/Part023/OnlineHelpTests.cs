@@ -27,7 +27,7 @@ namespace ElreVia.Tests.Part023
         private static IStandardCommand AdditionalHelp => Command("{5AFC9DF7-CA9C-48E8-B580-B62FC3321CE8}");
 
         [Fact]
-        public void Job1_OfflineHelpOpensContentsAndTopicPagesAndLogsAMissingLanguage()
+        public void OfflineHelpOpensContentsAndTopicPagesAndLogsAMissingLanguage()
         {
             HelpContents.ExecuteBatch(new string[0]);
             Service.ShowContextSensitiveHelp(new HelpCommand());
@@ -45,7 +45,7 @@ namespace ElreVia.Tests.Part023
         }
 
         [Fact]
-        public void Job2_WebHelpOpensServerTopicAndSearchAndFallsBackToOfflineWhileTheServerIsDown()
+        public void WebHelpOpensServerTopicAndSearchAndFallsBackToOfflineWhileTheServerIsDown()
         {
             OptionsHelper.OnlineHelpFirstTryWeb = true;
             Service.ShowContextSensitiveHelp(new HelpCommand());
@@ -70,7 +70,7 @@ namespace ElreVia.Tests.Part023
         }
 
         [Fact]
-        public void Job3_OptionPageStoresTryWebFirstAndChoosesTheClient()
+        public void OptionPageStoresTryWebFirstAndChoosesTheClient()
         {
             var editor = (IOptionEditor2)ComponentModel.Singleton.CreateInstance(ComponentModel.Singleton.FindType(new Guid("{D57D653F-A0FA-4E63-9F26-A82920A27DC0}")));
             Assert.True(editor.IsVisible());
@@ -97,7 +97,7 @@ namespace ElreVia.Tests.Part023
         }
 
         [Fact]
-        public void Job4_AdditionalHelpIsHiddenWithoutMergeFilesAndReportsThatTheViewerCannotStart()
+        public void AdditionalHelpIsHiddenWithoutMergeFilesAndReportsThatTheViewerCannotStart()
         {
             Assert.False(AdditionalHelp.IsVisible(false));
             string folder = Path.Combine(Root, "Online Help", "Extensions", Profile.Current.Name);
@@ -122,7 +122,7 @@ namespace ElreVia.Tests.Part023
         }
 
         [Fact]
-        public void Job5_AvailableCulturesAreTheHelpFoldersAndTheActiveCultureIsAnOption()
+        public void AvailableCulturesAreTheHelpFoldersAndTheActiveCultureIsAnOption()
         {
             Assert.Equal(new[] { "de", "en" }, Service.GetAvailableCultures().Select(c => c.Name).OrderBy(n => n));
             Assert.Null(Service.ActiveCulture);
