@@ -393,11 +393,11 @@ namespace PELTELOR.ElreVia.ApplicationObject
                                     // String and WString lengths are passed negated so the library
                                     // can tell string data from fixed-size data; e.g. a string
                                     // with TypeSize 81 is written as nDataLen := -81.
-                                    int i = nwVar.TypeSize;
+                                    int nDataLen = nwVar.TypeSize;
                                     if (nwVar.VarType.Class == TypeClass.String || nwVar.VarType.Class == TypeClass.WString)
-                                        i *= -1;
+                                        nDataLen *= -1;
 
-                                    sbInit.AppendFormat(", {0} := {1}", COMPO_NDATALEN, i);
+                                    sbInit.AppendFormat(", {0} := {1}", COMPO_NDATALEN, nDataLen);
                                 }
 
                                 // siType is optional in the data item type; it is only written
@@ -447,12 +447,12 @@ namespace PELTELOR.ElreVia.ApplicationObject
 			// The attribute line is appended after the variable name here, unlike the other
 			// declarations, so it lands between the name and its type.
 			sb.Append("\t"+stVarName+": ");
-			int n = PDOCountSend-1;
-			if (n < 0)
-				n = 0; //at least on 
+			int nLastIndex = PDOCountSend-1;
+			if (nLastIndex < 0)
+				nLastIndex = 0; //at least on 
 			
 			sb.Append("\t{attribute 'init_on_onlchange'}\r\n");
-			sb.AppendFormat("ARRAY[0..{0}] OF {1};\r\n", n, _signDiagnosisTx.Name);
+			sb.AppendFormat("ARRAY[0..{0}] OF {1};\r\n", nLastIndex, _signDiagnosisTx.Name);
 			return stVarName;
 		}
 
@@ -462,12 +462,12 @@ namespace PELTELOR.ElreVia.ApplicationObject
             stVarName = stVarName.Replace(" ", "_");
             stVarName = stVarName.Replace(".", "_");
             sb.Append("\t"+stVarName+": ");
-			int n = PDOCountReceive-1;
-			if (n < 0)
-				n = 0; //at least on 
+			int nLastIndex = PDOCountReceive-1;
+			if (nLastIndex < 0)
+				nLastIndex = 0; //at least on 
 
 			sb.Append("\t{attribute 'init_on_onlchange'}\r\n");
-			sb.AppendFormat("ARRAY[0..{0}] OF {1};\r\n", n, _signDiagnosisRx.Name);
+			sb.AppendFormat("ARRAY[0..{0}] OF {1};\r\n", nLastIndex, _signDiagnosisRx.Name);
 			return stVarName;
 		}
 
@@ -590,7 +590,7 @@ namespace PELTELOR.ElreVia.ApplicationObject
 				else
 					sb.AppendFormat("{0} := 0, ", COMPO_PNETVARPDO_RX);
 
-				INetVarProperties nwObject = nwMgr.NetVarProperties;
+				INetVarProperties netVarProperties = nwMgr.NetVarProperties;
 
 				// Only library parameters belonging to the manager signature are emitted; a value
 				// missing from the properties falls back to the parameter's default.
@@ -599,7 +599,7 @@ namespace PELTELOR.ElreVia.ApplicationObject
 					if (_signNetVarManager == par.Signature)
 					{
 						string stValue = string.Empty;
-						if (nwObject.GetParameterValue(par.Name, out stValue) == false)
+						if (netVarProperties.GetParameterValue(par.Name, out stValue) == false)
 							stValue = par.DefaultValue;
 
                         stValue = NetVarLanguageModel.FormatInitValue(stValue, par.Type);
