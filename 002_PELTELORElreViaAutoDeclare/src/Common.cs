@@ -156,14 +156,14 @@ namespace PELTELOR.ElreVia.AutoDeclare
         throw new ArgumentNullException("pcc");
       if (sign == null)
         throw new ArgumentNullException("sign");
-      var lt = pcc.LibraryTable as ILibraryTable4;
-      if (lt != null && !String.IsNullOrEmpty(sign.LibraryPath))
+      var libraryTable = pcc.LibraryTable as ILibraryTable4;
+      if (libraryTable != null && !String.IsNullOrEmpty(sign.LibraryPath))
       {
-        var qo = lt.GetQualifiedOnlyRecursive(pcc, sign.LibraryPath);
+        var qualifiedOnly = libraryTable.GetQualifiedOnlyRecursive(pcc, sign.LibraryPath);
         // A null result counts as not qualified-only.
-        if (qo.HasValue && qo.Value)
+        if (qualifiedOnly.HasValue && qualifiedOnly.Value)
         {
-          stNamespace = lt.GetLocalLibraryNamespaceRecursive(pcc, sign.LibraryPath);
+          stNamespace = libraryTable.GetLocalLibraryNamespaceRecursive(pcc, sign.LibraryPath);
           return true;
         }
       }
@@ -243,37 +243,37 @@ namespace PELTELOR.ElreVia.AutoDeclare
 
     private static IAutoDeclareContext GetDefaultAutoDeclareContext(IMetaObjectStub mo)
     {
-      AutoDeclareContext stDefaultContext = new AutoDeclareContext();
+      AutoDeclareContext defaultContext = new AutoDeclareContext();
       // Find the application where the IL text is defined.
-      stDefaultContext.ApplicationGuid = GetAncestorApplicationGuid(mo);
+      defaultContext.ApplicationGuid = GetAncestorApplicationGuid(mo);
       // In pure library projects there is no application, so then we need to use the POU's plc logic object as fallback
-      if (stDefaultContext.ApplicationGuid == Guid.Empty)
-        stDefaultContext.ApplicationGuid = GetAncestorPlcLogicGuid(mo);
+      if (defaultContext.ApplicationGuid == Guid.Empty)
+        defaultContext.ApplicationGuid = GetAncestorPlcLogicGuid(mo);
 
       // Methods, actions and transitions are parsed as an action of their enclosing POU.
       if (typeof(IPOUMethodObject).IsAssignableFrom(mo.ObjectType)
         || typeof(IActionObject).IsAssignableFrom(mo.ObjectType)
         || typeof(ITransitionObject).IsAssignableFrom(mo.ObjectType))
       {
-        stDefaultContext.ActionName = mo.Name;
-        stDefaultContext.PouName = GetAncestorPOUName(mo);
+        defaultContext.ActionName = mo.Name;
+        defaultContext.PouName = GetAncestorPOUName(mo);
       }
       else if (typeof(IPropertyAccessorObject).IsAssignableFrom(mo.ObjectType))
       {
-        IPropertyAccessorObject aco = (IPropertyAccessorObject)APEnvironment.ObjectMgr.GetObjectToRead(mo.ProjectHandle, mo.ObjectGuid).Object;
-        IMetaObjectStub mop = APEnvironment.ObjectMgr.GetMetaObjectStub(mo.ProjectHandle, mo.ParentObjectGuid);
+        IPropertyAccessorObject accessor = (IPropertyAccessorObject)APEnvironment.ObjectMgr.GetObjectToRead(mo.ProjectHandle, mo.ObjectGuid).Object;
+        IMetaObjectStub propertyStub = APEnvironment.ObjectMgr.GetMetaObjectStub(mo.ProjectHandle, mo.ParentObjectGuid);
         // Property accessors are named from get or set and the property name, e.g. a getter of
         // Speed gives "__getSpeed".
-        stDefaultContext.ActionName = string.Format("__{0}{1}", aco.IsGetAccessor ? "get" : "set", mop.Name);
-        stDefaultContext.PouName = GetAncestorPOUName(mo);
+        defaultContext.ActionName = string.Format("__{0}{1}", accessor.IsGetAccessor ? "get" : "set", propertyStub.Name);
+        defaultContext.PouName = GetAncestorPOUName(mo);
       }
       else
       {
-        stDefaultContext.ActionName = string.Empty;
+        defaultContext.ActionName = string.Empty;
         // Any other object is treated as the POU itself, with no action.
-        stDefaultContext.PouName = mo.Name;
+        defaultContext.PouName = mo.Name;
       }
-      return stDefaultContext;
+      return defaultContext;
     }
 
     /// <summary>
@@ -297,10 +297,10 @@ namespace PELTELOR.ElreVia.AutoDeclare
 
       var mo = APEnvironment.ObjectMgr.GetMetaObjectStub(nProjectHandle, objectGuid);
       pcc = null;
-      IAutoDeclareContext stContext = TryGetAutoDeclareContextByProvider(mo, out provider);
-      if (stContext == null)
+      IAutoDeclareContext context = TryGetAutoDeclareContextByProvider(mo, out provider);
+      if (context == null)
       {
-        stContext = GetDefaultAutoDeclareContext(mo);
+        context = GetDefaultAutoDeclareContext(mo);
       }
 
       // Over-long content is not parsed and yields no declarations; out values stay empty.
@@ -310,14 +310,14 @@ namespace PELTELOR.ElreVia.AutoDeclare
       }
 
       // Without a POU name there is nothing to declare into, so an empty result is returned.
-      if (ContextIsInsufficient(stContext))
+      if (ContextIsInsufficient(context))
       {
         return new IDeclarationInfo[0];
       }
 
-      stAction = stContext.ActionName;
-      stPOU = stContext.PouName;
-      pcc = APEnvironment.LanguageModelMgr.GetPrecompileContext(stContext.ApplicationGuid);
+      stAction = context.ActionName;
+      stPOU = context.PouName;
+      pcc = APEnvironment.LanguageModelMgr.GetPrecompileContext(context.ApplicationGuid);
       // Null, unlike an empty array, signals that no precompile context exists for the
       // application.
       if (pcc == null)
