@@ -139,16 +139,16 @@ namespace PELTELOR.ElreVia.AutoDeclare
 
       // An editor may supply its own auto declare service; the default service is used when it
       // supplies none or returns null.
-      IAutoDeclareService ad = null;
+      IAutoDeclareService autoDeclareService = null;
       if (editorView is IHasCustomizedAutoDeclareService)
       {
-        ad = ((IHasCustomizedAutoDeclareService)editorView).GetCustomizedAutoDeclareService();
+        autoDeclareService = ((IHasCustomizedAutoDeclareService)editorView).GetCustomizedAutoDeclareService();
       }
-      if (ad == null)
+      if (autoDeclareService == null)
       {
-        ad = new AutoDeclareService();
+        autoDeclareService = new AutoDeclareService();
       }
-      ad.Invoke(editorView, position, length, true, null);
+      autoDeclareService.Invoke(editorView, position, length, true, null);
     }
 
     /// <seealso cref="PELTELOR.ElreVia.Core.Commands.ICommand.SmallIcon"/>
