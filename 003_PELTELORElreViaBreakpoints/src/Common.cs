@@ -235,9 +235,9 @@ namespace PELTELOR.ElreVia.Breakpoints
                 {
                     Guid[] guidTab = APEnvironment.ObjectMgr.GetAllObjects(handle);
                     Debug.Assert(guidTab != null);
-                    foreach (Guid guid1 in guidTab)
+                    foreach (Guid guidObject in guidTab)
                     {
-                        IMetaObjectStub mos = APEnvironment.ObjectMgr.GetMetaObjectStub(handle, guid1);
+                        IMetaObjectStub mos = APEnvironment.ObjectMgr.GetMetaObjectStub(handle, guidObject);
                         Debug.Assert(mos != null);
                         string nextName = mos.Name;
                         // An application counts only when its type is an application, it is not a
@@ -259,7 +259,7 @@ namespace PELTELOR.ElreVia.Breakpoints
                                     // The hashtable keys remove duplicates; the name stored as
                                     // value is never read, and the order of the returned guids
                                     // follows the hashtable, not the project tree.
-                                    hashApps[guid1] = nextName;
+                                    hashApps[guidObject] = nextName;
                                     break;
                                 }
                             }
@@ -424,10 +424,10 @@ namespace PELTELOR.ElreVia.Breakpoints
             if (devID != null)
             {
                 ITargetSettings ts = APEnvironment.TargetSettingsMgr.Settings.GetTargetSettingsById(devID);
-                String s = LocalTargetSettings.RuntimeVersion.GetStringValue(ts);
+                String stVersion = LocalTargetSettings.RuntimeVersion.GetStringValue(ts);
                 try
                 {
-                    return new Version(s);
+                    return new Version(stVersion);
                 }
                 catch
                 {
@@ -732,9 +732,9 @@ namespace PELTELOR.ElreVia.Breakpoints
                         _stPosition = "RETURN";
                     else
                     {
-                        IMetaObject object2 = APEnvironment.ObjectMgr.GetObjectToRead(ObjectId.ProjectHandle, ObjectId.ObjectGuid);
-                        Debug.Assert(object2 != null);
-                        _stPosition = object2.Object.GetPositionText(Position);
+                        IMetaObject metaObject = APEnvironment.ObjectMgr.GetObjectToRead(ObjectId.ProjectHandle, ObjectId.ObjectGuid);
+                        Debug.Assert(metaObject != null);
+                        _stPosition = metaObject.Object.GetPositionText(Position);
                     }
                 }
                 catch
