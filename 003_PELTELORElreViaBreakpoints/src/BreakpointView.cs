@@ -194,8 +194,8 @@ namespace PELTELOR.ElreVia.Breakpoints
 
       // Flow control turns off New and every action that changes or edits breakpoints, but Clear
       // and Clear All stay usable.
-      bool fcp = (applicationsDefined && Common.FlowControlActive(SelectedApplication.ObjectGuid));
-      if (fcp)
+      bool flowControlActive = (applicationsDefined && Common.FlowControlActive(SelectedApplication.ObjectGuid));
+      if (flowControlActive)
       {
         _newButtonItem.Enabled = false;
         _dropDownMenuItemNew.Enabled = false;
@@ -204,12 +204,12 @@ namespace PELTELOR.ElreVia.Breakpoints
 
       _clearButtonItem.Enabled = anySelected;
       // Enabling and disabling also need the application to be logged in; clearing does not.
-      _enableDisableButtonItem.Enabled = anySelected && online && !fcp;
-      _propertiesButtonItem.Enabled = singleSelected && !fcp;
-      _gotoSourcePositionButtonItem.Enabled = singleSelected && !fcp;
+      _enableDisableButtonItem.Enabled = anySelected && online && !flowControlActive;
+      _propertiesButtonItem.Enabled = singleSelected && !flowControlActive;
+      _gotoSourcePositionButtonItem.Enabled = singleSelected && !flowControlActive;
       _clearAllButtonItem.Enabled = any;
-      _enableAllButtonItem.Enabled = any && online && !fcp;
-      _disableAllButtonItem.Enabled = any && online && !fcp;
+      _enableAllButtonItem.Enabled = any && online && !flowControlActive;
+      _disableAllButtonItem.Enabled = any && online && !flowControlActive;
     }
 
     private void ShowNewButton()
@@ -867,7 +867,7 @@ namespace PELTELOR.ElreVia.Breakpoints
       Debug.Assert(bpa.Length == 1);
       // The enabled state is read before the old breakpoint is cleared and is reapplied to the
       // edited one. The dialog's EnableImmediately is not used when editing.
-      bool e1 = bpa[0].IsEnabled;
+      bool bWasEnabled = bpa[0].IsEnabled;
       bool bDataBreakpoint = (bpa[0] as IBP5).IsDataBreakpoint();
 
       BreakpointDialog dialog = new BreakpointDialog();
@@ -884,7 +884,7 @@ namespace PELTELOR.ElreVia.Breakpoints
           
           if (!APEnvironment.BPMgr.SetBreakpoint(dialog.Breakpoint))
             return;
-          if (e1)
+          if (bWasEnabled)
             APEnvironment.BPMgr.EnableBreakpoint(dialog.Breakpoint);
           else
             APEnvironment.BPMgr.DisableBreakpoint(dialog.Breakpoint);
