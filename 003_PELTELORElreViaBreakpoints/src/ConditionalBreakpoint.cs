@@ -208,12 +208,12 @@ namespace PELTELOR.ElreVia.Breakpoints {
         /// 0x80.
         /// </summary>
         static uint Reverse(uint uiValue, int iBits) {
-            uint uiHelp = 0;
+            uint uiReversed = 0;
 
             for (int i = 0; i < iBits; i++)
-                uiHelp = (uiHelp << 1) | ((uiValue >> i) & 1);
+                uiReversed = (uiReversed << 1) | ((uiValue >> i) & 1);
 
-            return uiHelp;
+            return uiReversed;
         }
 
         public uint this[uint i] {

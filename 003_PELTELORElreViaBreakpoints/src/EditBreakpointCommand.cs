@@ -151,26 +151,26 @@ namespace PELTELOR.ElreVia.Breakpoints
 				Debug.Assert( iOnline.OnlineState.OnlineApplication != System.Guid.Empty );
 
 				// Open breakpoint dialog
-				IBP iPositions = Common.FindCurrentBreakpoint();
-				if( iPositions != null )
+				IBP iBreakpoint = Common.FindCurrentBreakpoint();
+				if( iBreakpoint != null )
 				{
 
 					// Assumes every breakpoint found implements IBP5; the dialog opens in
 					// data-breakpoint mode when the breakpoint is a data breakpoint.
-					bool bIsData = (iPositions as IBP5).IsDataBreakpoint();
+					bool bIsData = (iBreakpoint as IBP5).IsDataBreakpoint();
 					BreakpointDialog oDialog = new BreakpointDialog();
 					ObjectId objectId = new ObjectId( APEnvironment.Engine.Projects.PrimaryProject.Handle, APEnvironment.Engine.Projects.PrimaryProject.ActiveApplication );
-					oDialog.Initialize(objectId, iPositions, bIsData, true);
+					oDialog.Initialize(objectId, iBreakpoint, bIsData, true);
 					// The enabled state is captured before the dialog, because the replacement
 					// breakpoint has to inherit it.
-					bool bWasEnabled = iPositions.IsEnabled;
+					bool bWasEnabled = iBreakpoint.IsEnabled;
 					DialogResult iDialogResult = oDialog.ShowDialog( APEnvironment.FrameForm );
 
 					// OK was pressed
 					if( iDialogResult == DialogResult.OK )
 					{
 						// clear the old breakpoint
-						APEnvironment.BPMgr.ClearBreakpoint( iPositions );
+						APEnvironment.BPMgr.ClearBreakpoint( iBreakpoint );
 
 						// set new breakpoint
 						APEnvironment.BPMgr.SetBreakpoint( oDialog.Breakpoint );

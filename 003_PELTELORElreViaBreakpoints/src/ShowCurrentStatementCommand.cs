@@ -146,7 +146,7 @@ namespace PELTELOR.ElreVia.Breakpoints
 		{
 			int nUsingResource = -1;
 			System.Guid usingProjectGuid = Guid.Empty;
-			long lULUOffset = -1;
+			long lPositionCombination = -1;
 			int nGeneratingProject;
 			string usingResourcePath = string.Empty;
 			string strFileName;
@@ -171,10 +171,10 @@ namespace PELTELOR.ElreVia.Breakpoints
                 // This guid is the same as this class's TypeGuid. A customized command can disable
                 // the jump, and when it is enabled it also allows the jump while the application
                 // is stopped.
-                var cstmCmd = cmdMgr.GetCustomizedCommand ( new Guid("0D232328-C966-41a2-9869-B86ED063B225"));
-                if (cstmCmd != null)
+                var customizedCommand = cmdMgr.GetCustomizedCommand ( new Guid("0D232328-C966-41a2-9869-B86ED063B225"));
+                if (customizedCommand != null)
                 {
-                   if (cstmCmd.GetEnabled(this) == false)
+                   if (customizedCommand.GetEnabled(this) == false)
                        return;
                     else
                        customCommandCalled = true;
@@ -202,7 +202,7 @@ namespace PELTELOR.ElreVia.Breakpoints
 						usingProjectGuid = locInfo.SourcePosition.ObjectGuid;
 						// The position and its offset are merged into the single long value that
 						// OpenOnlineEditorView expects.
-						lULUOffset = PositionHelper.CombinePosition(locInfo.SourcePosition.Position, locInfo.SourcePosition.PositionOffset);
+						lPositionCombination = PositionHelper.CombinePosition(locInfo.SourcePosition.Position, locInfo.SourcePosition.PositionOffset);
 						usingResourcePath = locInfo.EditorInstancePath;
 						hasCallStackPosition = true;
 						break;
@@ -212,14 +212,14 @@ namespace PELTELOR.ElreVia.Breakpoints
  
 			if (hasCallStackPosition)
 			{
-				Common.OpenOnlineEditorView(nUsingResource, usingProjectGuid, lULUOffset, usingResourcePath);
+				Common.OpenOnlineEditorView(nUsingResource, usingProjectGuid, lPositionCombination, usingResourcePath);
 				return;
 			}
 			// at this point another application or editor of another component might
 			// set pos, so the breakpoint manager only knows the last position, still better than nothing
-			if (APEnvironment.BPMgr.GetCurrentStatement(Common.ActiveApplicationGuid, out nUsingResource, out usingProjectGuid, out lULUOffset, out nGeneratingProject, out usingResourcePath, out strFileName, out nLineInFile))
+			if (APEnvironment.BPMgr.GetCurrentStatement(Common.ActiveApplicationGuid, out nUsingResource, out usingProjectGuid, out lPositionCombination, out nGeneratingProject, out usingResourcePath, out strFileName, out nLineInFile))
             {
-			   Common.OpenOnlineEditorView(nUsingResource, usingProjectGuid, lULUOffset, usingResourcePath);
+			   Common.OpenOnlineEditorView(nUsingResource, usingProjectGuid, lPositionCombination, usingResourcePath);
             }
         }
 
