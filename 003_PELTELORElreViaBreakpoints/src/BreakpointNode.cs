@@ -252,8 +252,7 @@ namespace PELTELOR.ElreVia.Breakpoints
         {
             // Every column shows the same tooltip: the full breakpoint information.
             BreakpointHelper bh = new BreakpointHelper();
-            string tooltipText = bh.GetInformation(_bp);
-            return tooltipText;
+            return bh.GetInformation(_bp);
         }
 
         #endregion

@@ -121,7 +121,7 @@ namespace PELTELOR.ElreVia.Breakpoints
 						if (var != null)
 						{
 							sig = TryGetSignatureForType(comcon, exp.Type);
-							if (sig != null && (sig as ISignature).POUType == Operator.Function)
+							if (sig != null && sig.POUType == Operator.Function)
 							{
 								// Static or constant variables inside a function do not get a
 								// usable instance path.
