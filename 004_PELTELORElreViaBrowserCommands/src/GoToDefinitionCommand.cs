@@ -131,23 +131,23 @@ namespace PELTELOR.ElreVia.BrowserCommands
 
             // Passed by ref through each use case; the first one that sets it stops the later ones
             // from overriding the instance path.
-            var myBUsecaseProcessed = false;
+            var bUsecaseProcessed = false;
             // May be null, for example for THIS or SUPER; the next step fills it in for those.
             sign = identinfo.Signature;
 
             // THIS^/SUPER^
-            ProcessUsecaseThisSuper(ref myBUsecaseProcessed, stSelectedObjectInstancePath, selectedObjectGuid, ref sign);
+            ProcessUsecaseThisSuper(ref bUsecaseProcessed, stSelectedObjectInstancePath, selectedObjectGuid, ref sign);
 
             // IO-Mapping, which can be found at declaration ref context, but references a signature in application or library
             if (identinfo.Variable != null)
-                ProcessUsecaseIOMappingOnline(ref myBUsecaseProcessed, stSelectedObjectInstancePath, sign, ref stInstancePath);
+                ProcessUsecaseIOMappingOnline(ref bUsecaseProcessed, stSelectedObjectInstancePath, sign, ref stInstancePath);
 
             // instance variable/task variable/global variable
             if (identinfo.Variable != null || identinfo.Signature?.POUType == Operator.FunctionBlock)
-                ProcessUsecaseInstanceMemberOnline(ref myBUsecaseProcessed, stSelectedObjectInstancePath, selectedObjectGuid, ref stInstancePath);
+                ProcessUsecaseInstanceMemberOnline(ref bUsecaseProcessed, stSelectedObjectInstancePath, selectedObjectGuid, ref stInstancePath);
 
             // complete instance path available
-            ProcessUsecaseCompleteInstancePathAvilable(ref myBUsecaseProcessed, stLastFoundCompleteInstancePath, ref stInstancePath);
+            ProcessUsecaseCompleteInstancePathAvilable(ref bUsecaseProcessed, stLastFoundCompleteInstancePath, ref stInstancePath);
 
             // True even if no use case produced an instance path; the editor still opens, just
             // without an online preselection.
@@ -334,13 +334,13 @@ namespace PELTELOR.ElreVia.BrowserCommands
 
                         // find online instance path
                         var appName = QualifiedApplicationName;
-                        var comnGeneralLD = APEnvironment.Engine.Frame.ActiveView as IHasOnlineMode;
-                        if (comnGeneralLD == null)
+                        var onlineModeView = APEnvironment.Engine.Frame.ActiveView as IHasOnlineMode;
+                        if (onlineModeView == null)
                             // means: the active view is not implemeting IHasOnlineMode --> take namespace path as instance path
                             stInstancePath = appName + "." + declaringSign.OrgName;     // best guess to find same declaring sign in online mode
                         else
                         {
-                            stInstancePath = comnGeneralLD.OnlineState.InstancePath;
+                            stInstancePath = onlineModeView.OnlineState.InstancePath;
                             if (stInstancePath != null && stInstancePath.StartsWith(appName) && stInstancePath.Length > appName.Length)
                             {
                                 // Drops the application name and the dot after it; for "App.Prg"
@@ -445,11 +445,11 @@ namespace PELTELOR.ElreVia.BrowserCommands
             }
             else if (proj != null && proj.HasAttribute(ProjectAttributes.CompiledLibrary))
             {
-                var ip = APEnvironment.Engine.Projects.PrimaryProject.Handle;
+                var primaryProjectHandle = APEnvironment.Engine.Projects.PrimaryProject.Handle;
                 Guid libmanGuid = Guid.Empty;
                 // If the selected object exists in the primary project, a non-recursive library
                 // manager search is tried first, then a recursive one.
-                var isProjectLibrary = APEnvironment.ObjectMgr.ExistsObject(ip, objectGuid);
+                var isProjectLibrary = APEnvironment.ObjectMgr.ExistsObject(primaryProjectHandle, objectGuid);
                 if (isProjectLibrary)
                     libmanGuid = LibManHelper.FindLibMan(proj, false);
 
@@ -457,19 +457,19 @@ namespace PELTELOR.ElreVia.BrowserCommands
                     libmanGuid = LibManHelper.FindLibMan(proj, true);
                 if (libmanGuid != Guid.Empty)
                 {
-                    var mo = APEnvironment.ObjectMgr.GetMetaObjectStub(ip, libmanGuid);
+                    var mo = APEnvironment.ObjectMgr.GetMetaObjectStub(primaryProjectHandle, libmanGuid);
                     if (mo != null)
                     {
-                        var lme = APEnvironment.Engine.Frame.OpenEditorView(mo, Guid.Empty, null) as ILibManEditor;
+                        var libManEditor = APEnvironment.Engine.Frame.OpenEditorView(mo, Guid.Empty, null) as ILibManEditor;
                         // Newer editor interfaces are preferred: version 3 can also select the
                         // variable by name, version 2 only the object.
-                        if (lme is ILibManEditor3 && identinfo.Variable != null)
+                        if (libManEditor is ILibManEditor3 && identinfo.Variable != null)
                         {
-                            ((ILibManEditor3)lme).SelectObject(moToShow.ProjectHandle, moToShow.ObjectGuid, identinfo.Variable.OrgName);
+                            ((ILibManEditor3)libManEditor).SelectObject(moToShow.ProjectHandle, moToShow.ObjectGuid, identinfo.Variable.OrgName);
                         }
-                        else if (lme is ILibManEditor2)
+                        else if (libManEditor is ILibManEditor2)
                         {
-                            ((ILibManEditor2)lme).SelectObject(moToShow.ProjectHandle, moToShow.ObjectGuid);
+                            ((ILibManEditor2)libManEditor).SelectObject(moToShow.ProjectHandle, moToShow.ObjectGuid);
                         }
                     }
                 }
