@@ -148,9 +148,9 @@ namespace PELTELOR.ElreVia.BrowserCommands
         {
             string stInstancePath = onlineState.InstancePath;
 
-            var obj = APEnvironment.ObjectMgr.GetMetaObjectStub(sourcePosition.ProjectHandle, sourcePosition.ObjectGuid);
+            var objectStub = APEnvironment.ObjectMgr.GetMetaObjectStub(sourcePosition.ProjectHandle, sourcePosition.ObjectGuid);
             // Throws if the object stub is null; the caller's catch then returns an empty path.
-            var pou = APEnvironment.ObjectMgr.GetMetaObjectStub(sourcePosition.ProjectHandle, obj.ParentObjectGuid);
+            var pou = APEnvironment.ObjectMgr.GetMetaObjectStub(sourcePosition.ProjectHandle, objectStub.ParentObjectGuid);
             if (pou != null)
             {
                 if (typeof(IPOUObject).IsAssignableFrom(pou.ObjectType)
