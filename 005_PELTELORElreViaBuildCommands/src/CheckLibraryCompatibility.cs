@@ -123,13 +123,13 @@ namespace PELTELOR.ElreVia.BuildCommands
 					APEnvironment.MessageStorage.AddMessage(MessageCategory, new CheckLibraryCompatibilityMessage(stMessage));
 					// The argument order (context2, context1) is what makes the direction chosen
 					// above take effect.
-					IMessage[] umsg = APEnvironment.LanguageModelMgr.CheckLibraryCompatibility(context2, context1, false);
+					IMessage[] messages = APEnvironment.LanguageModelMgr.CheckLibraryCompatibility(context2, context1, false);
 					int nCount = 0;
-					if (umsg != null)
+					if (messages != null)
 					{
 						// Only warnings and errors are shown and counted. Other severities are
 						// dropped.
-						foreach (IMessage msg in umsg)
+						foreach (IMessage msg in messages)
 						{
 							if (msg.Severity == Severity.Warning || msg.Severity == Severity.Error)
 							{
@@ -243,17 +243,17 @@ namespace PELTELOR.ElreVia.BuildCommands
 			stTitle = stTitle.Trim();
 
 			IManagedLibrary[] libs = APEnvironment.ManagedLibraryMgr.GetAllLibraries(true);
-			LList<IManagedLibrary> libsTimefiltered = new LList<IManagedLibrary>();
+			LList<IManagedLibrary> libsMatching = new LList<IManagedLibrary>();
 
 			foreach (IManagedLibrary lib in libs)
 			{
 				if (String.Equals(stTitle, lib.Title, StringComparison.OrdinalIgnoreCase) &&
 					String.Equals(stCompany, lib.Company, StringComparison.OrdinalIgnoreCase))
 				{
-					libsTimefiltered.Add(lib);
+					libsMatching.Add(lib);
 				}
 			}
-			return libsTimefiltered;
+			return libsMatching;
 		}
 
 		/// <summary>
