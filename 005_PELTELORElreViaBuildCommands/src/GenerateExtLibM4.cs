@@ -142,35 +142,35 @@ namespace PELTELOR.ElreVia.BuildCommands
 			{
 				// An argument must contain exactly one '='. A value that itself contains '=' is
 				// rejected as incomplete.
-				String[] arr = st.Split('=');
+				String[] nameAndValue = st.Split('=');
 
-				if (arr.Length != 2)
+				if (nameAndValue.Length != 2)
 				{
 					throw new ArgumentException(string.Format("incomplete argument: {0}", st));
 				}
 
-				switch (arr[0])
+				switch (nameAndValue[0])
 				{
 					case ArgumentPath:
-						stProjectDir = arr[1];
+						stProjectDir = nameAndValue[1];
 						break;
 					case ArgumentName:
-						stProjectName = arr[1];
+						stProjectName = nameAndValue[1];
 						break;
 					case ArgumentM4:
-						bGenerateM4 = ParseBoolParameter(st, arr[1]);
+						bGenerateM4 = ParseBoolParameter(st, nameAndValue[1]);
 						break;
 					case ArgumentC:
-						bGenerateC = ParseBoolParameter(st, arr[1]);
+						bGenerateC = ParseBoolParameter(st, nameAndValue[1]);
 						break;
 					case ArgumentCAA:
-						bUseCAAGuidelines = ParseBoolParameter(st, arr[1]);
+						bUseCAAGuidelines = ParseBoolParameter(st, nameAndValue[1]);
 						break;
 					case ArgumentExportLibTypes:
-						bExportLibTypes = ParseBoolParameter(st, arr[1]);
+						bExportLibTypes = ParseBoolParameter(st, nameAndValue[1]);
 						break;
 					case ArgumentUseOriginalTypeNames:
-						bUseOriginalTypeNames = ParseBoolParameter(st, arr[1]);
+						bUseOriginalTypeNames = ParseBoolParameter(st, nameAndValue[1]);
 						break;
 					default:
 						throw new NotSupportedException($"m4 export parameter not supported: {st}");
