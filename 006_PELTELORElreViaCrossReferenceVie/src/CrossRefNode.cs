@@ -192,40 +192,40 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 		/// </summary>
 		private String GetPOUText()
 		{
-			String s;
+			String stPOUText;
 
 			if (Node.MetaObject != null)
 			{
-				LList<String> list = new LList<string>();
-				Guid g = Node.MetaObject.ObjectGuid;
+				LList<String> names = new LList<string>();
+				Guid objectGuid = Node.MetaObject.ObjectGuid;
 
-				while (g != Guid.Empty)
+				while (objectGuid != Guid.Empty)
 				{
-					IMetaObjectStub n = null;
+					IMetaObjectStub stub = null;
 
-					if (APEnvironment.ObjectMgr.ExistsObject(Node.ProjectHandle, g))
+					if (APEnvironment.ObjectMgr.ExistsObject(Node.ProjectHandle, objectGuid))
 					{
-						n = APEnvironment.ObjectMgr.GetMetaObjectStub(Node.ProjectHandle, g);
+						stub = APEnvironment.ObjectMgr.GetMetaObjectStub(Node.ProjectHandle, objectGuid);
 
-						if (typeof(IApplicationObject).IsAssignableFrom(n.ObjectType))
+						if (typeof(IApplicationObject).IsAssignableFrom(stub.ObjectType))
 						{
 							break;
 						}
 
-						list.Add(n.Name);
+						names.Add(stub.Name);
 					}
 
-					// A guid that no longer exists leaves n null, and the walk stops there.
-					if (n == null)
+					// A guid that no longer exists leaves stub null, and the walk stops there.
+					if (stub == null)
 					{
 						break;
 					}
-					g = n.ParentObjectGuid;
+					objectGuid = stub.ParentObjectGuid;
 				}
 
-				list.Reverse();
+				names.Reverse();
 
-				return String.Join(".", list);
+				return String.Join(".", names);
 			}
 			else
 			{
@@ -236,7 +236,7 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 					return String.Empty;
 				}
 
-				s = signature.OrgName;
+				stPOUText = signature.OrgName;
 
 				var s6 = signature as ISignature6;
 				if (null != s6 && s6.PrecompileParentId != -1)
@@ -244,12 +244,12 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 					var parentSignature = ((ILanguageModelManager22)APEnvironment.LanguageModelMgr).GetSignatureForPrecompileID(s6.PrecompileParentId);
 					if (null != parentSignature)
 					{
-						s = string.Format("{0}.{1}", parentSignature.OrgName, signature.OrgName);
+						stPOUText = string.Format("{0}.{1}", parentSignature.OrgName, signature.OrgName);
 					}
 				}
 			}
 
-			return s;
+			return stPOUText;
 		}
 
 		private String GetObjectName()
