@@ -359,18 +359,18 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 			{
 				switch (nColumnIndex)
 				{
-					case 0: return GetStringOrEmpty(Node.NameText);
-					case 1: return GetPOUText();
-					case 2: return Node.Variable != null ? Node.Variable.OrgName : String.Empty;
-					case 3: return GetStringOrEmpty(Node.AccessText);
-					case 5: return GetStringOrEmpty(Node.TypeText);
-					case 6: return GetStringOrEmpty(Node.AddressText);
-					case 7: return GetStringOrEmpty(Node.Location);
-					case 8: return GetObjectName();
-					case 9: return Node.CommentText != null ? StripWhiteSpaces(Node.CommentText) : String.Empty;
+					case (int)Common.COLUMN_INDEXES.NAME: return GetStringOrEmpty(Node.NameText);
+					case (int)Common.COLUMN_INDEXES.POU: return GetPOUText();
+					case (int)Common.COLUMN_INDEXES.VARIABLE: return Node.Variable != null ? Node.Variable.OrgName : String.Empty;
+					case (int)Common.COLUMN_INDEXES.ACCESS: return GetStringOrEmpty(Node.AccessText);
+					case (int)Common.COLUMN_INDEXES.TYPE: return GetStringOrEmpty(Node.TypeText);
+					case (int)Common.COLUMN_INDEXES.ADDRESS: return GetStringOrEmpty(Node.AddressText);
+					case (int)Common.COLUMN_INDEXES.LOCATION: return GetStringOrEmpty(Node.Location);
+					case (int)Common.COLUMN_INDEXES.OBJECT: return GetObjectName();
+					case (int)Common.COLUMN_INDEXES.COMMENT: return Node.CommentText != null ? StripWhiteSpaces(Node.CommentText) : String.Empty;
 					// The context column also stores the formatted snippet, which the renderer
 					// uses for highlighting. It is only valid after CacheColumnValues has run.
-					case 4:
+					case (int)Common.COLUMN_INDEXES.CONTEXT:
 						_contextOfOccurrence = TextualCodeSnippetProvider.Instance.GetCodeSnippet(Node);
 						return _contextOfOccurrence.PlainString;
 					default:
