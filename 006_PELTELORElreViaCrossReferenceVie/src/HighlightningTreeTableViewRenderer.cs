@@ -53,10 +53,10 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 			FormattedString codeSnippet = null;
 			if (nColumnIndex == (int)Common.COLUMN_INDEXES.CONTEXT)
 			{
-				var n = view.GetModelNode(node) as CrossRefNode;
-				if (null != n)
+				var crossRefNode = view.GetModelNode(node) as CrossRefNode;
+				if (null != crossRefNode)
 				{
-					codeSnippet = n.ContextOfOccurrence;
+					codeSnippet = crossRefNode.ContextOfOccurrence;
 				}
 			}
 
