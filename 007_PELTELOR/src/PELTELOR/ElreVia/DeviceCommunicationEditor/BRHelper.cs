@@ -197,15 +197,15 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
         {
             // Creates the directory when it is absent, so the returned path always exists unless
             // creation throws.
-            string str = Path.GetTempPath();
-            str = Path.Combine(str, ((IEngine3)APEnvironment.Engine).OEMCustomization.ProductPathComponent);
-            str = Path.Combine(str, TEMP_DIRECTORY);
-            str = Path.Combine(str, stSuffix);
-            if (!Directory.Exists(str))
+            string stPath = Path.GetTempPath();
+            stPath = Path.Combine(stPath, ((IEngine3)APEnvironment.Engine).OEMCustomization.ProductPathComponent);
+            stPath = Path.Combine(stPath, TEMP_DIRECTORY);
+            stPath = Path.Combine(stPath, stSuffix);
+            if (!Directory.Exists(stPath))
             {
-                Directory.CreateDirectory(str);
+                Directory.CreateDirectory(stPath);
             }
-            return str;
+            return stPath;
         }
 
 
@@ -217,8 +217,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
         {
             // The progress call reports deltas, so the last byte count is remembered and only the
             // increase since the previous poll is passed on.
-            long val1 = 0L;
-            long val2 = -1L;
+            long lTransferred = 0L;
+            long lTotal = -1L;
             long uiPreviousDownloadedBytes = 0L;
             try
             {
@@ -254,7 +254,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                     // stay responsive during the transfer.
                     while (!iar.AsyncWaitHandle.WaitOne(10, false))
                     {
-                        dwl.GetProgress(iar, out pgs, out val1, out val2);
+                        dwl.GetProgress(iar, out pgs, out lTransferred, out lTotal);
                         if (callback != null)
                         {
                             switch (pgs)
@@ -266,8 +266,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                                     callback.TaskProgress(Strings.FileTransferInitialize, 0);
                                     break;
                                 case DownloadProgress.Flashing:
-                                    callback.TaskProgress(Strings.FileTransferDownload, (int)(val1 - uiPreviousDownloadedBytes));
-                                    uiPreviousDownloadedBytes = val1;
+                                    callback.TaskProgress(Strings.FileTransferDownload, (int)(lTransferred - uiPreviousDownloadedBytes));
+                                    uiPreviousDownloadedBytes = lTransferred;
                                     break;
                                 case DownloadProgress.Finishing:
                                     callback.TaskProgress(Strings.FileTansferFinish, 0);
@@ -324,8 +324,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                 // FileMode.Create truncates an existing host file, even when the upload later
                 // fails.
                 AuthFileStream streamOut = new AuthFileStream(stPathHost, FileMode.Create);
-                long val1 = 0L;
-                long val2 = -1L;
+                long lTransferred = 0L;
+                long lTotal = -1L;
                 long uiPreviousUploadedBytes = 0L;
                 bool firstUploadTask = true;
                 IFileUpload2 fup = online.CreateFileUpload(streamOut, stPathRts) as IFileUpload2;
@@ -346,7 +346,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                     if (callback != null)
                     {
                         // The total is unknown at first (-1); a second task with the real size
-                        // val2 is started on the first Flashing report.
+                        // lTotal is started on the first Flashing report.
                         callback.NextTask(string.Concat(new string[]
 					    {
 						    Strings.FileTransfer,
@@ -357,7 +357,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 
                     while (!iar.AsyncWaitHandle.WaitOne(10, false))
                     {
-                        fup.GetProgress(iar, out UploadProgress pgs, out val1, out val2);
+                        fup.GetProgress(iar, out UploadProgress pgs, out lTransferred, out lTotal);
                         if (callback != null)
                         {
                             switch (pgs)
@@ -376,11 +376,11 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 							                Strings.FileTransfer,
 							                ": ",
 							                stPathRts
-						                }), (int)val2, " bytes");
+						                }), (int)lTotal, " bytes");
                                         firstUploadTask = false;
                                     }
-                                    callback.TaskProgress(Strings.FileTransferUpload, (int)(val1 - uiPreviousUploadedBytes));
-                                    uiPreviousUploadedBytes = val1;
+                                    callback.TaskProgress(Strings.FileTransferUpload, (int)(lTransferred - uiPreviousUploadedBytes));
+                                    uiPreviousUploadedBytes = lTransferred;
                                     break;
                                 case UploadProgress.Finishing:
                                     callback.TaskProgress(Strings.FileTansferFinish, 0);
@@ -554,12 +554,12 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
             IList<string> appNames = new List<string>();
             IProject primary = APEnvironment.Engine.Projects.PrimaryProject;
             int handle = primary.Handle;
-            foreach (Guid name in APEnvironment.ObjectMgr.GetAllObjects(handle))
+            foreach (Guid guidObject in APEnvironment.ObjectMgr.GetAllObjects(handle))
             {
-                IMetaObjectStub objs = APEnvironment.ObjectMgr.GetMetaObjectStub(handle, name);
-                if (typeof(PELTELOR.ElreVia.ApplicationObject.IApplicationObject).IsAssignableFrom(objs.ObjectType))
+                IMetaObjectStub mos = APEnvironment.ObjectMgr.GetMetaObjectStub(handle, guidObject);
+                if (typeof(PELTELOR.ElreVia.ApplicationObject.IApplicationObject).IsAssignableFrom(mos.ObjectType))
                 {
-                    appNames.Add(objs.Name);
+                    appNames.Add(mos.Name);
                 }
             }
             return appNames;
@@ -807,8 +807,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
             while (!asyncResult.AsyncWaitHandle.WaitOne(10, false))
             {
                 System.Windows.Forms.Application.DoEvents();
-                DateTime now2 = DateTime.Now;
-                if (now2 < now || now2 - now > timeSpan)
+                DateTime current = DateTime.Now;
+                if (current < now || current - now > timeSpan)
                 {
                     break;
                 }
