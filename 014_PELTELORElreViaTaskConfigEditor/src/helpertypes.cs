@@ -658,15 +658,15 @@ namespace PELTELOR.ElreVia.TaskConfigEditor
 
     private Guid GetOwningApplication(Core.Objects.IMetaObjectStub mosTask)
     {
-      var greils = APEnvironment.ObjectMgrUtilities;
-      var mosGreil = greils.FindOwningObject(mosTask.ProjectHandle, mosTask.ParentObjectGuid, typeof(ApplicationObject.IApplicationObject));
+      var objectMgrUtilities = APEnvironment.ObjectMgrUtilities;
+      var mosApplication = objectMgrUtilities.FindOwningObject(mosTask.ProjectHandle, mosTask.ParentObjectGuid, typeof(ApplicationObject.IApplicationObject));
 
-      if (mosGreil == null)
+      if (mosApplication == null)
       {
         return Guid.Empty;
       }
 
-      return mosGreil.ObjectGuid;
+      return mosApplication.ObjectGuid;
     }
   }
 }
