@@ -1093,18 +1093,18 @@ namespace PELTELOR.ElreVia.TaskConfigEditor
                 strList.Add(sLine);
 
                 // A minimum cycle time of 0 is left out.
-                uint temp = tti.CycleTimeMin;
-                if (temp != 0)
+                uint uiCycleTime = tti.CycleTimeMin;
+                if (uiCycleTime != 0)
                 {
-                    sLine = string.Format(APEnvironment.Engine.ResourceManager.GetString(typeof(Resources), "MinCycleTime"), temp);
+                    sLine = string.Format(APEnvironment.Engine.ResourceManager.GetString(typeof(Resources), "MinCycleTime"), uiCycleTime);
                     strList.Add(sLine);
                 }
 
-                temp = tti.CycleTimeMax;
+                uiCycleTime = tti.CycleTimeMax;
                 // A maximum cycle time equal to Int32.MaxValue (2147483647) is left out.
-                if (temp != (uint)Int32.MaxValue)
+                if (uiCycleTime != (uint)Int32.MaxValue)
                 {
-                    sLine = string.Format(APEnvironment.Engine.ResourceManager.GetString(typeof(Resources), "MaxCycleTime"), temp);
+                    sLine = string.Format(APEnvironment.Engine.ResourceManager.GetString(typeof(Resources), "MaxCycleTime"), uiCycleTime);
                     strList.Add(sLine);
                 }
             }
@@ -1146,17 +1146,17 @@ namespace PELTELOR.ElreVia.TaskConfigEditor
                 ITargetTaskInfo7 tti7 = tti as ITargetTaskInfo7;
                 if (tti7 != null)
                 {
-                    uint temp = tti7.WatchDogTimeMax;
-                    if (temp != (uint)Int32.MaxValue)
+                    uint uiWatchDogTimeMax = tti7.WatchDogTimeMax;
+                    if (uiWatchDogTimeMax != (uint)Int32.MaxValue)
                     {
-                        sLine = string.Format(APEnvironment.Engine.ResourceManager.GetString(typeof(Resources), "MaxWatchDogTime"), temp);
+                        sLine = string.Format(APEnvironment.Engine.ResourceManager.GetString(typeof(Resources), "MaxWatchDogTime"), uiWatchDogTimeMax);
                         strList.Add(sLine);
                     }
 
-                    int itemp = (int)Math.Min(tti7.MaxWatchDogSensitivity, Int32.MaxValue);
-                    if (itemp != Int32.MaxValue)
+                    int nWatchDogSensitivityMax = (int)Math.Min(tti7.MaxWatchDogSensitivity, Int32.MaxValue);
+                    if (nWatchDogSensitivityMax != Int32.MaxValue)
                     {
-                        sLine = string.Format(APEnvironment.Engine.ResourceManager.GetString(typeof(Resources), "MaxWatchDogSensitivity"), itemp);
+                        sLine = string.Format(APEnvironment.Engine.ResourceManager.GetString(typeof(Resources), "MaxWatchDogSensitivity"), nWatchDogSensitivityMax);
                         strList.Add(sLine);
                     }
                 }
