@@ -24,9 +24,9 @@ namespace PELTELOR.ElreVia.TaskConfigEditor.SystemEvents
 				Helper.I18N("ColumnLibrary") + ": " + sysEvent.Library,
 				Helper.I18N("FunctionName") + " " + sysEvent.FunctionToCallName
 			});
-			TextBox text = new TextBox { Multiline = true, ReadOnly = true, Dock = DockStyle.Fill, Text = Info, ScrollBars = ScrollBars.Vertical };
+			TextBox tbInfo = new TextBox { Multiline = true, ReadOnly = true, Dock = DockStyle.Fill, Text = Info, ScrollBars = ScrollBars.Vertical };
 			Button ok = new Button { Text = Helper.I18N("OK"), DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
-			Controls.Add(text);
+			Controls.Add(tbInfo);
 			Controls.Add(ok);
 			AcceptButton = ok;
 			CancelButton = ok;
