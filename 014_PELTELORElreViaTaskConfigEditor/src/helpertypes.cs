@@ -350,12 +350,12 @@ namespace PELTELOR.ElreVia.TaskConfigEditor
         if (onlineVarRef != null)
         {
           {
-            var ex = onlineVarRef as IOnlineVarRef2;
-            if (ex != null)
+            var onlineVarRef2 = onlineVarRef as IOnlineVarRef2;
+            if (onlineVarRef2 != null)
             {
               // Without the tag, changes are never passed on to the tree and GetTaskState never
               // finds this task.
-              ex.Tag = taskGuid;
+              onlineVarRef2.Tag = taskGuid;
             }
           }
 
@@ -423,10 +423,10 @@ namespace PELTELOR.ElreVia.TaskConfigEditor
       {
         foreach (var onlVarRef in this._onlVarRefsTaskStates)
         {
-          IOnlineVarRef2 _onlineVarRef = onlVarRef as IOnlineVarRef2;
-          if (_onlineVarRef != null && _onlineVarRef.State == VarRefState.Valid && _onlineVarRef.RawValue.Length > 0)
+          IOnlineVarRef2 onlineVarRef2 = onlVarRef as IOnlineVarRef2;
+          if (onlineVarRef2 != null && onlineVarRef2.State == VarRefState.Valid && onlineVarRef2.RawValue.Length > 0)
           {
-            var tag = _onlineVarRef.Tag;
+            var tag = onlineVarRef2.Tag;
             if (tag is Guid)
             {
               Guid g = (Guid)tag;
@@ -486,10 +486,10 @@ namespace PELTELOR.ElreVia.TaskConfigEditor
     /// </summary>
     private void OnOnlineVarRefChanged(IOnlineVarRef onlineVarRef)
     {
-      IOnlineVarRef2 _onlineVarRef = onlineVarRef as IOnlineVarRef2;
-      if (_onlineVarRef != null)
+      IOnlineVarRef2 onlineVarRef2 = onlineVarRef as IOnlineVarRef2;
+      if (onlineVarRef2 != null)
       {
-        var tag = _onlineVarRef.Tag;
+        var tag = onlineVarRef2.Tag;
         if (tag is Guid)
         {
           Guid g = (Guid)tag;
