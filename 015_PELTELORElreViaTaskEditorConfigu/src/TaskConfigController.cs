@@ -328,10 +328,10 @@ namespace PELTELOR.ElreVia.TaskEditor.Configuration
 			{
 				// Descriptions are keyed by the trimmed priority text, for example "priority-5";
 				// leading zeros make a different key. Returns null when the target gives none.
-				string resource = "priority-" + stPriority;
-				if (_targetTaskInfo.PriorityInfo.ContainsKey(resource))
+				string stKey = "priority-" + stPriority;
+				if (_targetTaskInfo.PriorityInfo.ContainsKey(stKey))
 				{
-					return _targetTaskInfo.PriorityInfo[resource];
+					return _targetTaskInfo.PriorityInfo[stKey];
 				}
 			}
 			return null;
@@ -534,24 +534,24 @@ namespace PELTELOR.ElreVia.TaskEditor.Configuration
 				return false;
 			}
 
-			IMetaObject objTemp = APEnvironment.ObjectMgr.GetObjectToRead(nProjectHandle, objGuid);
-			if (objTemp == null || !(objTemp.Object is IPOUObject))
+			IMetaObject metaObject = APEnvironment.ObjectMgr.GetObjectToRead(nProjectHandle, objGuid);
+			if (metaObject == null || !(metaObject.Object is IPOUObject))
 			{
 				return false;
 			}
 
-			IPOUObject pou = objTemp.Object as IPOUObject;
+			IPOUObject pou = metaObject.Object as IPOUObject;
 			if (pou == null)
 			{
 				return false;
 			}
 
 			//check if it is a program pou
-			string stdeclare = pou.Interface.GetDeclarationSnippet();
+			string stDeclaration = pou.Interface.GetDeclarationSnippet();
 
-			if (stdeclare != null)
+			if (stDeclaration != null)
 			{
-				IScanner scanner = APEnvironment.LanguageModelMgr.CreateScanner(stdeclare, false, false, false, false);
+				IScanner scanner = APEnvironment.LanguageModelMgr.CreateScanner(stDeclaration, false, false, false, false);
 				Debug.Assert(scanner != null);
 				IToken token;
 				Operator op = Operator.NoOperator;
