@@ -778,9 +778,9 @@ namespace PELTELOR.ElreVia.ObjectCommands {
         #endregion
         #region Private Methods
 
-        private static void WriteUTF8(string text, Stream stream) {
+        private static void WriteUTF8(string stText, Stream stream) {
             // Written as UTF-8 without a BOM, because GetBytes emits no preamble.
-            byte[] rgBytes = System.Text.Encoding.UTF8.GetBytes(text);
+            byte[] rgBytes = System.Text.Encoding.UTF8.GetBytes(stText);
             stream.Write(rgBytes, 0, rgBytes.Length);
         }
 
