@@ -161,7 +161,7 @@ namespace PELTELOR.ElreVia.ObjectCommands
             // The project's last-change time is captured before any file is read. The summary
             // compares against it, so the success message appears only if the import changed
             // something.
-            DateTime backup = APEnvironment.ObjectMgr.GetLastChange(APEnvironment.Engine.Projects.PrimaryProject.Handle);
+            DateTime dtLastChange = APEnvironment.ObjectMgr.GetLastChange(APEnvironment.Engine.Projects.PrimaryProject.Handle);
             foreach (string stFile in dialog.FileNames)
             {
                 try
@@ -244,8 +244,8 @@ namespace PELTELOR.ElreVia.ObjectCommands
                                     // The compact archive reader is tried first. Any exception
                                     // makes the catch below repeat the paste from the same
                                     // temporary file with the full XML archive reader.
-                                    using (AuthFileStream stream2 = AuthFile.OpenRead(stTempFile))
-                                        view.PasteFromStream(parent, stream2, GUID_COMPACTXMLARCHIVEREADER,
+                                    using (AuthFileStream streamTemp = AuthFile.OpenRead(stTempFile))
+                                        view.PasteFromStream(parent, streamTemp, GUID_COMPACTXMLARCHIVEREADER,
                                             new StructuredViewPasteNodeEventHandler(reporter.HandleProgress),
                                             new StructuredViewPasteConflictEventHandler(reporter.HandleConflict),
                                             new StructuredViewPasteSkipEventHandler(reporter.HandleSkip));
@@ -253,8 +253,8 @@ namespace PELTELOR.ElreVia.ObjectCommands
                                 catch //exception can be thrown if no stream from compact xml
                                 {
                                     //paste file into structured view (force using reader)
-                                    using (AuthFileStream stream2 = AuthFile.OpenRead(stTempFile))
-                                        view.PasteFromStream(parent, stream2, GUID_XMLARCHIVEREADER,
+                                    using (AuthFileStream streamTemp = AuthFile.OpenRead(stTempFile))
+                                        view.PasteFromStream(parent, streamTemp, GUID_XMLARCHIVEREADER,
                                             new StructuredViewPasteNodeEventHandler(reporter.HandleProgress),
                                             new StructuredViewPasteConflictEventHandler(reporter.HandleConflict),
                                             new StructuredViewPasteSkipEventHandler(reporter.HandleSkip));
@@ -294,7 +294,7 @@ namespace PELTELOR.ElreVia.ObjectCommands
             }
             else
             {
-                if (APEnvironment.ObjectMgr.GetLastChange(APEnvironment.Engine.Projects.PrimaryProject.Handle) != backup)
+                if (APEnvironment.ObjectMgr.GetLastChange(APEnvironment.Engine.Projects.PrimaryProject.Handle) != dtLastChange)
                 {
                     APEnvironment.MessageService.Information(APEnvironment.Engine.ResourceManager.GetString(typeof(Strings), "NoErrorsDuringImport"), nameof(Strings.NoErrorsDuringImport));
                 }
