@@ -262,14 +262,12 @@ namespace PELTELOR.ElreVia.TransitionObject
             System.Diagnostics.Debug.Assert(APEnvironment.ObjectMgr.GetObjectToRead(_metaObject.ProjectHandle, _metaObject.ParentObjectGuid) != null);
             // The method "__get<Name>" declares a BOOL local with the transition's own name; the
             // body assigns to that local.
-            string declarationInterface = string.Format(@"
+            return string.Format(@"
 			METHOD {0} : BOOL
 			VAR
 				{1} : BOOL;
 			END_VAR
 			", GetLanguageModelName(), _metaObject.Name);
-
-			return declarationInterface;
 		}
 
 		private string GetLanguageModelImplementationLegacy(out string stExpression)
@@ -318,13 +316,13 @@ namespace PELTELOR.ElreVia.TransitionObject
 			return stSnippet + "{implicit on}\r\n" + GetLanguageModelName() + " := " + _metaObject.Name + ";\r\n{implicit off}\r\n"; ;
 		}
 
-        private static void GetLanguageModelImplementation3_5_2_0(ref string stExpression, string stHelp, ref string stHelp2)
+        private static void GetLanguageModelImplementation3_5_2_0(ref string stExpression, string stSnippet, ref string stHelp)
         {
             if (APEnvironment.CompilerVersionMgr.CompilerVersionGreaterEq(3, 5, 2, 0) ||
                 APEnvironment.CompilerVersionMgr.CompilerVersionGreaterEq(3, 4, 4, 70) && !APEnvironment.CompilerVersionMgr.CompilerVersionGreaterEq(3, 5, 0, 0))
             {
                 // mindestens ELREVIA Version 3.5.2.0, d.h. Pragmata am Ende einer Expression werden unterstützt
-                IScanner scanner = APEnvironment.LanguageModelMgr.CreateScanner(stHelp, false, false, true, false);
+                IScanner scanner = APEnvironment.LanguageModelMgr.CreateScanner(stSnippet, false, false, true, false);
                 System.Text.StringBuilder stPragmataBuilder = new System.Text.StringBuilder();
                 IToken token;
                 while (scanner.GetNext(out token) == TokenType.Pragma)
@@ -333,7 +331,7 @@ namespace PELTELOR.ElreVia.TransitionObject
                     stPragmataBuilder.Append("{" + scanner.GetPragma(token) + "}");
                 }
 
-                stHelp2 = stPragmataBuilder.ToString() + stHelp2;
+                stHelp = stPragmataBuilder.ToString() + stHelp;
 
                 // Trailing text after the last semicolon is cut off, so an expression such as "a
                 // AND b;" reaches the error analysis as "a AND b". If there is no semicolon the
@@ -764,12 +762,12 @@ __AnalyzeExpressionTable(InputExp := {0}, DoAnalyze := SFCError, OutTable => SFC
                         if (((XmlElement)node)["PositionIds"] != null)
                         {
                             List<long> listIds = new List<long>();
-                            foreach (XmlNode node2 in ((XmlElement)node)["PositionIds"].ChildNodes)
+                            foreach (XmlNode idNode in ((XmlElement)node)["PositionIds"].ChildNodes)
                             {
                                 long lId;
-                                if (node2 is XmlElement
-                                    && node2.Name == "PositionId"
-                                    && long.TryParse(((XmlElement)node2).InnerText, out lId))
+                                if (idNode is XmlElement
+                                    && idNode.Name == "PositionId"
+                                    && long.TryParse(((XmlElement)idNode).InnerText, out lId))
                                 {
                                     listIds.Add(lId);
                                 }
@@ -783,12 +781,12 @@ __AnalyzeExpressionTable(InputExp := {0}, DoAnalyze := SFCError, OutTable => SFC
                         if (((XmlElement)node)["PositionOffsets"] != null)
                         {
                             List<int> listOffsets = new List<int>();
-                            foreach (XmlNode node2 in ((XmlElement)node)["PositionOffsets"].ChildNodes)
+                            foreach (XmlNode offsetNode in ((XmlElement)node)["PositionOffsets"].ChildNodes)
                             {
                                 int iOffset;
-                                if (node2 is XmlElement
-                                    && node2.Name == "PositionOffset"
-                                    && int.TryParse(((XmlElement)node2).InnerText, out iOffset))
+                                if (offsetNode is XmlElement
+                                    && offsetNode.Name == "PositionOffset"
+                                    && int.TryParse(((XmlElement)offsetNode).InnerText, out iOffset))
                                 {
                                     listOffsets.Add(iOffset);
                                 }
@@ -884,30 +882,30 @@ __AnalyzeExpressionTable(InputExp := {0}, DoAnalyze := SFCError, OutTable => SFC
                         // Null members are omitted, so the reader above turns them back into null.
                         if (block.Text != null)
                         {
-                            XmlElement element2 = functionReturnData.CreateElement("Text");
-                            element.AppendChild(element2);
-                            element2.InnerText = block.Text;
+                            XmlElement textElement = functionReturnData.CreateElement("Text");
+                            element.AppendChild(textElement);
+                            textElement.InnerText = block.Text;
                         }
                         if (block.PositionIds != null)
                         {
-                            XmlElement element2 = functionReturnData.CreateElement("PositionIds");
-                            element.AppendChild(element2);
-                            foreach (long ids in block.PositionIds)
+                            XmlElement positionIdsElement = functionReturnData.CreateElement("PositionIds");
+                            element.AppendChild(positionIdsElement);
+                            foreach (long lId in block.PositionIds)
                             {
-                                XmlElement element3 = functionReturnData.CreateElement("PositionId");
-                                element2.AppendChild(element3);
-                                element3.InnerText = ids.ToString();
+                                XmlElement positionIdElement = functionReturnData.CreateElement("PositionId");
+                                positionIdsElement.AppendChild(positionIdElement);
+                                positionIdElement.InnerText = lId.ToString();
                             }
                         }
                         if (block.PositionOffsets != null)
                         {
-                            XmlElement element2 = functionReturnData.CreateElement("PositionOffsets");
-                            element.AppendChild(element2);
+                            XmlElement positionOffsetsElement = functionReturnData.CreateElement("PositionOffsets");
+                            element.AppendChild(positionOffsetsElement);
                             foreach (int nOffset in block.PositionOffsets)
                             {
-                                XmlElement element3 = functionReturnData.CreateElement("PositionOffset");
-                                element2.AppendChild(element3);
-                                element3.InnerText = nOffset.ToString();
+                                XmlElement positionOffsetElement = functionReturnData.CreateElement("PositionOffset");
+                                positionOffsetsElement.AppendChild(positionOffsetElement);
+                                positionOffsetElement.InnerText = nOffset.ToString();
                             }
                         }
                     }
