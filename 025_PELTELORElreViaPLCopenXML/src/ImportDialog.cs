@@ -302,8 +302,8 @@ public class ImportDialog : Form
 
             ToolStripItem? item = sender as ToolStripItem;
             // A sender that is not a ToolStripItem also yields null and so affects all types.
-            string? m = (item == null) ? null : item.Tag as string;
-            _model.SetCheck(m, true);
+            string? objectType = (item == null) ? null : item.Tag as string;
+            _model.SetCheck(objectType, true);
             UpdateControlStates();
         }
         finally
@@ -321,8 +321,8 @@ public class ImportDialog : Form
             Cursor = Cursors.WaitCursor;
 
             ToolStripItem? item = sender as ToolStripItem;
-            string? m = (item == null) ? null : item.Tag as string;
-            _model.SetCheck(m, false);
+            string? objectType = (item == null) ? null : item.Tag as string;
+            _model.SetCheck(objectType, false);
             UpdateControlStates();
         }
         finally

@@ -114,14 +114,14 @@ public class ImportPLCopenXMLCommand : IStandardCommand
         var objects = new List<IObject>();
         foreach (PLCopenXMLImportObjectNode node in nodes)
         {
-            IObject obj = node.IsDataType
+            IObject importedObject = node.IsDataType
                 ? new DUT { Declaration = node.Declaration }
                 : new POU { Declaration = node.Declaration, ImplementationText = node.Implementation };
-            if ((parent != null && !parent.AcceptsChildObject(obj.GetType())) || !obj.AcceptsParentObject(parent))
+            if ((parent != null && !parent.AcceptsChildObject(importedObject.GetType())) || !importedObject.AcceptsParentObject(parent))
                 throw new InvalidOperationException(string.Format(Resources.ImportCommand_CannotPlace, node.ImportName));
-            if (!obj.CheckName(node.ImportName) || !names.Add(node.ImportName))
+            if (!importedObject.CheckName(node.ImportName) || !names.Add(node.ImportName))
                 throw new InvalidOperationException(string.Format(Resources.ImportCommand_NameTaken, node.ImportName));
-            objects.Add(obj);
+            objects.Add(importedObject);
         }
         var added = new List<Guid>();
         for (int i = 0; i < nodes.Count; i++)
