@@ -60,14 +60,14 @@ namespace PELTELOR.ElreVia.IECTextEditor
 			if (sign == null)
 				return;
 
-			var list = new List<IIdentifierInfo>();
+			var memberInfos = new List<IIdentifierInfo>();
 			foreach (IVariable var in sign.All)
 			{
 				IIdentifierInfo member = pcc.GetIdentifierInfo(gdObject, stAccessPath + "." + var.OrgName)?.FirstOrDefault();
 				if (member != null && member.Variable != null)
-					list.Add(member);
+					memberInfos.Add(member);
 			}
-			infos = list.ToArray();
+			infos = memberInfos.ToArray();
 		}
 
 		protected bool IsDefaultFB_InitParameter(IVariable var)

@@ -56,22 +56,22 @@ namespace PELTELOR.ElreVia.IECTextEditor
 		/// </summary>
 		private void AddSignature(ISignature sign, IPreCompileContext pcc, QuickTipData quickTipData)
 		{
-			LStringBuilder stbTemp = new LStringBuilder();
+			LStringBuilder stbHeaderLine = new LStringBuilder();
 
 			// POU types outside this switch get no keyword, and the line starts directly with the
 			// name.
 			switch (sign.POUType)
 			{
-				case Operator.optypeDUT:      /*type */    stbTemp.Append("TYPE "); break;
-				case Operator.optypeFB:      /*FUNCTION_BLOCK */    stbTemp.Append("FUNCTION_BLOCK "); break;
-				case Operator.optypeProgram: /*program */    stbTemp.Append("PROGRAM "); break;
-				case Operator.optypeFunction: /*function */    stbTemp.Append("FUNCTION "); break;
-				case Operator.optypeGVL: /*GVL */    stbTemp.Append("VAR_GLOBAL "); break;
-				case Operator.optypeAccessVariables: /*access variables */    stbTemp.Append("VAR_ACCESS "); break;
-				case Operator.optypeConfigurationVariables: /*configuration variables */    stbTemp.Append("VAR_CONFIG "); break;
-				case Operator.optypeMethod: /*method */    stbTemp.Append("METHOD "); break;
-				case Operator.optypeAction: /*action */    stbTemp.Append("ACTION "); break;
-				case Operator.optypeProperty: /*property */    stbTemp.Append("PROPERTY "); break;
+				case Operator.optypeDUT:      /*type */    stbHeaderLine.Append("TYPE "); break;
+				case Operator.optypeFB:      /*FUNCTION_BLOCK */    stbHeaderLine.Append("FUNCTION_BLOCK "); break;
+				case Operator.optypeProgram: /*program */    stbHeaderLine.Append("PROGRAM "); break;
+				case Operator.optypeFunction: /*function */    stbHeaderLine.Append("FUNCTION "); break;
+				case Operator.optypeGVL: /*GVL */    stbHeaderLine.Append("VAR_GLOBAL "); break;
+				case Operator.optypeAccessVariables: /*access variables */    stbHeaderLine.Append("VAR_ACCESS "); break;
+				case Operator.optypeConfigurationVariables: /*configuration variables */    stbHeaderLine.Append("VAR_CONFIG "); break;
+				case Operator.optypeMethod: /*method */    stbHeaderLine.Append("METHOD "); break;
+				case Operator.optypeAction: /*action */    stbHeaderLine.Append("ACTION "); break;
+				case Operator.optypeProperty: /*property */    stbHeaderLine.Append("PROPERTY "); break;
 			}
 			// A parent is resolved only for a non-empty parent GUID. An unresolved parent is
 			// silently left out of the prefix.
@@ -80,10 +80,10 @@ namespace PELTELOR.ElreVia.IECTextEditor
 				ISignature theParent = ((ICompileContextCommon)pcc).GetSignature(sign.ParentObjectGuid);
 				if (theParent != null)
 				{
-					stbTemp.Append(theParent.OrgName + ".");
+					stbHeaderLine.Append(theParent.OrgName + ".");
 				}
 			}
-			stbTemp.Append(sign.OrgName);
+			stbHeaderLine.Append(sign.OrgName);
 			IType theTypeFoundInSignature = null;
 			// The variable named like the signature itself (case-insensitive) carries the return
 			// type. The first match wins.
@@ -97,13 +97,13 @@ namespace PELTELOR.ElreVia.IECTextEditor
 			}
 			if (theTypeFoundInSignature != null)
 			{
-				stbTemp.Append(": ");
-				stbTemp.Append(theTypeFoundInSignature.ToString());
+				stbHeaderLine.Append(": ");
+				stbHeaderLine.Append(theTypeFoundInSignature.ToString());
 			}
 
 			//add the format line with the signature first
-			QuickTipHeaderLine qhl = new QuickTipHeaderLine(stbTemp.ToString(), FontStyle.Regular);
-			quickTipData.AddHeaderLine(qhl);
+			QuickTipHeaderLine headerLine = new QuickTipHeaderLine(stbHeaderLine.ToString(), FontStyle.Regular);
+			quickTipData.AddHeaderLine(headerLine);
 		}
 
 		/// <summary>
@@ -141,8 +141,8 @@ namespace PELTELOR.ElreVia.IECTextEditor
 					stCommentValue = NormalizeAndTrimMultiWhiteSpaces(stCommentValue);
 
 					//adding a second line with comment if there is some, this time with italic
-					QuickTipHeaderLine qhlexpression = new QuickTipHeaderLine(stCommentValue, FontStyle.Italic);
-					quickTipData.AddHeaderLine(qhlexpression);
+					QuickTipHeaderLine commentLine = new QuickTipHeaderLine(stCommentValue, FontStyle.Italic);
+					quickTipData.AddHeaderLine(commentLine);
 				}
 			}
 		}
@@ -198,10 +198,10 @@ namespace PELTELOR.ElreVia.IECTextEditor
 			if (string.IsNullOrEmpty(stScope))
 				return;
 
-			QuickTipParameterLine ptlTemp = new QuickTipParameterLine();
+			QuickTipParameterLine parameterLine = new QuickTipParameterLine();
 			// The line is added before its cells are filled. Cells added afterwards still land in
 			// the same row.
-			quickTipData.AddParameterLine(ptlTemp);
+			quickTipData.AddParameterLine(parameterLine);
 			string stComment = string.Empty;
 			if (var.Comment != null)
 			{
@@ -210,8 +210,8 @@ namespace PELTELOR.ElreVia.IECTextEditor
 
 				stComment = NormalizeAndTrimMultiWhiteSpaces(stComment);
 			}
-			ptlTemp.AddParameterCell(new QuickTipParameterCell(stScope, FontStyle.Regular));
-			ptlTemp.AddParameterCell(new QuickTipParameterCell(var.OrgName, FontStyle.Bold));
+			parameterLine.AddParameterCell(new QuickTipParameterCell(stScope, FontStyle.Regular));
+			parameterLine.AddParameterCell(new QuickTipParameterCell(var.OrgName, FontStyle.Bold));
 
 			bool isVarLengthArr = var.HasAttribute(CompileAttributes.ATTRIBUTE_VARIABLE_LENGTH_ARRAY);
 
@@ -225,8 +225,8 @@ namespace PELTELOR.ElreVia.IECTextEditor
 					stType = stValVarLengthArr;
 			}
 
-			ptlTemp.AddParameterCell(new QuickTipParameterCell(stType, FontStyle.Regular));
-			ptlTemp.AddParameterCell(new QuickTipParameterCell(stComment, FontStyle.Italic));
+			parameterLine.AddParameterCell(new QuickTipParameterCell(stType, FontStyle.Regular));
+			parameterLine.AddParameterCell(new QuickTipParameterCell(stComment, FontStyle.Italic));
 		}
 
 		/// <summary>
@@ -299,12 +299,12 @@ namespace PELTELOR.ElreVia.IECTextEditor
 					}
 					if (!string.IsNullOrWhiteSpace(stComment))
 					{
-						QuickTipParameterLine ptlTemp = new QuickTipParameterLine();
-						result.AddParameterLine(ptlTemp);
-						ptlTemp.AddParameterCell(new QuickTipParameterCell("[return]", FontStyle.Regular));
-						ptlTemp.AddParameterCell(new QuickTipParameterCell(string.Empty, FontStyle.Bold));
-						ptlTemp.AddParameterCell(new QuickTipParameterCell(var.Type != null ? var.Type.ToString() : string.Empty, FontStyle.Regular));
-						ptlTemp.AddParameterCell(new QuickTipParameterCell(stComment, FontStyle.Italic));
+						QuickTipParameterLine parameterLine = new QuickTipParameterLine();
+						result.AddParameterLine(parameterLine);
+						parameterLine.AddParameterCell(new QuickTipParameterCell("[return]", FontStyle.Regular));
+						parameterLine.AddParameterCell(new QuickTipParameterCell(string.Empty, FontStyle.Bold));
+						parameterLine.AddParameterCell(new QuickTipParameterCell(var.Type != null ? var.Type.ToString() : string.Empty, FontStyle.Regular));
+						parameterLine.AddParameterCell(new QuickTipParameterCell(stComment, FontStyle.Italic));
 					}
 				}
 			}
