@@ -240,13 +240,13 @@ namespace PELTELOR.ElreVia.IECTextEditor
 					result = value.ToString();
 					// before masking the name, ensure that this enum value has an associated name (in the text language); 
 					// otherwise, it must be converted to a meaningful representation and masking is omitted
-					IConverterToIEC4 converter2 = converter as IConverterToIEC4;
+					IConverterToIEC4 converter4 = converter as IConverterToIEC4;
 					// A value that parses as a number has no enum name of its own. In that case,
 					// the converter's literal text is used. If that text exceeds the limit plus 3,
 					// the raw value is shown instead and marked as shortened.
-					if (converter2 != null && baseType != null && baseType.BaseType != null && Decimal.TryParse(result, out _))
+					if (converter4 != null && baseType != null && baseType.BaseType != null && Decimal.TryParse(result, out _))
 					{
-						result = converter2.GetLiteralTextForEnum(value, baseType.BaseType.Class);
+						result = converter4.GetLiteralTextForEnum(value, baseType.BaseType.Class);
 						if (result.Length > OptionsHelper.MonitoringStringLength + 3)
 						{
 							result = value.ToString();
@@ -297,8 +297,8 @@ namespace PELTELOR.ElreVia.IECTextEditor
 
 					// This comparison exists only to set the shortened flag. The displayed text is
 					// still the precision-limited one.
-					string strSaved = converter.GetLiteralText(value, tc);
-					bShortened = result != strSaved;
+					string strFullLiteral = converter.GetLiteralText(value, tc);
+					bShortened = result != strFullLiteral;
 				}
 				break;
 
@@ -334,12 +334,12 @@ namespace PELTELOR.ElreVia.IECTextEditor
 						{
 							// An enum is shown by name when the converter supports it and a value
 							// can be read. Otherwise, it falls through to the generic literal.
-							if (_converter is IConverterToIEC4 converter2)
+							if (_converter is IConverterToIEC4 converter4)
 							{
 								var value = SafeGetValue();
 								if (value != null)
 								{
-									return converter2.GetLiteralTextForEnum(value, _varRef.WatchExpression.Type.BaseType.Class);
+									return converter4.GetLiteralTextForEnum(value, _varRef.WatchExpression.Type.BaseType.Class);
 								}
 							}
 						}
@@ -610,8 +610,8 @@ namespace PELTELOR.ElreVia.IECTextEditor
 				// border, so that TRUE and FALSE can be told apart at a glance.
 				if (value is bool)
 				{
-					bool b = (bool)value;
-					if (b)
+					bool bValue = (bool)value;
+					if (bValue)
 					{
 						return s_brushMonitoringBackgroundBoolTrue;
 					}
@@ -722,9 +722,9 @@ namespace PELTELOR.ElreVia.IECTextEditor
 				{
 					// A user-defined type whose signature is flagged as an interface is sized like
 					// a pointer. The value -1 means no signature id, which skips the lookup.
-					int SignatureId = (_varRef.WatchExpression.Type as IUserdefType)?.SignatureId ?? -1;
+					int nSignatureId = (_varRef.WatchExpression.Type as IUserdefType)?.SignatureId ?? -1;
 					ICompileContext context = APEnvironment.LanguageModelMgr.GetCompileContext(_varRef.ApplicationGuid);
-					ISignature signature = context != null && SignatureId != -1 ? context.GetSignatureById(SignatureId) : null;
+					ISignature signature = context != null && nSignatureId != -1 ? context.GetSignatureById(nSignatureId) : null;
 					if ((signature != null) && signature.GetFlag(SignatureFlag.Interface))
 					{
 						tc = TypeClass.Pointer;
@@ -969,20 +969,20 @@ namespace PELTELOR.ElreVia.IECTextEditor
 				_size.Width *= nCharCountWorstCasePossible + 1;
 			}
 
-			Size size_ = _size;
+			Size boxSize = _size;
 			if ((_onlineVarRef != null) && (_onlineVarRef.PreparedValue != null))
 			{
 				// leave room for the [<] [?] [>]
-				size_ = new Size((2 * _size.Width) + (3 * s_avgCharSize.Width), _size.Height);
+				boxSize = new Size((2 * _size.Width) + (3 * s_avgCharSize.Width), _size.Height);
 			}
 			if (_onlineVarRef.Forced || _varRef.GetFlag(VarRefFlag.VariableOverride))
 			{
 				// The forced or override marker is a square as tall as the box and sits to the
 				// left of the value. The width grows by the height so that the value area keeps
 				// its size.
-				size_.Width += size_.Height;
+				boxSize.Width += boxSize.Height;
 			}
-			return size_;
+			return boxSize;
 		}
 		#endregion
 		#region method OnOptionChanged
@@ -1048,10 +1048,10 @@ namespace PELTELOR.ElreVia.IECTextEditor
 				if ((mode == null) && (variable.OriginalType != null) && variable.OriginalType.Class == TypeClass.Userdef)
 				{
 					IUserdefType ut = variable.OriginalType as IUserdefType;
-					ISignature signatur = gscope[ut.SignatureId];
-					if ((signatur != null) && signatur.GetFlag(SignatureFlag.FunctionBlock))
+					ISignature signature = gscope[ut.SignatureId];
+					if ((signature != null) && signature.GetFlag(SignatureFlag.FunctionBlock))
 					{
-						mode = signatur.GetAttributeValue("displaymode");
+						mode = signature.GetAttributeValue("displaymode");
 					}
 				}
 				if (mode == null)
