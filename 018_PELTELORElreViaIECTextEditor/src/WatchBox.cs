@@ -96,7 +96,7 @@ namespace PELTELOR.ElreVia.IECTextEditor
 		{
 			// The monitoring font is three quarters of the editor font size. For example, a 12 pt
 			// editor font gives a 9 pt monitoring font.
-			s_font = new Font(FontFamily.GenericSansSerif, ((float)0.75 * OptionsHelper.FontSize));
+			s_font = new Font(FontFamily.GenericSansSerif, (0.75f * OptionsHelper.FontSize));
 			s_brushMonitoringForeground = new SolidBrush(themeHelper.MonitoringForegroundColor);
 			s_brushMonitoringBackground = new SolidBrush(themeHelper.MonitoringBackgroundColor);
 			s_brushMonitoringBorder = new SolidBrush(ControlPaint.Dark(themeHelper.MonitoringBackgroundColor));
@@ -389,7 +389,7 @@ namespace PELTELOR.ElreVia.IECTextEditor
 			Paint_PreProcessMonitoringValue(ref stMonitoringValue, ref stPreparedValue, ref bMonitoringValueShortened, ref bPreparedValueShortened);
 
 			// Do all the painting.
-			Font zoomedFont = new Font(s_font.FontFamily, ((float)0.75 * OptionsHelper.FontSize) * ZoomFactor);
+			Font zoomedFont = new Font(s_font.FontFamily, (0.75f * OptionsHelper.FontSize) * ZoomFactor);
 			Size textBoxSize = GetSize(gfx);
 			textBoxSize = textBoxSize.Multiply(ZoomFactor);
 			// This centres the box vertically within the line height.
