@@ -274,26 +274,26 @@ namespace ELREVIA.AssemblyAnalyzer
 				processedAssemblies.Remove(ai.FullName);
 
 				// Enqueue all referenced assemblies which were not loaded, yet
-				foreach (var rai in ai.AssemblyReferences)
+				foreach (var refAsmFullName in ai.AssemblyReferences)
 				{
-					if (!result.ContainsKey(rai) && !processedAssemblies.Contains(rai))
+					if (!result.ContainsKey(refAsmFullName) && !processedAssemblies.Contains(refAsmFullName))
 					{
-						AssemblyName rai_asm_name = new AssemblyName(rai);
+						AssemblyName refAsmName = new AssemblyName(refAsmFullName);
 						// Framework references are only remembered, never probed or analyzed.
 						// UpdateBaseTypesRecursive later uses this set to suppress load errors for
 						// types from these assemblies.
-						if (Helper.IsFrameworkKeyToken(rai_asm_name))
+						if (Helper.IsFrameworkKeyToken(refAsmName))
 						{
-							knownFrameworkAssms.Add(rai_asm_name.FullName);
+							knownFrameworkAssms.Add(refAsmName.FullName);
 							continue;
 						}
 
 						string foundReferencedAsmPath = null;
-						bool bHasKeyToken = rai_asm_name.GetPublicKeyToken().Length != 0;
+						bool bHasKeyToken = refAsmName.GetPublicKeyToken().Length != 0;
 						// The first existing file is kept as a fallback even if its version does
 						// not match. A strong-named reference only stops early on an exact version
 						// match, so the last existing candidate wins when none match.
-						foreach (var possAsmPath in Helper.CreateProbingPaths(baseDir, rai_asm_name, gacSearchPaths))
+						foreach (var possAsmPath in Helper.CreateProbingPaths(baseDir, refAsmName, gacSearchPaths))
 						{
 							if (AuthFile.Exists(possAsmPath))
 							{
@@ -304,7 +304,7 @@ namespace ELREVIA.AssemblyAnalyzer
 									// References to assemblies without public key token cannot be version-checked because the name is the same all the time
 									break;
 								}
-								if (bHasKeyToken && rai_asm_name.Version == foundAssmName.Version)
+								if (bHasKeyToken && refAsmName.Version == foundAssmName.Version)
 								{
 									// When referencing an assembly WITH public key token, the version must match.
 									// Broken installations (or multiple installed Automation Server SDKs) can lead to that situation
@@ -314,27 +314,27 @@ namespace ELREVIA.AssemblyAnalyzer
 						}
 						if (foundReferencedAsmPath != null)
 						{
-							processedAssemblies.Add(rai);
+							processedAssemblies.Add(refAsmFullName);
 							unprocessedAssemblies.Enqueue(foundReferencedAsmPath);
 						}
 						else
 						{
-							var tokenFromFullAsmName = rai_asm_name.GetPublicKeyToken();
+							var tokenFromFullAsmName = refAsmName.GetPublicKeyToken();
 							// Only strong-named, non-framework references are retried through the
 							// runtime loader. Weak-named ones go straight to the failure list.
-							if (tokenFromFullAsmName != null && tokenFromFullAsmName.Length != 0 && !Helper.IsFrameworkKeyToken(rai_asm_name))
+							if (tokenFromFullAsmName != null && tokenFromFullAsmName.Length != 0 && !Helper.IsFrameworkKeyToken(refAsmName))
 							{
-								var strErrorMsg = "Did not find any matching assembly in the search path while searching for " + rai_asm_name.FullName + ".";
+								var strErrorMsg = "Did not find any matching assembly in the search path while searching for " + refAsmName.FullName + ".";
 								try
 								{
 									// Assembly.Load really loads the dependency into this process
 									// just to learn its location. A load failure is only logged as
 									// a reference-check problem.
-									foundReferencedAsmPath = Assembly.Load(rai_asm_name.FullName).Location;	 //use CLI to locate the assembly in the GAC with the csc.exe assembly search algorithm
+									foundReferencedAsmPath = Assembly.Load(refAsmName.FullName).Location;	 //use CLI to locate the assembly in the GAC with the csc.exe assembly search algorithm
 									strErrorMsg += " However, the Assembly was found in the Global Assembly Cache.";
-									failedButFoundInGac.Add(rai_asm_name.FullName);
+									failedButFoundInGac.Add(refAsmName.FullName);
 									logEntries.AddWarning(strErrorMsg);
-									processedAssemblies.Add(rai);
+									processedAssemblies.Add(refAsmFullName);
 									unprocessedAssemblies.Enqueue(foundReferencedAsmPath);
 								}
 								catch
@@ -344,13 +344,13 @@ namespace ELREVIA.AssemblyAnalyzer
 								// Even a reference later found in the GAC is recorded as failed.
 								// failedButFoundInGac marks it so the report can flag
 								// FoundInGac=True.
-								failedDependencies[rai_asm_name.FullName] = strErrorMsg;
+								failedDependencies[refAsmName.FullName] = strErrorMsg;
 							}
 							else
 							{
-								var errorMsg = "Error: No assembly found for: " + rai;
+								var errorMsg = "Error: No assembly found for: " + refAsmFullName;
 								logEntries.AddReferenceCheckProblem(errorMsg);
-								failedDependencies[rai] = errorMsg;
+								failedDependencies[refAsmFullName] = errorMsg;
 							}
 						}
 					}
@@ -624,13 +624,11 @@ namespace ELREVIA.AssemblyAnalyzer
 			// which keeps sorted reports stable.
 			if (!SortResults)
 			{
-				foreach (var le in logEntries)
+				foreach (var logEntry in logEntries)
 				{
-					var lEntry = le;
-
 					xmlWriter.WriteStartElement("LogEntry");
-					xmlWriter.WriteAttributeString("type", lEntry.Type.ToString());
-					xmlWriter.WriteString(lEntry.Text);
+					xmlWriter.WriteAttributeString("type", logEntry.Type.ToString());
+					xmlWriter.WriteString(logEntry.Text);
 					xmlWriter.WriteEndElement();
 				}
 			}
@@ -990,9 +988,9 @@ namespace ELREVIA.AssemblyAnalyzer
 			}
 
 			var materialChunks = new List<string>();
-			foreach (var ibn in itfInfo.InterfaceRefNamesForChecksum)
+			foreach (var interfaceRefName in itfInfo.InterfaceRefNamesForChecksum)
 			{
-				materialChunks.Add("interface: " + Helper.ConvertTypeToOldStyle(ibn));
+				materialChunks.Add("interface: " + Helper.ConvertTypeToOldStyle(interfaceRefName));
 			}
 
 			foreach (var m in itfInfo.Members)
@@ -1004,9 +1002,9 @@ namespace ELREVIA.AssemblyAnalyzer
 			materialChunks.Sort();
 
 			StringBuilder checksumMaterial = new StringBuilder();
-			foreach (var sas in materialChunks)
+			foreach (var chunk in materialChunks)
 			{
-				checksumMaterial.AppendLine(sas);
+				checksumMaterial.AppendLine(chunk);
 			}
 			// String.GetHashCode is not stable across runtimes or process settings. This value is
 			// only comparable between runs that use the same runtime.
@@ -1299,16 +1297,16 @@ namespace ELREVIA.AssemblyAnalyzer
 			foreach (var ifaceHandle in typeDef.GetInterfaceImplementations())
 			{
 				var iface = metaReader.GetInterfaceImplementation(ifaceHandle);
-				var ihandle = iface.Interface;
-				switch (ihandle.Kind)
+				var interfaceTypeHandle = iface.Interface;
+				switch (interfaceTypeHandle.Kind)
 				{
 					case HandleKind.TypeReference:
-						var typeRef = metaReader.GetTypeReference((TypeReferenceHandle)ihandle);
+						var typeRef = metaReader.GetTypeReference((TypeReferenceHandle)interfaceTypeHandle);
 						var typeRefName = GetFullName(metaReader, typeRef, false, true);
 						interfaces.Add(typeRefName);
 						break;
 					case HandleKind.TypeDefinition:
-						var typeDefinition = metaReader.GetTypeDefinition((TypeDefinitionHandle)ihandle);
+						var typeDefinition = metaReader.GetTypeDefinition((TypeDefinitionHandle)interfaceTypeHandle);
 						var typeDefName = GetFullName(metaReader, typeDefinition);
 						interfaces.Add(typeDefName);
 						break;
@@ -1316,11 +1314,11 @@ namespace ELREVIA.AssemblyAnalyzer
 						// This flag is set only while one type specification is decoded and is
 						// reset right afterwards, so it does not leak into later signatures.
 						s_disassemblingTypeProvider.HasGenericTemplateParameters = genericTypeParameters.Any();
-						var typeSpec = metaReader.GetTypeSpecification((TypeSpecificationHandle)ihandle);
+						var typeSpec = metaReader.GetTypeSpecification((TypeSpecificationHandle)interfaceTypeHandle);
 						var gctx = new DisassemblingGenericContext(genericTypeParameters, ImmutableArray<string>.Empty);
-						var tinfo = typeSpec.DecodeSignature(s_disassemblingTypeProvider, gctx);
-						tinfo = TrimEndForAssemblyQualifiedName(tinfo, buildAssemblyQualifiedName);
-						interfaces.Add(Helper.ConvertMemberToOldStyle(tinfo));
+						var typeSpecName = typeSpec.DecodeSignature(s_disassemblingTypeProvider, gctx);
+						typeSpecName = TrimEndForAssemblyQualifiedName(typeSpecName, buildAssemblyQualifiedName);
+						interfaces.Add(Helper.ConvertMemberToOldStyle(typeSpecName));
 						s_disassemblingTypeProvider.HasGenericTemplateParameters = false;
 						break;
 				}
@@ -1339,12 +1337,12 @@ namespace ELREVIA.AssemblyAnalyzer
 
 			// For an assembly-qualified generic such as "X`1[[A, Asm]], Asm", the text after the
 			// last ']' is cut off, leaving "X`1[[A, Asm]]".
-			var firstIndex = type.LastIndexOf(']');
+			var lastBracketIndex = type.LastIndexOf(']');
 			if (type.Contains("]]") && !type.EndsWith("]]"))
 			{
-				if (firstIndex > 0 && firstIndex + 1 <= type.Length)
+				if (lastBracketIndex > 0 && lastBracketIndex + 1 <= type.Length)
 				{
-					type = type.Substring(0, firstIndex + 1);
+					type = type.Substring(0, lastBracketIndex + 1);
 				}
 			}
 
@@ -1555,21 +1553,21 @@ namespace ELREVIA.AssemblyAnalyzer
 				var accessors = propDef.GetAccessors();
 
 				bool isGetter = false;
-				MethodDefinitionHandle? mdh = null;
+				MethodDefinitionHandle? accessorHandle = null;
 				// The property type comes from the getter return type, or from the first setter
 				// parameter when there is no getter. Visibility is judged only by that accessor.
 				if (!accessors.Getter.IsNil)
 				{
-					mdh = accessors.Getter;
+					accessorHandle = accessors.Getter;
 					isGetter = true;
 				}
 				else if (!accessors.Setter.IsNil)
 				{
-					mdh = accessors.Setter;
+					accessorHandle = accessors.Setter;
 				}
-				if (mdh.HasValue)
+				if (accessorHandle.HasValue)
 				{
-					var methodDef = metaReader.GetMethodDefinition(mdh.Value);
+					var methodDef = metaReader.GetMethodDefinition(accessorHandle.Value);
 					if ((methodDef.Attributes & MethodAttributes.Public) == MethodAttributes.Public)
 					{
 						var actualGenericMethodParameters = ImmutableArray.ToImmutableArray(methodDef.GetGenericParameters().Select(h => metaReader.GetString(metaReader.GetGenericParameter(h).Name)));
