@@ -46,10 +46,10 @@ namespace PELTELOR.ElreVia.LibManEditor
         {
             // Only ILibManItem4 uses the resolution context; for other items the context is
             // ignored and loading falls back to the context-free TryLoad.
-            var lmi5 = lmi as ILibManItem4;
-            if (lmi5 != null)
+            var lmi4 = lmi as ILibManItem4;
+            if (lmi4 != null)
             {
-                return lmi5.TryLoad(ctx);
+                return lmi4.TryLoad(ctx);
             }
 
             return lmi.TryLoad();
@@ -67,10 +67,10 @@ namespace PELTELOR.ElreVia.LibManEditor
         {
             // Only ILibManItem5 uses the resolution context; other items return their dependencies
             // without placeholder resolution.
-            var lmi6 = lmi as ILibManItem5;
-            if (lmi6 != null)
+            var lmi5 = lmi as ILibManItem5;
+            if (lmi5 != null)
             {
-                return lmi6.GetDependencies(ctx);
+                return lmi5.GetDependencies(ctx);
             }
 
             return lmi.GetDependencies();
