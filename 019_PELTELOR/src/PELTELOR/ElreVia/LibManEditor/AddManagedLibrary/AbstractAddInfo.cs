@@ -76,7 +76,7 @@ namespace PELTELOR.ElreVia.LibManEditor.AddManagedLibrary
                 // Allow other parameters, e.g. parameters for other commands in a batch of the "Batch File.xml" file
                 return null;
             }
-            List<AbstractAddInfo> list = new List<AbstractAddInfo>();
+            List<AbstractAddInfo> addInfos = new List<AbstractAddInfo>();
             // Empty strings become null before any parsing, so every info object built below sees
             // null for an omitted namespace.
             List<string> batchArgumentsRemaining = Enumerable.ToList(Enumerable.Select(batchArguments, ReplaceEmptyWithNull));
@@ -99,7 +99,7 @@ namespace PELTELOR.ElreVia.LibManEditor.AddManagedLibrary
                     string[] arguments = batchArgumentsRemaining.GetRange(0, iNumberOfBatchArguments).ToArray();
 
                     AbstractAddInfo cmdArg = AbstractAddInfo.ParseBatchArguments(batchCommand, arguments);
-                    list.Add(cmdArg);
+                    addInfos.Add(cmdArg);
 
                     batchArgumentsRemaining.RemoveRange(0, iNumberOfBatchArguments);
                 }
@@ -108,7 +108,7 @@ namespace PELTELOR.ElreVia.LibManEditor.AddManagedLibrary
             {
                 throw new ArgumentException("batchArguments");
             }
-            return list;
+            return addInfos;
         }
         /// <summary>
         /// Returns how many entries, including the tag itself, make up one group; 0 means the tag

@@ -78,7 +78,7 @@ namespace PELTELOR.ElreVia.LibManEditor.AddManagedLibrary
         return false;
       }
 
-      List<AbstractAddInfo> list = new List<AbstractAddInfo>();
+      List<AbstractAddInfo> addInfos = new List<AbstractAddInfo>();
       foreach (LibrarySelectionInfo libInfo in libraries)
       {
         string stDispName = libInfo.LibraryDisplayName;
@@ -87,11 +87,11 @@ namespace PELTELOR.ElreVia.LibManEditor.AddManagedLibrary
         AbstractAddInfo addInfo;
         if (this.ApplyOneChange(out addInfo, stDispName, library))
         {
-          list.Add(addInfo);
+          addInfos.Add(addInfo);
         }
       }
       // Only libraries found in a repository are kept. Returns false if none remain.
-      addResult = list;
+      addResult = addInfos;
       return Enumerable.Any(addResult);
     }
 
@@ -174,7 +174,7 @@ namespace PELTELOR.ElreVia.LibManEditor.AddManagedLibrary
 
     private bool CanApplyChanges(out IEnumerable<LibrarySelectionInfo> libraries)
     {
-      List<LibrarySelectionInfo> list = new List<LibrarySelectionInfo>();
+      List<LibrarySelectionInfo> foundLibraries = new List<LibrarySelectionInfo>();
 
       IEnumerable<SelectionInfo> selInfo;
 
@@ -187,11 +187,11 @@ namespace PELTELOR.ElreVia.LibManEditor.AddManagedLibrary
         lib = APEnvironment.ManagedLibraryMgr.FindLibrary(s.LibraryDisplayName, out libRepos);
         if (lib!=null)
         {
-          list.Add(new LibrarySelectionInfo(s.LibraryDisplayName, lib));
+          foundLibraries.Add(new LibrarySelectionInfo(s.LibraryDisplayName, lib));
         }
       }
 
-      libraries = list;
+      libraries = foundLibraries;
 
       return Enumerable.Any(libraries);
     }

@@ -1396,12 +1396,12 @@ namespace PELTELOR.ElreVia.LibManEditor.LibManCtrl
                 TreeTableViewNode cachedNode = _libraryTree.GetViewNode(foundTreeNode);
                 if (cachedNode != null)
                 {
-                    SelectedTreeTableViewNodeCollection seletedNodes = _libraryTree.SelectedNodes;
-                    if (seletedNodes != null)
+                    SelectedTreeTableViewNodeCollection selectedNodes = _libraryTree.SelectedNodes;
+                    if (selectedNodes != null)
                     {
-                        foreach (TreeTableViewNode selectedTopLevelNode in seletedNodes)
+                        foreach (TreeTableViewNode selectedNode in selectedNodes)
                         {
-                            selectedTopLevelNode.Selected = false;
+                            selectedNode.Selected = false;
                         }
                     }
                     _objectGuidToSelectForRefillNavigator = navigationHistoryItem.ObjectGuid;
