@@ -36,7 +36,7 @@ namespace PELTELOR.ElreVia.TransitionObject
 
 		string IUniqueIdGenerator.StoreToString()
 		{
-			return (this as DefaultUniqueIdGenerator).StoreToString();
+			return this.StoreToString();
 		}
 		#endregion
 	}
