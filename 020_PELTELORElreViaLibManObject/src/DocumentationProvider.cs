@@ -290,9 +290,9 @@ namespace PELTELOR.ElreVia.LibManObject
             if (verVersion == null)
                 throw new ManagedLibraryNotInstalledException(stDisplayName);
 
-            bool bManifestFoundmsp3;
+            bool bManifestFound;
             Version versionNewestAvailable;
-            Uri uri = TryGetLibraryDocumentation(stDisplayName, objectGuid, out bManifestFoundmsp3, out versionNewestAvailable);
+            Uri uri = TryGetLibraryDocumentation(stDisplayName, objectGuid, out bManifestFound, out versionNewestAvailable);
             if (uri == null || bForceCreate)
             {
                 // Generation always goes into the folder of the installed library version, not the
@@ -551,9 +551,9 @@ namespace PELTELOR.ElreVia.LibManObject
             {
                 using (AuthFileStream filestream = AuthFile.OpenWrite(stTempArchive))
                 {
-                    using (StreamWriter sr = new StreamWriter(filestream))
+                    using (StreamWriter sw = new StreamWriter(filestream))
                     {
-                        sr.Write(stDocJson);
+                        sw.Write(stDocJson);
                     }
                 }
 
@@ -614,8 +614,8 @@ namespace PELTELOR.ElreVia.LibManObject
             IJSONDocExport docExporter = APEnvironment.JSONDocExporterOrNull;
             if (docExporter == null)
                 throw new DocumentationExportNotAvailableException();
-            Guid g = Guid.NewGuid();
-            string stTempFolderName = string.Format("doc_{0}", g.ToString());
+            Guid guidTempFolder = Guid.NewGuid();
+            string stTempFolderName = string.Format("doc_{0}", guidTempFolder.ToString());
             string stTempFolder = APEnvironment.Engine.TemporaryFileService.GetTempFolder(stTempFolderName);
             string stDocJson = string.Empty;
             try
@@ -632,9 +632,9 @@ namespace PELTELOR.ElreVia.LibManObject
 
                 using (AuthFileStream authFile = AuthFile.OpenWrite(stInputFile))
                 {
-                    using (StreamWriter sr = new StreamWriter(authFile))
+                    using (StreamWriter sw = new StreamWriter(authFile))
                     {
-                        sr.Write(stDocJson);
+                        sw.Write(stDocJson);
                     }
                 }
 
@@ -682,7 +682,7 @@ namespace PELTELOR.ElreVia.LibManObject
                     {
                         NextTask(callback, Strings.ProgressDocExtracting, -1, string.Empty);
 
-                        string stFolderName = string.Format("doc_unzip_{0}", g.ToString());
+                        string stFolderName = string.Format("doc_unzip_{0}", guidTempFolder.ToString());
                         string stUnzipFolder = APEnvironment.Engine.TemporaryFileService.GetTempFolder(stFolderName);
                         Unzip(stOutputFile, stUnzipFolder);
 
@@ -787,10 +787,10 @@ namespace PELTELOR.ElreVia.LibManObject
                 IPSNode[] allObjects = new IPSNode[] { };
                 allObjects = APEnvironment.ObjectMgr.GetProjectStructure(nProjectHandle).GetAllNodes();
                 Dictionary<string, Guid> documentedObjects = new Dictionary<string, Guid>();
-                foreach (IPSNode obj in allObjects)
+                foreach (IPSNode node in allObjects)
                 {
                     var names = new List<string>();
-                    IPSNode iterate = obj;
+                    IPSNode iterate = node;
                     while (iterate != null)
                     {
                         string stDisplayName = iterate.GetName(false);
@@ -800,36 +800,36 @@ namespace PELTELOR.ElreVia.LibManObject
                     }
                     names.Reverse();
                     string stName = string.Join(System.IO.Path.DirectorySeparatorChar.ToString(), names.ToArray());
-                    documentedObjects[stName] = obj.ObjectGuid;
+                    documentedObjects[stName] = node.ObjectGuid;
                 }
                 documentedObjects["index"] = Common.GUID_PROJECTINFOOBJECT;
                 string stBaseFolder = null;
                 bool bFirstMessage = true;
                 string[] lines = stResult.Split(new string[]{ Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
-                foreach (var item in lines)
+                foreach (var stLine in lines)
                 {
-                    int searchToken = -1;
-                    int indexWarning = item.IndexOf(warningToken);
+                    int indexError = -1;
+                    int indexWarning = stLine.IndexOf(warningToken);
                     Severity severity;
                     string filepath;
                     string message;
                     if (indexWarning < 0)
                     {
-                        searchToken = item.IndexOf(errorToken);
+                        indexError = stLine.IndexOf(errorToken);
                     }
                     // A token at position 0 has no file part, so such lines are skipped like lines
                     // without a token.
-                    if (searchToken > 0)
+                    if (indexError > 0)
                     {
                         severity = Severity.Error;
-                        filepath = item.Substring(0, searchToken);
-                        message = item.Substring(searchToken + errorToken.Length);
+                        filepath = stLine.Substring(0, indexError);
+                        message = stLine.Substring(indexError + errorToken.Length);
                     }
                     else if (indexWarning > 0)
                     {
                         severity = Severity.Warning;
-                        filepath = item.Substring(0, indexWarning);
-                        message = item.Substring(indexWarning + warningToken.Length);
+                        filepath = stLine.Substring(0, indexWarning);
+                        message = stLine.Substring(indexWarning + warningToken.Length);
                     }
                     else
                     {
