@@ -361,11 +361,11 @@ namespace PELTELOR.ElreVia.LibManObject
         {
             if (mos.ParentObjectGuid != Guid.Empty)
             {
-                bool b;
-                if (processedObjectGuids.TryGetValue(mos.ParentObjectGuid, out b))
+                bool bParentStored;
+                if (processedObjectGuids.TryGetValue(mos.ParentObjectGuid, out bParentStored))
                 {
                     // parent was already excluded then also ignore child ...
-                    if (!b)
+                    if (!bParentStored)
                     {
                         // ... by saying "I have processed it and do not store it" and ...
                         processedObjectGuids[mos.ObjectGuid] = false;
@@ -429,8 +429,7 @@ namespace PELTELOR.ElreVia.LibManObject
             if (!bCopyOneToOne)
             {
                 // there's no need to store the object since it's empty
-                IObject objCopyNoneOneToOne = new EmptyObject(mos.ObjectType, mos.EmbeddedObjectTypes);
-                objCopy = objCopyNoneOneToOne;
+                objCopy = new EmptyObject(mos.ObjectType, mos.EmbeddedObjectTypes);
             }
             else
                 objCopy = (IObject) objOriginal.Clone();
@@ -626,10 +625,10 @@ namespace PELTELOR.ElreVia.LibManObject
                 }
 
                 // The XML text is stored as UTF-8 bytes.
-                byte[] temp = System.Text.Encoding.UTF8.GetBytes(sb.ToString());
+                byte[] browserCacheData = System.Text.Encoding.UTF8.GetBytes(sb.ToString());
                 using (Stream aux = zipArchive.CreateEntry("__browser_cache__.auxiliary").Open())
                 {
-                    aux.Write(temp, 0, temp.Length);
+                    aux.Write(browserCacheData, 0, browserCacheData.Length);
                 }
             }
         }
