@@ -385,11 +385,11 @@ namespace PELTELOR.ElreVia.LibManEditor
 					string[] lines = AuthFile.ReadAllLines(stPath, Encoding.UTF8);
 					if (lines != null)
 					{
-						LList<string> l = new LList<string>();
-						l.AddRange(lines);
-						l.RemoveAll(x => { return string.IsNullOrWhiteSpace(x); });
+						LList<string> nonEmptyLines = new LList<string>();
+						nonEmptyLines.AddRange(lines);
+						nonEmptyLines.RemoveAll(x => { return string.IsNullOrWhiteSpace(x); });
 
-						foreach(string stVersion in l)
+						foreach(string stVersion in nonEmptyLines)
 						{
 							Version version = null;
 							// Lines that do not parse as a version are skipped; an index with no
@@ -432,11 +432,11 @@ namespace PELTELOR.ElreVia.LibManEditor
 					string[] lines = AuthFile.ReadAllLines(stPath, Encoding.UTF8);
 					if (lines != null)
 					{
-						LList<string> l = new LList<string>();
-						l.AddRange(lines);
-						l.RemoveAll(x => { return string.IsNullOrWhiteSpace(x); });
+						LList<string> nonEmptyLines = new LList<string>();
+						nonEmptyLines.AddRange(lines);
+						nonEmptyLines.RemoveAll(x => { return string.IsNullOrWhiteSpace(x); });
 
-						foreach(string stLine in l)
+						foreach(string stLine in nonEmptyLines)
 						{
 							// Lines whose extension matches none of the four known kinds are
 							// ignored.
