@@ -51,12 +51,12 @@ namespace PELTELOR.ElreVia.LibManObject
 						sourceLibManObject5.PlaceholderRedirection != null &&
 						targetLibManObject5.PlaceholderRedirection != null )
 					{
-						var pr = targetLibManObject5.PlaceholderRedirection;
+						var targetRedirection = targetLibManObject5.PlaceholderRedirection;
 						// Redirections are copied only when both sides support them; a name
 						// already redirected in the target takes the source resolution.
 						foreach( var stPlaceholderName in sourceLibManObject5.PlaceholderRedirection.GetRedirectedPlaceholderNames() )
 						{
-							pr.SetRedirectedPlaceholderResolution( stPlaceholderName,
+							targetRedirection.SetRedirectedPlaceholderResolution( stPlaceholderName,
 								sourceLibManObject5.PlaceholderRedirection.GetRedirectedPlaceholderResolution( stPlaceholderName ) );
 						}
 					}
