@@ -135,13 +135,13 @@ namespace PELTELOR.ElreVia.LibManObject
                     else
                     {
                         string stTitleLibManItem;
-                        Version versionReqired;
+                        Version versionDefaultResolution;
                         // Same title and company under another placeholder does not satisfy the
                         // requirement; an older one only produces a message.
-                        if (requiredPlaceholderLibrary != null && IsSameLibrary(lmi, requiredPlaceholderLibrary, out stTitleLibManItem, out versionLibManItem, out versionReqired))
+                        if (requiredPlaceholderLibrary != null && IsSameLibrary(lmi, requiredPlaceholderLibrary, out stTitleLibManItem, out versionLibManItem, out versionDefaultResolution))
                         {
-                            if (versionLibManItem < versionReqired)
-                                APEnvironment.MessageService.Information(string.Format(Strings.VersionTooOld_Error, stTitleLibManItem, versionLibManItem, versionReqired), "VersionTooOld_Error");
+                            if (versionLibManItem < versionDefaultResolution)
+                                APEnvironment.MessageService.Information(string.Format(Strings.VersionTooOld_Error, stTitleLibManItem, versionLibManItem, versionDefaultResolution), "VersionTooOld_Error");
                         }
                     }
                 }
