@@ -258,12 +258,12 @@ namespace PELTELOR.ElreVia.LibManObject
                     if (!((IManagedLibraryManager8)APEnvironment.ManagedLibraryMgr).IsInCompoundOperation(repository))
                         ((IManagedLibraryManager8)APEnvironment.ManagedLibraryMgr).BeginCompoundOperation(repository);
 
-                    var noop = new PromptOverwriteHandler(notifyHandler, stLibName);
-                    QueryOverwriteDelegate query = new QueryOverwriteDelegate(noop.QueryOverwriteCallback);
+                    var overwriteHandler = new PromptOverwriteHandler(notifyHandler, stLibName);
+                    QueryOverwriteDelegate query = new QueryOverwriteDelegate(overwriteHandler.QueryOverwriteCallback);
                     APEnvironment.ManagedLibraryMgr.InstallLibrary(repository, libFilePath, query);
                     // Returns false only when the user chose Abort in the overwrite prompt, which
                     // ends extraction of further items.
-                    return noop.Continue;
+                    return overwriteHandler.Continue;
                 }
             }
             finally
