@@ -109,8 +109,7 @@ namespace PELTELOR.ElreVia.LibManObject
 		{
 			get
 			{
-				ILibraryBrowserNode[] ret = Nodes;
-				return ret;
+				return Nodes;
 			}
 		}
 
