@@ -61,10 +61,10 @@ namespace PELTELOR.ElreVia.LibManObject
 		{
 			get
 			{
-				ILibraryObject[] arr = new ILibraryObject[base.Count];
+				ILibraryObject[] libraries = new ILibraryObject[base.Count];
 				// CopyTo throws if any element is not an ILibraryObject.
-				base.CopyTo(arr, 0);
-				return arr;
+				base.CopyTo(libraries, 0);
+				return libraries;
 			}
 		}
 
