@@ -75,8 +75,8 @@ namespace PELTELOR.ElreVia.LibManObject
             unchecked
             {
                 const int kSeed = 345378733;
-                const int kMultiplactionCorrector = -1102782622;
-                return kSeed * kMultiplactionCorrector + EqualityComparer<string>.Default.GetHashCode(stPlaceholderOrDisplayName);
+                const int kMultiplicationCorrector = -1102782622;
+                return kSeed * kMultiplicationCorrector + EqualityComparer<string>.Default.GetHashCode(stPlaceholderOrDisplayName);
             }
         }
 
