@@ -69,43 +69,43 @@ namespace LicenseManager
 			// is dropped.
 			foreach (CmLicense item in borrowManager.ListAllLicenses(includeRemoteServers: true, includeUserInformation: true, cmContainer: null).Where((CmLicense p) => !p.IsExpired || p.EffectiveExpirationTime.ToDateTime() > DateTime.Now.AddDays(-7.0)))
 			{
-				string text = _doesNotExpire;
+				string expirationText = _doesNotExpire;
 				if (item.EffectiveExpirationTime != null)
 				{
 					if (item.IsExpired)
 					{
-						text = Strings.Expired;
+						expirationText = Strings.Expired;
 					}
 					else
 					{
 						// Shown in local time as the short date followed by the long time.
-						text = item.EffectiveExpirationTime.ToDateTime().ToLocalTime().ToShortDateString() + " " + item.EffectiveExpirationTime.ToDateTime().ToLocalTime().ToLongTimeString();
+						expirationText = item.EffectiveExpirationTime.ToDateTime().ToLocalTime().ToShortDateString() + " " + item.EffectiveExpirationTime.ToDateTime().ToLocalTime().ToLongTimeString();
 					}
 				}
 				ListViewItem listViewItem = new ListViewItem(item.Text);
 				listViewItem.ImageIndex = 0;
-				string text2 = Strings.StandardLicense;
+				string typeText = Strings.StandardLicense;
 				if (item.LicenseBorrowType == CmLicenseBorrowType.BorrowClient)
 				{
-					text2 = Strings.BorrowClient;
+					typeText = Strings.BorrowClient;
 					listViewItem.ImageIndex = 1;
 				}
 				if (item.LicenseBorrowType == CmLicenseBorrowType.BorrowServer)
 				{
-					text2 = Strings.BorrowServer;
+					typeText = Strings.BorrowServer;
 					listViewItem.ImageIndex = 2;
 				}
 				// The handlers cast Tag back to CmLicense, so every row must carry one.
 				listViewItem.Tag = item;
-				string text3 = Strings.Localhost;
+				string serverText = Strings.Localhost;
 				if (item.CmContainer.Server.IsRemote)
 				{
-					text3 = item.CmContainer.Server.IpAddress;
+					serverText = item.CmContainer.Server.IpAddress;
 				}
-				listViewItem.SubItems.Add(text3);
+				listViewItem.SubItems.Add(serverText);
 				listViewItem.SubItems.Add(item.CmContainer.ToString());
-				listViewItem.SubItems.Add(text);
-				listViewItem.SubItems.Add(text2);
+				listViewItem.SubItems.Add(expirationText);
+				listViewItem.SubItems.Add(typeText);
 				listViewItem.SubItems.Add(item.TotalLicenses.ToString());
 				listViewItem.SubItems.Add(item.BorrowedLicenses.ToString());
 				listViewItem.SubItems.Add(item.AvailableLicenses.ToString());
