@@ -127,18 +127,18 @@ namespace LicenseManager
 		{
 			// Empty groups add nothing, so a tooltip with only expiring licences has no expired
 			// section.
-			int num = licenses.Count();
-			if( num == 0 )
+			int count = licenses.Count();
+			if( count == 0 )
 			{
 				return;
 			}
-			if( num == 1 )
+			if( count == 1 )
 			{
 				sb.AppendLine( messageSingle );
 			}
 			else
 			{
-				sb.AppendFormat( messageMulti, num );
+				sb.AppendFormat( messageMulti, count );
 				sb.AppendLine( "" );
 			}
 
