@@ -327,15 +327,15 @@ namespace PELTELOR.ElreVia.ObjectManager.V3ProjectFormat
 
         private void LoadSharedStorage(Stream stringTableStream, Stream schemaTableStream)
         {
-            using (ChunkedMemoryStream mem1 = new ChunkedMemoryStream(), mem2 = new ChunkedMemoryStream())
+            using (ChunkedMemoryStream stringTableCopy = new ChunkedMemoryStream(), schemaTableCopy = new ChunkedMemoryStream())
             {
-                CopyStream(stringTableStream, mem1);
-                mem1.Position = 0;
-                CopyStream(schemaTableStream, mem2);
-                mem2.Position = 0;
+                CopyStream(stringTableStream, stringTableCopy);
+                stringTableCopy.Position = 0;
+                CopyStream(schemaTableStream, schemaTableCopy);
+                schemaTableCopy.Position = 0;
 
                 SharedDataStorage = Common.CreateSharedDataStorage();
-                SharedDataStorage.Load(mem1, mem2);
+                SharedDataStorage.Load(stringTableCopy, schemaTableCopy);
             }
         }
 
