@@ -41,7 +41,7 @@ internal abstract class Common
         try
         {
             string fileName = Path.Combine(PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CommonFolder, "OnlineHelp2.exe");
-            string option = APEnvironment.Engine.CommandLineManager.GetOption("onlinehelplogfile");
+            string stLogFile = APEnvironment.Engine.CommandLineManager.GetOption("onlinehelplogfile");
             LStringBuilder lStringBuilder = new LStringBuilder();
             lStringBuilder.AppendFormat(" --pid={0}", Process.GetCurrentProcess().Id);
             System.Globalization.CultureInfo cultureInfo;
@@ -54,9 +54,9 @@ internal abstract class Common
             }
             lStringBuilder.AppendFormat(" --culture=\"{0}\"", cultureInfo);
             lStringBuilder.AppendFormat(" --extensionfolder=\"{0}\"", OnlineHelpExtensionFolder);
-            if (!string.IsNullOrEmpty(option))
+            if (!string.IsNullOrEmpty(stLogFile))
             {
-                lStringBuilder.AppendFormat(" --logfile=\"{0}\"", option);
+                lStringBuilder.AppendFormat(" --logfile=\"{0}\"", stLogFile);
             }
             s_nRemoteOnlineHelpProcessId = Process.Start(fileName, lStringBuilder.ToString()).Id;
         }
@@ -105,7 +105,7 @@ internal abstract class Common
     {
         s_bIsInitialized = true;
 
-        bool flag = false;
+        bool bReachable = false;
         HttpWebResponse? httpWebResponse = null;
         try
         {
@@ -125,11 +125,11 @@ internal abstract class Common
             {
                 return null;
             }
-            flag = true;
+            bReachable = true;
         }
-        catch (Exception arg)
+        catch (Exception ex)
         {
-            Debug.WriteLine($"CreateWebHelpClient caught the following Exception: {arg}");
+            Debug.WriteLine($"CreateWebHelpClient caught the following Exception: {ex}");
             return null;
         }
         if (httpWebResponse != null)
@@ -144,11 +144,11 @@ internal abstract class Common
                 case HttpStatusCode.TemporaryRedirect:
                 case HttpStatusCode.Unauthorized:
                 case HttpStatusCode.NotFound:
-                    flag = true;
+                    bReachable = true;
                     break;
             }
         }
-        if (flag)
+        if (bReachable)
         {
             return new WebHelpClient();
         }
@@ -209,12 +209,12 @@ internal abstract class Common
 
             // The walk stops at the invariant culture, whose parent is itself, so the loop always
             // ends.
-            for (System.Globalization.CultureInfo cultureInfo = OptionsHelper.OnlineHelpCulture ?? Thread.CurrentThread.CurrentUICulture; !object.Equals((object)cultureInfo, (object)System.Globalization.CultureInfo.InvariantCulture); cultureInfo = cultureInfo.Parent)
+            for (System.Globalization.CultureInfo cultureInfo = OptionsHelper.OnlineHelpCulture ?? Thread.CurrentThread.CurrentUICulture; !object.Equals(cultureInfo, System.Globalization.CultureInfo.InvariantCulture); cultureInfo = cultureInfo.Parent)
             {
-                string text = Path.Combine(path, cultureInfo.Name);
-                if (Directory.Exists(text))
+                string stCultureFolder = Path.Combine(path, cultureInfo.Name);
+                if (Directory.Exists(stCultureFolder))
                 {
-                    s_stOnlineHelpFolder = text;
+                    s_stOnlineHelpFolder = stCultureFolder;
                     s_onlineHelpCultureInfo = cultureInfo;
                     break;
                 }
@@ -250,18 +250,18 @@ internal abstract class Common
     {
         if (s_stOnlineHelpRootChm == null || s_onlineHelpCultureInfo == null)
         {
-            string text;
+            string stChmName;
             if (APEnvironment.Engine.OEMCustomization.HasValue("OnlineHelp", "ChmName"))
             {
-                text = APEnvironment.Engine.OEMCustomization.GetStringValue("OnlineHelp", "ChmName");
+                stChmName = APEnvironment.Engine.OEMCustomization.GetStringValue("OnlineHelp", "ChmName");
             }
             else
             {
                 // This call also fills s_stOnlineHelpFolder, which the next line relies on.
-                text = Path.ChangeExtension(APEnvironment.Engine.OEMCustomization.ProductPathComponent, ".chm");
+                stChmName = Path.ChangeExtension(APEnvironment.Engine.OEMCustomization.ProductPathComponent, ".chm");
             }
             GetOnlineHelpFolder(out s_onlineHelpCultureInfo);
-            s_stOnlineHelpRootChm = Path.Combine(s_stOnlineHelpFolder, text);
+            s_stOnlineHelpRootChm = Path.Combine(s_stOnlineHelpFolder, stChmName);
         }
         onlineHelpCultureInfo = s_onlineHelpCultureInfo;
         return s_stOnlineHelpRootChm;
@@ -274,15 +274,15 @@ internal abstract class Common
             // An empty string caches "no fallback configured", so the OEM lookup is not repeated.
             if (s_stOnlineHelpFallbackRootChm == null)
             {
-                string text = null;
+                string stFallbackChmName = null;
                 if (APEnvironment.Engine.OEMCustomization.HasValue("OnlineHelp", "FallbackChmName"))
                 {
-                    text = APEnvironment.Engine.OEMCustomization.GetStringValue("OnlineHelp", "FallbackChmName");
+                    stFallbackChmName = APEnvironment.Engine.OEMCustomization.GetStringValue("OnlineHelp", "FallbackChmName");
                 }
-                if (text != null)
+                if (stFallbackChmName != null)
                 {
                     GetOnlineHelpFolder(out var _);
-                    s_stOnlineHelpFallbackRootChm = Path.Combine(s_stOnlineHelpFolder, text);
+                    s_stOnlineHelpFallbackRootChm = Path.Combine(s_stOnlineHelpFolder, stFallbackChmName);
                 }
                 else
                 {
