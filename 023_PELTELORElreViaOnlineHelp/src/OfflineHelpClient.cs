@@ -126,15 +126,14 @@ namespace PELTELOR.ElreVia.OnlineHelp
          String[] parts = url.Split( new string[] { "::/" }, StringSplitOptions.RemoveEmptyEntries );
          if( parts.Length != 2 )
             throw new ArgumentOutOfRangeException( "urls", urls[0], "AssociatedOnlineHelp-urls must contain '::/'!" );
-         string stRelUrl2 = parts[1];
+         string stRelUrl = parts[1];
          // Topics ending in ".htm" are opened as ".html" files, so "a/b.htm" becomes "a/b.html".
-         if( stRelUrl2.EndsWith( ".htm" ) )
-            stRelUrl2 += "l";
+         if( stRelUrl.EndsWith( ".htm" ) )
+            stRelUrl += "l";
 
          // The result is the base URL, then "/" and the language code, then the relative topic,
          // for example ".../en/a/b.html".
-         string infStr = DOKU_BASE_URL + "/" + isoTwoLetterLanguageName + "/" + stRelUrl2;
-         return OpenBrowser( infStr );
+         return OpenBrowser( DOKU_BASE_URL + "/" + isoTwoLetterLanguageName + "/" + stRelUrl );
       }
 
       /// <summary>
