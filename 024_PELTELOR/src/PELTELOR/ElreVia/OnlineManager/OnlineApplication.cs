@@ -465,19 +465,19 @@ namespace PELTELOR.ElreVia.OnlineManager
                     {
                         typifier = APEnvironment.LanguageModelMgr.CreateTypifier(ApplicationGuid, -1, true, true) as IExpressionTypifier6;
                         scope = context.CreateGlobalIScope();
-                        InterpretedBreakpointCode code2 = new InterpretedBreakpointCode(context, typifier, scope);
-                        parseTree = code2.GetParseTree(stCodeToExecute, stLogMessageFormat);
+                        InterpretedBreakpointCode code = new InterpretedBreakpointCode(context, typifier, scope);
+                        parseTree = code.GetParseTree(stCodeToExecute, stLogMessageFormat);
                         // enclose by implicit assignments to speed up reading access
                         ILanguageModelBuilder4 b = APEnvironment.LanguageModelMgr.CreateLanguageModelBuilder() as ILanguageModelBuilder4;
-                        IStatement i1 = b.CreatePragmaStatement2(null, "implicit on");
-                        IStatement i2 = b.CreatePragmaStatement2(null, "implicit off");
+                        IStatement implicitOn = b.CreatePragmaStatement2(null, "implicit on");
+                        IStatement implicitOff = b.CreatePragmaStatement2(null, "implicit off");
                         ISequenceStatement newseq = b.CreateSequenceStatement(null);
                         // implicits
-                        newseq.AddStatement(i1);
+                        newseq.AddStatement(implicitOn);
                         // actual statement
                         newseq.AddStatement(parseTree);
                         // implcit off
-                        newseq.AddStatement(i2);
+                        newseq.AddStatement(implicitOff);
                         // type restatement with everything
                         typifier.TypifyAndCheckStatement(newseq, ref messages);
                     }
