@@ -1307,18 +1307,18 @@ namespace PELTELOR.ElreVia.TaskConfigObject
 						// In simulation the watchdog time is at least 1000000 µs, or ten times the
 						// configured value if that is larger. For example, 200 ms becomes "200000"
 						// µs, times 10 gives 2000000. If the text cannot be parsed as a number,
-						// ui1 stays 0 and the floor of 1000000 is used.
-						uint ui = 1000000;
-						uint ui1 = 0;
+						// uiConfiguredTime stays 0 and the floor of 1000000 is used.
+						uint uiWatchdogTime = 1000000;
+						uint uiConfiguredTime = 0;
 						try
 						{
-							ui1 = uint.Parse(GetIntervalText(task.Watchdog.Time, task.Watchdog.TimeUnit));
+							uiConfiguredTime = uint.Parse(GetIntervalText(task.Watchdog.Time, task.Watchdog.TimeUnit));
 						}
 						catch {}
-						// ui1 * 10 is unsigned arithmetic and wraps if the configured time exceeds
+						// uiConfiguredTime * 10 is unsigned arithmetic and wraps if the configured time exceeds
 						// uint.MaxValue / 10.
-						ui = Math.Max(ui, ui1 * 10);
-						sbInitializedValues.AppendFormat("{0} dwWatchdogTime := {1},", GetPositionPragma(PositionInfo.WatchdogTime), ui);
+						uiWatchdogTime = Math.Max(uiWatchdogTime, uiConfiguredTime * 10);
+						sbInitializedValues.AppendFormat("{0} dwWatchdogTime := {1},", GetPositionPragma(PositionInfo.WatchdogTime), uiWatchdogTime);
 					}
 					else
 						sbInitializedValues.AppendFormat("{0} dwWatchdogTime := {1},", GetPositionPragma(PositionInfo.WatchdogTime), 
@@ -1726,14 +1726,12 @@ __Implicit_TaskGroupArray: ARRAY[0..{0}] OF _Implicit_TaskGroup_Info := [{1}];
 
 		internal static string GetErrorLine(Guid guidMessage, string stObjectName, PositionInfo posinfo, string stMessage)
 		{
-			string stMessage2 = stObjectName + ": " + stMessage;
-			return GetMessageGuidPragma(guidMessage) + GetPositionPragma(posinfo) + GetErrorPragma(stMessage2) + ";";
+			return GetMessageGuidPragma(guidMessage) + GetPositionPragma(posinfo) + GetErrorPragma(stObjectName + ": " + stMessage) + ";";
 		}
 
 		public static string GetErrorLine(Guid guidMessage, string stObjectName, long lPosition, string stMessage)
 		{
-			string stMessage2 = stObjectName + ": " + stMessage;
-			return GetMessageGuidPragma(guidMessage) + GetPositionPragma(lPosition) + GetErrorPragma(stMessage2) + ";";
+			return GetMessageGuidPragma(guidMessage) + GetPositionPragma(lPosition) + GetErrorPragma(stObjectName + ": " + stMessage) + ";";
 		}
 
 		#region staticStuff
@@ -1880,14 +1878,14 @@ __Implicit_TaskGroupArray: ARRAY[0..{0}] OF _Implicit_TaskGroup_Info := [{1}];
 				uiDuration *= 1000;
 				return true;
 			}
-			ulong u64 = 0;
+			ulong ulDuration = 0;
 			IScanner scanner = CreateScanner();
 			scanner.Initialize(st);
 			
 			if (scanner.GetNext(out s_token) == TokenType.LTimeLiteral)
 			{
 				bool bError = false;
-				scanner.GetLDuration(s_token, out u64, out bError);
+				scanner.GetLDuration(s_token, out ulDuration, out bError);
 				if (bError)
 					return false;
 				
@@ -1895,10 +1893,10 @@ __Implicit_TaskGroupArray: ARRAY[0..{0}] OF _Implicit_TaskGroup_Info := [{1}];
 					return false;
 				// The LTIME duration is converted to µs by dividing by 1000. Sub-µs remainders are
 				// dropped.
-				u64 /= 1000;
-				if (u64 >= UInt32.MaxValue)
+				ulDuration /= 1000;
+				if (ulDuration >= UInt32.MaxValue)
 					return false;
-				uiDuration = (uint)u64;
+				uiDuration = (uint)ulDuration;
 				return true;
 			}
 			return false;
