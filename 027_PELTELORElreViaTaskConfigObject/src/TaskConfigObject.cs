@@ -981,9 +981,9 @@ namespace PELTELOR.ElreVia.TaskConfigObject
                         multiPresent += 1;
                     if (multiPresent > 1 && !alreadyDupped.ContainsKey(to1.Name))
                     {
-                        string text = APEnvironment.Engine.ResourceManager.GetString(typeof(Resources), "ErrTaskNameAlreadyUsed");
-                        text = string.Format(text, to1.Name);
-                        stErrors += LanguageModelContents.GetErrorLine(MetaObject.ObjectGuid, MetaObject.Name, PositionInfo.None, text);
+                        string stError = APEnvironment.Engine.ResourceManager.GetString(typeof(Resources), "ErrTaskNameAlreadyUsed");
+                        stError = string.Format(stError, to1.Name);
+                        stErrors += LanguageModelContents.GetErrorLine(MetaObject.ObjectGuid, MetaObject.Name, PositionInfo.None, stError);
                         alreadyDupped.Add(to1.Name, 0);
                         bOk = false;
                     }
