@@ -671,15 +671,13 @@ namespace PELTELOR.ElreVia.OnlineHelp
             {
                 stHref += "#version_" + stVersion;
             }
-            Uri uriLink = new Uri(stUriBase, stHref);
-            return uriLink;
+            return new Uri(stUriBase, stHref);
         }
 
         private Uri BuildContentUri(Uri stUriBase, string[] urls, string stLanguageCode)
         {
             var stHref = CreateContentUrl(urls, stLanguageCode);
-            Uri uriLink = new Uri(stUriBase, stHref);
-            return uriLink;
+            return new Uri(stUriBase, stHref);
         }
 
         private string CreateContentUrl(string[] urls, string stLanguageCode)
