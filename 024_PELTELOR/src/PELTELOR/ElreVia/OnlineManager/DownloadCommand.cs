@@ -1959,7 +1959,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 								80, ContentAlignment.Align42);
 							extRefSegmentInfoTag.Write((short)extRef.PointerLocation.Area);
 							extRefSegmentInfoTag.Write(extRef.PointerLocation.Offset);
-							extRefSegmentInfoTag.Write((int)0);
+							extRefSegmentInfoTag.Write(0);
 							extRefSegmentInfoTag.Write(extRef.Name, Encoding.ASCII);
 							extRefSegmentInfoTag.AlignWithFillByte(0);
 						}
@@ -2756,7 +2756,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 				addr.Write((short)pou.Destination.Area);	// Addr
 				addr.Write(pou.Destination.Offset + nOffset);
 				if (_bBootProject)
-					addr.Write((int)0);
+					addr.Write(0);
 			}
 			else
 			{
