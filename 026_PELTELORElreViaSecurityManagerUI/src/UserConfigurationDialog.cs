@@ -249,7 +249,7 @@ namespace PELTELOR.ElreVia.SecurityManager.UI
 
 		private void _nameTextBox_TextChanged(object sender, System.EventArgs e)
 		{
-			//kein Semikolon oder Komma im Namen zullassen. Paar/Pair Strings in der Editor Datenbank zu schreiben. Bug 9880
+			//kein Semikolon oder Komma im Namen zullassen. Paar/Pair Strings in der Editor Datenbank zu schreiben.
 			_okButton.Enabled = ( 
 				(!_nameTextBox.Text.Contains(",")) &&
 				(!_nameTextBox.Text.Contains(";")) &&
@@ -293,7 +293,7 @@ namespace PELTELOR.ElreVia.SecurityManager.UI
 		}
 		private void _okButton_Click(object sender, System.EventArgs e)
 		{
-			//kein Semikolon oder Komma im Namen zullassen. Paar/Pair Strings in der Editor Datenbank zu schreiben. Bug 9880
+			//kein Semikolon oder Komma im Namen zullassen. Paar/Pair Strings in der Editor Datenbank zu schreiben.
 			if (_nameTextBox.Text.Contains(",") || _nameTextBox.Text.Contains(";"))
 			{
 				APEnvironment.MessageService.Warning(Resources.Warning_InvalidCharacterInUsername, "InvalidCharactersInUsername", null);
