@@ -2009,7 +2009,6 @@ namespace PELTELOR.ElreVia.ObjectManager.V3ProjectFormat
                 projectVerificationInformation.Name = stName;
                 projectVerificationInformation.Certs = certs;
                 projectVerificationInformation.TimeStampUtc = timeStampUtc;
-                inStream.Dispose();
             }
             finally
             {
