@@ -2496,9 +2496,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 				while (registerIecFuncs.Count > nRemovalIndex)
 					registerIecFuncs.RemoveAt(nRemovalIndex);
 
-				// On a full frame the signature index is still advanced, so the partly written
-				// signature is not retried in the next frame.
-				++registerIecFuncState.nNextSignature;
+				// The partly written signature is written again in the next frame.
 				return false;
 			}
 			return true;
