@@ -229,10 +229,11 @@ namespace PELTELOR.ElreVia.Breakpoints
                 try
                 {
                     _treeTableView.BeginUpdate();
-                    // Only the instance path is recomputed on a change. The POU, location,
-                    // condition, hit-count text and task list keep the values captured when the
+                    // The instance path and the task list are recomputed on a change. The POU,
+                    // location, condition and hit-count text keep the values captured when the
                     // node was built.
                     node.UpdateInstancePath();
+                    node.UpdateTaskList();
                     // The change is raised with the node's index among the root nodes, so only
                     // that row is refreshed.
                     RaiseChanged(new TreeTableModelEventArgs(null, UnderlyingModel.Sentinel.GetIndex(node), node));

@@ -90,7 +90,7 @@ namespace ElreVia.Tests.Part003
         [Fact]
         public void ViewsOpenAndListTheBreakpoints()
         {
-            SetBreakpointAt(1);
+            IBP bp = SetBreakpointAt(1);
             RunInWindow("view", "breakpoints");
             RunInWindow("view", "callstack");
             IView[] views = Engine.Instance.Frame.GetViews();
@@ -108,6 +108,10 @@ namespace ElreVia.Tests.Part003
                 Assert.Equal("PLC_PRG", node.GetValue(0)?.ToString());
                 Assert.Equal("Any", node.GetValue(2));
                 Assert.Equal("Always", node.GetValue(4));
+                // A change of the listed breakpoint shows its tasks anew.
+                ((BP)bp).Tasks = new[] { "MainTask", "Fast" };
+                BPMgr.DisableBreakpoint(bp);
+                Assert.Equal("MainTask, Fast", node.GetValue(3));
             }
         }
 
