@@ -283,7 +283,15 @@ namespace PELTELOR.ElreVia.IECTextEditor
 					_breakScanning = false;
 					return;
 
+				// A ">" right before the path's first name is a comparison, as in "a > b", and ends
+				// the path; one that closes a generic part is followed by ".", "(" or "[".
 				case ">":
+					if (_stbInstancePath.Length > 0 && (char.IsLetterOrDigit(_stbInstancePath[0]) || _stbInstancePath[0] == '_'))
+					{
+						_breakScanning = true;
+						return;
+					}
+
 					_nGenericArrayCloseCount++;
 					_breakScanning = false;
 					return;

@@ -49,6 +49,7 @@ namespace ElreVia.Tests.Part018
             Assert.Equal("fb(1).x", PathAt(scanner, "y := (fb(1).x);", "fb(1).x"));
             // comparisons and index brackets around the path end it, comments are skipped
             Assert.Equal("b.c", PathAt(scanner, "IF a < b.c THEN", "b.c"));
+            Assert.Equal("b.c", PathAt(scanner, "IF a > b.c THEN", "b.c"));
             Assert.Equal("k", PathAt(scanner, "z := arr[k];", "[k"));
             Assert.Equal("THIS^.x", PathAt(scanner, "THIS^.(* c *)x := 1;", "*)x"));
             // in a declaration the initial value is the start of the path
