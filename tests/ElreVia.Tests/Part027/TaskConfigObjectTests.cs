@@ -21,9 +21,10 @@ namespace ElreVia.Tests.Part027
         [Fact]
         public void TwoTasksBuildWithTaskListCallPousAndImplicitTypes()
         {
-            CreateProject(true, "MainTask", "FreeTask");
+            CreateProject(true, "MainTask", "FreeTask", "Sync");
             Set(TC + ".MainTask", o => ((TaskObject)o).PouNames = "PLC_PRG");
             Set(TC + ".FreeTask", o => { var t = (TaskObject)o; t.KindOf = KindOfTask.Freewheeling; t.Priority = "2"; t.PouNames = "Other"; });
+            Set(TC + ".Sync", o => { var t = (TaskObject)o; t.KindOf = KindOfTask.ParentSync; t.ParentSynchronTask = "FreeTask"; t.PouNames = "Other"; });
 
             var dump = new System.IO.StringWriter();
             IList<IMessage> messages = StandInBuildCommand.Build(Project.Handle, dump);
@@ -39,6 +40,8 @@ namespace ElreVia.Tests.Part027
             Assert.Contains("KindOf := _implicit_freewheeling", stModel);
             Assert.Contains("dwInterval := 10000", stModel);
             Assert.Contains("name=\"__Setup__Call__POU\"", stModel);
+            // A parent-sync task's dummy string holds the whole parent name.
+            Assert.Contains("__dummy__Sync: STRING(8) := 'FreeTask';", stModel);
         }
 
         public static IEnumerable<object[]> FaultyTasks => new[]
