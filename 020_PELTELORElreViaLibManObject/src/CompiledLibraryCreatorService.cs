@@ -782,7 +782,7 @@ namespace PELTELOR.ElreVia.LibManObject
         {
             //without a security manager the library has to be signed; otherwise the X509 certificate enforcement switch determines whether code signing is mandatory
             return
-                _stSignatureThumbprint != null ||
+                !string.IsNullOrEmpty(_stSignatureThumbprint) ||
                 APEnvironment.SecurityMgrOrNull == null ||
                 APEnvironment.SecurityMgrOrNull.X509CertificateProvider.IsUseCaseEnforced(X509UseCase.CodeSign) ||
                 Path.GetExtension(stPath).Equals(".compiled-library-v3", StringComparison.InvariantCultureIgnoreCase);

@@ -154,7 +154,7 @@ namespace ElreVia.Tests.Part020
 
         /// <summary>Makes the library project Comp (with Base in its pool) primary and saves it as
         /// compiled library at stFile.</summary>
-        private string SaveCompiled(string stFile, bool bWithInfo = true)
+        private string SaveCompiled(string stFile, bool bWithInfo = true, string stThumbprint = null)
         {
             string stCompiled = Path.Combine(_folder, stFile);
             IProject project = Engine.Instance.Projects.CreateProject(Path.Combine(_folder, "Comp.library"), true);
@@ -170,7 +170,7 @@ namespace ElreVia.Tests.Part020
             new LibraryLoader().LoadLibrary("Base, 2.0.0.0 (ACME)", project.Handle, Guid.Empty, false);
             try
             {
-                _mgr.SavePrimaryProjectAsCompiledLibrary(stCompiled);
+                _mgr.SavePrimaryProjectAsCompiledLibrary(stCompiled, stThumbprint, null);
             }
             finally
             {
@@ -193,6 +193,8 @@ namespace ElreVia.Tests.Part020
             Assert.Contains(ProjectInformationObject.ObjectGuid + ".meta", entries);
             Assert.Contains("__languagemodel.auxiliary", entries);
             Assert.DoesNotContain(entries, e => e.Contains("signature") || e.Contains("public"));
+            // An empty thumbprint configures none: the same format.
+            Assert.Contains("__languagemodel.auxiliary", EntryNames(SaveCompiled("Empty.compiled-library", true, string.Empty)));
 
             IManagedLibrary lib = _mgr.InstallLibrary(_repo, stCompiled, false);
             Assert.Equal("Comp, 1.2.0.0 (ACME)", lib.DisplayName);
