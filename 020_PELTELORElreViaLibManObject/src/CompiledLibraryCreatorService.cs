@@ -737,9 +737,11 @@ namespace PELTELOR.ElreVia.LibManObject
             if (bStoreSignedCompiledLibInNewFormat)
             {
                 Exception errorReason;
-                // When the lookup or validation fails, the result is a null certificate; the
-                // reason is not used here.
+                // When the lookup or validation fails, the result is a null certificate. Where
+                // code signing is enforced, saving then fails with the reason.
                 certCodeSign = TryGetCertificateForSigningCompiledLibrary(out errorReason, out stTimestampingServer);
+                if (certCodeSign == null && APEnvironment.SecurityMgrOrNull?.X509CertificateProvider.IsUseCaseEnforced(X509UseCase.CodeSign) == true)
+                    throw new GenericLibManException(string.Format(Strings.NoCertificateErrorDetailed, errorReason?.Message), errorReason, ELibManExceptionReason.UserInputException);
             }
 
             return certCodeSign;
