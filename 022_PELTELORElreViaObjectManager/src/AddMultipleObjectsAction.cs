@@ -100,6 +100,7 @@ namespace PELTELOR.ElreVia.ObjectManager
 					rec.ExpectedGuid = rec.NewGuid;
 				}
 				rec.NewGuid = Guid.Empty;
+				rec.MergeTarget = Guid.Empty;
 				rec.EventArgs = null;
 			}
 			return null;
