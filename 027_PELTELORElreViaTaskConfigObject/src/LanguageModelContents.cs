@@ -1669,8 +1669,8 @@ __Implicit_TaskGroupArray: ARRAY[0..{0}] OF _Implicit_TaskGroup_Info := [{1}];
                     {
                         // One dummy string is declared for each parent-sync task. From 3.5.12 on,
                         // its length is the length of the parent name it holds.
-                        sb.AppendFormat("__dummy__{0}: STRING({1}) := '{2}';", task.Name, (task as ITaskObject4).ParentSynchronTask.Length,
-                            (task as ITaskObject4).ParentSynchronTask);
+                        string stParentTask = (task as ITaskObject4).ParentSynchronTask;
+                        sb.AppendFormat("__dummy__{0}: STRING({1}) := '{2}';", task.Name, stParentTask.Length, stParentTask);
                     }
                     else
                     {
